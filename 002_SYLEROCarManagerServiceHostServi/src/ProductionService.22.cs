@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SYLERO.CarManager.ServiceHost.IService;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Common;
+
+namespace SYLERO.CarManager.ServiceHost.Service
+{
+    public partial class ProductionService : IProductionService
+    {
+        /// <summary>
+        /// Saves the order's systems with their record entries, then its software, devices,
+        /// documents and tasks, and returns the row count of one save.
+        /// </summary>
+        public int AddProduction(ProductionInfo query)
+        {
+            using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
+            {
+                List<ProductionSystemRecode> allproductionSystemRecodes = new List<ProductionSystemRecode>();
+                IQueryable<ProductionSystem> productSystems = db.ProductionSystems;
+                List<ProductSystemInerType> allsystemInerTypes = new List<ProductSystemInerType>();
+                List<ProductionDevice> alldbproductionDevices = new List<ProductionDevice>();
+                List<ProductionDevice> allproductionDevices = new List<ProductionDevice>();
+                int result = 0;
+                List<ProductionSoftWare> alldbproductionsoftWares = new List<ProductionSoftWare>();
+                List<ProductionSoftWare> allproductionsoftWares = new List<ProductionSoftWare>();
+                List<ProductionDocment> alldbproductiondocs = new List<ProductionDocment>();
+                List<ProductionDocment> allproductiondocs = new List<ProductionDocment>();
+                List<ProductionTask> alldbproductiontasks = new List<ProductionTask>();
+                List<ProductionTask> allproductiontasks = new List<ProductionTask>();
+                List<ProductSystemInerType> allmodelTypes = new List<ProductSystemInerType>();
+                query.ProductionSystems.ForEach(p => {
+                    p.ProductionSystemRecodes.ForEach(pr => {
+                        pr.ProductionSystemId = p.Id;
+                        allproductionSystemRecodes.Add(ConverToProductionSystemRecode(pr));
+                    });
+                    // A record entry whose Id is not in the table is added. Otherwise its scrap
+                    // flag, number and owner are copied onto the stored row.
+                    p.ProductionSystemRecodes.ForEach(pr => {
+                        var presult = db.ProductionSystemRecodes.FirstOrDefault(r => r.Id == pr.Id);
+                        if (presult == null)
+                        {
+                            pr.ProductionSystemId = p.Id;
+                            db.ProductionSystemRecodes.Add(ConverToProductionSystemRecode(pr));
+                        }
+                        else
+                        {
+                            presult.IsScrap = pr.IsScrap;
+                            presult.No = pr.No;
+                            presult.ProductionSystemId = p.Id;
+                        }
+
+                    });
+                    // A system is matched on its Id alone; no match means it is added as new.
+                    ProductionSystem modifySystem = productSystems.FirstOrDefault(s => s.Id == p.Id);
+
+                    if (modifySystem == null)
+                    {
+                        db.ProductionSystems.Add(ConverToProductionSystem(p));
+                    }
+                    else
+                    {
+                        modifySystem.DefinePersonId = p.DefinePersonId;
+                        modifySystem.DefinePersonName = p.DefinePersonName;
+                        modifySystem.FactoryId = p.FactoryId;
+                        modifySystem.FactoryName = p.FactoryName;
+                        modifySystem.No = p.No;
+                        modifySystem.SystemId = p.SystemId;
+                        modifySystem.SystemName = p.SystemName;
+                        modifySystem.SystemNo = p.SystemNo;
+                        modifySystem.TypeId = p.TypeId;
+                        modifySystem.TypeName = p.TypeName;
+                        modifySystem.Number = p.Number;
+                    }
+                    p.ProductionId = query.Id;
+                    // Saving inside the loop is what makes a generated Id exist before the lookup
+                    // below. Record entries queued or changed for this system go out in the same
+                    // save.
+                    db.SaveChanges();
+                    // Each system is saved just above so the store can assign its Id. A new system
+                    // is assumed to hold the largest Id in the table, e.g. with rows 5 and 9 saved
+                    // it reads 9.
+                    var system = db.ProductionSystems.FirstOrDefault(s => s.Id == db.ProductionSystems.Max(m => m.Id));
+                    // For an existing system the Id it was matched on is kept. Only a newly added
+                    // one takes the Id read above.
+                    p.Id = modifySystem == null ? system.Id : modifySystem.Id;
+                    p.ProductionSystemInerTypeInfos.ForEach(t => allmodelTypes.Add(ConverToProductionSystemInerType(t)));
+                });
+                query.ProductionSystems.ForEach(s => s.ProductionSystemInerTypeInfos.ForEach(t => allmodelTypes.Add(ConverToProductionSystemInerType(t))));
+                query.ProductionSoftwares.ForEach(s => allproductionsoftWares.Add(ConverToProductionSoftWare(s)));
+                query.ProductionDocments.ForEach(d => allproductiondocs.Add(ConverToProductionDocment(d)));
+                query.ProductionTasks.ForEach(t => allproductiontasks.Add(ConverToProductionTask(t)));
+                query.ProductionDevices.ForEach(d => allproductionDevices.Add(ConverToProductionDevice(d)));
+                try
+                {
+                    // The result is only the row count of this save; the saves for software,
+                    // devices, documents and tasks below are not counted. If any save throws, the
+                    // exception is dropped and the count reached so far is returned, 0 if this
+                    // save failed.
+                    result = db.SaveChanges();
+
+                    // Each group is added and saved in turn, so an exception part way leaves the
+                    // earlier groups stored.
+                    db.ProductionSoftWares.AddRange(allproductionsoftWares);
+                    db.SaveChanges();
+
+                    db.ProductionDevices.AddRange(allproductionDevices);
+                    db.SaveChanges();
+
+                    db.ProductionDocments.AddRange(allproductiondocs);
+                    db.SaveChanges();
+
+                    db.ProductionTasks.AddRange(allproductiontasks);
+                    db.SaveChanges();
+
+                }
+                catch (Exception ex)
+                {
+
+
+                }
+
+
+                return result;
+            }
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using SYLERO.CarManager.ServiceHost.Common;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.IService;
+using SYLERO.CarManager.ServiceHost.Model;
+using System;
+using System.Data;
+using System.Linq;
+using System.Transactions;
+
+namespace SYLERO.CarManager.ServiceHost.Service
+{
+    public partial class ProductionService : IProductionService
+    {
+        public int AddProduction(Model.Production model)
+        {
+            using (var db = new SYLEROCarManagerEntities())
+            {
+                try
+                {
+                    using (var transaction = new TransactionScope())
+                    {
+
+                        int result = -1;
+                        model.CreateTime = DateTime.Now;
+                       
+                        // Both dates get a fixed 1900-01-01 value instead of being left unset.
+                        model.ApplicatDate = new DateTime(1900, 1, 1);
+                        model.ApprovalDate = new DateTime(1900, 1, 1);
+
+                        var productions = db.ProductionInfoes.Where(p => p.ProductTicketId == model.ProductTicketId);
+                        var eh = db.ProductTickets.FirstOrDefault(t=>t.Id== model.ProductTicketId);
+                        if (eh == null)
+                        {
+                            // Returns before anything is saved, so an unknown ticket leaves no
+                            // rows.
+                            return -1;
+                        }
+                        var code = productions.Count();
+                        if (code == 0) {
+                            model.No= string.Format("{0}01",eh.TicketNo);
+                        } else {
+                            // The suffix is the count of existing entries under the ticket, padded
+                            // to two digits: 7 existing gives TicketNo + "07", and 12 gives
+                            // TicketNo + "12".
+                            model.No = string.Format("{0}{1}", eh.TicketNo, code < 10 ? string.Format("0{0}",code.ToString()) : code.ToString());
+                        }
+                        
+
+                        //添加生产信息
+                        db.ProductionInfoes.Add(ConverToProductionInfo(model));
+                        result = db.SaveChanges();
+                        // Takes the row with the largest Id as the entry just saved. This relies
+                        // on no other insert landing in between.
+                        var production = db.ProductionInfoes.FirstOrDefault(p => p.Id == db.ProductionInfoes.Max(pp => pp.Id));
+
+                        //添加平台车信息
+                        if (model.PlatformCarInfo != null)
+                        {
+                            model.PlatformCarInfo.ProductionId = production.Id;
+                            db.ProductionPlatforms.Add(ConverToProductionPlatform(model.PlatformCarInfo));
+                            result = db.SaveChanges();
+                        }
+
+                        model.ProductionSystemInfos.ForEach(delegate (ProductionSystemInfo s)
+                        {
+                            //添加生产系统信息
+                            s.ProductionId = production.Id;
+                            db.ProductionSystems.Add(ConverToProductionSystemInfo(s));
+
+                        });
+
+
+                        // The result holds the SaveChanges row count until here. A positive count
+                        // is replaced by the new Id; otherwise the count itself is returned.
+                        if (result > 0)
+                        {
+                            var ls = db.ProductionInfoes.FirstOrDefault(s => s.Id == db.ProductionInfoes.Max(d => d.Id));
+                            result = ls.Id;
+                        }
+
+                        // If Complete is not reached, disposing the scope rolls back every save
+                        // made above.
+                        transaction.Complete();
+
+                        return result;
+                    }
+                }
+                catch (Exception)
+                {
+                    
+                    // Rethrows after the scope has been disposed without Complete, so the caller
+                    // sees the error and nothing is kept.
+                    throw;
+                }
+               
+            }
+        }
+    }
+}

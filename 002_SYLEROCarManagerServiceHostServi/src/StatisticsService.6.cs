@@ -1,0 +1,86 @@
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.IService;
+using SYLERO.CarManager.ServiceHost.Model;
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Data.Entity.Migrations;
+using System.Linq;
+
+namespace SYLERO.CarManager.ServiceHost.Service
+{
+    public partial class StatisticsService : IStatisticsService
+    {
+        public IEnumerable<OutDeviceStatistic> GetOutDebicesStatisticByProductionNo(int pageIndex, int pageSize, string productionNo, out int totle)
+        {
+
+            try
+            {
+                List<OutDeviceStatistic> o = new List<OutDeviceStatistic>();
+                using (var ctx = new SYLEROCarManagerEntities())
+                {
+                    // Only outbound records with status 4, 6 or 7 are kept, type 1 is left out,
+                    // and a production number is required.
+                    var data = (from o1 in ctx.OutMaterials
+                                join d in ctx.DeviceOutStorages
+                                 on o1.OutStorageId equals d.Id
+                                 select new { o = o1, d.ProjectName, d.ProductionNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ProductionNo));
+                    // A null or empty production number leaves the query unfiltered.
+                    if (!string.IsNullOrEmpty(productionNo))
+                    {
+                        data = data.Where(s => s.ProductionNo == productionNo);
+                    }
+                    // Each outbound record runs its own device lookup against the database.
+                    foreach (var item in data)
+                    {
+                        // A missing device leaves the text fields empty and DeviceId at 0.
+                        var device = (from d in ctx.DeviceInfoes
+                                      join t in ctx.DeviceTypes
+                                      on d.TypeId equals t.Id
+                                      select new { d, t }).FirstOrDefault(d => d.d.Id == item.o.DeviceId);
+
+                        if (!item.o.CustomerId.HasValue)
+                        {
+                            item.o.CustomerId = 0;
+                        }
+                        var temp = o.FirstOrDefault(r => r.ProductionNo == item.o.ProjectId && r.DeviceId == item.o.DeviceId);
+
+                        if (temp == null)
+                        {
+                            // Num must have a value here, or reading Num.Value throws.
+                            o.Add(new OutDeviceStatistic()
+                            {
+                                Num = item.o.Num.Value,
+                                ProductionNo = item.ProductionNo,
+                                ProjectName = item.ProjectName,
+
+                                DeviceCode = device == null ? "" : device.d.No,
+                                DeviceName = device == null ? "" : device.d.Name,
+                                Model = device == null ? "" : device.d.Model,
+                                DeviceType = device == null ? "" : device.t.TypeName,
+
+                                DeviceId = device == null ? 0 : device.d.Id,
+
+                                CustomerName = item.o == null ? "" : (item.o.CustomerName == null ? "" : item.o.CustomerName)
+                            });
+                        }
+                        else
+                        {
+                            // A repeated order and device pair adds to the quantity already
+                            // collected.
+                            temp.Num += item.o.Num.Value;
+                        }
+                    }
+                    // The total counts grouped rows before paging.
+                    totle = o.Count();
+                }
+                // pageIndex starts at 1, so page 3 with size 20 skips 40 rows.
+                return o.OrderBy(r => r.CustomerId).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Common.Extension;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Service
+{
+    public partial class StockService : IService.IStockService
+    {
+        #region 库存出库
+
+
+        /// <summary>
+        /// Lookup tables are reloaded in full for each matching record, so cost grows with result
+        /// count times table size.
+        /// </summary>
+        public IEnumerable<OutStorageInfo> GetOutStorageInfosbyDeliverManagerId(int deliverManagerId)
+        {
+            try
+            {
+                using (SYLEROCarManagerEntities context = new SYLEROCarManagerEntities())
+                {
+                    List<OutStorageInfo> query = new List<OutStorageInfo>();
+                    foreach (var model in context.DeviceOutStorages.Where(u => u.DeliverManagerId == deliverManagerId))
+                    {
+                        query.Add(ConverToOutStorageInfo(model, context.StaffInfoes.ToList(), context.UserInfoes.ToList()
+                                , context.CustomerInfoes.ToList(), context.DeviceTypes.ToList(), context.PositionOfOutMaterias.ToList(), context.DeviceInfoes.ToList(), context.DeviceOutStorageRenews.ToList()));
+                    }
+                    return query;
+                }
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// When no record has this number, null is passed on to the converter.
+        /// </summary>
+        public OutStorageInfo GetOutStorageByNo(string no)
+        {
+            try
+            {
+                using (SYLEROCarManagerEntities context = new SYLEROCarManagerEntities())
+                {
+                    var model = context.DeviceOutStorages.FirstOrDefault(u => u.No == no);
+                    return ConverToOutStorageInfo(model, context.StaffInfoes.ToList(), context.UserInfoes.ToList()
+                        , context.CustomerInfoes.ToList(), context.DeviceTypes.ToList(), context.PositionOfOutMaterias.ToList(), context.DeviceInfoes.ToList(), context.DeviceOutStorageRenews.ToList());
+                }
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Today's bounds come from the ToStartDateTime and ToEndDateTime extensions applied to
+        /// local time.
+        /// </summary>
+        public string GetOutStragesOfTadys()
+        {
+            try
+            {
+                using (SYLEROCarManagerEntities context = new SYLEROCarManagerEntities())
+                {
+                    DateTime starttime = DateTime.Now.ToStartDateTime();
+                    DateTime endtime = DateTime.Now.ToEndDateTime();
+                    var query = context.DeviceOutStorages.Where(u => u.CreatDate >= starttime && u.CreatDate <= endtime);
+                    foreach (var model in query)
+                    {
+                        // Replace returns a new string and the result is discarded, so the numbers
+                        // compared below still carry the prefix.
+                        if (model.No.Contains("DB"))
+                        {
+                            model.No.Replace("DB", "");
+                        }
+                    }
+                    // Max compares strings, so "10" ranks below "9"; with no records today the
+                    // result is the type's default.
+                    return query.Max(i => i.No);
+                }
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Records that are pending, renewed or flagged fill each page before the rest; totle
+        /// counts all filtered records, not just that first group.
+        /// </summary>
+        public IEnumerable<OutStorageInfo> GetOutStoragesByPage(StorageQueryParam param, int type, out int totle)
+        {
+            try
+            {
+                List<OutStorageInfo> resul = new List<OutStorageInfo>();
+                totle = 0;
+                // Filter values travel in param.Data and must be an OutStorageInfo, otherwise an
+                // empty list is returned with totle left at 0.
+                var model = param.Data as OutStorageInfo;
+                if (model == null)
+                {
+                    return new List<OutStorageInfo>();
+                }
+                using (SYLEROCarManagerEntities context = new SYLEROCarManagerEntities())
+                {
+                    var query = context.DeviceOutStorages.Where(s => s.Id > 0);
+                    // Type 0 also matches rows with no type stored.
+                    if (type == 0)
+                    {
+                        query = context.DeviceOutStorages.Where(s => s.Type == 0 || s.Type == null);
+                    }
+                    else
+                    {
+                        query = context.DeviceOutStorages.Where(s => s.Type == type);
+                    }
+                    if (model.ApplicatUserId > 0)
+                    {
+                        query = query.Where(s => s.ApplicatUserId == model.ApplicatUserId);
+                    }
+                    if (!string.IsNullOrEmpty(model.FactoryName))
+                    {
+                        query = query.Where(s => s.FctoryName == model.FactoryName);
+                    }
+                    if (!string.IsNullOrEmpty(model.ProjectNo))
+                    {
+                        query = query.Where(s => s.ProjectNo == model.ProjectNo);
+                    }
+                    if (!string.IsNullOrEmpty(model.MoveType))
+                    {
+                        query = query.Where(s => s.MoveType == model.MoveType);
+                    }
+                    if (!string.IsNullOrEmpty(model.No))
+                    {
+                        query = query.Where(s => s.No == model.No);
+                    }
+                    // The date filter applies only when both bounds are set, and both bounds are
+                    // inclusive.
+                    if (param.StartDate != DateTime.MinValue && param.EndDate != DateTime.MinValue)
+                    {
+                        switch (param.StorDateQuerType)
+                        {
+                            case StorDateQuerType.DateTime:
+                                query = query.Where(s => param.StartDate <= s.CreatDate && s.CreatDate <= param.EndDate);
+                                break;
+                            case StorDateQuerType.ApplicatDate:
+                                query = query.Where(s => param.StartDate <= s.ApplicatDate && s.ApplicatDate <= param.EndDate);
+                                break;
+
+                            case StorDateQuerType.BackchargeDate:
+                                query = query.Where(s => param.StartDate <= s.DateTime && s.DateTime <= param.EndDate);
+                                break;
+                            case StorDateQuerType.ApprovalDate:
+                                query = query.Where(s => param.StartDate <= s.ApprovalDate && s.ApprovalDate <= param.EndDate);
+                                break;
+                            default:
+                                break;
+                        }
+                    }
+                    // -1 means any status; -3 and -2 filter on the IsToTovoid flag rather than
+                    // Statue.
+                    if (model.Statue != -1)
+                    {
+                        switch (model.Statue)
+                        {
+                            case -3:
+                                query = query.Where(s => s.IsToTovoid == 2);
+                                break;
+
+                            case -2:
+                                query = query.Where(s => s.IsToTovoid == 1);
+                                break;
+                            case 4:
+                                // Status 4 stands for 4 and above, except 5.
+                                query = query.Where(s => s.Statue >= model.Statue && s.Statue != 5);
+                                break;
+                            default:
+                                query = query.Where(s => s.Statue == model.Statue);
+                                break;
+                        }
+                    }
+                    // Marks queried records that have an active renewal so they land in the first
+                    // group; the change is made on tracked entities and is never saved.
+                    if (type == 1)
+                    {
+                        foreach (var renew in context.DeviceOutStorageRenews.Where(r => r.Status == 1))
+                        {
+                            var db = query.LastOrDefault(o => o.Id == renew.OutStorageId);
+                            if (db != null)
+                                db.Extend = 1;
+                        }
+                    }
+                    totle = query.Count();
+                    // The first group: status 1, 5 or -2, or marked as extended.
+                    var hasExend = query.Where(s => s.Statue == 1 || s.Statue == 5 || s.Statue == -2 || s.Extend == 1);
+                    // Sorted by status ascending, then newest id first, both here and in the
+                    // second group.
+                    var temp = hasExend.OrderBy(s => s.Statue).ThenByDescending(s => s.Id).Skip((param.pageSize) * (param.pageIndex - 1)).Take(param.pageSize).ToList();
+                    var staff = context.StaffInfoes.ToList();
+                    var user = context.UserInfoes.ToList();
+                    var customer = context.CustomerInfoes.ToList();
+                    var devType = context.DeviceTypes.ToList();
+                    var POOM = context.PositionOfOutMaterias.ToList();
+                    var divc = context.DeviceInfoes.ToList();
+                    var devRenew = context.DeviceOutStorageRenews.ToList();
+                    foreach (var srm in temp)
+                    {
+                        resul.Add(ConverToOutStorageInfo(srm, staff, user, customer, devType, POOM, divc, devRenew));
+                    }
+                    // Slots still open on this page after the first group. For example, pageSize
+                    // 10 with 3 rows from the first group leaves 7.
+                    var pageSize = param.pageSize - resul.Count();
+                    // Cs is the remainder when the first group is divided by the open slots, e.g.
+                    // 23 % 7 = 2. It is zero when the page is already full.
+                    var Cs = pageSize != 0 ? hasExend.Count() % pageSize : 0;
+
+                    // The offset into the second group uses the open-slot count instead of the
+                    // full page size.
+                    var skip = pageSize * (param.pageIndex - 1);
+                    if (resul.Count <= 0)
+                    {
+                        // On pages the first group no longer reaches, the offset is pulled back by
+                        // Cs.
+                        skip -= Cs;
+                    }
+                    // The second group is the complement of the first-group filter, so no record
+                    // is returned twice on the same page.
+                    var skipquery = query.Where(s => !(s.Statue == 1 || s.Statue == 5 || s.Statue == -2 || s.Extend == 1)).OrderBy(s => s.Statue).ThenByDescending(s => s.Id).Skip(skip).Take(pageSize).ToList();
+                    foreach (var srm in skipquery)
+                    {
+                        resul.Add(ConverToOutStorageInfo(srm, staff, user, customer, devType, POOM, divc, devRenew));
+                    }
+                }
+                return resul;
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        #endregion
+    }
+}
