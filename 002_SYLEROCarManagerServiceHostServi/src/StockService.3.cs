@@ -46,7 +46,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// </summary>
         /// <param name="model">岗位物资信息Model</param>
         /// <returns>岗位物资信息Entity</returns>
-        private PositionOfDeviceStore ConverToPositionOfDeviceStore(PositionOfInMaterialInfo model, List<DeviceInfo> devices)
+        private PositionOfDeviceStore ConverToPositionOfDeviceStore(Model.PositionOfInMaterialInfo model, List<DeviceInfo> devices)
         {
             DeviceInfo device = devices.FirstOrDefault(s => s.Id == model.DeviceId);
             return new PositionOfDeviceStore()

@@ -184,7 +184,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                                     List<DeviceInfo> devices = db.DeviceInfoes.ToList();
 
-                                    foreach (PositionOfInMaterialInfo ips in inmater.入库明细)
+                                    foreach (Model.PositionOfInMaterialInfo ips in inmater.入库明细)
                                     {
                                         //货位已有物料
                                         PositionOfDeviceStore device = data.FirstOrDefault(p => p.Position.Equals(ips.Position));

@@ -49,7 +49,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     List<StaffInfo> staffs = db.StaffInfoes.ToList();
                     List<UserInfo> users = db.UserInfoes.ToList();
                     List<DeviceType> types = db.DeviceTypes.ToList();
-                    List<PositionOfInMaterialInfo> pis = db.PositionOfInMaterialInfoes.ToList();
+                    List<Entity.PositionOfInMaterialInfo> pis = db.PositionOfInMaterialInfoes.ToList();
                     List<DeviceInfo> ds = db.DeviceInfoes.ToList();
                     List<ProductionInfo> ps = db.ProductionInfoes.ToList();
                     // Enumerating runs the query while the context is still open. The list is

@@ -6,7 +6,6 @@ using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
-using SYLERO.CarManager.ServiceHost.Entity.ExtendedProperties;
 using SYLERO.CarManager.ServiceHost.Common.Extension;
 using System.Collections;
 

@@ -21,7 +21,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <param name="userInfos"></param>
         /// <param name="deviceTypes"></param>
         /// <returns></returns>
-        private InStorageInfo ConverToInStorageInfo(DeviceInStorage deviceInstor, List<StaffInfo> staffInfos, List<UserInfo> userInfos, List<DeviceType> deviceTypes, List<PositionOfInMaterialInfo> PositionOfInMaterialInfoes, List<DeviceInfo> deviceInfos, List<ProductionInfo> productionInfos)
+        private InStorageInfo ConverToInStorageInfo(DeviceInStorage deviceInstor, List<StaffInfo> staffInfos, List<UserInfo> userInfos, List<DeviceType> deviceTypes, List<Entity.PositionOfInMaterialInfo> PositionOfInMaterialInfoes, List<DeviceInfo> deviceInfos, List<ProductionInfo> productionInfos)
         {
             StaffInfo staffInfo = null;
             // The applicant is looked up by staff id first, and only when the id is not positive
@@ -163,7 +163,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 // The device list is copied into a list once per item and passed to every position
                 // conversion for that item.
                 var deviceInfosList = deviceInfos.ToList();
-                foreach (PositionOfInMaterialInfo poi in pois)
+                foreach (Entity.PositionOfInMaterialInfo poi in pois)
                 {
                     material.入库明细.Add(ConverToPositionOfInMaterialInfo(poi, deviceInfosList));
                 }

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Common
+{
+    public enum PLatformSetStatus
+    {
+        作废,
+        新建
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Common
+{
+    public enum ReturnStatus
+    {
+        ReturnComplete,
+        PartlyReturn,
+        END,
+        UNRETURN
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class DeviceInfo
+    {
+        public int Id { get; set; }
+        public string Model { get; set; }
+        public string Name { get; set; }
+        public string Brand { get; set; }
+        public string No { get; set; }
+        public string Unit { get; set; }
+        public int? TypeId { get; set; }
+        public string Describe { get; set; }
+        public int IsDelete { get; set; }
+        public string FactoryName { get; set; }
+        public int? FactoryId { get; set; }
+        public int? ManufacturerId { get; set; }
+        public int? IsAssembly { get; set; }
+        public string MainParameter { get; set; }
+        public string ExtendEx { get; set; }
+        public int AssemblyId { get; set; }
+        public string SellModel { get; set; }
+        public string SellName { get; set; }
+        public string Category { get; set; }
+        public int? DeviceId { get; set; }
+        public int? Num { get; set; }
+        public int? StaffId { get; set; }
+        public int? ProductSystemId { get; set; }
+        public int InnerTypeId { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryPlanDocment
+    {
+        public int? PlanDocmentId { get; set; }
+        public int? DocmentId { get; set; }
+        public int? Extend { get; set; }
+        public int? FileSize { get; set; }
+        public int? IsDelete { get; set; }
+        public int Id { get; set; }
+        public int? HistoryPlanGroupId { get; set; }
+        public string Remark { get; set; }
+        public byte[] FileIcon { get; set; }
+        public string FTPPath { get; set; }
+        public string Name { get; set; }
+        public string ExtendEx { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryPlanSoftWare
+    {
+        public int? PlanSoftWareId { get; set; }
+        public int? SoftWareId { get; set; }
+        public int? Extend { get; set; }
+        public int? FileSize { get; set; }
+        public int? IsDelete { get; set; }
+        public int Id { get; set; }
+        public int? HistoryPlanGorupId { get; set; }
+        public string ExtendEx { get; set; }
+        public string FileIcon { get; set; }
+        public string FTPPath { get; set; }
+        public string Name { get; set; }
+        public string Version { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryPlanSystemDocment
+    {
+        public int? DocmentId { get; set; }
+        public int? InerTypeId { get; set; }
+        public int? PlatSystemDocmentId { get; set; }
+        public int? PlanSystemDocmentId { get; set; }
+        public int? Extend { get; set; }
+        public int? IsDelete { get; set; }
+        public int Id { get; set; }
+        public string ExtendEx { get; set; }
+    }
+}

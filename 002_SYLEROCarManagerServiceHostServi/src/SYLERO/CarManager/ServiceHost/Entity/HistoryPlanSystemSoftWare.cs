@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryPlanSystemSoftWare
+    {
+        public int? PlatSystemSoftWareId { get; set; }
+        public int? InerTypeId { get; set; }
+        public int? SoftWareId { get; set; }
+        public int? PlanSystemSoftWareId { get; set; }
+        public int? Extend { get; set; }
+        public int? IsDelete { get; set; }
+        public int Id { get; set; }
+        public string ExtendEx { get; set; }
+    }
+}

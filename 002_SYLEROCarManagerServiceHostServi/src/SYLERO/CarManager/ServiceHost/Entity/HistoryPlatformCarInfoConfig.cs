@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryPlatformCarInfoConfig
+    {
+        public int Id { get; set; }
+        public int? PlatformCarInfoId { get; set; }
+        public int? PlatformCarInfoConfigId { get; set; }
+        public DateTime? LastYearlyInspectionDate { get; set; }
+        public float? MaximumSpeed { get; set; }
+        public float? TectonicSpeed { get; set; }
+        public int? CurrentStatus { get; set; }
+        public int? Status { get; set; }
+        public DateTime? DateOfProduction { get; set; }
+        public int? AplicationId { get; set; }
+        public DateTime? ApplicationDate { get; set; }
+        public int? ApproveId { get; set; }
+        public DateTime? ApproveDate { get; set; }
+        public int? CustomerInfoId { get; set; }
+        public int ConfigStatus { get; set; }
+        public int HistoryPlatformConfigGorupId { get; set; }
+        public DateTime CreateDate { get; set; }
+        public string CarConfigName { get; set; }
+        public string Bogie { get; set; }
+        public string CarNo { get; set; }
+        public int? StaffInfoId { get; set; }
+        public string ExtendEx { get; set; }
+        public int? Extend { get; set; }
+        public string RebackReason { get; set; }
+        public int HistoryPlatformCarInfoId { get; set; }
+        public PlatformCarInfo PlatformCarInfo { get; set; }
+        public StaffInfo StaffInfo { get; set; }
+        public HistoryPlatformConfigGroup HistoryPlatformConfigGroup { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryProductSystemInerType
+    {
+        public string ExtendEx { get; set; }
+        public int? Type { get; set; }
+        public int? ProductionId { get; set; }
+        public int? ProductSystemId { get; set; }
+        public int Id { get; set; }
+        public int? ProductInerTypId { get; set; }
+        public IEnumerable<HistoryProductionDevice> HistoryProductionDevices { get; set; }
+        public int? Extend { get; set; }
+        public string TypeName { get; set; }
+    }
+}

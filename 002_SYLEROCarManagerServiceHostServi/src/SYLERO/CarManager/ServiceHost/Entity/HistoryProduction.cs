@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryProduction
+    {
+        public int Id { get; set; }
+        public int? ProductionId { get; set; }
+        public string ExtendEx { get; set; }
+        public string RebackReason { get; set; }
+        public string ModifyContent { get; set; }
+        public int? ApplicatId { get; set; }
+        public int? ApprovalPersonId { get; set; }
+        public int? ChargerId { get; set; }
+        public int? CustomerId { get; set; }
+        public string Name { get; set; }
+        public string No { get; set; }
+        public int? Status { get; set; }
+        public int? ProjectId { get; set; }
+        public DateTime? DelayLastCheckDate { get; set; }
+        public DateTime? DelayLastProdutDate { get; set; }
+        public DateTime? LastCheckDate { get; set; }
+        public DateTime? LastProductDate { get; set; }
+        public DateTime? PlanManufactureDate { get; set; }
+        public DateTime? RealManuFactureDate { get; set; }
+        public DateTime? ProductionKnotTime { get; set; }
+        public IEnumerable<HistoryProductionPlatform> HistoryProductionPlatforms { get; set; }
+        public DateTime? ApplicatDate { get; set; }
+        public DateTime? ApprovalDate { get; set; }
+        public DateTime? CreateTime { get; set; }
+        public int? Extend { get; set; }
+        public List<HistoryProductionSystem> HistoryProductionSystems { get; set; }
+        public string OrderFilePath { get; set; }
+        public string OrderNo { get; set; }
+        public int? ProductTicketId { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryProductionDocment
+    {
+        public int? DocmentId { get; set; }
+        public int? ProductionDocId { get; set; }
+        public int? InerTypeId { get; set; }
+        public int? Extend { get; set; }
+        public int Id { get; set; }
+        public string ExtendEx { get; set; }
+        public string No { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryProductionSoftWare
+    {
+        public int? InerTypeId { get; set; }
+        public int Id { get; set; }
+        public int? SoftWareId { get; set; }
+        public long? ProductionSoftWareId { get; set; }
+        public string No { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class HistoryProductionSystem
+    {
+        public string DefinePersonName { get; set; }
+        public string FactoryName { get; set; }
+        public string No { get; set; }
+        public string SystemName { get; set; }
+        public string SystemNo { get; set; }
+        public string TypeName { get; set; }
+        public int? ProductionId { get; set; }
+        public int? ProductionSystemId { get; set; }
+        public int Id { get; set; }
+        public int? Extend { get; set; }
+        public string ExtendEx { get; set; }
+        public int? ProductStatus { get; set; }
+        public int? Number { get; set; }
+        public int? SystemId { get; set; }
+        public int? DefinePersonId { get; set; }
+        public int? FactoryId { get; set; }
+        public int? TypeId { get; set; }
+        public IEnumerable<HistoryProductSystemInerType> HistoryProductSystemInerTypes { get; set; }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class PlatformCarInfoConfig
+    {
+        public int Id { get; set; }
+        public string CarNo { get; set; }
+        public int? PlatformCarInfoId { get; set; }
+        public int? Status { get; set; }
+        public int? ApproveId { get; set; }
+        public DateTime? ApproveDate { get; set; }
+        public DateTime? LastYearlyInspectionDate { get; set; }
+        public double MaximumSpeed { get; set; }
+        public double TectonicSpeed { get; set; }
+        public DateTime? DateOfProduction { get; set; }
+        public int? AplicationId { get; set; }
+        public DateTime? ApplicationDate { get; set; }
+        public int? CustomerInfoId { get; set; }
+        public int ConfigStatus { get; set; }
+        public string Bogie { get; set; }
+        public int? CurrentStatus { get; set; }
+        public string ExtendEx { get; set; }
+        public string CarConfigName { get; set; }
+        public DateTime CreateDate { get; set; }
+        public int HistoryPlatformConfigGorupId { get; set; }
+        public int? StaffInfoIdId { get; set; }
+        public int? Extend { get; set; }
+        public string RebackReason { get; set; }
+        public int RepairsystemId { get; set; }
+        public StaffInfo StaffInfo { get; set; }
+        public PlatformCarInfo PlatformCarInfo { get; set; }
+        public HistoryPlatformConfigGroup HistoryPlatformConfigGroup { get; set; }
+    }
+}

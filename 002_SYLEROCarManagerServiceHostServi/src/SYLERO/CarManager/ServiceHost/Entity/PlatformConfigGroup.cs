@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class PlatformConfigGroup
+    {
+        public int? PlatformCarConfigId { get; set; }
+        public int? Type { get; set; }
+        public int IsDelete { get; set; }
+        public int? Extend { get; set; }
+        public int Id { get; set; }
+        public string ExtendEx { get; set; }
+        public string TypeName { get; set; }
+        public List<PlatformParameter> PlatformParameters { get; set; }
+        public List<PlatformSoftWare> PlatformSoftWares { get; set; }
+        public List<PlatformDocment> PlatformDocments { get; set; }
+        public List<PlatformEquipment> PlatformEquipments { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class PlatformProductionSystemInfo
+    {
+        public int? InStallPersonId { get; set; }
+        public DateTime? InStallDate { get; set; }
+        public int? PlatformConfigInfoId { get; set; }
+        public int? ProductionSystemId { get; set; }
+        public int Id { get; set; }
+        public string No { get; set; }
+        public int IsDelete { get; set; }
+        public int? SystemId { get; set; }
+        public string InstallPersonName { get; set; }
+        public string Name { get; set; }
+        public string Version { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class PositionOfInMaterialInfo
+    {
+        public int? DeviceId { get; set; }
+        public int? InMaterialInfoId { get; set; }
+        public string Position { get; set; }
+        public int? Num { get; set; }
+        public int? Extend { get; set; }
+        public string ExtendEx { get; set; }
+        public int Id { get; set; }
+        public string DeviceName { get; set; }
+        public string DeviceNo { get; set; }
+        public string ModelName { get; set; }
+    }
+}

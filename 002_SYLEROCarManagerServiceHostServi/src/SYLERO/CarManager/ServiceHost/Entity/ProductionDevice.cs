@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class ProductionDevice
+    {
+        public int Id { get; set; }
+        public int? Status { get; set; }
+        public int? ParentId { get; set; }
+        public int IsDelete { get; set; }
+        public int? DeviceId { get; set; }
+        public int? InnerTypeId { get; set; }
+        public int? StaffId { get; set; }
+        public DateTime? StartTime { get; set; }
+        public DateTime? EndTime { get; set; }
+        public int? ProductionSystemInerTypeId { get; set; }
+        public int? ProductSystemId { get; set; }
+        public string No { get; set; }
+        public int? Num { get; set; }
+        public bool IsOutStore { get; set; }
+        public string Name { get; set; }
+        public int? Extend { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class ProductionDocment
+    {
+        public int IsDelete { get; set; }
+        public int Id { get; set; }
+        public int? InerTypeId { get; set; }
+        public int? DocmentId { get; set; }
+        public int? Extend { get; set; }
+        public int ProductionId { get; set; }
+        public int? ProductionSystemInerTypeId { get; set; }
+        public int ParentId { get; set; }
+        public string No { get; set; }
+        public string ExtendEx { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class ProductionReceiptFile
+    {
+        public int Id { get; set; }
+        public int ProductionId { get; set; }
+    }
+}

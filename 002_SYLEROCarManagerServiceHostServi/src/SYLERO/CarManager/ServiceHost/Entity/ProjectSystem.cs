@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class ProjectSystem
+    {
+        public int Id { get; set; }
+        public int ProjectManagementId { get; set; }
+        public int SystemId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class RepairPlatformConfigGorupInfoConfig
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    public partial class RepairPlatformProductionSystemInfo
+    {
+        public int? PlatformConfigInfoId { get; set; }
+        public DateTime? InStallDate { get; set; }
+        public int? InStallPersonId { get; set; }
+        public int? PlatformProductionSystemInfoId { get; set; }
+        public int? ProductionSystemId { get; set; }
+        public int? SystemId { get; set; }
+        public int Id { get; set; }
+        public string InstallPersonName { get; set; }
+        public string No { get; set; }
+        public int IsDelete { get; set; }
+        public string Name { get; set; }
+        public string ProductionSystemName { get; set; }
+        public string CarType { get; set; }
+        public string InstallPostion { get; set; }
+        public DateTime LastOverHaulDate { get; set; }
+        public string OverhaulMileage { get; set; }
+        public string QualityControlMileage { get; set; }
+        public int ReCoverPositionNumber { get; set; }
+    }
+}

@@ -1,0 +1,154 @@
+using SYLERO.CarManager.ServiceHost.Common.Helpers;
+using System.Collections.Concurrent;
+using System.Data.Common;
+using System.Data.Entity;
+using System.Data.Entity.Core.Common;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Data.Entity.Infrastructure;
+using System.Data.SQLite;
+using System.Data.SQLite.EF6;
+using System.IO;
+using System.Linq;
+using System.Transactions;
+
+namespace SYLERO.CarManager.ServiceHost.Entity
+{
+    /// <summary>
+    /// 数据库上下文：SQLite 数据库文件 App_Data/SYLEROCarManager.db，文件不存在时按实体模型建表。
+    /// 在 TransactionScope 内，同一环境事务中创建的上下文共用一个已打开的连接（SQLite 同一时刻只允许一个写连接），事务结束时关闭。
+    /// </summary>
+    [DbConfigurationType(typeof(SYLEROCarManagerConfiguration))]
+    public partial class SYLEROCarManagerEntities
+    {
+        private static readonly ConcurrentDictionary<string, SQLiteConnection> scopedConnections = new ConcurrentDictionary<string, SQLiteConnection>();
+        private static readonly object schemaLock = new object();
+        private static bool schemaReady;
+
+        static SYLEROCarManagerEntities()
+        {
+            Database.SetInitializer<SYLEROCarManagerEntities>(null);
+        }
+
+        public SYLEROCarManagerEntities()
+            : this(Transaction.Current)
+        {
+        }
+
+        private SYLEROCarManagerEntities(Transaction transaction)
+            : base(OpenConnection(transaction), transaction == null)
+        {
+        }
+
+        private SYLEROCarManagerEntities(DbConnection connection)
+            : base(connection, true)
+        {
+        }
+
+        public static SYLEROCarManagerEntities CreateEntities()
+        {
+            return new SYLEROCarManagerEntities();
+        }
+
+        public static string DatabasePath
+        {
+            get { return Path.Combine(CommonHelper.DataDirectory, "SYLEROCarManager.db"); }
+        }
+
+        private static string ConnectionString
+        {
+            get { return new SQLiteConnectionStringBuilder { DataSource = DatabasePath, BusyTimeout = 5000 }.ConnectionString; }
+        }
+
+        private static DbConnection OpenConnection(Transaction transaction)
+        {
+            EnsureSchema();
+            if (transaction == null)
+            {
+                return new SQLiteConnection(ConnectionString);
+            }
+            return scopedConnections.GetOrAdd(transaction.TransactionInformation.LocalIdentifier, key =>
+            {
+                var connection = new SQLiteConnection(ConnectionString);
+                connection.Open();
+                transaction.TransactionCompleted += (sender, e) =>
+                {
+                    SQLiteConnection done;
+                    if (scopedConnections.TryRemove(key, out done))
+                    {
+                        done.Dispose();
+                    }
+                };
+                return connection;
+            });
+        }
+
+        /// <summary>
+        /// 数据库文件不存在时创建它，并按上下文的存储模型建表
+        /// </summary>
+        private static void EnsureSchema()
+        {
+            lock (schemaLock)
+            {
+                if (schemaReady)
+                {
+                    return;
+                }
+                if (!File.Exists(DatabasePath))
+                {
+                    Directory.CreateDirectory(CommonHelper.DataDirectory);
+                    using (var context = new SYLEROCarManagerEntities(new SQLiteConnection(ConnectionString)))
+                    {
+                        var workspace = ((IObjectContextAdapter)context).ObjectContext.MetadataWorkspace;
+                        var container = workspace.GetItems<EntityContainer>(DataSpace.SSpace).Single();
+                        foreach (var set in container.BaseEntitySets.OfType<EntitySet>())
+                        {
+                            context.Database.ExecuteSqlCommand(CreateTableSql(set));
+                        }
+                    }
+                }
+                schemaReady = true;
+            }
+        }
+
+        private static string CreateTableSql(EntitySet set)
+        {
+            var keys = set.ElementType.KeyMembers.Select(k => k.Name).ToList();
+            var columns = set.ElementType.Properties.Select(p =>
+            {
+                if (keys.Count == 1 && keys[0] == p.Name && p.IsStoreGeneratedIdentity)
+                {
+                    return string.Format("\"{0}\" INTEGER PRIMARY KEY AUTOINCREMENT", p.Name);
+                }
+                return string.Format("\"{0}\" {1}", p.Name, p.TypeUsage.EdmType.Name);
+            }).ToList();
+            if (!(keys.Count == 1 && set.ElementType.Properties[keys[0]].IsStoreGeneratedIdentity))
+            {
+                columns.Add(string.Format("PRIMARY KEY ({0})", string.Join(", ", keys.Select(k => "\"" + k + "\""))));
+            }
+            return string.Format("CREATE TABLE \"{0}\" ({1})", set.Table, string.Join(", ", columns));
+        }
+    }
+
+    public class SYLEROCarManagerConfiguration : DbConfiguration
+    {
+        public SYLEROCarManagerConfiguration()
+        {
+            SetProviderFactory("System.Data.SQLite", SQLiteFactory.Instance);
+            SetProviderFactory("System.Data.SQLite.EF6", SQLiteProviderFactory.Instance);
+            SetProviderServices("System.Data.SQLite", (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices)));
+            SetProviderFactoryResolver(new ProviderFactoryResolver());
+        }
+
+        private class ProviderFactoryResolver : IDbProviderFactoryResolver
+        {
+            public DbProviderFactory ResolveProviderFactory(DbConnection connection)
+            {
+                if (connection is SQLiteConnection)
+                {
+                    return SQLiteFactory.Instance;
+                }
+                return DbProviderFactories.GetFactory(connection);
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.IService
+{
+    public interface IProductionReceiptFilesService
+    {
+        bool AddProductionReceiptFile(SYLERO.CarManager.ServiceHost.Entity.ProductionReceiptFile model);
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.IService
+{
+    public interface ISystemConfigService
+    {
+        bool AddFTPHostInfo(FTPHostInfo model);
+        bool AddVersionInfo(VersionInfo model);
+        FTPHostInfo GetFTPHostInfo();
+        VersionInfo GetVersionInfo(int type);
+    }
+}

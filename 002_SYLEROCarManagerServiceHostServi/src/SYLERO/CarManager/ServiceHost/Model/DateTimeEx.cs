@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class DateTimeEx
+    {
+        public static void ToStartDateTime(DateTime now)
+        {
+            throw new NotImplementedException();
+        }
+        public static void ToEndDateTime(DateTime now)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

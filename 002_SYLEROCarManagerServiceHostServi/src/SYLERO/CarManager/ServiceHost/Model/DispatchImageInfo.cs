@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class DispatchImageInfo
+    {
+        public int UpPersonId { get; set; }
+        public int? DispatchId { get; set; }
+        public string UpPersonName { get; set; }
+        public string UpPersonName1 { get; set; }
+        public int Id { get; set; }
+        public int Extend { get; set; }
+        public string ExtendEx { get; set; }
+        public string FileIcon { get; set; }
+        public string FileSize { get; set; }
+        public string ImagePath { get; set; }
+        public string Type { get; set; }
+    }
+}

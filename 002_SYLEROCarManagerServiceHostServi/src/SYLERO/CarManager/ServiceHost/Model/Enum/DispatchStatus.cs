@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+
+namespace SYLERO.CarManager.ServiceHost.Model.Enum
+{
+    public enum DispatchStatus
+    {
+        FullStatus,
+        未提交,
+        已解决,
+        已评价
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+
+namespace SYLERO.CarManager.ServiceHost.Model.Enum
+{
+    public enum FlagEnum
+    {
+        Yes
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+
+namespace SYLERO.CarManager.ServiceHost.Model.Enum
+{
+    public enum PlanType
+    {
+        Install,
+        驻厂安装调试计划,
+        零公里工作计划,
+        则检计划,
+        后送维修计划,
+        安装,
+        维护,
+        年检,
+        QHF,
+        WHJH,
+        ZS
+    }
+}

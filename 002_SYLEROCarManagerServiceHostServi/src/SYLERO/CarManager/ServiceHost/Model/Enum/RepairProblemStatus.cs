@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+
+namespace SYLERO.CarManager.ServiceHost.Model.Enum
+{
+    public enum RepairProblemStatus
+    {
+        已解决,
+        已评价,
+        后台
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
+
+namespace SYLERO.CarManager.ServiceHost.Model.Enum
+{
+    public enum StorDateQuerType
+    {
+        CreatDate,
+        DateTime,
+        ApprovalDate,
+        InStorageDate,
+        CreateTime,
+        ApplyTIme,
+        Storage,
+        CreateData,
+        ApplicatDate,
+        CompleteDateTime,
+        OrderDate,
+        BackchargeDate
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class Log4NetHandel
+    {
+        public static void LoggerInfo(string arg0)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

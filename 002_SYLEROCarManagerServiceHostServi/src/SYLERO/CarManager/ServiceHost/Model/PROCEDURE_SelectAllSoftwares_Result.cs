@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class PROCEDURE_SelectAllSoftwares_Result
+    {
+        public string FilePath { get; set; }
+        public int ProjectId { get; set; }
+        public string SystemName { get; set; }
+        public string SystemNo { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class PlatformConfigGroupInfo
+    {
+        public int Extend { get; set; }
+        public int Id { get; set; }
+        public int PlatformCarConfigId { get; set; }
+        public PlatGroupType Type { get; set; }
+        public bool IsHistory { get; set; }
+        public List<PlatformParameterInfo> PlatformParameterInfos { get; set; }
+        public List<PlatformEquipmentInfo> PlatformEquipmentInfos { get; set; }
+        public List<PlatformDocmentInfo> DocmentInfos { get; set; }
+        public List<PlatformSoftWareInfo> SoftWareInfos { get; set; }
+        public int HistoryPlatformCarInfoConfigId { get; set; }
+        public HistoryPlatformConfigGroup ConverToHistoryPlatformConfigGroup()
+        {
+            throw new NotImplementedException();
+        }
+        public int? HistoryPlatformConfigGroupInfoId { get; set; }
+        public string ExtendEx { get; set; }
+        public string Name { get; set; }
+        public List<PlatformSoftWareInfo> PlatformSoftWareInfos { get; set; }
+        public List<PlatformDocmentInfo> PlatformDocmentInfos { get; set; }
+        public int PlatformConfigGroupInfoId { get; set; }
+        public string PlatformConfigGroupInfoName { get; set; }
+        public int OrderNumber { get; set; }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class PlatformSystemSoftWareInfo
+    {
+        public int? FileSize { get; set; }
+        public int Id { get; set; }
+        public int? InerTypeId { get; set; }
+        public int? SoftWareId { get; set; }
+        public int Extend { get; set; }
+        public int IsDelete { get; set; }
+        public int? StaffId { get; set; }
+        public int ProductionSoftWareId { get; set; }
+        public int HistoryPlatformSystemSoftWareInfoId { get; set; }
+        public bool IsHistory { get; set; }
+        public string Describe { get; set; }
+        public byte[] FileIcon { get; set; }
+        public string FTPPath { get; set; }
+        public string Name { get; set; }
+        public string Version { get; set; }
+        public int? TypeId { get; set; }
+        public DateTime? OperaTime { get; set; }
+        public int? HistroyPlatformSystemInerTypeInfoId { get; set; }
+        public HistoryPlatformSystemSoftWare ConverToHistoryPlatformSoftWareInfo()
+        {
+            throw new NotImplementedException();
+        }
+        public string Maintenancer { get; set; }
+        public string MobilePhone { get; set; }
+        public string Phone { get; set; }
+        public string ExtendEx { get; set; }
+        public int ParentId { get; set; }
+        public string No { get; set; }
+        public string SoftWareName { get; set; }
+        public int DocNumber { get; set; }
+        public int ConfigGroupId { get; set; }
+        public int PlatformCarInfoId { get; set; }
+        public int OrderNumber { get; set; }
+    }
+}

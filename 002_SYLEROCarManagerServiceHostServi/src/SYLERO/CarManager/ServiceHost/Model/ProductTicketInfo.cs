@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class ProductTicketInfo
+    {
+        public DateTime CompletionDate { get; set; }
+        public int Company { get; set; }
+        public List<ProductTicketTaskInfo> ProductTicketTaskInfos { get; set; }
+        public List<ProductTicketSystemInfo> ProductTicketSystemInfos { get; set; }
+        public int CompletionStatus { get; set; }
+        public int ProjectId { get; set; }
+        public int CustomerId { get; set; }
+        public string LiableIds { get; set; }
+        public int ConfirmationId { get; set; }
+        public int LssuerId { get; set; }
+        public int ReviewerId { get; set; }
+        public DateTime LiableDate { get; set; }
+        public DateTime LssuDate { get; set; }
+        public int TicketType { get; set; }
+        public DateTime CreatDate { get; set; }
+        public string LiableIdNames { get; set; }
+        public int Id { get; set; }
+        public string ConfirmationName { get; set; }
+        public string CustomerName { get; set; }
+        public string LssuerName { get; set; }
+        public string ProjectName { get; set; }
+        public string ProjectNo { get; set; }
+        public string ReviewerName { get; set; }
+        public string TicketNo { get; set; }
+        public string CompletionRemark { get; set; }
+        public string Require { get; set; }
+        public string SpecificationFile { get; set; }
+        public string TicketFile { get; set; }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class ResSoftWareInfo
+    {
+        public int? IsDelete { get; set; }
+        public int? Extend { get; set; }
+        public DateTime OperaTime { get; set; }
+        public bool IsHistory { get; set; }
+        public string OperaString { get; set; }
+        public string Name { get; set; }
+        public string Version { get; set; }
+        public int Id { get; set; }
+        public string Describe { get; set; }
+        public string Maintenancer { get; set; }
+        public string Phone { get; set; }
+        public string MobilePhone { get; set; }
+        public int? TypeId { get; set; }
+        public string FTPPath { get; set; }
+        public int? FileSize { get; set; }
+        public byte[] FileIcon { get; set; }
+        public int? StaffId { get; set; }
+        public string StaffName { get; set; }
+        public string TypeName { get; set; }
+        public string ExtendEx { get; set; }
+        public bool? IsOverdue { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class SystemConfigInfo
+    {
+        public int Id { get; set; }
+        public int RepairPlatformCarInfoConfigId { get; set; }
+        public int PlatformSystemInfoId { get; set; }
+        public byte Status { get; set; }
+        public string PlatformSystemInfoName { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+
+namespace SYLERO.CarManager.ServiceHost.Model
+{
+    public partial class TreeItem
+    {
+        public string Name { get; set; }
+        public int Id { get; set; }
+        public List<string> Children { get; set; }
+    }
+}
