@@ -23,7 +23,7 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
         }
         static List<WebSocket> _sockets = new List<WebSocket>();
 
-        public async Task ProcessRequest(AspNetWebSocketContext context)
+        private async Task ProcessRequest(AspNetWebSocketContext context)
         {
             try
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -13,6 +14,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? ProductSystemId { get; set; }
         public int Id { get; set; }
         public int? ProductInerTypId { get; set; }
+        [NotMapped]
         public IEnumerable<HistoryProductionDevice> HistoryProductionDevices { get; set; }
         public int? Extend { get; set; }
         public string TypeName { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -27,6 +28,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public DateTime? PlanManufactureDate { get; set; }
         public DateTime? RealManuFactureDate { get; set; }
         public DateTime? ProductionKnotTime { get; set; }
+        [NotMapped]
         public IEnumerable<HistoryProductionPlatform> HistoryProductionPlatforms { get; set; }
         public DateTime? ApplicatDate { get; set; }
         public DateTime? ApprovalDate { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -24,6 +25,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? DefinePersonId { get; set; }
         public int? FactoryId { get; set; }
         public int? TypeId { get; set; }
+        [NotMapped]
         public IEnumerable<HistoryProductSystemInerType> HistoryProductSystemInerTypes { get; set; }
     }
 }

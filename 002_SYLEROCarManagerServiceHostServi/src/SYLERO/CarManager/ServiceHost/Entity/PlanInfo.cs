@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -30,7 +31,9 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string KnotRebackReason { get; set; }
         public string RebackReason { get; set; }
         public string ExtendEx { get; set; }
+        [NotMapped]
         public List<PlatformSystemInfo> PlatformSystemInfos { get; set; }
+        [NotMapped]
         public List<PlanGroupInfo> PlanGroupInfos { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -47,6 +48,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public decimal Price { get; set; }
         public string Remark { get; set; }
         public DateTime? ApplicateKnotTime { get; set; }
+        [NotMapped]
         public List<string> ProductionSoftwares { get; set; }
         public List<ProductionDocment> ProductionDocments { get; set; }
         public List<ProductionTask> ProductionTasks { get; set; }

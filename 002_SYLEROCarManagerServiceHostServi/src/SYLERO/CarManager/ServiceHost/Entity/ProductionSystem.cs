@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -26,8 +27,10 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? DefinePersonId { get; set; }
         public int? FactoryId { get; set; }
         public int? TypeId { get; set; }
+        [NotMapped]
         public List<string> ChildrenProduct { get; set; }
         public List<ProductionSystemRecode> ProductionSystemRecodes { get; set; }
+        [NotMapped]
         public List<ProductionSystemInerTypeInfo> ProductionSystemInerTypeInfos { get; set; }
     }
 }

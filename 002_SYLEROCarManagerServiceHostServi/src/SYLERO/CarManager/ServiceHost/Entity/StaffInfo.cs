@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -26,6 +27,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int Gender { get; set; }
         public DateTime BirthDay { get; set; }
         public string SignImage { get; set; }
+        [NotMapped]
         public List<string> StaffInfo2 { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -11,6 +12,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? IsMixed { get; set; }
         public int Id { get; set; }
         public int? SystemId { get; set; }
+        [NotMapped]
         public IEnumerable<SystemDevice> SystemDevices { get; set; }
         public string Name { get; set; }
     }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="SYLERO.CarManager.ServiceHost.WebApi.WebApiApplication" Language="C#" %>
