@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SYLERO.CarManager.ServiceHost.Common.Helpers;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.WebApi;
 using System;
@@ -23,6 +24,12 @@ namespace SYLERO.CarManager.ServiceHost.Tests
 
         static TestServer()
         {
+            // TEST_PORT lets test runs side by side on one machine use their own socket server port.
+            string port = Environment.GetEnvironmentVariable("TEST_PORT");
+            if (!string.IsNullOrEmpty(port))
+            {
+                CommonHelper.Instance.SetServiceConfig("Port", port);
+            }
             if (File.Exists(SYLEROCarManagerEntities.DatabasePath))
             {
                 File.Delete(SYLEROCarManagerEntities.DatabasePath);
