@@ -1,7 +1,6 @@
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
-using SYLERO.CarManager.ServiceHost.Service.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -310,8 +309,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
                     var info = db.CheckInfoes.FirstOrDefault(c => c.Id == id);
-                    // Throws when no check has this id, because the converter reads model.StaffId.
-                    return ConverToResCheckInfo(info);
+                    // null when no check has this id
+                    return info == null ? null : ConverToResCheckInfo(info);
                 }
             }
             catch

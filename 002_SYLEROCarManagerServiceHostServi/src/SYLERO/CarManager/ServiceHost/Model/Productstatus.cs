@@ -8,8 +8,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
     public enum Productstatus
     {
         等待终验,
-        终验完成,
+        终验完成 = 5,
         等待重验,
-        重验完成
+        重验完成 = 7
     }
 }

@@ -18,7 +18,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? StaffId { get; set; }
         public int? DeliverManagerId { get; set; }
         public string Customer { get; set; }
-        public int Extend { get; set; }
+        public int? Extend { get; set; }
         public string ExtendEx { get; set; }
         public string Path { get; set; }
         public string Remark { get; set; }
