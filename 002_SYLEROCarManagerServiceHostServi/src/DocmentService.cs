@@ -282,9 +282,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
-                    // This returns null for a missing or voided id, and the next line then throws
-                    // NullReferenceException.
+                    // null for a missing or voided id
                     var doc= db.DocmentInfoes.FirstOrDefault(d => d.Id == id&&d.IsDelete!=1);
+                    if (doc == null) return null;
                     doc.Extend = doc.Extend == null ? 0 : doc.Extend;
                     doc.FileSize = doc.FileSize == null ? 0 : doc.FileSize;
                     doc.IsDelete = doc.IsDelete == null ? 0 : doc.IsDelete;
@@ -533,7 +533,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <param name="endDate"></param>
         /// <param name="totle"></param>
         /// <returns></returns>
-        public IEnumerable<AllDocmentInfo> GetAllDocmentsByPage(int pageIndex, int pageSize, AllDocmentInfo model, DateTime startDate, DateTime endDate, out int totle)
+        public IEnumerable<AllDocmentInfo> GetAllDocmentsByPage(int pageIndex, int pageSize, AllDocmentInfo model, DateTime startDate, DateTime endDate, ref int totle)
         {
             try
             {

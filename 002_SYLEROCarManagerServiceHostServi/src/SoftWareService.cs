@@ -426,7 +426,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <param name="model"></param>
         /// <param name="totle"></param>
         /// <returns></returns>
-        public IEnumerable<AllSoftwareInfo> GetAllSoftwareInfosByPage(int pageIndex, int pageSize, AllSoftwareInfo model, DateTime startDate, DateTime endDate, out int totle)
+        public IEnumerable<AllSoftwareInfo> GetAllSoftwareInfosByPage(int pageIndex, int pageSize, AllSoftwareInfo model, DateTime startDate, DateTime endDate, ref int totle)
         {
             try
             {

@@ -1,5 +1,7 @@
 using SYLERO.CarManager.ServiceHost.Common.Helpers;
+using SYLERO.CarManager.ServiceHost.Model;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.Entity;
 using System.Data.Entity.Core.Common;
@@ -126,6 +128,92 @@ namespace SYLERO.CarManager.ServiceHost.Entity
                 columns.Add(string.Format("PRIMARY KEY ({0})", string.Join(", ", keys.Select(k => "\"" + k + "\""))));
             }
             return string.Format("CREATE TABLE \"{0}\" ({1})", set.Table, string.Join(", ", columns));
+        }
+
+        /// <summary>
+        /// Mono 在 scope.Complete() 之后读取事务的 TransactionInformation 会抛异常，而 EF 释放上下文时要读它
+        /// （using 上下文写在 using TransactionScope 之内、Complete 在上下文释放之前的写法），故释放时屏蔽环境事务
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            using (new TransactionScope(TransactionScopeOption.Suppress))
+            {
+                base.Dispose(disposing);
+            }
+        }
+
+        /// <summary>
+        /// 原存储过程 PROCEDURE_SelectAllDocments：生产系统下挂的文档（Type 1，带项目和系统）与未作废的常规文档（Type 8）
+        /// </summary>
+        public virtual IEnumerable<PROCEDURE_SelectAllDocments_Result> PROCEDURE_SelectAllDocments()
+        {
+            var systemDocments = (from pd in ProductionDocments
+                                  join d in DocmentInfoes on pd.DocmentId equals (int?)d.Id
+                                  join t in ProductSystemInerTypes on pd.ProductionSystemInerTypeId equals (int?)t.Id
+                                  join s in ProductionSystems on t.ProductionSystemId equals s.Id
+                                  join p in ProductionInfoes on s.ProductionId equals (int?)p.Id
+                                  where pd.IsDelete != 1 && d.IsDelete != 1
+                                  select new PROCEDURE_SelectAllDocments_Result
+                                  {
+                                      DocmentId = d.Id,
+                                      DocmentName = d.Name,
+                                      FilePath = d.FTPPath,
+                                      FileIcon = d.FileIcon,
+                                      FileSize = d.FileSize,
+                                      Datetime = d.UpTime,
+                                      ProjectId = p.ProjectId,
+                                      SystemName = s.SystemName,
+                                      SystemNo = s.SystemNo,
+                                      Type = 1
+                                  }).ToList();
+            var docments = DocmentInfoes.Where(d => d.IsDelete != 1).ToList().Select(d => new PROCEDURE_SelectAllDocments_Result
+            {
+                DocmentId = d.Id,
+                DocmentName = d.Name,
+                FilePath = d.FTPPath,
+                FileIcon = d.FileIcon,
+                FileSize = d.FileSize,
+                Datetime = d.UpTime,
+                Type = 8
+            });
+            return systemDocments.Concat(docments).ToList();
+        }
+
+        /// <summary>
+        /// 原存储过程 PROCEDURE_SelectAllSoftwares：生产系统下挂的软件（Type 1，带项目和系统）与未作废的常规软件（Type 3）
+        /// </summary>
+        public virtual IEnumerable<PROCEDURE_SelectAllSoftwares_Result> PROCEDURE_SelectAllSoftwares()
+        {
+            var systemSoftwares = (from ps in ProductionSoftWares
+                                   join w in SoftWareInfoes on ps.SoftWareId equals (int?)w.Id
+                                   join t in ProductSystemInerTypes on ps.ProductionSystemInerTypeId equals (int?)t.Id
+                                   join s in ProductionSystems on t.ProductionSystemId equals s.Id
+                                   join p in ProductionInfoes on s.ProductionId equals (int?)p.Id
+                                   where ps.IsDelete != 1 && w.IsDelete != 1
+                                   select new PROCEDURE_SelectAllSoftwares_Result
+                                   {
+                                       SoftwareId = w.Id,
+                                       SoftwareName = w.Name,
+                                       FilePath = w.FTPPath,
+                                       FileIcon = w.FileIcon,
+                                       FileSize = w.FileSize,
+                                       Datetime = w.OperaTime,
+                                       ProjectId = p.ProjectId,
+                                       SystemName = s.SystemName,
+                                       SystemNo = s.SystemNo,
+                                       Type = 1
+                                   }).ToList();
+            var softwares = SoftWareInfoes.Where(w => w.IsDelete != 1).ToList().Select(w => new PROCEDURE_SelectAllSoftwares_Result
+            {
+                SoftwareId = w.Id,
+                SoftwareName = w.Name,
+                FilePath = w.FTPPath,
+                FileIcon = w.FileIcon,
+                FileSize = w.FileSize,
+                Datetime = w.OperaTime,
+                Type = 3
+            });
+            return systemSoftwares.Concat(softwares).ToList();
         }
     }
 

@@ -19,7 +19,7 @@ namespace SYLERO.CarManager.ServiceHost.IService
         bool ModifyDocmentType(DocmentType model);
         bool DeleteDocmentTypes(List<DocmentType> models);
         IEnumerable<DocmentType> GetAllDocmentTypes();
-        IEnumerable<AllDocmentInfo> GetAllDocmentsByPage(int pageIndex, int pageSize, AllDocmentInfo model, DateTime startDate, DateTime endDate, out int totle);
+        IEnumerable<AllDocmentInfo> GetAllDocmentsByPage(int pageIndex, int pageSize, AllDocmentInfo model, DateTime startDate, DateTime endDate, ref int totle);
         IEnumerable<ResDocmentInfo> GetHistoryDocmentsByDocId(int pageIndex, int pageSize, int id, out int totle);
     }
 }

@@ -15,6 +15,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
         bool IsHaveSoftWareInfo(string name, string version);
         bool ModifySoftWareInfo(ResSoftWareInfo model);
         IEnumerable<ResSoftWareInfo> GetHistorySoftWareInfosBysoftId(int pageIndex, int pageSize, int id, out int totle);
-        IEnumerable<AllSoftwareInfo> GetAllSoftwareInfosByPage(int pageIndex, int pageSize, AllSoftwareInfo model, DateTime startDate, DateTime endDate, out int totle);
+        IEnumerable<AllSoftwareInfo> GetAllSoftwareInfosByPage(int pageIndex, int pageSize, AllSoftwareInfo model, DateTime startDate, DateTime endDate, ref int totle);
     }
 }

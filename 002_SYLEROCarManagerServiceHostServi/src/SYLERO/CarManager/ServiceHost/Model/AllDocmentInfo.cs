@@ -15,7 +15,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string SystemName { get; set; }
         public int DocmentId { get; set; }
         public DateTime Datetime { get; set; }
-        public string FileIcon { get; set; }
+        public byte[] FileIcon { get; set; }
         public string FilePath { get; set; }
     }
 }

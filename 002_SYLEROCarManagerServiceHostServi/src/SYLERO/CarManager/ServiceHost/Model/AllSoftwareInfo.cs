@@ -14,7 +14,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string ProjectName { get; set; }
         public string SystemName { get; set; }
         public int SoftwareId { get; set; }
-        public string FileIcon { get; set; }
+        public byte[] FileIcon { get; set; }
         public string FilePath { get; set; }
         public DateTime Datetime { get; set; }
     }
