@@ -38,7 +38,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                     // This runs after the first SaveChanges, so the newly inserted row is already
                     // included when the highest Id is read.
-                    historyModel.Id = context.SoftWareInfoes.Max(s => s.Id);
+                    historyModel.SoftWareId = context.SoftWareInfoes.Max(s => s.Id);
                     historyModel.OperaString = "新增软件信息";
                     context.HistorySoftWares.Add(historyModel);
 
@@ -144,6 +144,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // Entries that have been logically deleted are hidden here, as if they did not
                     // exist.
                     var softWareInfo = context.SoftWareInfoes.FirstOrDefault(s => s.Id == id && s.IsDelete != 1);
+                    if (softWareInfo == null) return null;
                     // The full staff and type tables are passed in so the converter can look up
                     // names without querying again.
                     return ConverToResSoftWareInfo(softWareInfo, context.StaffInfoes.ToList(), context.SoftWareTypes.ToList());
@@ -575,7 +576,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
         #region private method
 
-        private HistorySoftWare ConverToHistorySoftWare(SoftWareInfo model)
+        private HistorySoftWare ConverToHistorySoftWare(ResSoftWareInfo model)
         {
             // OperaTime is always the current time, not the time on the source model. SoftWareId
             // is taken from the source Id.

@@ -34,7 +34,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try {
                 if (!Session.Instance.CheckeToken(token))
                 {
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int count = 0;
                 // count receives the total for keyWord and typeId across all pages, while list
@@ -73,7 +73,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try {
                 if (!Session.Instance.CheckeToken(token))
                 {
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 ResSoftWareInfo info = softWareService.GetSoftWareInfoById(id);
                 if (info == null)
@@ -102,7 +102,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 
                 if (!Session.Instance.CheckeToken(param.Token))
                 {
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
 
                 // Name and version together must be unique. A duplicate pair is rejected before
@@ -155,8 +155,6 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 
                 if (!Session.Instance.CheckeToken(param.Token))
                 {
-                    // This endpoint, DeleteSoftWare and GetAllSoftwareInfosByPage report a failed
-                    // token with 100000005. The other endpoints use 100000003.
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
 
@@ -268,7 +266,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             {
                 if (!Session.Instance.CheckeToken(token))
                 {
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int count = 0;
                 // id selects the software whose history records are paged. count receives the

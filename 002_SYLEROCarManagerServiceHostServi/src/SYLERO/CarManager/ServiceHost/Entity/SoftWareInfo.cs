@@ -23,7 +23,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? IsDelete { get; set; }
         public int? Extend { get; set; }
         public string ExtendEx { get; set; }
-        public bool? IsOverdue { get; set; }
+        public int? IsOverdue { get; set; }
         public string No { get; set; }
     }
 }

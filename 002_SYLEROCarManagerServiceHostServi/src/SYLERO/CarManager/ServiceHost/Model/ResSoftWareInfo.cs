@@ -27,6 +27,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string StaffName { get; set; }
         public string TypeName { get; set; }
         public string ExtendEx { get; set; }
-        public bool? IsOverdue { get; set; }
+        public int? IsOverdue { get; set; }
     }
 }
