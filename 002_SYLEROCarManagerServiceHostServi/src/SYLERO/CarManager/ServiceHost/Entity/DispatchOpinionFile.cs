@@ -8,7 +8,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
     public partial class DispatchOpinionFile
     {
         public int DispatchOpinionId { get; set; }
-        public float FileSize { get; set; }
+        public float? FileSize { get; set; }
         public byte[] FileIcon { get; set; }
         public int Id { get; set; }
         public string FileName { get; set; }

@@ -8,5 +8,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
     public partial class MemorandumFile
     {
         public int Id { get; set; }
+        public int MemorandumId { get; set; }
     }
 }

@@ -12,7 +12,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int Id { get; set; }
         public int? Extend { get; set; }
         public string ExtendEx { get; set; }
-        public string MemorandumFiles { get; set; }
+        public List<MemorandumFile> MemorandumFiles { get; set; }
         public string Message { get; set; }
         public DateTime Time { get; set; }
     }

@@ -12,7 +12,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string UpPersonName { get; set; }
         public string UpPersonName1 { get; set; }
         public int Id { get; set; }
-        public int Extend { get; set; }
+        public int? Extend { get; set; }
         public string ExtendEx { get; set; }
         public string FileIcon { get; set; }
         public string FileSize { get; set; }
