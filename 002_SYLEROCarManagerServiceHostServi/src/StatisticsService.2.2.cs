@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace SYLERO.CarManager.ServiceHost.Service
 {
-    public class StatisticsService : IService.IStatisticsService
+    public partial class StatisticsService : IService.IStatisticsService
     {
         public IEnumerable<Model.DeviceStatistic> GetDeviceStatisticByTime(int pageIndex, int pageSize, DateTime startTime, DateTime endTime, string keyword, out int totle)
         {

@@ -1,6 +1,5 @@
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
-using SYLERO.CarManager.ServiceHost.Model.Common;
 using System.Collections.Generic;
 using System.Linq;
 using SYLERO.CarManager.ServiceHost.Model;
@@ -10,7 +9,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
     /// <summary>
     /// 统计服务
     /// </summary>
-    public class StatisticsService : IStatisticsService
+    public partial class StatisticsService : IStatisticsService
     {
         /// <summary>
         /// 获取设备出库按类型统计情况

@@ -8,7 +8,7 @@ using SYLERO.CarManager.ServiceHost.Common;
 
 namespace SYLERO.CarManager.ServiceHost.Service
 {
-    public class StatisticsService : IStatisticsService
+    public partial class StatisticsService : IStatisticsService
     {
         public IEnumerable<DeviceHistory> GetOutDeviceStatisticsGoupByProductionNo( int deviceId, string productionNo)
         {

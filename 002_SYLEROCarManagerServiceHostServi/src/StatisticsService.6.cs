@@ -11,7 +11,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 {
     public partial class StatisticsService : IStatisticsService
     {
-        public IEnumerable<OutDeviceStatistic> GetOutDebicesStatisticByProductionNo(int pageIndex, int pageSize, string productionNo, out int totle)
+        public IEnumerable<OutDeviceStatistic> GetOutDebicesStatisticByProductionNo(int pageIndex, int pageSize, string productionNo, ref int totle)
         {
 
             try
@@ -43,7 +43,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
                             item.o.CustomerId = 0;
                         }
-                        var temp = o.FirstOrDefault(r => r.ProductionNo == item.o.ProjectId && r.DeviceId == item.o.DeviceId);
+                        var temp = o.FirstOrDefault(r => r.ProductionNo == item.ProductionNo && r.DeviceId == item.o.DeviceId);
 
                         if (temp == null)
                         {

@@ -10,7 +10,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
     /// <summary>
     /// 统计服务
     /// </summary>
-    public class StatisticsService : IStatisticsService
+    public partial class StatisticsService : IStatisticsService
     {
         #region 入库历史
 

@@ -15,6 +15,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string ProductionNo { get; set; }
         public int Num { get; set; }
         public string ProjectName { get; set; }
+        public string ProjectNo { get; set; }
         public string OrderNo { get; set; }
         public string CustomerName { get; set; }
         public int CustomerId { get; set; }

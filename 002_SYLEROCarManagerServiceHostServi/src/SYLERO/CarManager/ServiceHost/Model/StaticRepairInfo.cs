@@ -13,6 +13,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string SystemName { get; set; }
         public string SystemModel { get; set; }
         public string SystemNo { get; set; }
+        public string SerialNo { get; set; }
         public int ProjectId { get; set; }
         public string ProjectName { get; set; }
         public string ProjectNo { get; set; }
