@@ -166,7 +166,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <param name="borrowPersonId"></param>
         /// <param name="totle"></param>
         /// <returns></returns>
-        public IEnumerable<DeviceHistory> DeviceInStorageHistory(int pageIndex, int pageSize, int deviceId, int borrowPersonId, out int totle)
+        public IEnumerable<DeviceHistory> DeviceInStorageHistory(int pageIndex, int pageSize, int deviceId, int borrowPersonId, ref int totle)
         {
             try
             {
@@ -231,7 +231,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <param name="RetrunStatus"></param>
         /// <param name="totle"></param>
         /// <returns></returns>
-        public IEnumerable<OutStorageInfo> GetBorrowOrderInfosByDeviceId(int pageIndex, int pageSize, string key, int staffId, int deviceId, int RetrunStatus, out int totle)
+        public IEnumerable<OutStorageInfo> GetBorrowOrderInfosByDeviceId(int pageIndex, int pageSize, string key, int staffId, int deviceId, int RetrunStatus, ref int totle)
         {
             try
             {
@@ -313,7 +313,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <param name="borrowPersonId"></param>
         /// <param name="totle"></param>
         /// <returns></returns>
-        public IEnumerable<DeviceHistory> DeviceOutStorageHistory(int pageIndex, int pageSize, int deviceId, int borrowPersonId, out int totle)
+        public IEnumerable<DeviceHistory> DeviceOutStorageHistory(int pageIndex, int pageSize, int deviceId, int borrowPersonId, ref int totle)
         {
             try
             {
@@ -372,7 +372,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <param name="isShowHistory"></param>
         /// <param name="totle"></param>
         /// <returns></returns>
-        public IEnumerable<BorrowDeviceInfo> GetBorrowDevicesByPage(int pageIndex, int pageSize, string keyWord, int borrowPersonId, bool isShowHistory, out int totle)
+        public IEnumerable<BorrowDeviceInfo> GetBorrowDevicesByPage(int pageIndex, int pageSize, string keyWord, int borrowPersonId, bool isShowHistory, ref int totle)
         {
             try
             {

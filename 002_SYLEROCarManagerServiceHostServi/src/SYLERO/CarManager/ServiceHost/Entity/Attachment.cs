@@ -9,7 +9,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
     {
         public string MasterTable { get; set; }
         public int? MasterTableKey { get; set; }
-        public float FileSize { get; set; }
+        public double? FileSize { get; set; }
         public string keyId { get; set; }
         public DateTime? CreatedDate { get; set; }
         public int? CreatedByStaffId { get; set; }

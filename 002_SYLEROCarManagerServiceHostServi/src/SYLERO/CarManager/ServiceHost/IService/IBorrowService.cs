@@ -8,9 +8,9 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface IBorrowService
     {
-        IEnumerable<DeviceHistory> DeviceInStorageHistory(int pageIndex, int pageSize, int deviceId, int borrowPersonId, out int totle);
-        IEnumerable<OutStorageInfo> GetBorrowOrderInfosByDeviceId(int pageIndex, int pageSize, string key, int staffId, int deviceId, int RetrunStatus, out int totle);
-        IEnumerable<DeviceHistory> DeviceOutStorageHistory(int pageIndex, int pageSize, int deviceId, int borrowPersonId, out int totle);
-        IEnumerable<BorrowDeviceInfo> GetBorrowDevicesByPage(int pageIndex, int pageSize, string keyWord, int borrowPersonId, bool isShowHistory, out int totle);
+        IEnumerable<DeviceHistory> DeviceInStorageHistory(int pageIndex, int pageSize, int deviceId, int borrowPersonId, ref int totle);
+        IEnumerable<OutStorageInfo> GetBorrowOrderInfosByDeviceId(int pageIndex, int pageSize, string key, int staffId, int deviceId, int RetrunStatus, ref int totle);
+        IEnumerable<DeviceHistory> DeviceOutStorageHistory(int pageIndex, int pageSize, int deviceId, int borrowPersonId, ref int totle);
+        IEnumerable<BorrowDeviceInfo> GetBorrowDevicesByPage(int pageIndex, int pageSize, string keyWord, int borrowPersonId, bool isShowHistory, ref int totle);
     }
 }

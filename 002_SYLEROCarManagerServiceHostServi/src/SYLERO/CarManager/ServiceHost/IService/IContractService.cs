@@ -18,10 +18,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
         bool IsHaveContractInfo(string no);
         bool ModifyContractInfo(ContractInfo model);
         IEnumerable<ContractInfo> QueryContractInfosByPage(int pageIndex, int pageSize, string key, out int totle);
-        bool AddContractInfo(ResContractInfo model);
-        bool Concluding(ResContractInfo model);
-        bool DeleteContractInfo(List<ResContractInfo> models);
-        bool ModifyContractInfo(ResContractInfo model);
-        IEnumerable<ResContractInfo> QueryContractInfosByPage(int pageIndex, int pageSize, string key, List<int> status, out int totle);
     }
 }

@@ -11,10 +11,10 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public DateTime CreatedDate { get; set; }
         public DateTime RevisedDate { get; set; }
         public string MasterTable { get; set; }
-        public int? MasterTableKey { get; set; }
+        public int MasterTableKey { get; set; }
         public string FkeyId { get; set; }
-        public int? CreatedByStaffId { get; set; }
-        public int? RevisedByStaffId { get; set; }
+        public int CreatedByStaffId { get; set; }
+        public int RevisedByStaffId { get; set; }
         public int Id { get; set; }
         public string FileType { get; set; }
         public string FilePath { get; set; }
