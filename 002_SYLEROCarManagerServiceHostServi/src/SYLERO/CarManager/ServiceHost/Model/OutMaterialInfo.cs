@@ -10,7 +10,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Num { get; set; }
         public int TypeId { get; set; }
         public bool IsSystem { get; set; }
-        public List<PositionOfOutMateriaInfo> 出库明细 { get; set; }
+        public List<PositionOfOutMateriaInfo> 出库明细 { get; set; } = new List<PositionOfOutMateriaInfo>();
         public int ParentId { get; set; }
         public int Id { get; set; }
         public string TypeName { get; set; }

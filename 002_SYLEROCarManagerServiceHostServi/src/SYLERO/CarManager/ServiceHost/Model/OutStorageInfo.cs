@@ -15,7 +15,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Id { get; set; }
         public int? Statue { get; set; }
         public int OutStorageId { get; set; }
-        public List<OutMaterialInfo> OutMaterials { get; set; }
+        public List<OutMaterialInfo> OutMaterials { get; set; } = new List<OutMaterialInfo>();
         public int ApplicatUserId { get; set; }
         public int ApprovalPersonId { get; set; }
         public int StockPersonId { get; set; }
