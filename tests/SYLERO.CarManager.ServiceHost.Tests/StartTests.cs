@@ -38,7 +38,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             TestServer.Get("api/Device/GetAllDeviceTypes?token=");
             int port = int.Parse(CommonHelper.Instance.GetServiceConfig("Port")) + 1;
-            var address = Dns.GetHostEntry(Dns.GetHostName()).AddressList.Last(a => a.AddressFamily == AddressFamily.InterNetwork);
+            var address = IPAddress.Parse(CommonHelper.Instance.GetServiceConfig("SocketAddress"));
             var before = Session.Instance.DictionaeryIps.Keys.ToList();
             using (var client = new TcpClient())
             {

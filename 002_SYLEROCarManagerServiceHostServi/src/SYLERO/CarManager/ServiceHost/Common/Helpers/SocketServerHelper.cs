@@ -23,7 +23,7 @@ namespace SYLERO.CarManager.ServiceHost.Common.Helpers
         }
 
         /// <summary>
-        /// 开始监听；已在监听时不再重复启动
+        /// 开始监听；已在监听时不再重复启动。配置了 SocketAddress 时在该地址上监听，否则在传入的地址上监听
         /// </summary>
         public void StartSocket(string ip, int port)
         {
@@ -34,7 +34,8 @@ namespace SYLERO.CarManager.ServiceHost.Common.Helpers
                     return;
                 }
                 var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                socket.Bind(new IPEndPoint(IPAddress.Parse(ip), port));
+                string address = CommonHelper.Instance.GetServiceConfig("SocketAddress");
+                socket.Bind(new IPEndPoint(IPAddress.Parse(string.IsNullOrEmpty(address) ? ip : address), port));
                 socket.Listen(100);
                 listener = socket;
                 new Thread(Accept) { IsBackground = true }.Start();
