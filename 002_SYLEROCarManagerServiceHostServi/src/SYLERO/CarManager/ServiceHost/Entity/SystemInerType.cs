@@ -12,8 +12,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? IsMixed { get; set; }
         public int Id { get; set; }
         public int? SystemId { get; set; }
-        [NotMapped]
-        public IEnumerable<SystemDevice> SystemDevices { get; set; }
+        [ForeignKey("InerTypeId")]
+        public virtual ICollection<SystemDevice> SystemDevices { get; set; }
         public string Name { get; set; }
     }
 }

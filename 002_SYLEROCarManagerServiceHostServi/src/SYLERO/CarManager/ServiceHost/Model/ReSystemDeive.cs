@@ -7,7 +7,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
 {
     public partial class ReSystemDeive
     {
-        public List<ReSystemDeive> 子件集 { get; set; }
+        public List<ReSystemDeive> 子件集 { get; set; } = new List<ReSystemDeive>();
         public int DeviceId { get; set; }
         public int Num { get; set; }
         public int ParentId { get; set; }

@@ -7,7 +7,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
 {
     public partial class ReSystemInfo
     {
-        public List<ReSystemInerType> SystemInerTypes { get; set; }
+        public List<ReSystemInerType> SystemInerTypes { get; set; } = new List<ReSystemInerType>();
         public ProjectStatusEnum Status { get; set; }
         public int ApproverId { get; set; }
         public int SystemId { get; set; }
