@@ -138,12 +138,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         systemTypeInfos.AddRange(systemInfo.PlatformSystemInerTypeInfos);
                         systemInfo.PlatformSystemInerTypeInfos.ForEach(s =>
                         {
-                            PlanSystemInerType inetrType = ConverToPlanSystemInerType(s);
+                            PlanSystemInerType inetrType = CoverToPlanSystemInerType(s);
                             inetrType.PlanId = plan.Id;
-                            inetrType.PlatformSystemId = system.Id;
-                            // Each internal type is written through suretyPackService, carrying
-                            // this plan's id and the id of the system row.
-                            suretyPackService.Save(inetrType);
+                            inetrType.PlanSystemId = system.Id;
+                            // Each internal type is saved (added, or updated when its Id exists),
+                            // carrying this plan's id and the id of the system row.
+                            SavePlanSystemInerType(db, inetrType);
                         });
                     }
                     // Groups are handled after systems. Each group's children are attached to

@@ -2,8 +2,6 @@ using SYLERO.CarManager.ServiceHost.Common;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
-using SYLERO.CarManager.ServiceHost.Model.Request;
-using SYLERO.CarManager.ServiceHost.Model.Response;
 using SYLERO.CarManager.ServiceHost.Service;
 using System;
 

@@ -58,8 +58,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                         var docments = db.PlanSystemDocments.Where(d => d.InerTypeId == inrgroup.Id && d.IsDelete == (int)IsDeleteEnum.UnDelete);
                                         db.PlanSystemDocments.RemoveRange(docments);
 
-                                        var planSystemSoftWares = db.PlatformSystemSoftWares.Where(s => s.InerTypeId == inrgroup.Id && s.IsDelete == (int)IsDeleteEnum.UnDelete);
-                                        db.PlatformSystemSoftWares.RemoveRange(planSystemSoftWares);
+                                        var planSystemSoftWares = db.PlanSystemSoftWares.Where(s => s.InerTypeId == inrgroup.Id && s.IsDelete == (int)IsDeleteEnum.UnDelete);
+                                        db.PlanSystemSoftWares.RemoveRange(planSystemSoftWares);
                                     }
                                 }
 

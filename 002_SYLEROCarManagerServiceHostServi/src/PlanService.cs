@@ -5,14 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using SYLERO.CarManager.ServiceHost.Common;
 using SYLERO.CarManager.ServiceHost.Entity;
-using SYLERO.CarManager.ServiceHost.Entity.Model;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
-using SYLERO.CarManager.ServiceHost.Model.Common;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
-using SYLERO.CarManager.ServiceHost.Model.Event;
-using SYLERO.CarManager.ServiceHost.Model.Plan;
-using SYLERO.CarManager.ServiceHost.Model.Plan.NotProductionPlan;
 
 #endregion
 

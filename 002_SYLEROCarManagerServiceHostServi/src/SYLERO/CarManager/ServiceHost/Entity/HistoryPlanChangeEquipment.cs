@@ -13,10 +13,10 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? InerTypeId { get; set; }
         public int NewSerialNumber { get; set; }
         public int OldSerialNumber { get; set; }
-        public string Operation { get; set; }
+        public int? Operation { get; set; }
         public int? PlatformSystemId { get; set; }
         public int? StaffId { get; set; }
-        public string Type { get; set; }
+        public int? Type { get; set; }
         public string MainParameter { get; set; }
         public string NewModel { get; set; }
         public string NewName { get; set; }

@@ -13,7 +13,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int IsDelete { get; set; }
         public int Id { get; set; }
         public int? PlanId { get; set; }
-        public int PlatformSystemId { get; set; }
         public string TypeName { get; set; }
         public string ExtendEx { get; set; }
     }

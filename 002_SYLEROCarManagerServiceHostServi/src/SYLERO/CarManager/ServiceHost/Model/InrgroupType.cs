@@ -10,21 +10,21 @@ namespace SYLERO.CarManager.ServiceHost.Model
         Document,
         Device,
         SoftWare,
-        Instrument,
-        Equipment,
         文档,
         设备,
         软件,
-        Doc,
-        WJZ,
-        RJ,
-        SB,
         DOCUMNET,
         EQUIPMENT,
         SOFTWARE,
         Docment,
         设置,
         DOCMENT,
-        DEVICE
+        DEVICE,
+        Instrument = Document,
+        Equipment = Device,
+        Doc = Document,
+        WJZ = Document,
+        RJ = SoftWare,
+        SB = Device
     }
 }

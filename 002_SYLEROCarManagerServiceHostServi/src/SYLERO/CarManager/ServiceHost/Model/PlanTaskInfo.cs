@@ -7,7 +7,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
 {
     public partial class PlanTaskInfo
     {
-        public List<PlanTaskFileInfo> PlanTaskFileInfos { get; set; }
+        public List<PlanTaskFileInfo> PlanTaskFileInfos { get; set; } = new List<PlanTaskFileInfo>();
         public DateTime AssignDate { get; set; }
         public int AssignPersonId { get; set; }
         public int ChargerId { get; set; }

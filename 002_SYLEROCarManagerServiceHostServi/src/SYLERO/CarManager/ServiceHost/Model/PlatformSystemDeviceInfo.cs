@@ -7,9 +7,9 @@ namespace SYLERO.CarManager.ServiceHost.Model
 {
     public partial class PlatformSystemDeviceInfo
     {
-        public int? DeviceId { get; set; }
+        public int DeviceId { get; set; }
         public int Id { get; set; }
-        public int? InnerTypeId { get; set; }
+        public int InnerTypeId { get; set; }
         public int Num { get; set; }
         public int PlatformSystemId { get; set; }
         public int ProductionDeviceId { get; set; }

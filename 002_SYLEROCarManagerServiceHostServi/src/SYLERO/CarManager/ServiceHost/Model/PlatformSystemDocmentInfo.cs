@@ -7,9 +7,9 @@ namespace SYLERO.CarManager.ServiceHost.Model
 {
     public partial class PlatformSystemDocmentInfo
     {
-        public int? DocmmentId { get; set; }
+        public int DocmmentId { get; set; }
         public int Id { get; set; }
-        public int? InerTypeId { get; set; }
+        public int InerTypeId { get; set; }
         public int? StaffId { get; set; }
         public int HistoryPlatformSystemDocmentInfoId { get; set; }
         public int ProductionDocmentId { get; set; }

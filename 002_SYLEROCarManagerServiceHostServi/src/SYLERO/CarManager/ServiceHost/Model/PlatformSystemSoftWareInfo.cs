@@ -9,8 +9,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
     {
         public int? FileSize { get; set; }
         public int Id { get; set; }
-        public int? InerTypeId { get; set; }
-        public int? SoftWareId { get; set; }
+        public int InerTypeId { get; set; }
+        public int SoftWareId { get; set; }
         public int Extend { get; set; }
         public int IsDelete { get; set; }
         public int? StaffId { get; set; }

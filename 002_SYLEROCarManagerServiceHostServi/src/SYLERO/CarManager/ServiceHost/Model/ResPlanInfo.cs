@@ -27,8 +27,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Extend { get; set; }
         public bool IsHistory { get; set; }
         public int HistoryPlanId { get; set; }
-        public List<PlatformSystemInfo> PlatformSystemInfos { get; set; }
-        public List<PlanGroupInfo> PlanGroupInfos { get; set; }
+        public List<PlatformSystemInfo> PlatformSystemInfos { get; set; } = new List<PlatformSystemInfo>();
+        public List<PlanGroupInfo> PlanGroupInfos { get; set; } = new List<PlanGroupInfo>();
         public int LoginStaffId { get; set; }
         public string AplicationName { get; set; }
         public string ApproveName { get; set; }

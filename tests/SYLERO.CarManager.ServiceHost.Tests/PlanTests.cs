@@ -1,0 +1,213 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SYLERO.CarManager.ServiceHost.Entity;
+using System.Linq;
+using Xunit;
+
+namespace SYLERO.CarManager.ServiceHost.Tests
+{
+    public class PlanTests
+    {
+        private static JObject Post(string action, object data, int pageIndex = 0, int pageSize = 0)
+        {
+            return TestServer.Post("api/Plan/" + action, new { Token = TestServer.Token, pageIndex, pageSize, Data = JsonConvert.SerializeObject(data) });
+        }
+
+        private static JToken Get(string actionAndQuery)
+        {
+            var answer = TestServer.Get("api/Plan/" + actionAndQuery + "&token=" + TestServer.Token);
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            return answer;
+        }
+
+        private static int AddPlan(string no, int type = 1, int status = 0)
+        {
+            var added = Post("AddPlanInfo", new { No = no, Name = "计划" + no, Type = type, Status = status });
+            Assert.True((bool)added["IsSuccess"], (string)added["Message"]);
+            return (int)added["Data"]["Id"];
+        }
+
+        /// <summary>
+        /// A plan of one platform system (a document inner type with one document) and three groups:
+        /// equipment, an inspection task and yearly inspection items.
+        /// </summary>
+        private static JToken FilledPlan(string no, int type = 1)
+        {
+            int id = AddPlan(no, type);
+            var systemType = TestServer.Add(new SystemType { TypeName = "计划系统类型" + no });
+            var system = TestServer.Add(new SystemInfo { Name = "计划系统" + no, No = "PS" + no, TypeId = systemType.Id, DefinePersonId = 0 });
+            var platSystem = TestServer.Add(new PlatformProductionSystemInfo { SystemId = system.Id, No = "PP" + no });
+            var device = TestServer.Add(new DeviceInfo { Name = "计划设备" + no });
+            var plan = Get($"GetPlanInfoById?id={id}")["Data"];
+            plan["PlatformSystemInfos"] = JArray.FromObject(new[] { new { ProductionSystemId = platSystem.Id, No = "S1", PlatformSystemInerTypeInfos = new[] { new { Type = 0, TypeName = "文档组" } } } });
+            plan["PlanGroupInfos"] = JArray.FromObject(new object[]
+            {
+                new { Type = 0, Name = "装备", PlatformEquipmentInfos = new[] { new { DeviceId = device.Id, Name = "装备一", No = "E1" } } },
+                new { Type = 5, Name = "任务", PlanTaskInfos = new[] { new { Name = "任务一" } } },
+                new { Type = 6, Name = "年检", YearlySpectionItemInfos = new[] { new { ItemName = "制动", Content = "检查制动" } } }
+            });
+            var modified = Post("ModifyPlanInfo", plan);
+            Assert.True((bool)modified["IsSuccess"], (string)modified["Message"]);
+            var doc = TestServer.Add(new DocmentInfo { Name = "系统文档" + no });
+            using (var db = TestServer.Db())
+            {
+                var planSystem = db.PlanProductionSystems.Single(s => s.PlanId == id);
+                var inerType = db.PlanSystemInerTypes.Single(t => t.PlanSystemId == planSystem.Id);
+                db.PlanSystemDocments.Add(new PlanSystemDocment { DocmentId = doc.Id, InerTypeId = inerType.Id });
+                db.SaveChanges();
+            }
+            return Get($"GetPlanInfoById?id={id}")["Data"];
+        }
+
+        [Fact]
+        public void AModifiedPlanReadsBackAsAWholeTree()
+        {
+            var plan = FilledPlan("PL-TREE");
+            Assert.Equal("计划PL-TREE", (string)plan["Name"]);
+            var system = plan["PlatformSystemInfos"].Single();
+            Assert.Equal("计划系统PL-TREE", (string)system["SystemInfo"]["Name"]);
+            Assert.Equal("系统文档PL-TREE", (string)system["PlatformSystemInerTypeInfos"].Single()["PlatformSystemDocmentInfos"].Single()["Name"]);
+            var groups = plan["PlanGroupInfos"];
+            Assert.Equal("装备一", (string)groups.Single(g => (int)g["Type"] == 0)["PlatformEquipmentInfos"].Single()["Name"]);
+            var task = groups.Single(g => (int)g["Type"] == 5)["PlanTaskInfos"].Single();
+            Assert.Equal("任务一", (string)task["Name"]);
+            Assert.Equal("年检任务", (string)task["TaskType"]);
+            Assert.Equal("检查制动", (string)groups.Single(g => (int)g["Type"] == 6)["YearlySpectionItemInfos"].Single()["Content"]);
+
+            // The inner type keeps its id (and its document) through a second save.
+            Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            var again = Get($"GetPlanInfoById?id={(int)plan["Id"]}")["Data"];
+            Assert.Single(again["PlatformSystemInfos"].Single()["PlatformSystemInerTypeInfos"].Single()["PlatformSystemDocmentInfos"]);
+        }
+
+        [Fact]
+        public void ANumberIsUsedByOnePlanOnly()
+        {
+            int id = AddPlan("PL-NO1");
+            AddPlan("PL-NO2");
+            var duplicate = Post("AddPlanInfo", new { No = "PL-NO1", Name = "重复" });
+            Assert.False((bool)duplicate["IsSuccess"]);
+            Assert.Equal(100000003, (int)duplicate["Code"]);
+
+            var plan = Get($"GetPlanInfoById?id={id}")["Data"];
+            plan["No"] = "PL-NO2";
+            Assert.False((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            plan["No"] = "PL-NO1";
+            plan["Name"] = "改名";
+            Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            Assert.Equal("改名", (string)Get($"GetPlanInfoById?id={id}")["Data"]["Name"]);
+            Assert.False((bool)TestServer.Get("api/Plan/GetPlanInfoById?id=999999&token=" + TestServer.Token)["IsSuccess"]);
+        }
+
+        [Fact]
+        public void ListsSelectByKeyFieldsStatusTeamAndTaskCharger()
+        {
+            var charger = TestServer.Add(new StaffInfo { Name = "计划负责人" });
+            int draft = AddPlan("PL-LIST1", 2, 1);
+            int approved = AddPlan("PL-LIST2", 3, 5);
+            var team = TestServer.Add(new PlanTeam { PlanId = approved, Name = "队" });
+            TestServer.Add(new PlanTeamMenber { PlanTeamId = team.Id, StaffId = charger.Id, IsCharger = 1 });
+            TestServer.Add(new PlanTask { PlanId = approved, GroupId = TestServer.Add(new PlanGroup { PlanId = approved, Type = 5 }).Id, ChargerId = charger.Id, Name = "带队" });
+
+            var byKey = Get("GetPlanInfosByPage?pageIndex=1&pageSize=10&keyWord=PL-LIST&staffId=0");
+            Assert.Equal(2, (int)byKey["TotalCount"]);
+            Assert.Equal(draft, (int)byKey["Data"][0]["Id"]);
+            var byFields = Post("GetPlanInfosByPage", new { No = "PL-LIST2", Type = 3 }, 1, 10);
+            Assert.Equal(approved, (int)byFields["Data"].Single()["Id"]);
+            Assert.Empty(Post("GetPlanInfosByPage", new { No = "PL-LIST2", Status = 1 }, 1, 10)["Data"]);
+            Assert.Equal(approved, (int)Get($"GetPlanInfosOfChagerByPage?pageIndex=1&pageSize=10&keyWord=PL-LIST&staffId={charger.Id}")["Data"].Single()["Id"]);
+            Assert.Equal(approved, (int)Get("GetPlanInfosByPageOfApproved?pageIndex=1&pageSize=10&keyword=PL-LIST")["Data"].Single()["Id"]);
+            Assert.Equal(approved, (int)Get($"GetPlanInfosOfTaskChagerByPage?pageIndex=1&pageSize=10&keyWord=&staffId={charger.Id}")["Data"].Single()["Id"]);
+        }
+
+        [Fact]
+        public void ApprovalTakesASnapshotThatTheHistoryReadsReturn()
+        {
+            var plan = FilledPlan("PL-HIS");
+            int id = (int)plan["Id"];
+            plan["Status"] = 2; // ApproveOutside
+            var approved = Post("ChangePlanInfoStatus", plan);
+            Assert.True((bool)approved["IsSuccess"], (string)approved["Message"]);
+
+            var page = Get("GetHistoryPlanInfosByPage?pageIndex=1&pageSize=10&keyWord=PL-HIS");
+            Assert.Equal(1, (int)page["TotalCount"]);
+            int historyId = (int)page["Data"].Single()["HistoryPlanId"];
+            Assert.Equal(historyId, (int)Post("GetHistoryPlanInfosByPage", new { No = "PL-HIS" }, 1, 10)["Data"].Single()["HistoryPlanId"]);
+
+            var history = Get($"GetHistoryPlanInfoById?historyPlanId={historyId}")["Data"];
+            Assert.Equal(id, (int)history["Id"]);
+            var system = history["PlatformSystemInfos"].Single();
+            Assert.Equal("计划系统PL-HIS", (string)system["SystemInfo"]["Name"]);
+            Assert.Equal("系统文档PL-HIS", (string)system["PlatformSystemInerTypeInfos"].Single()["PlatformSystemDocmentInfos"].Single()["Name"]);
+            var groups = history["PlanGroupInfos"];
+            Assert.Equal("装备一", (string)groups.Single(g => (int)g["Type"] == 0)["PlatformEquipmentInfos"].Single()["Name"]);
+            Assert.Equal("年检任务", (string)groups.Single(g => (int)g["Type"] == 5)["PlanTaskInfos"].Single()["TaskType"]);
+            Assert.Equal("制动", (string)groups.Single(g => (int)g["Type"] == 6)["YearlySpectionItemInfos"].Single()["ItemName"]);
+            Assert.Equal(historyId, (int)Get($"GetNearrestHistoryPlanInfoById?planId={id}")["Data"]["HistoryPlanId"]);
+
+            var none = TestServer.Get($"api/Plan/GetNearrestHistoryPlanInfoById?planId={AddPlan("PL-HIS2")}&token={TestServer.Token}");
+            Assert.False((bool)none["IsSuccess"]);
+            Assert.Equal("没有历史记录", (string)none["Message"]);
+        }
+
+        [Fact]
+        public void RejectionAndKnotStoreTheirReasons()
+        {
+            int id = AddPlan("PL-ST");
+            var plan = Get($"GetPlanInfoById?id={id}")["Data"];
+            plan["Status"] = 0; // ApproveReback, no history yet
+            plan["RebackReason"] = "退回原因";
+            Assert.True((bool)Post("ChangePlanInfoStatus", plan)["IsSuccess"]);
+            Assert.Equal("退回原因", (string)Get($"GetPlanInfoById?id={id}")["Data"]["RebackReason"]);
+
+            plan["Status"] = 3; // ApplyKnot
+            plan["ApplyKnotRemark"] = "结题说明";
+            Assert.True((bool)Post("ChangePlanInfoStatus", plan)["IsSuccess"]);
+            var knot = Get($"GetPlanInfoById?id={id}")["Data"];
+            Assert.Equal(3, (int)knot["Status"]);
+            Assert.Equal("结题说明", (string)knot["ApplyKnotRemark"]);
+        }
+
+        [Fact]
+        public void DeleteRemovesEarlyPlansWithTheirGroupsAndSkipsLaterOnes()
+        {
+            var early = FilledPlan("PL-DEL1");
+            int later = AddPlan("PL-DEL2", 2, 3);
+            var deleted = Post("DeletePlanInfos", new object[] { new { Id = (int)early["Id"] }, new { Id = later } });
+            Assert.True((bool)deleted["IsSuccess"], (string)deleted["Message"]);
+            using (var db = TestServer.Db())
+            {
+                int earlyId = (int)early["Id"];
+                Assert.Null(db.PlanInfoes.FirstOrDefault(p => p.Id == earlyId));
+                Assert.Empty(db.PlanGroups.Where(g => g.PlanId == earlyId));
+                Assert.Empty(db.PlanProductionSystems.Where(s => s.PlanId == earlyId));
+                Assert.NotNull(db.PlanInfoes.FirstOrDefault(p => p.Id == later));
+            }
+        }
+
+        [Fact]
+        public void AClosedPlansEquipmentChangesReachThePlatformConfiguration()
+        {
+            int id = AddPlan("PL-EQ", 2, 9);
+            var group = TestServer.Add(new PlanGroup { PlanId = id, Type = 4 });
+            TestServer.Add(new PlanChangeEquipment { GroupId = group.Id, Type = 7, Operation = 4, NewName = "新装备PL-EQ", NewNo = "N1" });
+
+            Assert.True((bool)Post("ChangePlatformconfigByPlanChangeEquipment", new { Id = id, Status = 8 })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Empty(db.PlatformEquipments.Where(e => e.Name == "新装备PL-EQ"));
+            }
+            Assert.True((bool)Post("ChangePlatformconfigByPlanChangeEquipment", new { Id = id, Status = 9 })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(group.Id, db.PlatformEquipments.Single(e => e.Name == "新装备PL-EQ").PlatformConfigGorupId);
+            }
+        }
+
+        [Fact]
+        public void AnUnknownTokenIsRefused()
+        {
+            Assert.Equal(100000005, (int)TestServer.Get("api/Plan/GetPlanInfoById?id=1&token=unknown")["Code"]);
+        }
+    }
+}
