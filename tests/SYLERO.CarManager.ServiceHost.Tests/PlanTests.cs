@@ -121,6 +121,20 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void AStaffWithoutPlanningRightsSeesOnlyTheirOwnPlans()
+        {
+            var plain = TestServer.Add(new StaffInfo { Name = "普通员工", No = "PL-S1" });
+            var planner = TestServer.Add(new StaffInfo { Name = "计划员", No = "PL-S2" });
+            TestServer.Add(new UserInfo { UserName = "pl-plain", StaffNo = "PL-S1", RepairRight = "" });
+            TestServer.Add(new UserInfo { UserName = "pl-planner", StaffNo = "PL-S2", RepairRight = "0" });
+            int own = Post("AddPlanInfo", new { No = "PL-RIGHT1", Name = "自己的", AplicationId = plain.Id })["Data"]["Id"].Value<int>();
+            int others = AddPlan("PL-RIGHT2", 1, 2);
+
+            Assert.Equal(own, (int)Get($"GetPlanInfosByPage?pageIndex=1&pageSize=10&keyWord=PL-RIGHT&staffId={plain.Id}")["Data"].Single()["Id"]);
+            Assert.Equal(others, (int)Get($"GetPlanInfosByPage?pageIndex=1&pageSize=10&keyWord=PL-RIGHT&staffId={planner.Id}")["Data"].Single()["Id"]);
+        }
+
+        [Fact]
         public void ApprovalTakesASnapshotThatTheHistoryReadsReturn()
         {
             var plan = FilledPlan("PL-HIS");
