@@ -1,6 +1,8 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SYLERO.CarManager.ServiceHost.Common.Helpers;
 using SYLERO.CarManager.ServiceHost.Entity;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -176,6 +178,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var changed = Post("ChangeDefinePerson", new[] { new { Id = id, No = "SYS-DEF" } }, staff.Id);
             Assert.True((bool)changed["IsSuccess"], (string)changed["Message"]);
             Assert.Equal(staff.Id, (int)TestServer.Get($"api/System/GetSystemInfoById?id={id}&token={TestServer.Token}")["Data"]["DefinePersonId"]);
+            string log = File.ReadAllText(Path.Combine(CommonHelper.DataDirectory, "Logs", "Operation.log"));
+            Assert.Contains("将产品编号为SYS-DEF的产品的产品经理由", log);
             Assert.False((bool)Post("ChangeDefinePerson", new[] { new { Id = 999999 } }, staff.Id)["IsSuccess"]);
         }
 
