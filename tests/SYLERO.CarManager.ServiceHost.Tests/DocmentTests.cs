@@ -1,40 +1,23 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SYLERO.CarManager.ServiceHost.Common;
-using SYLERO.CarManager.ServiceHost.Common.Helpers;
 using SYLERO.CarManager.ServiceHost.Entity;
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace SYLERO.CarManager.ServiceHost.Tests
 {
-    /// <summary>
-    /// A desktop client on the socket server: returns what the server pushed while the action ran.
-    /// </summary>
     internal static class Notices
     {
-        public static string During(Action action)
+        /// <summary>
+        /// Runs the action with a desktop client on the socket server, which must be sent the notice.
+        /// </summary>
+        public static void Expect(string notice, Action action)
         {
-            TestServer.Get("api/Device/GetAllDeviceTypes?token=");
-            int port = int.Parse(CommonHelper.Instance.GetServiceConfig("Port")) + 1;
-            var address = Dns.GetHostEntry(Dns.GetHostName()).AddressList.Last(a => a.AddressFamily == AddressFamily.InterNetwork);
-            int before = Session.Instance.DictionaeryIps.Count;
-            using (var client = new TcpClient())
+            using (var client = new NoticeClient())
             {
-                client.Connect(address, port);
-                for (int i = 0; i < 100 && Session.Instance.DictionaeryIps.Count == before; i++)
-                {
-                    Thread.Sleep(50);
-                }
                 action();
-                var buffer = new byte[256];
-                client.ReceiveTimeout = 5000;
-                return Encoding.UTF8.GetString(buffer, 0, client.GetStream().Read(buffer, 0, buffer.Length));
+                client.Expect(notice);
             }
         }
     }
@@ -64,8 +47,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         [Fact]
         public void AddDocmentInfoStoresTheDocumentWithItsHistoryAndNotifies()
         {
-            string notice = Notices.During(() => AddDocment("新增文档甲"));
-            Assert.Equal("FF1001", notice);
+            Notices.Expect("FF1001", () => AddDocment("新增文档甲"));
 
             var all = TestServer.Get("api/Docment/GetAllDocmentInfos?token=" + TestServer.Token)["Data"];
             var doc = all.Single(d => (string)d["Name"] == "新增文档甲");
@@ -86,8 +68,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             var doc = AddDocment("修改前");
             var staff = TestServer.Add(new StaffInfo { Name = "李四" });
-            string notice = Notices.During(() => Assert.True((bool)Post("ModifyDocmentInfo", new { doc.Id, Name = "修改后", Remark = "新备注", StaffId = staff.Id, StaffName = "李四", TypeName = "手册", TypeId = 9001, doc.FTPPath, IsOverdue = 1 })["IsSuccess"]));
-            Assert.Equal("FF1002", notice);
+            Notices.Expect("FF1002", () => Assert.True((bool)Post("ModifyDocmentInfo", new { doc.Id, Name = "修改后", Remark = "新备注", StaffId = staff.Id, StaffName = "李四", TypeName = "手册", TypeId = 9001, doc.FTPPath, IsOverdue = 1 })["IsSuccess"]));
             using (var db = TestServer.Db())
             {
                 var stored = db.DocmentInfoes.Single(d => d.Id == doc.Id);
@@ -117,8 +98,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(100000003, (int)refused["Code"]);
             Assert.Contains("99999", (string)refused["Message"]);
 
-            string notice = Notices.During(() => Assert.True((bool)Post("DeleteDocmentInfos", new[] { new { referred.Id, referred.Name }, new { plain.Id, plain.Name } })["IsSuccess"]));
-            Assert.Equal("FF1003", notice);
+            Notices.Expect("FF1003", () => Assert.True((bool)Post("DeleteDocmentInfos", new[] { new { referred.Id, referred.Name }, new { plain.Id, plain.Name } })["IsSuccess"]));
             using (var db = TestServer.Db())
             {
                 Assert.Equal(1, db.DocmentInfoes.Single(d => d.Id == referred.Id).IsDelete);
@@ -179,11 +159,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         public void DocmentTypesAreAddedModifiedListedAndDeletedWithTheirChildren()
         {
             int parent = 0;
-            Assert.Equal("FF0F01", Notices.During(() => parent = (int)Post("AddDocmentType", new { TypeName = "父类型" })["Data"]));
+            Notices.Expect("FF0F01", () => parent = (int)Post("AddDocmentType", new { TypeName = "父类型" })["Data"]);
             int child = (int)Post("AddDocmentType", new { TypeName = "子类型", ParentId = parent })["Data"];
             int grandchild = (int)Post("AddDocmentType", new { TypeName = "孙类型", ParentId = child })["Data"];
 
-            Assert.Equal("FF0F02", Notices.During(() => Assert.True((bool)Post("ModifyDocmentType", new { Id = child, TypeName = "子类型改", ParentId = parent })["IsSuccess"])));
+            Notices.Expect("FF0F02", () => Assert.True((bool)Post("ModifyDocmentType", new { Id = child, TypeName = "子类型改", ParentId = parent })["IsSuccess"]));
             var types = TestServer.Get("api/Docment/GetAllDocmentTypes?token=" + TestServer.Token)["Data"];
             Assert.Equal("子类型改", (string)types.Single(t => (int)t["Id"] == child)["TypeName"]);
             Assert.Equal(0, (int)types.Single(t => (int)t["Id"] == child)["Extend"]);
@@ -198,7 +178,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             }
             Assert.Equal(100000003, (int)Post("DeleteDocmentTypes", new[] { new { Id = 99999 } })["Code"]);
 
-            Assert.Equal("FF0F03", Notices.During(() => Assert.True((bool)Post("DeleteDocmentTypes", new[] { new { Id = parent } })["IsSuccess"])));
+            Notices.Expect("FF0F03", () => Assert.True((bool)Post("DeleteDocmentTypes", new[] { new { Id = parent } })["IsSuccess"]));
             using (var db = TestServer.Db())
             {
                 Assert.False(db.DocmentTypes.Any(t => t.Id == parent || t.Id == child || t.Id == grandchild));

@@ -39,7 +39,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             var type = TestServer.Add(new SoftWareType { TypeName = "工具软件" });
             SoftWareInfo software = null;
-            Assert.Equal("FF0E01", Notices.During(() => software = AddSoftware("新增软件", "1.0", type.Id)));
+            Notices.Expect("FF0E01", () => software = AddSoftware("新增软件", "1.0", type.Id));
 
             var info = TestServer.Get(Get("GetSoftWareById?id=" + software.Id))["Data"];
             Assert.Equal("1.0", (string)info["Version"]);
@@ -62,7 +62,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         public void ModyfySoftWareWritesTheChangeAndItsHistoryThatGetHistorySoftWareInfosBysoftIdPages()
         {
             var software = AddSoftware("修改软件", "1.0");
-            Assert.Equal("FF0E02", Notices.During(() => Assert.True((bool)Post("ModyfySoftWare", Software("修改软件", "1.1", 0, software.Id))["IsSuccess"])));
+            Notices.Expect("FF0E02", () => Assert.True((bool)Post("ModyfySoftWare", Software("修改软件", "1.1", 0, software.Id))["IsSuccess"]));
             using (var db = TestServer.Db())
             {
                 Assert.Equal("1.1", db.SoftWareInfoes.Single(s => s.Id == software.Id).Version);
@@ -89,7 +89,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(100000003, (int)refused["Code"]);
             Assert.Contains("99999", (string)refused["Message"]);
 
-            Assert.Equal("FF0E03", Notices.During(() => Assert.True((bool)Post("DeleteSoftWare", new[] { new { used.Id }, new { plain.Id } })["IsSuccess"])));
+            Notices.Expect("FF0E03", () => Assert.True((bool)Post("DeleteSoftWare", new[] { new { used.Id }, new { plain.Id } })["IsSuccess"]));
             using (var db = TestServer.Db())
             {
                 Assert.Equal(1, db.SoftWareInfoes.Single(s => s.Id == used.Id).IsDelete);
