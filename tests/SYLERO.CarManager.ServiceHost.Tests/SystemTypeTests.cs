@@ -27,39 +27,26 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         [Fact]
         public void TypesAreAddedModifiedAndDeletedWithTheirNoticesAndANameIsUsedOnce()
         {
-            TestServer.Get("api/SystemType/GetSystemTypes?token=");
-            int port = int.Parse(CommonHelper.Instance.GetServiceConfig("Port")) + 1;
-            var address = Dns.GetHostEntry(Dns.GetHostName()).AddressList.Last(a => a.AddressFamily == AddressFamily.InterNetwork);
-            var before = Session.Instance.DictionaeryIps.Keys.ToList();
-            using (var client = new TcpClient())
+            using (var client = new NoticeClient())
             {
-                client.Connect(address, port);
-                for (int i = 0; i < 100 && Session.Instance.DictionaeryIps.Keys.Except(before).Count() == 0; i++)
-                {
-                    Thread.Sleep(50);
-                }
-                client.ReceiveTimeout = 5000;
-                var buffer = new byte[16];
-                System.Func<string> notice = () => Encoding.UTF8.GetString(buffer, 0, client.GetStream().Read(buffer, 0, 6));
-
                 var added = Post("AddSystemType", new { TypeName = "类型-甲", ExtendEx = "备注" });
                 Assert.True((bool)added["IsSuccess"], (string)added["Message"]);
                 int id = (int)added["Data"];
-                Assert.Equal("FF1301", notice());
+                client.Expect("FF1301");
                 Assert.Equal("备注", (string)Types().Single(t => (int)t["Id"] == id)["ExtendEx"]);
                 Assert.False((bool)Post("AddSystemType", new { TypeName = "类型-甲" })["IsSuccess"]);
 
                 Post("AddSystemType", new { TypeName = "类型-乙" });
-                Assert.Equal("FF1301", notice());
+                client.Expect("FF1301");
                 Assert.True((bool)Post("ModifySystemType", new { Id = id, TypeName = "类型-丙" })["IsSuccess"]);
-                Assert.Equal("FF1302", notice());
+                client.Expect("FF1302");
                 Assert.Equal("类型-丙", (string)Types().Single(t => (int)t["Id"] == id)["TypeName"]);
                 Assert.False((bool)Post("ModifySystemType", new { Id = id, TypeName = "类型-乙" })["IsSuccess"]);
                 Assert.False((bool)Post("ModifySystemType", new { Id = 999999, TypeName = "类型-丁" })["IsSuccess"]);
 
                 var child = TestServer.Add(new SystemType { TypeName = "类型-丙子", ParentId = id });
                 Assert.True((bool)Post("DeleteSystemType", new[] { new { Id = id } })["IsSuccess"]);
-                Assert.Equal("FF1303", notice());
+                client.Expect("FF1303");
                 Assert.DoesNotContain(Types(), t => (int)t["Id"] == id || (int)t["Id"] == child.Id);
                 Assert.False((bool)Post("DeleteSystemType", new[] { new { Id = id } })["IsSuccess"]);
             }
