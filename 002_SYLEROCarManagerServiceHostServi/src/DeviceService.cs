@@ -241,11 +241,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         deletes.Add(db.DeviceTypes.FirstOrDefault(dd => dd.Id == d.Id));
                     });
                     db.DeviceTypes.RemoveRange(deletes);
-                    // The session list is reloaded before SaveChanges, so it still holds the
-                    // removed types because the query reads the database, which has not changed
-                    // yet.
+                    // The session list is reloaded after SaveChanges, so it no longer holds the
+                    // removed types.
+                    bool deleted = db.SaveChanges() > 0;
                     Common.Session.Instance.AllDeviceTypes = db.DeviceTypes.ToList();
-                    return db.SaveChanges() > 0;
+                    return deleted;
                 }
             }
             catch
@@ -260,9 +260,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
-                    // Soft-deleted devices are skipped; with no match deviceinfo is null and the
-                    // lookup fails when the null is converted.
+                    // Soft-deleted devices are skipped; with no match the caller gets null.
                     var deviceinfo = db.DeviceInfoes.Where(d => d.IsDelete != 1).FirstOrDefault(c => c.Id == id);
+                    if (deviceinfo == null) return null;
                     // Full type and factory lists are loaded once so the conversion can resolve
                     // names in memory.
                     var result = ConverToResDeviceInfo(deviceinfo, db.DeviceTypes.ToList(), db.FactoryInfoes.ToList());
@@ -289,6 +289,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 {
                     // Same flow as GetDeviceInfoById, matched by device number.
                     var deviceinfo = db.DeviceInfoes.Where(d => d.IsDelete != 1).FirstOrDefault(c => c.No == no);
+                    if (deviceinfo == null) return null;
                     var result = ConverToResDeviceInfo(deviceinfo, db.DeviceTypes.ToList(), db.FactoryInfoes.ToList());
                     foreach (var item in db.DeviceFactoryInfoes.Where(df => df.DeviceId == deviceinfo.Id))
                     {
@@ -312,6 +313,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // Same flow as GetDeviceInfoById, matched by both name and model; the first
                     // match wins if several exist.
                     var deviceinfo = db.DeviceInfoes.Where(d => d.IsDelete != 1).FirstOrDefault(c => c.Name == name && c.Model == model);
+                    if (deviceinfo == null) return null;
                     var result = ConverToResDeviceInfo(deviceinfo, db.DeviceTypes.ToList(), db.FactoryInfoes.ToList());
                     foreach (var item in db.DeviceFactoryInfoes.Where(df => df.DeviceId == deviceinfo.Id))
                     {

@@ -11,6 +11,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int UserId { get; set; }
         public int pageIndex { get; set; }
         public int pageSize { get; set; }
-        public string Data { get; set; }
+        public object Data { get; set; }
     }
 }

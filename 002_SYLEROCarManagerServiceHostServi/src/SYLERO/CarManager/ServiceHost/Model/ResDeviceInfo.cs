@@ -8,7 +8,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
     public partial class ResDeviceInfo
     {
         public string Name { get; set; }
-        public List<ResDeviceFactoryInfo> DeviceFactoryInfos { get; set; }
+        public List<ResDeviceFactoryInfo> DeviceFactoryInfos { get; set; } = new List<ResDeviceFactoryInfo>();
         public bool IsAssembly { get; set; }
         public string No { get; set; }
         public string Model { get; set; }
