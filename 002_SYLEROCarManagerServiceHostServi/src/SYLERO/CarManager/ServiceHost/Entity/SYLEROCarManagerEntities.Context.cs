@@ -64,7 +64,11 @@ namespace SYLERO.CarManager.ServiceHost.Entity
             EnsureSchema();
             if (transaction == null)
             {
-                return new SQLiteConnection(ConnectionString);
+                // 事务范围外创建的上下文自带一个连接，创建时即打开：EF 不关闭它，之后在事务范围内使用时只把它登记到该事务，
+                // 不会每次操作都另开一个被锁住的连接（using 上下文在 using TransactionScope 之前的写法）
+                var own = new SQLiteConnection(ConnectionString);
+                own.Open();
+                return own;
             }
             return scopedConnections.GetOrAdd(transaction.TransactionInformation.LocalIdentifier, key =>
             {

@@ -19,7 +19,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string ManufacturerName { get; set; }
         public int Id { get; set; }
         public string Describe { get; set; }
-        public DeviceModel DeviceModel { get; set; }
+        public string DeviceModel { get; set; }
         public string DeviceName { get; set; }
         public string DeviceNo { get; set; }
         public string Unit { get; set; }
