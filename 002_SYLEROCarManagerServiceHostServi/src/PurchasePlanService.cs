@@ -193,9 +193,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
+                    // Converted before the scope: the context it opens would take a second connection inside it (SQLite: one writer)
+                    var plan = ConverToPurchasePlan(model);
                     using (var te = new TransactionScope())
                     {
-                        db.PurchasePlans.Add(ConverToPurchasePlan(model));
+                        db.PurchasePlans.Add(plan);
                         int res = db.SaveChanges();
                         if (res < 0)
                         {
@@ -456,8 +458,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
-                    var start = DateTimeEx.ToStartDateTime(DateTime.Now);
-                    var end = DateTimeEx.ToEndDateTime(DateTime.Now);
+                    var start = DateTimeExtension.ToStartDateTime(DateTime.Now);
+                    var end = DateTimeExtension.ToEndDateTime(DateTime.Now);
                     var purchases = db.PurchasePlans.Where(p => p.CreatDate >= start && p.CreatDate <= end);
                     foreach (var item in purchases)
                     {

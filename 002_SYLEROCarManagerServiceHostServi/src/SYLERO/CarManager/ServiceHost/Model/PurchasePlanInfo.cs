@@ -16,7 +16,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string Department { get; set; }
         public string Name { get; set; }
         public StatueType Status { get; set; }
-        public List<PurchasePlanDeviceInfo> PurchasePlanDeviceInfos { get; set; }
+        public List<PurchasePlanDeviceInfo> PurchasePlanDeviceInfos { get; set; } = new List<PurchasePlanDeviceInfo>();
         public int Id { get; set; }
         public string ApplicationName { get; set; }
         public string ApproveName { get; set; }
