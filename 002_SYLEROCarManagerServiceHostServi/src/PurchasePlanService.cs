@@ -193,7 +193,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
-                    // Converted before the scope: the context it opens would take a second connection inside it (SQLite: one writer)
+                    // 在事务范围外转换：其中新建的上下文在范围内会另开一个连接（SQLite 同一时刻只允许一个写连接）
                     var plan = ConverToPurchasePlan(model);
                     using (var te = new TransactionScope())
                     {
