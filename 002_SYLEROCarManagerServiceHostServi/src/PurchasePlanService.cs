@@ -193,9 +193,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
+                    // 在事务范围外转换：其中新建的上下文在范围内会另开一个连接（SQLite 同一时刻只允许一个写连接）
+                    var plan = ConverToPurchasePlan(model);
                     using (var te = new TransactionScope())
                     {
-                        db.PurchasePlans.Add(ConverToPurchasePlan(model));
+                        db.PurchasePlans.Add(plan);
                         int res = db.SaveChanges();
                         if (res < 0)
                         {
@@ -456,8 +458,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
-                    var start = DateTimeEx.ToStartDateTime(DateTime.Now);
-                    var end = DateTimeEx.ToEndDateTime(DateTime.Now);
+                    var start = DateTimeExtension.ToStartDateTime(DateTime.Now);
+                    var end = DateTimeExtension.ToEndDateTime(DateTime.Now);
                     var purchases = db.PurchasePlans.Where(p => p.CreatDate >= start && p.CreatDate <= end);
                     foreach (var item in purchases)
                     {
