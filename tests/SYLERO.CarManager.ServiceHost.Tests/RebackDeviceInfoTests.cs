@@ -26,26 +26,15 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         /// <summary>
-        /// Runs the action with a connected socket client and returns what the client received.
+        /// Runs the action with a connected socket client and checks that the client gets the notice.
         /// </summary>
-        private static string Notice(Func<JObject> action)
+        private static void ExpectNotice(string notice, Func<JObject> action)
         {
-            TestServer.Get("api/Device/GetAllDeviceTypes?token=");
-            int port = int.Parse(CommonHelper.Instance.GetServiceConfig("Port")) + 1;
-            var address = Dns.GetHostEntry(Dns.GetHostName()).AddressList.Last(a => a.AddressFamily == AddressFamily.InterNetwork);
-            int before = Session.Instance.DictionaeryIps.Count;
-            using (var client = new TcpClient())
+            using (var client = new NoticeClient())
             {
-                client.Connect(address, port);
-                for (int i = 0; i < 100 && Session.Instance.DictionaeryIps.Count == before; i++)
-                {
-                    Thread.Sleep(50);
-                }
                 var answer = action();
                 Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
-                var buffer = new byte[64];
-                client.ReceiveTimeout = 5000;
-                return Encoding.UTF8.GetString(buffer, 0, client.GetStream().Read(buffer, 0, buffer.Length));
+                client.Expect(notice);
             }
         }
 
@@ -53,12 +42,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         public void ReturnedDevicesAreAddedAndPagedWithANotice()
         {
             var factory = TestServer.Add(new FactoryInfo { FactoryName = "返厂厂家" });
-            string notice = Notice(() => Post("AddRebackDeviceInfo", new[]
+            ExpectNotice("FF1001", () => Post("AddRebackDeviceInfo", new[]
             {
                 new { Type = 7, F_KId = 70, DeviceName = "电机", DeviceModel = "DJ-1", Num = 2, FactoryInfoId = factory.Id, IsBackToPurchase = true },
                 new { Type = 7, F_KId = 70, DeviceName = "轴承", DeviceModel = "ZC-1", Num = 1, FactoryInfoId = 0, IsBackToPurchase = false }
             }));
-            Assert.Equal("FF1001", notice);
             TestServer.Add(new RebackDevice { Type = 7, F_KId = 71, DeviceName = "别的任务" });
 
             var page = Page(7, 70, 1, 1);
@@ -77,12 +65,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var dropped = TestServer.Add(new RebackDevice { Type = 8, F_KId = 80, DeviceName = "移除", Num = 1 });
             var other = TestServer.Add(new RebackDevice { Type = 8, F_KId = 81, DeviceName = "别的任务", Num = 1 });
 
-            string notice = Notice(() => Post("ModifyRebackDeviceInfo", new[]
+            ExpectNotice("FF1001", () => Post("ModifyRebackDeviceInfo", new[]
             {
                 new { Id = kept.Id, Type = 8, F_KId = 80, DeviceName = "已改", XulieNo = "XL-1", IsBackToPurchase = true },
                 new { Id = 0, Type = 8, F_KId = 80, DeviceName = "新增", XulieNo = "XL-2", IsBackToPurchase = false }
             }));
-            Assert.Equal("FF1001", notice);
 
             var names = Page(8, 80)["Data"].Select(d => (string)d["DeviceName"]).OrderBy(n => n).ToList();
             Assert.Equal(new[] { "已改", "新增" }.OrderBy(n => n), names);
