@@ -203,12 +203,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     Num = s.Num,
                                     Type = (int)DeviceOprationType.In
                                 };
-                                // This stock record and the quantity change above are only written
-                                // by the next SaveChanges, which is the save for the following
-                                // material or, for the last material, none in this method.
+                                // This stock record and the quantity change above are written by
+                                // the save for the following material or, for the last one, by the
+                                // save after the loop.
                                 db.DeviceInStockInfoes.Add(ConverToDeviceInStockInfo(info));
                             }
                         });
+                        db.SaveChanges();
 
                         // Returns the highest storage id as the new entry's id; the same
                         // concurrency rule as the material loop applies.

@@ -17,7 +17,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
     /// <summary>
     /// 库存管理
     /// </summary>
-    public class StockController : ApiController
+    public partial class StockController : ApiController
     {
         private IStockService stockService = new StockService();
         private IUserInfoService userInfoService = new UserInfoService();
@@ -224,7 +224,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalCount = 0;
-                IEnumerable<InStorageInfo> pageList = this.stockService.GetInStoragesByPage(pageIndex, pageSize, startTime, endTime, StorDateQuerType.DateTime, applicatId, out totalCount);
+                IEnumerable<InStorageInfo> pageList = this.stockService.GetInStoragesByPage(pageIndex, pageSize, startTime, endTime, StorDateQuerType.ApplicatDate, applicatId, out totalCount);
 
                 if (pageList == null)
                 {

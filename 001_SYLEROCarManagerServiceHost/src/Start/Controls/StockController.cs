@@ -14,7 +14,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
     /// <summary>
     /// 入库API控制器
     /// </summary>
-    public class StockController : ApiController
+    public partial class StockController : ApiController
     {
         /// <summary>设备入库单服务接口</summary>
         private IStockService _stockService = new StockService();
@@ -96,7 +96,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(ResultCode.NotAuth, "安全验证失败，请重新登录");
                 }
 
-                var entity = _stockService.GetStockById(id);
+                var entity = _stockService.GetStorageById(id);
                 if (entity == null)
                 {
                     return CustomResult.Fail(ResultCode.Fail);
@@ -196,7 +196,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                 }
 
                 int totalCount = 0;
-                var entitys = _stockService.GetStockInfosByPage(pageIndex, pageSize, keyWord, loginId, out totalCount);
+                var entitys = _stockService.GetStoragesByPage(pageIndex, pageSize, 0, keyWord, out totalCount);
                 if (entitys == null)
                 {
                     return CustomResult.Fail(ResultCode.Fail);

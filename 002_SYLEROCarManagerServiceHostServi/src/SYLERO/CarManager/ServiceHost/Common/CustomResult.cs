@@ -21,9 +21,9 @@ namespace SYLERO.CarManager.ServiceHost.Common
         /// <summary>
         /// 分页结果
         /// </summary>
-        public static CustomResult Success(int pageIndex, int pageSize, int totalCount, object data)
+        public static CustomResult Success(int pageIndex, int pageSize, int totalCount, object data, string message = null)
         {
-            return new CustomResult { IsSuccess = true, PageIndex = pageIndex, PageSize = pageSize, TotalCount = totalCount, Data = data };
+            return new CustomResult { IsSuccess = true, PageIndex = pageIndex, PageSize = pageSize, TotalCount = totalCount, Data = data, Message = message };
         }
 
         public static CustomResult Fail(int code = (int)CustomResultType.QueryFail, string message = null, object data = null)

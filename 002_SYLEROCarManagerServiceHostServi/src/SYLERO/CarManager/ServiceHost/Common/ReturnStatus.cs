@@ -8,8 +8,8 @@ namespace SYLERO.CarManager.ServiceHost.Common
 {
     public enum ReturnStatus
     {
-        ReturnComplete,
-        PartlyReturn,
+        ReturnComplete = 2,
+        PartlyReturn = 1,
         END,
         UNRETURN
     }

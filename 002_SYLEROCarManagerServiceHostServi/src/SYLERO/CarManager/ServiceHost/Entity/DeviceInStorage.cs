@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -24,7 +25,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? StockPersonId { get; set; }
         public int? ProductionId { get; set; }
         public int? IsInput { get; set; }
-        public List<InMaterialInfo> InMaterialInfoes { get; set; }
+        [ForeignKey("InStorageId")]
+        public virtual List<InMaterialInfo> InMaterialInfoes { get; set; } = new List<InMaterialInfo>();
         public string FactoryName { get; set; }
         public string OrderNo { get; set; }
         public string PurchaseWay { get; set; }

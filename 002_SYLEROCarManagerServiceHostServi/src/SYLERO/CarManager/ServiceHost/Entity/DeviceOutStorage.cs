@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -46,7 +47,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string ContactsWay { get; set; }
         public int? ProductionId { get; set; }
         public int? OutStorageId { get; set; }
-        public List<OutMaterial> OutMaterials { get; set; }
+        [ForeignKey("OutStorageId")]
+        public virtual List<OutMaterial> OutMaterials { get; set; } = new List<OutMaterial>();
         public bool? Conclusion { get; set; }
         public int? TotalAmount { get; set; }
         public string RebackeReason { get; set; }

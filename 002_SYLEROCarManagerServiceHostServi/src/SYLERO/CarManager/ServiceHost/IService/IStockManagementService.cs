@@ -8,6 +8,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface IStockManagementService
     {
-        void GetStockMaterielOpLogByPage(string materielNo, int pageIndex, int pageSize, out int totalCount, int loginId);
+        IEnumerable<StockMaterielOpLogInfo> GetStockMaterielOpLogByPage(string materielNo, int pageIndex, int pageSize, out int totalCount, int loginId);
     }
 }

@@ -154,5 +154,13 @@ namespace SYLERO.CarManager.ServiceHost.IService
         bool ModyfyOutStorage(OutStorageInfo model);
         [OperationContract]
         bool IsHaveOutStorageOfContract(string no);
+        [OperationContract]
+        bool EditStockInfo(StockInfo model);
+        [OperationContract]
+        bool DeleteStockById(int id);
+        [OperationContract]
+        IEnumerable<Material> GetAcceptancePlanDeviceInfosPages(List<object> searchConditions, int pageIndex, int pageSize, out int total);
+        [OperationContract]
+        Material GetAcceptanceEntityById(int acceptanceDeviceId);
     }
 }

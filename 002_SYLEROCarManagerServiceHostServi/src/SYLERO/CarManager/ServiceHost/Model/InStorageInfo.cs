@@ -22,7 +22,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string ContractNo { get; set; }
         public int InPersonId { get; set; }
         public string ApplicatUserNo { get; set; }
-        public List<Material> Materials { get; set; }
+        public List<Material> Materials { get; set; } = new List<Material>();
         public int RepairId { get; set; }
         public bool IsInput { get; set; }
         public int Id { get; set; }
@@ -31,11 +31,11 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string ApplicatUserName { get; set; }
         public string InPersonName { get; set; }
         public string StockPersonName { get; set; }
-        public int? IsToTovoid { get; set; }
+        public int IsToTovoid { get; set; }
         public int? OutStorageId { get; set; }
         public int? ProductionId { get; set; }
         public string ProductionNo { get; set; }
-        public List<InStorageFile> InStorageFileInfos { get; set; }
+        public List<InStorageFile> InStorageFileInfos { get; set; } = new List<InStorageFile>();
         public int? FactoryId { get; set; }
         public string InPersonNo { get; set; }
         public string StockPersonNo { get; set; }

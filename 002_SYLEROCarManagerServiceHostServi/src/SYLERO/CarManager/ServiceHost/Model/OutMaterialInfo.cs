@@ -10,12 +10,12 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Num { get; set; }
         public int TypeId { get; set; }
         public bool IsSystem { get; set; }
-        public List<PositionOfOutMateriaInfo> 出库明细 { get; set; }
+        public List<PositionOfOutMateriaInfo> 出库明细 { get; set; } = new List<PositionOfOutMateriaInfo>();
         public int ParentId { get; set; }
         public int Id { get; set; }
         public string TypeName { get; set; }
         public int? ReturnNum { get; set; }
-        public int? DeviceId { get; set; }
+        public int DeviceId { get; set; }
         public string DeviceNo { get; set; }
         public int? OutStorageId { get; set; }
         public string DeviceName { get; set; }

@@ -15,7 +15,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Id { get; set; }
         public int? Statue { get; set; }
         public int OutStorageId { get; set; }
-        public List<OutMaterialInfo> OutMaterials { get; set; }
+        public List<OutMaterialInfo> OutMaterials { get; set; } = new List<OutMaterialInfo>();
         public int ApplicatUserId { get; set; }
         public int ApprovalPersonId { get; set; }
         public int StockPersonId { get; set; }
@@ -43,7 +43,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string OutPersonName { get; set; }
         public string ProjectName { get; set; }
         public string StockPersonName { get; set; }
-        public int? IsToTovoid { get; set; }
+        public int IsToTovoid { get; set; }
         public int? RetrunStatus { get; set; }
         public int RenewInfoStatue { get; set; }
         public int? CustomerId { get; set; }

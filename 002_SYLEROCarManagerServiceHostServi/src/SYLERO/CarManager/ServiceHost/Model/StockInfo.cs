@@ -20,7 +20,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int TypeId { get; set; }
         public string TypeName { get; set; }
         public string Unit { get; set; }
-        public List<PositionOfDeviceStoreInfo> 库存明细 { get; set; }
+        public List<PositionOfDeviceStoreInfo> 库存明细 { get; set; } = new List<PositionOfDeviceStoreInfo>();
         public string Describe { get; set; }
         public string Brand { get; set; }
         public string Loaction { get; set; }

@@ -7,6 +7,6 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum DeviceStoreOPType
     {
-        出库
+        出库 = 1
     }
 }

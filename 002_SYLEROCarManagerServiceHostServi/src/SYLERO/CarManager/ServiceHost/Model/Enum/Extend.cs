@@ -7,7 +7,7 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum Extend
     {
-        Statue,
-        Agree
+        Statue = 1,
+        Agree = 2
     }
 }

@@ -7,6 +7,6 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum InStorageType
     {
-        检修退料
+        检修退料 = 1
     }
 }

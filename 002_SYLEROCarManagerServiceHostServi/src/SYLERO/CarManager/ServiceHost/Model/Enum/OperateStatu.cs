@@ -7,9 +7,9 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum OperateStatu
     {
-        NotExistObject,
-        StatueOutard,
-        Succeed,
-        Faild
+        NotExistObject = 2,
+        StatueOutard = 3,
+        Succeed = 1,
+        Faild = 0
     }
 }

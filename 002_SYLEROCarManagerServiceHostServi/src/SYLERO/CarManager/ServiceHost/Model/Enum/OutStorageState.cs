@@ -7,11 +7,11 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum OutStorageState
     {
-        Finished,
-        Quit,
-        Changing,
-        CkWaitingCk,
-        InspectionQuit,
+        Finished = 0,
+        Quit = 0,
+        Changing = 5,
+        CkWaitingCk = 4,
+        InspectionQuit = 5,
         Rollbacking
     }
 }

@@ -7,6 +7,6 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum ReturnRenewStatus
     {
-        Renewing
+        Renewing = 1
     }
 }

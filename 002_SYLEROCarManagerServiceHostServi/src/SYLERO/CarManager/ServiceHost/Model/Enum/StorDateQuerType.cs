@@ -5,19 +5,22 @@ using SYLERO.CarManager.ServiceHost.Model;
 
 namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
+    /// <summary>
+    /// The controllers' names and the services' names of one date stand for the same value.
+    /// </summary>
     public enum StorDateQuerType
     {
-        CreatDate,
-        DateTime,
-        ApprovalDate,
-        InStorageDate,
-        CreateTime,
-        ApplyTIme,
-        Storage,
-        CreateData,
-        ApplicatDate,
-        CompleteDateTime,
-        OrderDate,
-        BackchargeDate
+        CreatDate = 0,
+        DateTime = 1,
+        ApprovalDate = 2,
+        InStorageDate = 3,
+        CreateTime = CreatDate,
+        ApplyTIme = ApplicatDate,
+        Storage = InStorageDate,
+        CreateData = CreatDate,
+        ApplicatDate = 4,
+        CompleteDateTime = InStorageDate,
+        OrderDate = ApprovalDate,
+        BackchargeDate = InStorageDate
     }
 }

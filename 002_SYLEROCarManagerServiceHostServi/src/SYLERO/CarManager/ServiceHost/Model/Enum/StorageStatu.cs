@@ -7,6 +7,6 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum StorageStatu
     {
-        已入库
+        已入库 = 4
     }
 }

@@ -7,9 +7,9 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum StorageStatuType
     {
-        Submit,
-        Pretesting,
-        Return,
+        Submit = 1,
+        Pretesting = 2,
+        Return = 5,
         Canel
     }
 }

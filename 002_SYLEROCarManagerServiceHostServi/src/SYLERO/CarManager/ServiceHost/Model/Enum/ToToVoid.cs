@@ -7,7 +7,7 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum ToToVoid
     {
-        Voided,
-        ToToVoid
+        Voided = 2,
+        ToToVoid = 1
     }
 }

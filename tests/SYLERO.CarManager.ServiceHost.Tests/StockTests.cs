@@ -1,0 +1,85 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SYLERO.CarManager.ServiceHost.Entity;
+using System;
+using System.Threading;
+using Xunit;
+
+namespace SYLERO.CarManager.ServiceHost.Tests
+{
+    /// <summary>
+    /// Calls of api/Stock and the rows the stock tests start from.
+    /// </summary>
+    internal static class StockApi
+    {
+        private static int counter;
+
+        /// <summary>A value no other test uses.</summary>
+        public static string Unique(string prefix)
+        {
+            return prefix + Interlocked.Increment(ref counter) + "-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        }
+
+        /// <summary>The data of a successful answer.</summary>
+        public static JToken Ok(JObject answer)
+        {
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            return answer["Data"];
+        }
+
+        /// <summary>POST with a QueryParam whose Data is the JSON of data.</summary>
+        public static JObject Post(string action, object data, int pageIndex = 1, int pageSize = 10)
+        {
+            return TestServer.Post("api/Stock/" + action, new { Token = TestServer.Token, Data = JsonConvert.SerializeObject(data), pageIndex, pageSize });
+        }
+
+        /// <summary>POST with a StorageQueryParam.</summary>
+        public static JObject Query(string action, object data, int pageIndex = 1, int pageSize = 10, int[] excluded = null, DateTime? start = null, DateTime? end = null, int dateType = 0)
+        {
+            return TestServer.Post("api/Stock/" + action, new
+            {
+                Token = TestServer.Token,
+                Data = JObject.FromObject(data),
+                pageIndex,
+                pageSize,
+                QuerStatyps = excluded ?? new int[0],
+                StartDate = start ?? DateTime.MinValue,
+                EndDate = end ?? DateTime.MinValue,
+                StorDateQuerType = dateType
+            });
+        }
+
+        /// <summary>GET api/Stock/action with the query and a signed-in token.</summary>
+        public static JObject Get(string actionAndQuery)
+        {
+            return TestServer.Get("api/Stock/" + actionAndQuery + (actionAndQuery.Contains("?") ? "&" : "?") + "token=" + TestServer.Token);
+        }
+
+        public static DeviceInfo Device(string no = null)
+        {
+            no = no ?? Unique("WL");
+            var type = TestServer.Add(new DeviceType { TypeName = "类型" + no });
+            return TestServer.Add(new DeviceInfo { No = no, Name = "物料" + no, Model = "型号" + no, Unit = "个", Brand = "牌子", TypeId = type.Id });
+        }
+
+        public static StaffInfo Staff(string name, int position = 0)
+        {
+            var staff = TestServer.Add(new StaffInfo { Name = name, No = Unique("GH") , Position = position });
+            Common.Session.Instance.AllStaffOInfos.Add(staff);
+            return staff;
+        }
+
+        /// <summary>An in-storage material line of one device, counted into a new DeviceInStock.</summary>
+        public static object Material(DeviceInfo device, int num, int id = 0)
+        {
+            var inStock = TestServer.Add(new DeviceInStock { Num = 0 });
+            return new { Id = id, DeviceId = device.Id, DeviceNo = device.No, DeviceName = device.Name, ModelName = device.Model, Unit = device.Unit, TypeId = device.TypeId, Num = num, Price = 2.5m, DeviceInStockId = inStock.Id };
+        }
+
+        /// <summary>Adds an in-storage order through the route and answers the stored order.</summary>
+        public static JToken AddInOrder(string factory, object[] materials, int type = 0, int applicatUserId = 0)
+        {
+            return Ok(Post("AddInStorageOrder", new { Type = type, FactoryName = factory, OrderNo = "DD-" + factory, PurchaseWay = "询价", ApplicatUserId = applicatUserId, Materials = materials }));
+        }
+    }
+}
