@@ -172,5 +172,139 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(7, (int)read["Statue"]);
             Assert.Equal(production.No, (string)read["ProductionNo"]);
         }
-    }
+    
+        [Fact]
+        public void TheDateQueriesSelectByTheirOwnDateAndApplicant()
+        {
+            int applicant = 900000 + new Random().Next(99999);
+            var order = StockApi.InRow(StockApi.Unique("厂家"), 1, applicatUserId: applicant);
+            using (var db = TestServer.Db())
+            {
+                var row = db.DeviceInStorages.Single(s => s.Id == order.Id);
+                row.CreatDate = new DateTime(2001, 5, 1);
+                row.ApplicatDate = new DateTime(2002, 5, 1);
+                row.OrderDate = new DateTime(2003, 5, 1);
+                row.DateTime = new DateTime(2004, 5, 1);
+                db.SaveChanges();
+            }
+            var actions = new[] { "GetInStorageOrdersOfCreatDateByPage", "GetInStorageOrdersOfApplicationDateByPage", "GetInStorageOrdersOfOrderDateByPage", "GetInStorageOrdersOfInStorDateByPage" };
+            for (int i = 0; i < actions.Length; i++)
+            {
+                foreach (int year in new[] { 2001, 2002, 2003, 2004 })
+                {
+                    var answer = StockApi.Get(string.Format("{0}?pageIndex=1&pageSize=10&startTime={1}-01-01&endTime={1}-12-31&applicatId={2}", actions[i], year, applicant));
+                    Assert.Equal(year == 2001 + i ? 1 : 0, (int)StockApi.Ok(answer).Count());
+                }
+            }
+        }
+
+        [Fact]
+        public void TheFilteredQueriesSelectByFactoryStatusAndKeyword()
+        {
+            string factory = StockApi.Unique("厂家");
+            var device = StockApi.Device();
+            var submitted = StockApi.InRow(factory, 1);
+            var stored = StockApi.InRow(factory, 4, materials: new InMaterialInfo { DeviceId = device.Id, DeviceNo = device.No, DeviceName = device.Name });
+            var draft = StockApi.InRow(factory, 0);
+            StockApi.InRow(factory, 4, type: 1);
+
+            var all = StockApi.Ok(StockApi.Query("QueryInStorageOrdersByPage", new { FactoryName = factory, Statue = -1 }));
+            Assert.Equal(new[] { submitted.Id, stored.Id, draft.Id }.OrderBy(i => i), all.Select(o => (int)o["Id"]).OrderBy(i => i));
+            Assert.Equal(stored.Id, (int)StockApi.Ok(StockApi.Query("QueryInStorageOrdersByPage", new { FactoryName = factory, Statue = 4 })).Single()["Id"]);
+
+            // the storeman's list leaves out drafts and the statuses asked to be left out
+            var store = StockApi.Ok(StockApi.Query("StorageQueryInStorages", new { FactoryName = factory, Statue = -1 }, excluded: new[] { 4 }));
+            Assert.Equal(submitted.Id, (int)store.Single()["Id"]);
+
+            var byKey = StockApi.Get("GetInstorageInfosByKeys?pageIndex=1&pageSize=10&keywords=" + device.No);
+            Assert.Equal(1, (int)byKey["TotalCount"]);
+            Assert.Equal(stored.Id, (int)byKey["Data"].Single()["Id"]);
+        }
+
+        [Fact]
+        public void ReturnOrdersAreListedByRightsBorrowOrderDeviceAndFilter()
+        {
+            string key = StockApi.Unique("HL");
+            string factory = StockApi.Unique("厂家");
+            var device = StockApi.Device();
+            var clerk = StockApi.Staff(StockApi.Unique("员工"));
+            var keeper = StockApi.Staff(StockApi.Unique("库管"), position: 7);
+            var other = StockApi.Staff(StockApi.Unique("他人"));
+            var clerkDraft = StockApi.InRow(factory, 0, type: 1, applicatUserId: clerk.Id, no: key + "-1");
+            var clerkStored = StockApi.InRow(factory, 4, type: 1, applicatUserId: clerk.Id, no: key + "-2", materials: new InMaterialInfo { DeviceId = device.Id, DeviceNo = device.No });
+            var otherSubmitted = StockApi.InRow(factory, 1, type: 1, applicatUserId: other.Id, no: key + "-3", outStorageId: 777777);
+            StockApi.InRow(factory, 1, type: 0, applicatUserId: clerk.Id, no: key + "-4");
+
+            Func<JToken, int[]> ids = data => data.Select(o => (int)o["Id"]).OrderBy(i => i).ToArray();
+            // a clerk sees his own return orders, a storeman every submitted one
+            Assert.Equal(new[] { clerkDraft.Id, clerkStored.Id }, ids(StockApi.Ok(StockApi.Get("GetReturnOrderInfos?pageIndex=1&pageSize=10&borrowId=0&key=" + key + "&staffId=" + clerk.Id))));
+            Assert.Equal(new[] { clerkStored.Id, otherSubmitted.Id }, ids(StockApi.Ok(StockApi.Get("GetReturnOrderInfos?pageIndex=1&pageSize=10&borrowId=0&key=" + key + "&staffId=" + keeper.Id))));
+            Assert.Equal(new[] { otherSubmitted.Id }, ids(StockApi.Ok(StockApi.Get("GetReturnOrderInfos?pageIndex=1&pageSize=10&borrowId=777777&key=" + key + "&staffId=" + keeper.Id))));
+
+            Assert.Equal(new[] { clerkStored.Id }, ids(StockApi.Ok(StockApi.Get("GetReturnOrderInfosByDeviceId?pageIndex=1&pageSize=10&deviceId=" + device.Id + "&staffId=" + clerk.Id))));
+
+            var query = StockApi.Ok(StockApi.Query("QueryReturnOrdersByPage", new { FactoryName = factory, Statue = -1 }));
+            Assert.Equal(new[] { clerkDraft.Id, clerkStored.Id, otherSubmitted.Id }, ids(query));
+        }
+
+        [Fact]
+        public void InStorageFilesAreAddedListedAndDeleted()
+        {
+            var order = StockApi.AddInOrder(StockApi.Unique("厂家"), new object[0]);
+            int id = (int)StockApi.Ok(StockApi.Post("AddInStorageFile", new { InStorageId = (int)order["Id"], FileName = "合同.pdf", FilePath = "/files/合同.pdf", FileSize = "12KB" }));
+
+            var files = StockApi.Ok(StockApi.Get("GetInStorageFilesByInstorageId?instorageId=" + (int)order["Id"]));
+            Assert.Equal("合同.pdf", (string)files.Single()["FileName"]);
+            Assert.Equal(id, (int)files.Single()["Id"]);
+
+            StockApi.Ok(StockApi.Post("DeleteInStorageFile", new { Id = id }));
+            Assert.Empty(StockApi.Ok(StockApi.Get("GetInStorageFilesByInstorageId?instorageId=" + (int)order["Id"])));
+            Assert.Equal(100000003, (int)StockApi.Post("DeleteInStorageFile", new { Id = id })["Code"]);
+        }
+
+        [Fact]
+        public void StockIsReadByIdDeviceTypeKeyAndFilter()
+        {
+            var device = StockApi.Device();
+            var stock = StockApi.StockRow(device, 6);
+            TestServer.Add(new PositionOfDeviceStore { DeviceStockId = stock.Id, DeviceId = device.Id, Position = "C-03", Num = 6 });
+
+            var byId = StockApi.Ok(StockApi.Get("GetStorageOrderById?id=" + stock.Id));
+            Assert.Equal("厂家" + device.No, (string)byId["FactoryName"]);
+            Assert.Equal(6, (int)byId["Num"]);
+            Assert.Equal(stock.Id, (int)StockApi.Ok(StockApi.Get("GetStorageOrderByDeviceId?deviceId=" + device.Id))["Id"]);
+
+            var byType = StockApi.Ok(StockApi.Get("GetStorageOrdersByPage?pageIndex=1&pageSize=10&keyWord=&deviceTypeId=" + device.TypeId)).Single();
+            Assert.Equal("C-03,", (string)byType["Loaction"]);
+            Assert.Equal(stock.Id, (int)StockApi.Ok(StockApi.Get("GetStorageOrdersByPage?pageIndex=1&pageSize=10&deviceTypeId=0&keyWord=" + device.No)).Single()["Id"]);
+
+            var filtered = StockApi.Post("QueryStorageOrdersByPage", new { DeviceName = device.Name, InNum = -1, InventoryNum = -1, Num = 6, OutNum = -1 });
+            Assert.Equal(stock.Id, (int)StockApi.Ok(filtered).Single()["Id"]);
+            Assert.Equal(1, (int)filtered["TotalCount"]);
+            Assert.Empty(StockApi.Ok(StockApi.Post("QueryStorageOrdersByPage", new { DeviceName = device.Name, InNum = -1, InventoryNum = -1, Num = 5, OutNum = -1 })));
+
+            var all = StockApi.Ok(StockApi.Get("GetAllStockHaveNums"));
+            Assert.Equal(6, (int)all.Single(s => (int)s["Id"] == stock.Id)["Num"]);
+        }
+
+        [Fact]
+        public void StockPositionsAreAddedChangedListedAndDeleted()
+        {
+            var device = StockApi.Device();
+            var stock = StockApi.StockRow(device, 4);
+            var added = StockApi.Ok(StockApi.Post("AddPostionOfStockInfo", new { DeviceId = device.Id, DeviceStockId = stock.Id, DeviceCode = device.No, Position = "D-04", Num = 4 }));
+            Assert.Equal("D-04", (string)added["Position"]);
+            Assert.Equal(device.Name, (string)added["DeviceName"]);
+
+            added["Position"] = "D-05";
+            StockApi.Ok(StockApi.Post("ModifyPostionOfStockInfo", added));
+            var listed = StockApi.Ok(StockApi.Get("GetPositionOfDeviceStoreInfosByDeviceId?deviceId=" + device.Id));
+            Assert.Equal("D-05", (string)listed.Single()["Position"]);
+
+            StockApi.Ok(StockApi.Post("DeletePostionOfStockInfo", added));
+            Assert.Empty(StockApi.Ok(StockApi.Get("GetPositionOfDeviceStoreInfosByDeviceId?deviceId=" + device.Id)));
+            Assert.Equal(100000003, (int)StockApi.Post("ModifyPostionOfStockInfo", added)["Code"]);
+            Assert.Equal(100000003, (int)StockApi.Post("DeletePostionOfStockInfo", added)["Code"]);
+        }
+}
 }

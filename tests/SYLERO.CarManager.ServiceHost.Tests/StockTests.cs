@@ -62,9 +62,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             return TestServer.Add(new DeviceInfo { No = no, Name = "物料" + no, Model = "型号" + no, Unit = "个", Brand = "牌子", TypeId = type.Id });
         }
 
-        public static StaffInfo Staff(string name, int position = 0)
+        /// <summary>A staff member with a user account, known to the session as Register loads it.</summary>
+        public static StaffInfo Staff(string name, int position = 0, int right = 0)
         {
-            var staff = TestServer.Add(new StaffInfo { Name = name, No = Unique("GH") , Position = position });
+            var staff = TestServer.Add(new StaffInfo { Name = name, No = Unique("GH"), Position = position });
+            TestServer.Add(new UserInfo { UserName = staff.No, PassWord = "x", PersonName = name, StaffId = staff.Id, StaffNo = staff.No, Right = right });
             Common.Session.Instance.AllStaffOInfos.Add(staff);
             return staff;
         }
@@ -74,6 +76,29 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             var inStock = TestServer.Add(new DeviceInStock { Num = 0 });
             return new { Id = id, DeviceId = device.Id, DeviceNo = device.No, DeviceName = device.Name, ModelName = device.Model, Unit = device.Unit, TypeId = device.TypeId, Num = num, Price = 2.5m, DeviceInStockId = inStock.Id };
+        }
+
+        /// <summary>A stock row of the device, from a factory known by its number.</summary>
+        public static DeviceStock StockRow(DeviceInfo device, int num)
+        {
+            var factory = TestServer.Add(new FactoryInfo { FactoryName = "厂家" + device.No, FactoryNo = "CJ" + device.No });
+            return TestServer.Add(new DeviceStock { DeviceId = device.Id, DeviceCode = device.No, DeviceName = device.Name, ModelName = device.Model, TypeId = device.TypeId, Unit = "个", FactoryName = factory.FactoryNo, Num = num, InNum = num, OutNum = num, InventoryNum = 0 });
+        }
+
+        /// <summary>An in-storage order row, with the values the converter reads set.</summary>
+        public static DeviceInStorage InRow(string factory, int statue, int type = 0, int applicatUserId = 0, string no = null, int outStorageId = 0, params InMaterialInfo[] materials)
+        {
+            var row = new DeviceInStorage
+            {
+                No = no ?? Unique("RK"), FactoryName = factory, Statue = statue, Type = type, ApplicatUserId = applicatUserId,
+                DeviceOutStorageId = outStorageId, Amount = 0, TaxAmount = 0, IsToTovoid = 0
+            };
+            foreach (var m in materials)
+            {
+                m.Amount = 0; m.TaxAmount = 0; m.Price = 0; m.TypeId = m.TypeId ?? 0; m.Num = m.Num ?? 1;
+                row.InMaterialInfoes.Add(m);
+            }
+            return TestServer.Add(row);
         }
 
         /// <summary>Adds an in-storage order through the route and answers the stored order.</summary>

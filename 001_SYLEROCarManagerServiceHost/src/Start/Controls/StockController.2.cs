@@ -1509,7 +1509,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000003);
                 }
 
-                return CustomResult.Success(null);
+                return CustomResult.Success(pageIndex, pageList.Count(), totalCount, pageList);
             }
             catch (Exception ex)
             {
