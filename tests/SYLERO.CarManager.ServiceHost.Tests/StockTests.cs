@@ -101,6 +101,34 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             return TestServer.Add(row);
         }
 
+        /// <summary>An out-storage order row, with the values the converter reads set.</summary>
+        public static DeviceOutStorage OutRow(string factory, int statue, int type = 0, int applicatUserId = 0, string no = null, params OutMaterial[] materials)
+        {
+            var row = new DeviceOutStorage
+            {
+                No = no ?? Unique("CK"), FctoryName = factory, Statue = statue, Type = type, ApplicatUserId = applicatUserId,
+                Conclusion = false, TotalAmount = 0, IsToTovoid = 0, RetrunStatus = 0
+            };
+            foreach (var m in materials)
+            {
+                m.Amount = 0; m.Price = 0; m.TypeId = m.TypeId ?? 0; m.Num = m.Num ?? 1;
+                row.OutMaterials.Add(m);
+            }
+            return TestServer.Add(row);
+        }
+
+        /// <summary>An out-storage material line of one device.</summary>
+        public static object OutMaterial(DeviceInfo device, int num, params object[] positions)
+        {
+            return new { DeviceId = device.Id, DeviceNo = device.No, DeviceName = device.Name, ModelName = device.Model, TypeId = device.TypeId, Unit = device.Unit, Num = num, Price = 3m, 出库明细 = positions };
+        }
+
+        /// <summary>Adds an out-storage order through the route and answers the stored order.</summary>
+        public static JObject AddOutOrder(string factory, object[] materials, int type = 0, int applicatUserId = 0, int outPersonId = 0)
+        {
+            return (JObject)Ok(Post("AddOutStorageOrder", new { Type = type, FactoryName = factory, ProjectNo = "XM-" + factory, ApplicatUserId = applicatUserId, OutPersonId = outPersonId, Statue = 0, RetrunStatus = 0, OutMaterials = materials }));
+        }
+
         /// <summary>Adds an in-storage order through the route and answers the stored order.</summary>
         public static JToken AddInOrder(string factory, object[] materials, int type = 0, int applicatUserId = 0)
         {

@@ -1,0 +1,186 @@
+using Newtonsoft.Json.Linq;
+using SYLERO.CarManager.ServiceHost.Common.Helpers;
+using SYLERO.CarManager.ServiceHost.Entity;
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace SYLERO.CarManager.ServiceHost.Tests
+{
+    public class StockOutStorageTests
+    {
+        private static string Today
+        {
+            get { return DateTime.Now.ToString("yyyyMMdd"); }
+        }
+
+        private static int[] Ids(JToken data)
+        {
+            return data.Select(o => (int)o["Id"]).OrderBy(i => i).ToArray();
+        }
+
+        [Fact]
+        public void AnAddedOrderIsStoredAndReadByIdAndNumberWithItsPrefix()
+        {
+            var device = StockApi.Device();
+            string factory = StockApi.Unique("厂家");
+            var added = StockApi.AddOutOrder(factory, new[] { StockApi.OutMaterial(device, 5) });
+
+            Assert.StartsWith("CK" + Today, (string)added["No"]);
+            var byId = StockApi.Ok(StockApi.Get("GetOutStorageOrderById?id=" + (int)added["Id"]));
+            Assert.Equal(factory, (string)byId["FactoryName"]);
+            Assert.Equal("XM-" + factory, (string)byId["ProjectNo"]);
+            Assert.Equal(5, (int)byId["OutMaterials"][0]["Num"]);
+            Assert.Equal(device.No, (string)byId["OutMaterials"][0]["DeviceNo"]);
+            Assert.Equal((int)added["Id"], (int)StockApi.Ok(StockApi.Get("GetOutStorageOrderByNo?no=" + (string)added["No"]))["Id"]);
+
+            Assert.StartsWith("JL" + Today, (string)StockApi.AddOutOrder(factory, new object[0], type: 1)["No"]);
+            Assert.Equal(100000003, (int)StockApi.Get("GetOutStorageOrderById?id=999999")["Code"]);
+            Assert.Equal(100000003, (int)StockApi.Get("GetOutStorageOrderByNo?no=" + StockApi.Unique("无"))["Code"]);
+        }
+
+        [Fact]
+        public void ANumberTakenByAnOrderOfAnotherDayIsNotGivenAgain()
+        {
+            string next = "CK" + Today + "001";
+            using (var db = TestServer.Db())
+            {
+                var numbers = db.DeviceOutStorages.Where(s => s.No.StartsWith("CK" + Today)).Select(s => s.No).ToList();
+                if (numbers.Count > 0)
+                {
+                    next = "CK" + Today + (int.Parse(numbers.Max().Substring(10)) + 1).ToString("000");
+                }
+            }
+            var taken = StockApi.OutRow("厂家", 0, no: next);
+            using (var db = TestServer.Db())
+            {
+                db.DeviceOutStorages.Single(s => s.Id == taken.Id).CreatDate = DateTime.Now.AddDays(-3);
+                db.SaveChanges();
+            }
+
+            var added = StockApi.AddOutOrder(StockApi.Unique("厂家"), new object[0]);
+            Assert.NotEqual(next, (string)added["No"]);
+            Assert.StartsWith("CK" + Today, (string)added["No"]);
+        }
+
+        [Fact]
+        public void ModifyAndDeleteStoreTheOrderAndAMissingOrderIsRefused()
+        {
+            var device = StockApi.Device();
+            var order = StockApi.AddOutOrder(StockApi.Unique("厂家"), new[] { StockApi.OutMaterial(device, 2) });
+            order["Remark"] = "改过";
+            order["OutMaterials"][0]["Num"] = 9;
+            StockApi.Ok(StockApi.Post("ModifyOutStorageOrder", order));
+
+            var read = StockApi.Ok(StockApi.Get("GetOutStorageOrderById?id=" + (int)order["Id"]));
+            Assert.Equal("改过", (string)read["Remark"]);
+            Assert.Equal(9, (int)read["OutMaterials"][0]["Num"]);
+
+            order["Id"] = 999999;
+            Assert.Equal(100000003, (int)StockApi.Post("ModifyOutStorageOrder", order)["Code"]);
+            Assert.Equal(100000003, (int)StockApi.Post("DeleteOutStorageOrder", new[] { new { Id = 999999 } })["Code"]);
+
+            StockApi.Ok(StockApi.Post("DeleteOutStorageOrder", new[] { read }));
+            int id = (int)read["Id"];
+            using (var db = TestServer.Db())
+            {
+                Assert.False(db.DeviceOutStorages.Any(s => s.Id == id));
+            }
+        }
+
+        [Fact]
+        public void AnOrderIsSubmittedApprovedAndTakenOutOfStockWithItsLogLines()
+        {
+            var device = StockApi.Device();
+            var stock = StockApi.StockRow(device, 10);
+            var position = TestServer.Add(new PositionOfDeviceStore { DeviceStockId = stock.Id, DeviceId = device.Id, Position = "E-01", Num = 10 });
+            var applicant = StockApi.Staff(StockApi.Unique("申请人"));
+            var approver = StockApi.Staff(StockApi.Unique("审批人"));
+            var storeman = StockApi.Staff(StockApi.Unique("库管"));
+            var order = StockApi.AddOutOrder(StockApi.Unique("厂家"), new[] { StockApi.OutMaterial(device, 4) }, applicatUserId: applicant.Id);
+
+            // taking out before the approval is refused
+            order["Statue"] = 4;
+            Assert.Equal("操作失败，该出库单状态已经被他人修改", (string)StockApi.Post("ChangeOutStorageStaue", order)["Message"]);
+
+            order["Statue"] = 1;
+            StockApi.Ok(StockApi.Post("ChangeOutStorageStaue", order));
+            order["Statue"] = 2;
+            order["ApprovalPersonId"] = approver.Id;
+            StockApi.Ok(StockApi.Post("ChangeOutStorageStaue", order));
+
+            // more than the stock holds is refused
+            order["Statue"] = 4;
+            order["StockPersonId"] = storeman.Id;
+            order["OutMaterials"][0]["Num"] = 11;
+            Assert.Equal("操作失败，存在出库数量大于库存的物料", (string)StockApi.Post("ChangeOutStorageStaue", order)["Message"]);
+
+            order["OutMaterials"][0]["Num"] = 4;
+            order["OutMaterials"][0]["出库明细"] = new JArray(new JObject { ["DeviceId"] = device.Id, ["PositionOfDeviceStoreId"] = position.Id, ["Num"] = 4, ["OutNum"] = 4 });
+            StockApi.Ok(StockApi.Post("ChangeOutStorageStaue", order));
+
+            var read = StockApi.Ok(StockApi.Get("GetOutStorageOrderById?id=" + (int)order["Id"]));
+            Assert.Equal(4, (int)read["Statue"]);
+            Assert.Equal(storeman.Name, (string)read["StockPersonName"]);
+            Assert.Equal(6, (int)StockApi.Ok(StockApi.Get("GetStorageOrderByDeviceId?deviceId=" + device.Id))["Num"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(6, db.PositionOfDeviceStores.Single(p => p.Id == position.Id).Num);
+            }
+
+            string log = File.ReadAllText(Path.Combine(CommonHelper.DataDirectory, "Logs", "Operation.log"));
+            Assert.Contains(applicant.Name + "提交了一个出库单号为" + (string)order["No"] + "的出库申请", log);
+            Assert.Contains(approver.Name + "审批通过了出库单号为" + (string)order["No"] + "的出库单", log);
+            Assert.Contains(storeman.Name + "审核出库了一个出库单号为" + (string)order["No"] + "的出库单", log);
+        }
+
+        [Fact]
+        public void ALoanTakenOutIsRecordedAsBorrowedByItsOutPerson()
+        {
+            var device = StockApi.Device();
+            StockApi.StockRow(device, 10);
+            var borrower = StockApi.Staff(StockApi.Unique("借用人"));
+            var order = StockApi.AddOutOrder(StockApi.Unique("厂家"), new[] { StockApi.OutMaterial(device, 3) }, type: 1, outPersonId: borrower.Id);
+            foreach (int statue in new[] { 1, 2, 4 })
+            {
+                order["Statue"] = statue;
+                StockApi.Ok(StockApi.Post("ChangeOutStorageStaue", order));
+            }
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(3, db.BorrowDevices.Single(b => b.DeviceId == device.Id && b.BorrowPersonId == borrower.Id).Num);
+            }
+        }
+
+        [Fact]
+        public void InputFlagStatusAndLinksStoreAndReadTheirValues()
+        {
+            var order = StockApi.AddOutOrder(StockApi.Unique("厂家"), new object[0]);
+            order["IsInput"] = true;
+            Assert.True((bool)StockApi.Ok(StockApi.Post("ChangeoutIsInput", order)));
+            StockApi.Ok(StockApi.Post("ChangedOutStoragStatus", new { Id = (int)order["Id"], Statue = 7 }));
+            Assert.Equal(100000003, (int)StockApi.Post("ChangedOutStoragStatus", new { Id = 999999, Statue = 7 })["Code"]);
+            var read = StockApi.Ok(StockApi.Get("GetOutStorageOrderById?id=" + (int)order["Id"]));
+            Assert.True((bool)read["IsInput"]);
+            Assert.Equal(7, (int)read["Statue"]);
+
+            // a return in progress is a relation, a stored one is not
+            Assert.False((bool)StockApi.Ok(StockApi.Get("HaveRelationInStorage?outStorageId=" + (int)order["Id"])));
+            StockApi.InRow("厂家", 4, type: 1, outStorageId: (int)order["Id"]);
+            Assert.False((bool)StockApi.Ok(StockApi.Get("HaveRelationInStorage?outStorageId=" + (int)order["Id"])));
+            StockApi.InRow("厂家", 2, type: 1, outStorageId: (int)order["Id"]);
+            Assert.True((bool)StockApi.Ok(StockApi.Get("HaveRelationInStorage?outStorageId=" + (int)order["Id"])));
+
+            // an order is taken by a contract change when another order points to it
+            Assert.False((bool)StockApi.Ok(StockApi.Get("IsHaveOutStorageOfContract?no=" + (string)order["No"])));
+            var later = StockApi.OutRow("厂家", 0);
+            using (var db = TestServer.Db())
+            {
+                db.DeviceOutStorages.Single(s => s.Id == later.Id).OutStorageId = (int)order["Id"];
+                db.SaveChanges();
+            }
+            Assert.True((bool)StockApi.Ok(StockApi.Get("IsHaveOutStorageOfContract?no=" + (string)order["No"])));
+        }
+    }
+}
