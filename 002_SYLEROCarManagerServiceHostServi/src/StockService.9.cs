@@ -191,7 +191,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         foreach (var renew in context.DeviceOutStorageRenews.Where(r => r.Status == 1))
                         {
-                            var db = query.LastOrDefault(o => o.Id == renew.OutStorageId);
+                            var db = query.FirstOrDefault(o => o.Id == renew.OutStorageId);
                             if (db != null)
                                 db.Extend = 1;
                         }

@@ -182,5 +182,39 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             }
             Assert.True((bool)StockApi.Ok(StockApi.Get("IsHaveOutStorageOfContract?no=" + (string)order["No"])));
         }
-    }
+    
+        [Fact]
+        public void TheOutQueriesSelectByDateTypeFilterAndStatus()
+        {
+            int applicant = 900000 + new Random().Next(99999);
+            string factory = StockApi.Unique("厂家");
+            var plain = StockApi.OutRow(factory, 1, applicatUserId: applicant);
+            var loan = StockApi.OutRow(factory, 2, type: 1, applicatUserId: applicant);
+            var taken = StockApi.OutRow(factory, 4, applicatUserId: applicant);
+            var draft = StockApi.OutRow(factory, 0, applicatUserId: applicant);
+            TestServer.Add(new DeviceOutStorageRenew { Id = Guid.NewGuid().ToString(), OutStorageId = loan.Id, Status = 1 });
+            using (var db = TestServer.Db())
+            {
+                foreach (var row in db.DeviceOutStorages.Where(s => s.FctoryName == factory))
+                {
+                    row.CreatDate = new DateTime(2005, 5, 1);
+                }
+                db.SaveChanges();
+            }
+
+            var byDate = StockApi.Get("GetOutStorageOrdersOfCreatDateByPage?pageIndex=1&pageSize=10&startTime=2005-01-01&endTime=2005-12-31&applicatId=" + applicant);
+            Assert.Equal(new[] { plain.Id, loan.Id, taken.Id, draft.Id }, Ids(StockApi.Ok(byDate)));
+            Assert.Empty(StockApi.Ok(StockApi.Get("GetOutStorageOrdersOfCreatDateByPage?pageIndex=1&pageSize=10&startTime=2006-01-01&endTime=2006-12-31&applicatId=" + applicant)));
+
+            Assert.Equal(new[] { plain.Id, taken.Id, draft.Id }, Ids(StockApi.Ok(StockApi.Query("QueryOutStorageOrdersByPage", new { FactoryName = factory, Statue = -1 }))));
+            Assert.Equal(new[] { taken.Id }, Ids(StockApi.Ok(StockApi.Query("QueryOutStorageOrdersByPage", new { FactoryName = factory, Statue = 4 }))));
+            Assert.Equal(new[] { loan.Id }, Ids(StockApi.Ok(StockApi.Query("QueryBorrowNum", new { FactoryName = factory, Statue = -1 }))));
+
+            // the approver's and the storeman's lists start at the submitted orders
+            Assert.Equal(new[] { plain.Id, loan.Id, taken.Id }, Ids(StockApi.Ok(StockApi.Query("QueryAllOutStarageByStatus", new { FactoryName = factory, Statue = -1 }))));
+            Assert.Equal(new[] { loan.Id, taken.Id }, Ids(StockApi.Ok(StockApi.Query("QueryOutStorageByStatusOfStore", new { FactoryName = factory, Statue = -1 }, excluded: new[] { 1 }))));
+
+            StockApi.Ok(StockApi.Get("GetOutStorageOrdersByPage?pageIndex=1&pageSize=10&keyWord="));
+        }
+}
 }

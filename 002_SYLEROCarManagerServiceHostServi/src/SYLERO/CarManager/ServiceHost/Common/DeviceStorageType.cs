@@ -8,8 +8,9 @@ namespace SYLERO.CarManager.ServiceHost.Common
 {
     public enum DeviceStorageType
     {
-        StorageIn,
-        BorrowDeviceBills,
-        Borrow
+        // 出库单类型：0 出库(CK)，1 借料(JL)，入库类的出库单不在出库列表中
+        StorageIn = 2,
+        BorrowDeviceBills = 1,
+        Borrow = BorrowDeviceBills
     }
 }

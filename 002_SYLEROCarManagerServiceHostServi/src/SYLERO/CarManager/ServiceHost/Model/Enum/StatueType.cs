@@ -18,8 +18,8 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
         待确定 = 1,
         未确定 = 0,
         已退回 = 5,
-        CheckOpinion,
-        Cancel,
+        CheckOpinion = 1,
+        Cancel = 5,
         ToReceiptage,
         HanderIn,
         Nopass,
@@ -31,6 +31,7 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
         ApproveNotPass,
         SureSuccess,
         Rebacke = 5,
-        Delete
+        // 不在计入库存的状态（4、6、7）中，列表按状态大于0取单时不含它
+        Delete = -1
     }
 }
