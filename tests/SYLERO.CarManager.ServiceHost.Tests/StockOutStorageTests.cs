@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using SYLERO.CarManager.ServiceHost.Common.Helpers;
 using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
 using System;
 using System.IO;
 using System.Linq;
@@ -215,6 +216,117 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(new[] { loan.Id, taken.Id }, Ids(StockApi.Ok(StockApi.Query("QueryOutStorageByStatusOfStore", new { FactoryName = factory, Statue = -1 }, excluded: new[] { 1 }))));
 
             StockApi.Ok(StockApi.Get("GetOutStorageOrdersByPage?pageIndex=1&pageSize=10&keyWord="));
+        }
+
+        [Fact]
+        public void LoansAreListedByReturnStateAndRightsAndOverdueOnesAreFlagged()
+        {
+            Assert.True((bool)StockApi.Ok(StockApi.Get("SetNotifyDays?days=2")));
+            Assert.Equal("2", (string)StockApi.Ok(StockApi.Get("GetNotifyDays")));
+
+            string key = StockApi.Unique("JL");
+            var clerk = StockApi.Staff(StockApi.Unique("员工"));
+            var keeper = StockApi.Staff(StockApi.Unique("库管"), position: 7);
+            var open = StockApi.OutRow("厂家", 2, type: 1, no: key + "-1");
+            var returned = StockApi.OutRow("厂家", 4, type: 1, no: key + "-2");
+            var draft = StockApi.OutRow("厂家", 0, type: 1, applicatUserId: clerk.Id, no: key + "-3");
+            StockApi.OutRow("厂家", 2, type: 0, no: key + "-4");
+            using (var db = TestServer.Db())
+            {
+                db.DeviceOutStorages.Single(s => s.Id == open.Id).ApprovalDate = DateTime.Now.AddDays(-30);
+                db.DeviceOutStorages.Single(s => s.Id == returned.Id).RetrunStatus = 2;
+                db.SaveChanges();
+            }
+
+            string query = "?pageIndex=1&pageSize=10&key=" + key + "&keyWord=" + key + "&staffId=";
+            var unreturned = StockApi.Ok(StockApi.Get("GetBorrowOrderInfos" + query + keeper.Id));
+            Assert.Equal(new[] { open.Id }, Ids(unreturned));
+            Assert.Equal(2, (int)unreturned.Single()["Notify"]);
+            Assert.Equal(new[] { open.Id, returned.Id }, Ids(StockApi.Ok(StockApi.Get("GetAllBorrowOrderInfos" + query + keeper.Id))));
+            Assert.Equal(new[] { open.Id }, Ids(StockApi.Ok(StockApi.Get("GetOldeBorrowOrderInfos" + query + keeper.Id))));
+            Assert.Equal(new[] { returned.Id }, Ids(StockApi.Ok(StockApi.Get("GetHistoryBorrowOrderInfos" + query + keeper.Id))));
+            // a clerk sees only his own loans
+            Assert.Equal(new[] { draft.Id }, Ids(StockApi.Ok(StockApi.Get("GetBorrowOrderInfos" + query + clerk.Id))));
+        }
+
+        [Fact]
+        public void ProjectTaskNumbersComeFromOrdersTakenOut()
+        {
+            string no = StockApi.Unique("SC");
+            foreach (var statue in new[] { 4, 7, 1, 5 })
+            {
+                var row = StockApi.OutRow("厂家", statue);
+                using (var db = TestServer.Db())
+                {
+                    db.DeviceOutStorages.Single(s => s.Id == row.Id).ProductionNo = no + "-" + (statue == 7 ? 4 : statue);
+                    db.SaveChanges();
+                }
+            }
+            var numbers = StockApi.Ok(StockApi.Get("GetProjectTaskNos")).Select(t => (string)t).Where(t => t.StartsWith(no)).ToList();
+            Assert.Equal(new[] { no + "-4" }, numbers);
+        }
+
+        [Fact]
+        public void StockExtendsAreAddedChangedAndListedByMaterial()
+        {
+            var device = StockApi.Device();
+            var storeman = StockApi.Staff(StockApi.Unique("库管"));
+            var order = StockApi.InRow("厂家", 4, materials: new InMaterialInfo { DeviceId = device.Id, DeviceNo = device.No });
+            using (var db = TestServer.Db())
+            {
+                var row = db.DeviceInStorages.Single(s => s.Id == order.Id);
+                row.StockPersonId = storeman.Id;
+                row.PurchaseName = "采购员";
+                db.SaveChanges();
+            }
+            int materialId = order.InMaterialInfoes[0].Id;
+            var extend = new JObject { ["DeviceId"] = device.Id, ["InStorageId"] = order.Id, ["InMaterialInfoId"] = materialId, ["DeviceCode"] = "SN-1", ["Price"] = 9.5m, ["IsScrap"] = false };
+            Assert.True((int)StockApi.Ok(StockApi.Post("AddDeviceStockExtend", extend)) > 0);
+
+            var listed = StockApi.Ok(StockApi.Get("GetResDeviceStockExtendByInMaterialInfoId?inMaterialInfoId=" + materialId)).Single();
+            Assert.Equal("SN-1", (string)listed["DeviceCode"]);
+            Assert.Equal(storeman.Name, (string)listed["KuguanName"]);
+            Assert.Equal("采购员", (string)listed["PurchaseName"]);
+
+            listed["IsScrap"] = true;
+            listed["Price"] = 7m;
+            StockApi.Ok(StockApi.Post("ModifyDeviceStockExtend", listed));
+            var changed = StockApi.Ok(StockApi.Get("GetResDeviceStockExtendByInMaterialInfoId?inMaterialInfoId=" + materialId)).Single();
+            Assert.True((bool)changed["IsScrap"]);
+            Assert.Equal(7m, (decimal)changed["Price"]);
+
+            listed["Id"] = 999999;
+            Assert.Equal(100000003, (int)StockApi.Post("ModifyDeviceStockExtend", listed)["Code"]);
+        }
+
+        [Fact]
+        public void ALoanRenewalIsSubmittedAndThenRefusedOrConfirmed()
+        {
+            var loan = StockApi.OutRow("厂家", 4, type: 1);
+            var applicant = StockApi.Staff(StockApi.Unique("借用人"));
+            var approver = StockApi.Staff(StockApi.Unique("审批人"));
+            var newDate = DateTime.Today.AddDays(20);
+            string first = (string)StockApi.Ok(StockApi.Post("SubmitOutStorageRenewInfo", new { OutStorageId = loan.Id, AplicatStaffId = applicant.Id, Reason = "项目延期", NewReturnDate = newDate }));
+
+            var pending = StockApi.Ok(StockApi.Get("GetApproveOutStorageRenewInfoByOutStorageId?outStorageId=" + loan.Id));
+            Assert.Equal(first, (string)pending["Id"]);
+            Assert.Equal((int)StatueType.Checking, (int)pending["Status"]);
+            Assert.Equal(applicant.Name, (string)pending["AplicatStaffName"]);
+
+            pending["Status"] = (int)StatueType.ApproveNotPass;
+            pending["RebackReason"] = "不同意";
+            pending["ApproveStaffId"] = approver.Id;
+            StockApi.Ok(StockApi.Post("ApproveOutStorageRenewInfo", pending));
+            Assert.Equal(100000003, (int)StockApi.Get("GetApproveOutStorageRenewInfoByOutStorageId?outStorageId=" + loan.Id)["Code"]);
+
+            string second = (string)StockApi.Ok(StockApi.Post("SubmitOutStorageRenewInfo", new { OutStorageId = loan.Id, AplicatStaffId = applicant.Id, Reason = "再申请", NewReturnDate = newDate }));
+            StockApi.Ok(StockApi.Post("ApproveOutStorageRenewInfo", new { Id = second, OutStorageId = loan.Id, Status = (int)StatueType.SureSuccess, SuerRemark = "已确认", NewReturnDate = newDate }));
+            Assert.Equal(newDate, (DateTime)StockApi.Ok(StockApi.Get("GetOutStorageOrderById?id=" + loan.Id))["RebackDate"]);
+
+            var history = StockApi.Ok(StockApi.Get("GetOutStorageRenewInfoByOutStorageId?outStorageId=" + loan.Id));
+            Assert.Equal("不同意", (string)history.Single(r => (string)r["Id"] == first)["RebackReason"]);
+            Assert.Equal((int)StatueType.SureSuccess, (int)history.Single(r => (string)r["Id"] == second)["Status"]);
+            Assert.Equal(100000003, (int)StockApi.Post("ApproveOutStorageRenewInfo", new { Id = "无此记录", Status = (int)StatueType.SureSuccess })["Code"]);
         }
 }
 }
