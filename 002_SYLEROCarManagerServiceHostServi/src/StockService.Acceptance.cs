@@ -3,12 +3,13 @@ using System.Linq;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
 using Material = SYLERO.CarManager.ServiceHost.Model.Material;
 
 namespace SYLERO.CarManager.ServiceHost.Service
 {
     /// <summary>
-    /// 已验收物资：质检时写入了合格数量的入库物资
+    /// 已验收物资：已质检的入库单（质检状态，或CheckedStock计入库存的4、6、7、-2、-3）中的物资
     /// </summary>
     public partial class StockService : IStockService
     {
@@ -22,8 +23,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (var db = new SYLEROCarManagerEntities())
                 {
                     var query = from m in db.InMaterialInfoes
-                                join s in db.DeviceInStorages on m.InStorageId equals (int?)s.Id
-                                where m.QualifiedNum != null
+                                join s in AcceptedInStorages(db) on m.InStorageId equals (int?)s.Id
                                 select new { m, s };
                     if (searchConditions != null)
                     {
@@ -56,12 +56,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
-                    var material = db.InMaterialInfoes.FirstOrDefault(m => m.Id == acceptanceDeviceId && m.QualifiedNum != null);
-                    if (material == null)
+                    var inStorages = (from m in db.InMaterialInfoes
+                                      join s in AcceptedInStorages(db) on m.InStorageId equals (int?)s.Id
+                                      where m.Id == acceptanceDeviceId
+                                      select s).ToList();
+                    if (inStorages.Count == 0)
                     {
                         return null;
                     }
-                    var inStorages = db.DeviceInStorages.Where(s => s.Id == material.InStorageId).ToList();
                     return ConverToAcceptanceMaterials(db, inStorages, new List<int> { acceptanceDeviceId }).FirstOrDefault();
                 }
             }
@@ -69,6 +71,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// 已质检的入库单
+        /// </summary>
+        private static IQueryable<DeviceInStorage> AcceptedInStorages(SYLEROCarManagerEntities db)
+        {
+            return db.DeviceInStorages.Where(s => s.Statue == (int)StatueType.Quality || s.Statue == 4 || s.Statue == 6 || s.Statue == 7 || s.Statue == -2 || s.Statue == -3);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SYLERO.CarManager.ServiceHost.Entity;
 using System;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -133,6 +134,102 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         public static JToken AddInOrder(string factory, object[] materials, int type = 0, int applicatUserId = 0)
         {
             return Ok(Post("AddInStorageOrder", new { Type = type, FactoryName = factory, OrderNo = "DD-" + factory, PurchaseWay = "询价", ApplicatUserId = applicatUserId, Materials = materials }));
+        }
+    }
+
+    public class StockTests
+    {
+        [Fact]
+        public void AnUnknownTokenIsRefused()
+        {
+            Assert.Equal(100000005, (int)TestServer.Get("api/Stock/GetStockById?id=1&token=unknown")["Code"]);
+            Assert.Equal(100000005, (int)TestServer.Get("api/Stock/GetInStorageOrderById?id=1&token=")["Code"]);
+            Assert.Equal(100000005, (int)TestServer.Post("api/Stock/AddOutStorageOrder", new { Token = "unknown", Data = "{}" })["Code"]);
+        }
+
+        [Fact]
+        public void AStockRecordIsAddedChangedReadListedAndDeleted()
+        {
+            var device = StockApi.Device();
+            var factory = TestServer.Add(new FactoryInfo { FactoryName = "厂家" + device.No, FactoryNo = "CJ" + device.No });
+            var record = new JObject { ["DeviceId"] = device.Id, ["DeviceCode"] = device.No, ["DeviceName"] = device.Name, ["ModelName"] = device.Model, ["FactoryName"] = factory.FactoryNo, ["TypeId"] = device.TypeId, ["Unit"] = "个", ["Num"] = 5, ["InNum"] = 5 };
+            int id = (int)StockApi.Ok(StockApi.Post("EditStockInfo", record));
+            Assert.True(id > 0);
+
+            var read = StockApi.Ok(StockApi.Get("GetStockById?id=" + id));
+            Assert.Equal(factory.FactoryName, (string)read["FactoryName"]);
+            Assert.Equal(5, (int)read["Num"]);
+
+            record["Id"] = id;
+            record["Num"] = 8;
+            Assert.Equal(id, (int)StockApi.Ok(StockApi.Post("EditStockInfo", record)));
+            Assert.Equal(8, (int)StockApi.Ok(StockApi.Get("GetStockById?id=" + id))["Num"]);
+
+            var page = StockApi.Get("GetStockInfosByPage?pageIndex=1&pageSize=10&loginId=0&keyWord=" + device.No);
+            Assert.Equal(1, (int)page["TotalCount"]);
+            Assert.Equal(id, (int)page["Data"].Single()["Id"]);
+
+            Assert.True((bool)StockApi.Ok(StockApi.Get("DeleteStockById?id=" + id)));
+            Assert.Equal(100000003, (int)StockApi.Get("DeleteStockById?id=" + id)["Code"]);
+            Assert.Equal(0, (int)StockApi.Get("GetStockInfosByPage?pageIndex=1&pageSize=10&loginId=0&keyWord=" + device.No)["TotalCount"]);
+            record["Id"] = id;
+            Assert.Equal(100000003, (int)StockApi.Post("EditStockInfo", record)["Code"]);
+        }
+
+        [Fact]
+        public void MaterialsAreAcceptedAtTheQualityCheckWithTheirPositions()
+        {
+            var bolt = StockApi.Device();
+            var nut = StockApi.Device();
+            var order = (JObject)StockApi.AddInOrder(StockApi.Unique("厂家"), new[] { StockApi.Material(bolt, 4), StockApi.Material(nut, 6) });
+            var boltLine = order["Materials"].Single(m => (int)m["DeviceId"] == bolt.Id);
+            boltLine["入库明细"] = new JArray(new JObject { ["DeviceId"] = bolt.Id, ["Position"] = "F-01", ["Num"] = 4, ["InMaterialInfoId"] = boltLine["Id"] });
+            StockApi.Ok(StockApi.Post("ModifyInStorageOrder", order));
+            Assert.Equal(100000003, (int)StockApi.Get("GetAcceptancEntityById?acceptanceDeviceId=" + (int)boltLine["Id"])["Code"]);
+
+            order["Statue"] = 1;
+            StockApi.Ok(StockApi.Post("ChangeInStorageStaue", order));
+            order["Statue"] = 2;
+            foreach (var line in order["Materials"])
+            {
+                line["QualifiedNum"] = (int)line["Num"];
+            }
+            StockApi.Ok(StockApi.Post("ChangeInStorageStaue", order));
+
+            var byDevice = StockApi.Post("GetAcceptancePlanDeviceInfosPages", new[] { bolt.No });
+            Assert.Equal(1, (int)byDevice["TotalCount"]);
+            Assert.Equal((int)boltLine["Id"], (int)StockApi.Ok(byDevice).Single()["Id"]);
+            Assert.Equal(2, (int)StockApi.Post("GetAcceptancePlanDeviceInfosPages", new[] { (string)order["No"] })["TotalCount"]);
+
+            var accepted = StockApi.Ok(StockApi.Get("GetAcceptancEntityById?acceptanceDeviceId=" + (int)boltLine["Id"]));
+            Assert.Equal(4, (int)accepted["QualifiedNum"]);
+            Assert.Equal("F-01", (string)accepted["入库明细"].Single()["Position"]);
+        }
+
+        [Fact]
+        public void AMaterialsLogListsItsCountedInAndOutOrdersByPage()
+        {
+            var device = StockApi.Device();
+            var stored = StockApi.InRow("厂家", 4, materials: new InMaterialInfo { DeviceId = device.Id, DeviceNo = device.No, Num = 10, QualifiedNum = 9 });
+            StockApi.InRow("厂家", 1, materials: new InMaterialInfo { DeviceId = device.Id, DeviceNo = device.No, Num = 3 });
+            var taken = StockApi.OutRow("厂家", 4, materials: new OutMaterial { DeviceId = device.Id, DeviceNo = device.No, Num = 2 });
+            using (var db = TestServer.Db())
+            {
+                db.DeviceInStorages.Single(s => s.Id == stored.Id).DateTime = new DateTime(2020, 1, 1);
+                db.DeviceOutStorages.Single(s => s.Id == taken.Id).DateTime = new DateTime(2020, 2, 1);
+                db.SaveChanges();
+            }
+
+            var all = StockApi.Get("GetStockMaterielOpLogByPage?pageIndex=1&pageSize=10&loginId=0&materielNo=" + device.No);
+            Assert.Equal(2, (int)all["TotalCount"]);
+            var logs = StockApi.Ok(all);
+            Assert.Equal(taken.Id, (int)logs[0]["OutStorageId"]);
+            Assert.Equal(2, (int)logs[0]["Num"]);
+            Assert.Equal(stored.Id, (int)logs[1]["InStorageId"]);
+            Assert.Equal(9, (int)logs[1]["Num"]);
+
+            var second = StockApi.Ok(StockApi.Get("GetStockMaterielOpLogByPage?pageIndex=2&pageSize=1&loginId=0&materielNo=" + device.No));
+            Assert.Equal(stored.Id, (int)second.Single()["InStorageId"]);
         }
     }
 }
