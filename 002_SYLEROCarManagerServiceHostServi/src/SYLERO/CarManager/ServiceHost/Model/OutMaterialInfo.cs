@@ -15,7 +15,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Id { get; set; }
         public string TypeName { get; set; }
         public int? ReturnNum { get; set; }
-        public int? DeviceId { get; set; }
+        public int DeviceId { get; set; }
         public string DeviceNo { get; set; }
         public int? OutStorageId { get; set; }
         public string DeviceName { get; set; }

@@ -43,7 +43,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string OutPersonName { get; set; }
         public string ProjectName { get; set; }
         public string StockPersonName { get; set; }
-        public int? IsToTovoid { get; set; }
+        public int IsToTovoid { get; set; }
         public int? RetrunStatus { get; set; }
         public int RenewInfoStatue { get; set; }
         public int? CustomerId { get; set; }
