@@ -1,8 +1,6 @@
-using SYLERO.CarManager.ServiceHost.Common.Model;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Entity;
-using SYLERO.CarManager.ServiceHost.Model.Response;
 using System;
 using System.Collections.Generic;
 using System.Linq;

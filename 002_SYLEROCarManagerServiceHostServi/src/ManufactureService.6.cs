@@ -5,7 +5,6 @@ using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
-using SYLERO.CarManager.ServiceHost.Service.Common;
 namespace SYLERO.CarManager.ServiceHost.Service
 {
     public partial class ManufactureService : IManufactureService

@@ -271,13 +271,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 StaffInfo staffInfo2 = ntrCarManagerEntitie.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.ApproveId == null ? 0 : model.ApproveId));
                 // Unlike the other converter, a null CustomerInfoId here matches no customer: c.Id
                 // is never null, but nullable2 having no value still compares as 0. The customer
-                // with Id 0 can match, because only nullable1.HasValue is checked.
+                // with Id 0 can match, because only nullable3.HasValue is checked.
                 CustomerInfo customerInfo1 = Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
                 {
-                    int? nullable1 = new int?(c.Id);
+                    int? nullable3 = new int?(c.Id);
                     int? nullable2 = model.CustomerInfoId;
                     int valueOrDefault = nullable2.GetValueOrDefault();
-                    return nullable1.GetValueOrDefault() == valueOrDefault && nullable1.HasValue;
+                    return nullable3.GetValueOrDefault() == valueOrDefault && nullable3.HasValue;
                 }));
                 PlatformCarConfigInfo model1 = new PlatformCarConfigInfo()
                 {

@@ -1,8 +1,6 @@
 using System;
 using System.Data.Entity;
 using SYLERO.CarManager.ServiceHost.Common;
-using SYLERO.CarManager.ServiceHost.Common.Comparer;
-using SYLERO.CarManager.ServiceHost.Common.Utility;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;

@@ -142,7 +142,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 
                                 if (type == null)
                                 {
-                                    var newType = ConverToPlatformSystemInerType(t);
+                                    var newType = CoverToPlatformSystemInerType(t);
                                     newType.PlatformSystemDeviceInfoId = t.PlatformSystemDeviceInfoId;
                                     db.PlatformSystemInerTypes.Add(newType);
                                     
@@ -172,7 +172,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 
                                 if (dev == null)
                                 {
-                                    var newDev = ConverToPlatformSystemDevice(device);
+                                    var newDev = CoverToPlatformSystemDevice(device);
                                     newDev.ProductiveSystemId = system.Id;
                                     db.PlatformSystemDevices.Add(newDev);
                                     
@@ -197,7 +197,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     
                                     if (type == null)
                                     {
-                                        var newType = ConverToPlatformSystemInerType(t);
+                                        var newType = CoverToPlatformSystemInerType(t);
                                         newType.ProductiveSystemId = system.Id;
                                         newType.PlatformSystemDeviceId = dev.Id;
                                         db.PlatformSystemInerTypes.Add(newType);
@@ -232,7 +232,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 }
                                 else
                                 {
-                                    doc.DocmentId = docment.DocmentId;
+                                    doc.DocmentId = docment.DocmmentId;
                                     doc.ProductiveSystemId = system.Id;
                                     doc.Extend = docment.Extend;
                                     doc.ExtendEx = docment.ExtendEx;
@@ -246,7 +246,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 if (soft == null)
                                 {
                                  
-                                    var newSoft = ConverToPlatformSystemSoftWare(swInfo);
+                                    var newSoft = CoverToPlatformSystemSoftWare(swInfo);
                                     newSoft.ProductiveSystemId = system.Id;
                                     db.PlatformSystemSoftWares.Add(newSoft);
                                 }

@@ -1,6 +1,5 @@
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.Model;
-using SYLERO.CarManager.ServiceHost.Model.Constant;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ using SYLERO.CarManager.ServiceHost.Model.Enum;
 
 namespace SYLERO.CarManager.ServiceHost.Service
 {
-    public class ProductionService : IService.IProductionService
+    public partial class ProductionService : IService.IProductionService
     {
         #region public List<ResProductionSystemRecode> GetAllStockSystemRecodes(int pageIndex, int pageSize, string serialNum, List<StatueType> statuses, List<WholeProcessState> wholeProcessStates, int TypeId, int systemId, int isdelete, out int totle)
         public List<ResProductionSystemRecode> GetAllStockSystemRecodes(int pageIndex, int pageSize, string serialNum, List<StatueType> statuses,List< WholeProcessState> wholeProcessStates, int TypeId, int systemId, int isdelete, out int totle)
@@ -109,7 +109,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 ChargerId = new List<int> { recod.ChargerId == null ? 0 : recod.ChargerId },
                                 No = recod.No,
                                 Id = recod.Id,
-                                IsScrap = recod.IsScrap ?? false,
+                                IsScrap = recod.IsScrap,
                                 ProductionSystemId = recod.ProductionSystemId == null ? 0 : recod.ProductionSystemId,
                                 ProductionsystemName = recod.SystemName,
                                 ProjectId = (recod.ProjectId == null ? 0 : recod.ProjectId) == 0 ? (recod.OutProjectId == null ? 0 : recod.OutProjectId) : recod.ProjectId,
@@ -123,7 +123,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 DeliverDate = (recod.DeliverDate.HasValue && recod.DeliverDate != new DateTime(1900, 1, 1)) ? recod.DeliverDate.Value : ((deliverInfo != null) ? deliverInfo.DeliverDate.Value : DateTime.MinValue),
                                 ChargerName = new List<string> { charger == null ? "" : charger.Name },
                                 Status = recod.Status == null ? StatueType.False : (StatueType)recod.Status,
-                                SelftState = recod.State == null ? WholeProcessState.False : (WholeProcessState)recod.State,
+                                SelftState = (int)(recod.State == null ? WholeProcessState.False : (WholeProcessState)recod.State),
                                 Remark = recod.Remark == null ? "" : recod.Remark,
                                 ProductionId = recod.productionId == null ? 0 : recod.productionId,
                                 ProductionName = recod.productionName,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Entity;
-using Common;
 
 namespace SYLERO.CarManager.ServiceHost.Service
 {

@@ -2,7 +2,6 @@ using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
-using SYLERO.CarManager.ServiceHost.Utility;
 using System;
 using System.Collections.Generic;
 using System.Data;

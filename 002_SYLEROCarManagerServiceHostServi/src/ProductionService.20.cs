@@ -1,6 +1,5 @@
 using SYLERO.CarManager.ServiceHost.Common;
 using SYLERO.CarManager.ServiceHost.Entity;
-using SYLERO.CarManager.ServiceHost.Entity.Extend;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;

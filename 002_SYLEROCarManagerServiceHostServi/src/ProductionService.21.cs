@@ -17,6 +17,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         {
         }
 
+#if false // another version: ProductionService.cs holds AddProduction(Production), the copy that is built
         /// <summary>
         /// Saves a production and its whole bill of materials, calling SaveChanges after each
         /// insert so that each child row can take the database key of the parent saved just before
@@ -161,6 +162,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             }
         }
 
+#endif
         /// <summary>
         /// Turns an archived serial record into a response and adds the project name and number and
         /// the person in charge from their own tables.

@@ -3,7 +3,6 @@ using System.Linq;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.Model;
 using System.Transactions;
-using SYLERO.CarManager.ServiceHost.Service.Commom;
 namespace SYLERO.CarManager.ServiceHost.Service
 {
     public partial class ProductionService : IService.IProductionService

@@ -65,7 +65,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
                             //添加生产系统信息
                             s.ProductionId = production.Id;
-                            db.ProductionSystems.Add(ConverToProductionSystemInfo(s));
+                            db.ProductionSystems.Add(ConverToProductionSystem(s));
 
                         });
 

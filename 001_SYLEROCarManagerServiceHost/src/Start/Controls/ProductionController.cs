@@ -1147,7 +1147,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalNum = 0;
-                var records = _productionService.GetAllProductionSystemRecodes(param.pageIndex,param.pageSize,queryEntity.No,queryEntity.QueryStatuses,queryEntity.WholeProcessStates,queryEntity.SystemTypeId,queryEntity.SystemId,0,ref totalNum);
+                var records = _productionService.GetAllProductionSystemRecodes(param.pageIndex,param.pageSize,queryEntity.No,queryEntity.QueryStatuses,queryEntity.WholeProcessStates,queryEntity.SystemTypeId,queryEntity.SystemId,0,out totalNum);
                 if (records == null)
                 {
                     return CustomResult.Fail(100000003);
@@ -1245,7 +1245,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalNum = 0;
-                var records = _productionService.GetAllStockSystemRecodes(param.pageIndex,param.pageSize,queryEntity.No,queryEntity.QueryStatuses,queryEntity.WholeProcessStates,queryEntity.SystemTypeId,queryEntity.SystemId,0,ref totalNum);
+                var records = _productionService.GetAllStockSystemRecodes(param.pageIndex,param.pageSize,queryEntity.No,queryEntity.QueryStatuses,queryEntity.WholeProcessStates,queryEntity.SystemTypeId,queryEntity.SystemId,0,out totalNum);
                 if (records == null)
                 {
                     return CustomResult.Fail(100000003);
@@ -1270,7 +1270,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalNum = 0;
-                var records = _productionService.SimpleQueryRecode(pageIdx,pageSz,keyword, status, showHide, ref totalNum);
+                var records = _productionService.SimpleQueryRecode(pageIdx,pageSz,keyword, status, showHide, out totalNum);
                 if (records == null)
                 {
                     return CustomResult.Fail(100000003);
@@ -1301,7 +1301,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalNum = 0;
-                var records = _productionService.GetAllProductionSystemRecodes(param.pageIndex, param.pageSize,string.Empty,new List< StatueType>(),queryEntity.WholeProcessStates, queryEntity.SystemTypeId,queryEntity.SystemId, 1, ref totalNum);
+                var records = _productionService.GetAllProductionSystemRecodes(param.pageIndex, param.pageSize,string.Empty,new List< StatueType>(),queryEntity.WholeProcessStates, queryEntity.SystemTypeId,queryEntity.SystemId, 1, out totalNum);
                 if (records == null)
                 {
                     return CustomResult.Fail(100000003);
@@ -1635,7 +1635,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalNum = 0;
-                var productions = _productionService.GetProductionSystemsByCharger(pageIndex,pageSize, staffId, keyword,0, ref totalNum);
+                var productions = _productionService.GetProductionSystemsByCharger(pageIndex,pageSize, staffId, keyword,0, out totalNum);
                 if (productions == null)
                 {
                     return CustomResult.Fail(100000003);
@@ -1665,7 +1665,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalNum = 0;
-                var productions = _productionService.GetProductionDevicesOfProductor(pageIndex, pageSize, staffId, keyword, 0, ref totalNum);
+                var productions = _productionService.GetProductionDevicesOfProductor(pageIndex, pageSize, staffId, keyword, 0, out totalNum);
                 if (productions == null)
                 {
                     return CustomResult.Fail(100000003);

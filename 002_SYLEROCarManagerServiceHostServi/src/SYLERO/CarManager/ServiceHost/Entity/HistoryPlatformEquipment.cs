@@ -19,6 +19,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string No { get; set; }
         public int SerialNumber { get; set; }
         public string ExtendEx { get; set; }
-        public Position Postion { get; set; }
+        public string Postion { get; set; }
     }
 }

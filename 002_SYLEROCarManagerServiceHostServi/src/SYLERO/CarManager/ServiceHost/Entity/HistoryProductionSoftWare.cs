@@ -10,7 +10,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? InerTypeId { get; set; }
         public int Id { get; set; }
         public int? SoftWareId { get; set; }
-        public long? ProductionSoftWareId { get; set; }
+        public int? ProductionSoftWareId { get; set; }
         public string No { get; set; }
     }
 }

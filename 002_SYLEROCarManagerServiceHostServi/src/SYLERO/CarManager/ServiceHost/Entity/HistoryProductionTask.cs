@@ -9,7 +9,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
     {
         public string ExtendEx { get; set; }
         public int? ProductionTaskId { get; set; }
-        public double FileSize { get; set; }
+        public double? FileSize { get; set; }
         public int? InerTypeId { get; set; }
         public int? ChangeStaffId { get; set; }
         public int? ChargerId { get; set; }

@@ -8,7 +8,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
     public partial class HistorySystemTask
     {
         public int Id { get; set; }
-        public double FileSize { get; set; }
+        public double? FileSize { get; set; }
         public int? Extend { get; set; }
         public int? SystemInerTypeId { get; set; }
         public string Name { get; set; }

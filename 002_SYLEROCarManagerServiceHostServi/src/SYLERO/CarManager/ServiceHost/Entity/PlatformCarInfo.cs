@@ -16,5 +16,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string ExtendEx { get; set; }
         public int? FactoryId { get; set; }
         public string Model { get; set; }
+        public int? Extend { get; set; }
     }
 }

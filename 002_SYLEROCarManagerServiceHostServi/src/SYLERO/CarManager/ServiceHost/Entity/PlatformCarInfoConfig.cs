@@ -14,8 +14,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? ApproveId { get; set; }
         public DateTime? ApproveDate { get; set; }
         public DateTime? LastYearlyInspectionDate { get; set; }
-        public double MaximumSpeed { get; set; }
-        public double TectonicSpeed { get; set; }
+        public double? MaximumSpeed { get; set; }
+        public double? TectonicSpeed { get; set; }
         public DateTime? DateOfProduction { get; set; }
         public int? AplicationId { get; set; }
         public DateTime? ApplicationDate { get; set; }

@@ -20,5 +20,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string InerType { get; set; }
         public int UsedDepartmentId { get; set; }
         public int PlatformSystemDeviceInfoId { get; set; }
+        public int PlatformSystemDeviceId { get; set; }
     }
 }

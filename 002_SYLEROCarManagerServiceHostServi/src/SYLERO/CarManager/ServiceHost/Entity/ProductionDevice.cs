@@ -20,7 +20,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? ProductSystemId { get; set; }
         public string No { get; set; }
         public int? Num { get; set; }
-        public bool IsOutStore { get; set; }
+        public int? IsOutStore { get; set; }
         public string Name { get; set; }
         public int? Extend { get; set; }
     }

@@ -28,6 +28,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? CheckerId { get; set; }
         public string SystemModel { get; set; }
         public string Remark { get; set; }
-        public string Type { get; set; }
+        public int? Type { get; set; }
     }
 }

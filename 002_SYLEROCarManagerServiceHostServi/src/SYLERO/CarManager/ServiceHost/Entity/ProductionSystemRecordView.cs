@@ -21,7 +21,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public DateTime? InerCheckDate { get; set; }
         public DateTime? DeliverDate { get; set; }
         public int? Status { get; set; }
-        public int? State { get; set; }
+        public int State { get; set; }
         public string productionName { get; set; }
         public string productionNo { get; set; }
         public int? IsRecodeDelete { get; set; }
@@ -29,7 +29,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string SystemNo { get; set; }
         public string SystemModel { get; set; }
         public int SystemTypeId { get; set; }
-        public bool? IsScrap { get; set; }
+        public int IsScrap { get; set; }
         public int? OutProjectId { get; set; }
         public string Remark { get; set; }
         public int? productionId { get; set; }

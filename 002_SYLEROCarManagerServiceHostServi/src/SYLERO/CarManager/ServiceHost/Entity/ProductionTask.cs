@@ -20,7 +20,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public DateTime? PlanStartTime { get; set; }
         public int? ProductStatus { get; set; }
         public DateTime? StartTime { get; set; }
-        public double FileSize { get; set; }
+        public double? FileSize { get; set; }
         public DateTime? AssignTime { get; set; }
         public int IsDelete { get; set; }
         public string ExtendEx { get; set; }

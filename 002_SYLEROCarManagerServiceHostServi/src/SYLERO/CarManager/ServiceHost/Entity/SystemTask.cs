@@ -7,7 +7,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
 {
     public partial class SystemTask
     {
-        public double FileSize { get; set; }
+        public double? FileSize { get; set; }
         public int? InerTypeId { get; set; }
         public int Id { get; set; }
         public string Name { get; set; }

@@ -35,22 +35,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
         IEnumerable<PlatformParameterInfo> GetPlatformParameterInfos(int groupId);
         IEnumerable<PlatformSoftWareInfo> GetPlatformSoftWareInfos(int groupId);
         IEnumerable<PlatformCarConfigInfo> GetPlatformConfigsOfAgreedByPage(int pageIndex, int pageSize, string key, int carId, int staffId, out int totle);
-        bool AddPlatformSystemInerType(PlatformSystemInerTypeInfo inerType, int systemId);
-        bool AddPlatformConfigGroup(int inerId, string groupName);
-        bool AddPlatformConfigInfo(PlatformConfigGroup data, int groupId);
-        IEnumerable<PlatformCarConfigInfo> SearchPlatformCarConfigs(int platformConfigId, string key);
-        IEnumerable<PlatformCarConfigInfo> GetAllPlatformCarConfigs();
-        IEnumerable<PlatformCarConfigInfo> SearchPlatformCarConfigsBycarType(int carId, int staffId, string key);
-        IEnumerable<HistoryPlatformSystemInfo> GetAllPlatformSystemInfos();
-        HistoryPlatformSystemInfo GetPlatformSystemInfoById(int id);
-        IEnumerable<PlatformSystemInerTypeInfo> GetAllPlatformSystemInerType(int id);
-        IEnumerable<PlatformSystemInerTypeInfo> GetHistoryPlatformSystemInerTypeById(int inerId);
-        IEnumerable<PlatformConfigGroup> GetPlatformConfigGroupById(int inerTypeId);
-        List<PlatformCarConfigInfo> SearchHistoryPlatformCarConfigsBycarType(int carId, int staffId, string key);
-        IEnumerable<PlatformCarConfigInfo> GetAllHistoryPlatformCarConfigs();
-        bool AddHistoryPlatformCarInfoConfig(int platformConfigId, CustomerInfo customer, StaffInfo staffInfo, PlatformCarInfo carInfo, string carConfigName);
-        bool InsertPlatformCarInfoConfig(HistoryPlatformCarInfoConfig data);
-        PlatformCarConfigInfo GetPlatformCarConfigById(int id);
         IEnumerable<PlatformCarConfigInfo> GetHistoryPlatformConfigsByPage(int pageIndex, int pageSize, string key, int platformConfigId, out int totle);
         IEnumerable<PlatformCarConfigInfo> GetPlatformConfigsOfAgreedByPage(int pageIndex, int pageSize, PlatformCarConfigInfo model, out int totle);
     }

@@ -32,6 +32,9 @@ namespace SYLERO.CarManager.ServiceHost.IService
         IEnumerable<Production> GetProductionsByPage(int pageIndex, int pageSize, Production model, ProjectStatusEnum status, out int totle);
         string GetProductionNo();
         int AddProduction(Production model);
+        bool IsHaveProductionByNoAndName(string no, string name);
+        bool IsHaveProductionById(int id);
+        bool ModifyProduction(Production model);
         List<ResProductionSystemRecode> GetAllStockSystemRecodes(int pageIndex, int pageSize, string serialNum, List<StatueType> statuses, List< WholeProcessState> wholeProcessStates, int TypeId, int systemId, int isdelete, out int totle);
         IEnumerable<ProductionBuffer> GetProductionSystemsByCharger(int pageIndex, int pageSize, int staffId, string keyword, int type, out int totle);
         void AddProductionSystemInterType(ProductionSystemInerTypeInfo t);
@@ -51,7 +54,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
         ResProductionSystemRecode ConverToResProductionSystemRecode(ProductionSystemRecode model);
         IEnumerable<Production> GetProductionDevicesOfProductor(int staffId);
         IEnumerable<ProductionBuffer> GetProductionDevicesOfProductor(int pageIndex, int pageSize, int staffId, string keyword, int type, out int totle);
-        int AddProduction(ProductionInfo query);
         IEnumerable<Production> GetProductionsOfManufactureByCharger(int staffId, int type);
         Model.Production GetSelfByID(int Id);
         List<ResProductionSystemRecode> GetAllProductionSystemRecodes(int pageIndex, int pageSize, string serialNum, List<StatueType> statuses, List<WholeProcessState> wholeProcessStates, int TypeId, int systemId, int isdelete, out int totle);

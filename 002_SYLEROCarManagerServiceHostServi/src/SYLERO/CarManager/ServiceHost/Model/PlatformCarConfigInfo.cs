@@ -5,35 +5,28 @@ using SYLERO.CarManager.ServiceHost.Model.Enum;
 
 namespace SYLERO.CarManager.ServiceHost.Model
 {
-    public partial class PlatformCarConfigInfo
+    public partial class PlatformCarConfigInfo : PlatformCarInfo
     {
         public int LoginStaffId { get; set; }
-        public string Name { get; set; }
-        public string FactoryName { get; set; }
-        public int? FactoryId { get; set; }
-        public string Abbreviation { get; set; }
         public string Bogie { get; set; }
         public string CarNo { get; set; }
-        public string Model { get; set; }
-        public int? TypId { get; set; }
         public DateTime LastYearlyInspectionDate { get; set; }
         public float MaximumSpeed { get; set; }
-        public int? PlatformCarInfoId { get; set; }
+        public int PlatformCarInfoId { get; set; }
         public float TectonicSpeed { get; set; }
         public DateTime DateOfProduction { get; set; }
-        public int? CustomerInfoId { get; set; }
+        public int CustomerInfoId { get; set; }
         public List<PlatformSystemInfo> PlatformSystemInfos { get; set; }
         public List<PlatformConfigGroupInfo> PlatformConfigGorupInfos { get; set; }
         public int HistoryPlatformCarConfigInfoId { get; set; }
         public ProjectStatusEnum Status { get; set; }
-        public int? ApproveId { get; set; }
+        public int ApproveId { get; set; }
         public ProjectStatusEnum CurrentStatus { get; set; }
-        public int? AplicationId { get; set; }
+        public int AplicationId { get; set; }
         public DateTime AplictionDate { get; set; }
         public DateTime ApproveDate { get; set; }
         public bool IsHistory { get; set; }
         public int PlatformId { get; set; }
-        public int Id { get; set; }
         public string AplicationName { get; set; }
         public string ApproveName { get; set; }
         public string CustomerName { get; set; }
@@ -44,8 +37,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? CustomerId { get; set; }
         public int PlatformConfigGroupId { get; set; }
         public int? StaffId { get; set; }
-        public string ExtendEx { get; set; }
-        public int Extend { get; set; }
         public string RebackReason { get; set; }
         public string CarName { get; set; }
         public string StaffName { get; set; }

@@ -25,7 +25,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string No { get; set; }
         public int SerialNumber { get; set; }
         public string ExtendEx { get; set; }
-        public Position Postion { get; set; }
+        public string Postion { get; set; }
         public int ProductionEquipmentId { get; set; }
         public int EquipmentId { get; set; }
     }

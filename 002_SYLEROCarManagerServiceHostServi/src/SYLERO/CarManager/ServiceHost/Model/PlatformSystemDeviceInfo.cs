@@ -39,5 +39,9 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int ConfigGroupId { get; set; }
         public int PlatformCarInfoId { get; set; }
         public int OrderNumber { get; set; }
+        public int IsDelete { get; set; }
+        public string Note { get; set; }
+        public int PlatformDeviceId { get; set; }
+        public List<PlatformSystemInerTypeInfo> PlatformSystemInerTypeInfos { get; set; }
     }
 }

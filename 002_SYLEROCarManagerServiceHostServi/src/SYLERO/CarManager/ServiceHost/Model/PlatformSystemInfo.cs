@@ -5,35 +5,17 @@ using SYLERO.CarManager.ServiceHost.Model.Enum;
 
 namespace SYLERO.CarManager.ServiceHost.Model
 {
-    public partial class PlatformSystemInfo
+    public partial class PlatformSystemInfo : ProductionSystemInfo
     {
-        public int Extend { get; set; }
-        public int? PlatformCarConfigId { get; set; }
-        public int? ProductionSystemId { get; set; }
-        public int Id { get; set; }
+        public int PlatformCarConfigId { get; set; }
+        public int ProductionSystemId { get; set; }
         public DateTime InstallDate { get; set; }
         public int InstallPersonId { get; set; }
-        public int AssembleChargerId { get; set; }
-        public int DefinePersonId { get; set; }
         public int? HistoryPlatformSystemInfoId { get; set; }
         public bool IsHistory { get; set; }
-        public int Number { get; set; }
-        public int ProductChargerId { get; set; }
-        public int ProductionId { get; set; }
         public List<PlatformSystemInerTypeInfo> PlatformSystemInerTypeInfos { get; set; }
-        public ProductStatusEnum ProductStatus { get; set; }
-        public string No { get; set; }
-        public int FactoryId { get; set; }
         public string InstallPersonName { get; set; }
-        public int? SystemId { get; set; }
-        public string SystemName { get; set; }
-        public string SystemNo { get; set; }
-        public int TypeId { get; set; }
-        public string TypeName { get; set; }
         public int PlanId { get; set; }
-        public ReSystemInfo SystemInfo { get; set; }
-        public string DefinePersonName { get; set; }
-        public string FactoryName { get; set; }
         public int HistoryPlatformCarInfoId { get; set; }
         public HistoryPlatformProductionSystemInfo ConverToHistroyPlatformSystmInfo()
         {
@@ -41,9 +23,9 @@ namespace SYLERO.CarManager.ServiceHost.Model
         }
         public int? PlatformConfigInfoId { get; set; }
         public DateTime? InStallDate { get; set; }
-        public List<string> PlatformSystemDviceInfos { get; set; }
-        public List<PlatformDocmentInfo> PlatformDocmentInfos { get; set; }
-        public List<PlatformSoftWareInfo> PlatformSoftWareInfos { get; set; }
+        public List<PlatformSystemDeviceInfo> PlatformSystemDviceInfos { get; set; }
+        public List<PlatformSystemDocmentInfo> PlatformDocmentInfos { get; set; }
+        public List<PlatformSystemSoftWareInfo> PlatformSoftWareInfos { get; set; }
         public List<string> FunctionRequestInfos { get; set; }
         public string Name { get; set; }
         public string Type { get; set; }

@@ -29,7 +29,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? ProductionId { get; set; }
         public int? Number { get; set; }
         public int? AssembleChargerId { get; set; }
-        public int? SystemId { get; set; }
+        public int SystemId { get; set; }
         public int Extend { get; set; }
         public int? RecodId { get; set; }
         public string ModifiedType { get; set; }

@@ -5,7 +5,7 @@ using SYLERO.CarManager.ServiceHost.Model.Enum;
 
 namespace SYLERO.CarManager.ServiceHost.Model
 {
-    public partial class ProductionTaskImageInfo
+    public partial class ProductionTaskImageInfo : ProductionTaskImage
     {
         public string UpPersonName { get; set; }
     }

@@ -5,7 +5,7 @@ using SYLERO.CarManager.ServiceHost.Model.Enum;
 
 namespace SYLERO.CarManager.ServiceHost.Model
 {
-    public partial class ProductionTaskInfo
+    public partial class ProductionTaskInfo : ProductionTask
     {
         public List<ProductionTaskImageInfo> ProductionTaskImages { get; set; }
     }

@@ -21,7 +21,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public StatueType Status { get; set; }
         public int Id { get; set; }
         public string No { get; set; }
-        public int? SystemId { get; set; }
+        public int SystemId { get; set; }
         public int IsScrap { get; set; }
         public int IsDelete { get; set; }
         public int IsUsed { get; set; }
@@ -40,9 +40,9 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? ProductorId { get; set; }
         public int? DebugerId { get; set; }
         public int? CheckerId { get; set; }
-        public string QueryStatuses { get; set; }
-        public string WholeProcessStates { get; set; }
+        public List<StatueType> QueryStatuses { get; set; }
+        public List<WholeProcessState> WholeProcessStates { get; set; }
         public int SystemTypeId { get; set; }
-        public string Type { get; set; }
+        public int Type { get; set; }
     }
 }
