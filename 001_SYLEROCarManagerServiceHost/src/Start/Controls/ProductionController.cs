@@ -35,7 +35,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000003, string.Format("已经存在编号为{0}且名称为{1}的Bom表了", m.No, m.Name));
                 }
                 int id=_productionService.AddProduction(m);
-                if (id == 0) {
+                if (id <= 0) {
                     return CustomResult.Fail(100000003);
                 }
                 return CustomResult.Success(_productionService.GetProductionById(id));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -7,7 +8,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
 {
     public partial class ProductSystemInerType
     {
-        public List<ProductionDevice> ProductionDevices { get; set; }
+        [ForeignKey("InnerTypeId")]
+        public virtual List<ProductionDevice> ProductionDevices { get; set; }
         public int Id { get; set; }
         public int? ProductSystemId { get; set; }
         public int? IsMixed { get; set; }

@@ -15,8 +15,10 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string Name { get; set; }
         public int IsDelete { get; set; }
         public int? ProjectId { get; set; }
-        public List<ProductionPlatform> ProductionPlatforms { get; set; }
-        public List<ProductionSystem> ProductionSystems { get; set; }
+        [ForeignKey("ProductionId")]
+        public virtual List<ProductionPlatform> ProductionPlatforms { get; set; }
+        [ForeignKey("ProductionId")]
+        public virtual List<ProductionSystem> ProductionSystems { get; set; }
         public int? ApplicatId { get; set; }
         public string No { get; set; }
         public DateTime? DelayLastCheckDate { get; set; }

@@ -12,7 +12,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int IsDelete { get; set; }
         public int? ProductionId { get; set; }
         public int? ProductStatus { get; set; }
-        public List<ProductSystemInerType> ProductSystemInerTypes { get; set; }
+        [ForeignKey("ProductSystemId")]
+        public virtual List<ProductSystemInerType> ProductSystemInerTypes { get; set; }
         public string No { get; set; }
         public string DefinePersonName { get; set; }
         public string FactoryName { get; set; }
@@ -29,7 +30,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? TypeId { get; set; }
         [NotMapped]
         public List<string> ChildrenProduct { get; set; }
-        public List<ProductionSystemRecode> ProductionSystemRecodes { get; set; }
+        public virtual List<ProductionSystemRecode> ProductionSystemRecodes { get; set; }
         [NotMapped]
         public List<ProductionSystemInerTypeInfo> ProductionSystemInerTypeInfos { get; set; }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -15,7 +16,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? Extend { get; set; }
         public int Status { get; set; }
         public int Type { get; set; }
-        public List<TeamMenber> TeamMenbers { get; set; }
+        public virtual List<TeamMenber> TeamMenbers { get; set; }
         public string Name { get; set; }
         public int? ProjectId { get; set; }
         public DateTime? CreatTime { get; set; }

@@ -1,5 +1,6 @@
 using SYLERO.CarManager.ServiceHost.Common.Helpers;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.Entity;
 using System.Data.Entity.Core.Common;
@@ -64,7 +65,11 @@ namespace SYLERO.CarManager.ServiceHost.Entity
             EnsureSchema();
             if (transaction == null)
             {
-                return new SQLiteConnection(ConnectionString);
+                // 事务范围外创建的上下文自带一个连接，创建时即打开：EF 不关闭它，之后在事务范围内使用时只把它登记到该事务，
+                // 不会每次操作都另开一个被锁住的连接（using 上下文在 using TransactionScope 之前的写法）
+                var own = new SQLiteConnection(ConnectionString);
+                own.Open();
+                return own;
             }
             return scopedConnections.GetOrAdd(transaction.TransactionInformation.LocalIdentifier, key =>
             {
@@ -100,15 +105,42 @@ namespace SYLERO.CarManager.ServiceHost.Entity
                     {
                         var workspace = ((IObjectContextAdapter)context).ObjectContext.MetadataWorkspace;
                         var container = workspace.GetItems<EntityContainer>(DataSpace.SSpace).Single();
-                        foreach (var set in container.BaseEntitySets.OfType<EntitySet>())
+                        foreach (var set in container.BaseEntitySets.OfType<EntitySet>().Where(s => !views.ContainsKey(s.Table)))
                         {
                             context.Database.ExecuteSqlCommand(CreateTableSql(set));
+                        }
+                        foreach (var view in views)
+                        {
+                            context.Database.ExecuteSqlCommand(string.Format("CREATE VIEW \"{0}\" AS {1}", view.Key, view.Value));
                         }
                     }
                 }
                 schemaReady = true;
             }
         }
+
+        /// <summary>
+        /// 旧数据库的视图：这些实体集按表名建成视图，不建表
+        /// </summary>
+        private static readonly Dictionary<string, string> views = new Dictionary<string, string>
+        {
+            // 产品记录及其生产系统、生产信息、项目和系统
+            {
+                "ProductionSystemRecordViews",
+                "SELECT r.\"Id\", r.\"No\", r.\"CheckDate\", r.\"DeliverManagerId\", IFNULL(s.\"SystemId\", 0) AS \"SystemId\", " +
+                "IFNULL(r.\"ProductionSystemId\", 0) AS \"ProductionSystemId\", IFNULL(r.\"ChargerId\", 0) AS \"ChargerId\", r.\"SystemName\", " +
+                "IFNULL(p.\"ProjectId\", 0) AS \"ProjectId\", pm.\"ProjectName\", pm.\"ProjectNo\", r.\"InerCheckDate\", r.\"DeliverDate\", " +
+                "r.\"Status\", IFNULL(r.\"State\", 0) AS \"State\", p.\"Name\" AS \"productionName\", p.\"No\" AS \"productionNo\", " +
+                "r.\"IsDelete\" AS \"IsRecodeDelete\", p.\"Status\" AS \"pStatus\", r.\"SystemNo\", r.\"SystemModel\", " +
+                "IFNULL(si.\"TypeId\", 0) AS \"SystemTypeId\", IFNULL(r.\"IsScrap\", 0) AS \"IsScrap\", r.\"ProjectId\" AS \"OutProjectId\", " +
+                "r.\"Remark\", s.\"ProductionId\" AS \"productionId\" " +
+                "FROM \"ProductionSystemRecodes\" r " +
+                "LEFT JOIN \"ProductionSystems\" s ON s.\"Id\" = r.\"ProductionSystemId\" " +
+                "LEFT JOIN \"ProductionInfoes\" p ON p.\"Id\" = s.\"ProductionId\" " +
+                "LEFT JOIN \"ProjectManagements\" pm ON pm.\"Id\" = p.\"ProjectId\" " +
+                "LEFT JOIN \"SystemInfoes\" si ON si.\"Id\" = s.\"SystemId\""
+            }
+        };
 
         private static string CreateTableSql(EntitySet set)
         {

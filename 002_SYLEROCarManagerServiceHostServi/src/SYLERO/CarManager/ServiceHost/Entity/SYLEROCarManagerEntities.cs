@@ -142,7 +142,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public virtual DbSet<RepairEquipment> RepairEquipments { get; set; }
         public virtual DbSet<RepairDeliveryInfo> RepairDeliveryInfoes { get; set; }
         public virtual DbSet<PositionOfDeviceStore> PositionOfDeviceStores { get; set; }
-        public virtual DbSet<Production> Productions { get; set; }
         public virtual DbSet<PlatformCarType> PlatformCarTypes { get; set; }
         public virtual DbSet<DeliverInfo> DeliverInfoes { get; set; }
         public virtual DbSet<DeliverFileInfo> DeliverFileInfoes { get; set; }

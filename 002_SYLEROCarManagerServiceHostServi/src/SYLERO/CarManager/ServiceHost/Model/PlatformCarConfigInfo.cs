@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
 namespace SYLERO.CarManager.ServiceHost.Model
 {
+    [NotMapped]
     public partial class PlatformCarConfigInfo : PlatformCarInfo
     {
         public int LoginStaffId { get; set; }
@@ -16,8 +18,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public float TectonicSpeed { get; set; }
         public DateTime DateOfProduction { get; set; }
         public int CustomerInfoId { get; set; }
-        public List<PlatformSystemInfo> PlatformSystemInfos { get; set; }
-        public List<PlatformConfigGroupInfo> PlatformConfigGorupInfos { get; set; }
+        public List<PlatformSystemInfo> PlatformSystemInfos { get; set; } = new List<PlatformSystemInfo>();
+        public List<PlatformConfigGroupInfo> PlatformConfigGorupInfos { get; set; } = new List<PlatformConfigGroupInfo>();
         public int HistoryPlatformCarConfigInfoId { get; set; }
         public ProjectStatusEnum Status { get; set; }
         public int ApproveId { get; set; }

@@ -12,10 +12,10 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int PlatformCarConfigId { get; set; }
         public PlatGroupType Type { get; set; }
         public bool IsHistory { get; set; }
-        public List<PlatformParameterInfo> PlatformParameterInfos { get; set; }
-        public List<PlatformEquipmentInfo> PlatformEquipmentInfos { get; set; }
-        public List<PlatformDocmentInfo> DocmentInfos { get; set; }
-        public List<PlatformSoftWareInfo> SoftWareInfos { get; set; }
+        public List<PlatformParameterInfo> PlatformParameterInfos { get; set; } = new List<PlatformParameterInfo>();
+        public List<PlatformEquipmentInfo> PlatformEquipmentInfos { get; set; } = new List<PlatformEquipmentInfo>();
+        public List<PlatformDocmentInfo> DocmentInfos { get; set; } = new List<PlatformDocmentInfo>();
+        public List<PlatformSoftWareInfo> SoftWareInfos { get; set; } = new List<PlatformSoftWareInfo>();
         public int HistoryPlatformCarInfoConfigId { get; set; }
         public HistoryPlatformConfigGroup ConverToHistoryPlatformConfigGroup()
         {
@@ -24,8 +24,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? HistoryPlatformConfigGroupInfoId { get; set; }
         public string ExtendEx { get; set; }
         public string Name { get; set; }
-        public List<PlatformSoftWareInfo> PlatformSoftWareInfos { get; set; }
-        public List<PlatformDocmentInfo> PlatformDocmentInfos { get; set; }
+        public List<PlatformSoftWareInfo> PlatformSoftWareInfos { get; set; } = new List<PlatformSoftWareInfo>();
+        public List<PlatformDocmentInfo> PlatformDocmentInfos { get; set; } = new List<PlatformDocmentInfo>();
         public int PlatformConfigGroupInfoId { get; set; }
         public string PlatformConfigGroupInfoName { get; set; }
         public int OrderNumber { get; set; }

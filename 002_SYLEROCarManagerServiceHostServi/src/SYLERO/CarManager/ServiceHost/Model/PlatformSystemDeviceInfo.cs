@@ -42,6 +42,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int IsDelete { get; set; }
         public string Note { get; set; }
         public int PlatformDeviceId { get; set; }
-        public List<PlatformSystemInerTypeInfo> PlatformSystemInerTypeInfos { get; set; }
+        public List<PlatformSystemInerTypeInfo> PlatformSystemInerTypeInfos { get; set; } = new List<PlatformSystemInerTypeInfo>();
     }
 }

@@ -14,9 +14,9 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public bool IsHistory { get; set; }
         public int Extend { get; set; }
         public int PlatformSystemInfoId { get; set; }
-        public List<PlatformSystemDocmentInfo> PlatformSystemDocmentInfos { get; set; }
-        public List<PlatformSystemDeviceInfo> PlatformSystemDeviceInfos { get; set; }
-        public List<PlatformSystemSoftWareInfo> PlatformSystemSoftWareInfos { get; set; }
+        public List<PlatformSystemDocmentInfo> PlatformSystemDocmentInfos { get; set; } = new List<PlatformSystemDocmentInfo>();
+        public List<PlatformSystemDeviceInfo> PlatformSystemDeviceInfos { get; set; } = new List<PlatformSystemDeviceInfo>();
+        public List<PlatformSystemSoftWareInfo> PlatformSystemSoftWareInfos { get; set; } = new List<PlatformSystemSoftWareInfo>();
         public int IsDelete { get; set; }
         public int? HistroyPlatformSystemInfoId { get; set; }
         public HistoryPlatformSystemInerType ConverTHistorySystemInerTypeInfo()

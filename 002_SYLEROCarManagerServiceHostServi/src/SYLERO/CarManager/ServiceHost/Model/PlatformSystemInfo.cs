@@ -13,7 +13,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int InstallPersonId { get; set; }
         public int? HistoryPlatformSystemInfoId { get; set; }
         public bool IsHistory { get; set; }
-        public List<PlatformSystemInerTypeInfo> PlatformSystemInerTypeInfos { get; set; }
+        public List<PlatformSystemInerTypeInfo> PlatformSystemInerTypeInfos { get; set; } = new List<PlatformSystemInerTypeInfo>();
         public string InstallPersonName { get; set; }
         public int PlanId { get; set; }
         public int HistoryPlatformCarInfoId { get; set; }
@@ -23,10 +23,10 @@ namespace SYLERO.CarManager.ServiceHost.Model
         }
         public int? PlatformConfigInfoId { get; set; }
         public DateTime? InStallDate { get; set; }
-        public List<PlatformSystemDeviceInfo> PlatformSystemDviceInfos { get; set; }
-        public List<PlatformSystemDocmentInfo> PlatformDocmentInfos { get; set; }
-        public List<PlatformSystemSoftWareInfo> PlatformSoftWareInfos { get; set; }
-        public List<string> FunctionRequestInfos { get; set; }
+        public List<PlatformSystemDeviceInfo> PlatformSystemDviceInfos { get; set; } = new List<PlatformSystemDeviceInfo>();
+        public List<PlatformSystemDocmentInfo> PlatformDocmentInfos { get; set; } = new List<PlatformSystemDocmentInfo>();
+        public List<PlatformSystemSoftWareInfo> PlatformSoftWareInfos { get; set; } = new List<PlatformSystemSoftWareInfo>();
+        public List<string> FunctionRequestInfos { get; set; } = new List<string>();
         public string Name { get; set; }
         public string Type { get; set; }
         public string Undeletable { get; set; }

@@ -28,7 +28,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string ModifyContent { get; set; }
         public bool IsSoftware { get; set; }
         public bool IsBreak { get; set; }
-        public List<ProductionSystemInfo> ProductionSystemInfos { get; set; }
+        public List<ProductionSystemInfo> ProductionSystemInfos { get; set; } = new List<ProductionSystemInfo>();
         public int Id { get; set; }
         public int? Extend { get; set; }
         public string ExtendEx { get; set; }
@@ -43,7 +43,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public decimal Price { get; set; }
         public string Remark { get; set; }
         public string Code { get; set; }
-        public List<string> BOM { get; set; }
+        public List<string> BOM { get; set; } = new List<string>();
         public ProductionPlatformInfo PlatformCarInfo { get; set; }
         public ProjectStatusEnum CurentStatus { get; set; }
         public string ApplicatName { get; set; }
@@ -54,7 +54,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public DateTime RealKnotTime { get; set; }
         public DateTime VersionDate { get; set; }
         public DateTime ApplicateKnotTime { get; set; }
-        public List<DocmentInfo> DocmentInfos { get; set; }
+        public List<DocmentInfo> DocmentInfos { get; set; } = new List<DocmentInfo>();
         public int? ProductionId { get; set; }
     }
 }

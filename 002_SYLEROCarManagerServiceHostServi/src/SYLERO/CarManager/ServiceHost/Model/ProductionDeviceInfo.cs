@@ -10,7 +10,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public ProductStatusEnum Status { get; set; }
         public DateTime StartTime { get; set; }
         public DateTime EndTime { get; set; }
-        public List<ProductionDeviceInfo> 子件集 { get; set; }
+        public List<ProductionDeviceInfo> 子件集 { get; set; } = new List<ProductionDeviceInfo>();
         public int Id { get; set; }
         public int? InnerTypeId { get; set; }
         public int? ProductSystemId { get; set; }
@@ -26,7 +26,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? DeviceId { get; set; }
         public string No { get; set; }
         public int Num { get; set; }
-        public List<string> Devices { get; set; }
+        public List<string> Devices { get; set; } = new List<string>();
         public int PartNum { get; set; }
     }
 }

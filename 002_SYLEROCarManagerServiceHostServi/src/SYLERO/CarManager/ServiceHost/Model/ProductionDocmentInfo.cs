@@ -18,6 +18,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Id { get; set; }
         public string No { get; set; }
         public string ExtendEx { get; set; }
-        public List<string> SubDocmentInfos { get; set; }
+        public List<string> SubDocmentInfos { get; set; } = new List<string>();
     }
 }

@@ -9,10 +9,10 @@ namespace SYLERO.CarManager.ServiceHost.Model
     {
         public bool IsMixed { get; set; }
         public InrgroupType Type { get; set; }
-        public List<ProductionDeviceInfo> ProductionDeviceInfos { get; set; }
-        public List<ProductionSoftWareInfo> ProductionSoftWareInfos { get; set; }
-        public List<ProductionDocmentInfo> ProductionDocments { get; set; }
-        public List<ProductionTask> ProductionTasks { get; set; }
+        public List<ProductionDeviceInfo> ProductionDeviceInfos { get; set; } = new List<ProductionDeviceInfo>();
+        public List<ProductionSoftWareInfo> ProductionSoftWareInfos { get; set; } = new List<ProductionSoftWareInfo>();
+        public List<ProductionDocmentInfo> ProductionDocments { get; set; } = new List<ProductionDocmentInfo>();
+        public List<ProductionTask> ProductionTasks { get; set; } = new List<ProductionTask>();
         public string ExtendEx { get; set; }
         public int Id { get; set; }
         public int? ProductionSystemId { get; set; }

@@ -9,7 +9,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
     {
         public int Id { get; set; }
         public ProductStatusEnum ProductStatus { get; set; }
-        public List<ResProductionSystemRecode> ProductionSystemRecodes { get; set; }
+        public List<ResProductionSystemRecode> ProductionSystemRecodes { get; set; } = new List<ResProductionSystemRecode>();
         public string No { get; set; }
         public int DefinePersonId { get; set; }
         public string DefinePersonName { get; set; }
@@ -21,11 +21,11 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string TypeName { get; set; }
         public string AssembleChargerName { get; set; }
         public string ProductChargerName { get; set; }
-        public List<ProductionSystemInerTypeInfo> ProductionSystemInerTypeInfos { get; set; }
+        public List<ProductionSystemInerTypeInfo> ProductionSystemInerTypeInfos { get; set; } = new List<ProductionSystemInerTypeInfo>();
         public int? ProductChargerId { get; set; }
         public ReSystemInfo SystemInfo { get; set; }
         public string ChargerName { get; set; }
-        public List<ProductionSystemInfo> ChildrenProductionSystemInfo { get; set; }
+        public List<ProductionSystemInfo> ChildrenProductionSystemInfo { get; set; } = new List<ProductionSystemInfo>();
         public int? ProductionId { get; set; }
         public int? Number { get; set; }
         public int? AssembleChargerId { get; set; }
@@ -33,13 +33,13 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Extend { get; set; }
         public int? RecodId { get; set; }
         public string ModifiedType { get; set; }
-        public List<DeviceInfo> DeviceInfos { get; set; }
-        public List<SoftWareInfo> SoftWareInfos { get; set; }
-        public List<string> Docments { get; set; }
-        public List<string> AssemblingGuideLines { get; set; }
-        public List<string> FloderGuides { get; set; }
-        public List<string> MorePublicDevices { get; set; }
-        public List<ProductionDocment> ProductionDocments { get; set; }
+        public List<DeviceInfo> DeviceInfos { get; set; } = new List<DeviceInfo>();
+        public List<SoftWareInfo> SoftWareInfos { get; set; } = new List<SoftWareInfo>();
+        public List<string> Docments { get; set; } = new List<string>();
+        public List<string> AssemblingGuideLines { get; set; } = new List<string>();
+        public List<string> FloderGuides { get; set; } = new List<string>();
+        public List<string> MorePublicDevices { get; set; } = new List<string>();
+        public List<ProductionDocment> ProductionDocments { get; set; } = new List<ProductionDocment>();
         public int ParentId { get; set; }
         public string ParentName { get; set; }
     }

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
 namespace SYLERO.CarManager.ServiceHost.Model
 {
+    [NotMapped]
     public partial class ProductionTaskInfo : ProductionTask
     {
-        public List<ProductionTaskImageInfo> ProductionTaskImages { get; set; }
+        public List<ProductionTaskImageInfo> ProductionTaskImages { get; set; } = new List<ProductionTaskImageInfo>();
     }
 }

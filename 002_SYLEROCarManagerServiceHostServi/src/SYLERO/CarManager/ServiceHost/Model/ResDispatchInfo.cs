@@ -10,7 +10,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public ProblemGrade Grade { get; set; }
         public DispatchStatus Status { get; set; }
         public int? SolverId { get; set; }
-        public List<DispatchImageInfo> DispatchImageInfos { get; set; }
+        public List<DispatchImageInfo> DispatchImageInfos { get; set; } = new List<DispatchImageInfo>();
         public string ProductionName { get; set; }
         public int? ProductionId { get; set; }
         public int? PlatformconfigId { get; set; }

@@ -10,14 +10,14 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public DateTime CheckDate { get; set; }
         public int SelftState { get; set; }
         public DateTime DeliverDate { get; set; }
-        public List<int> ChargerId { get; set; }
+        public List<int> ChargerId { get; set; } = new List<int>();
         public int? ProductionId { get; set; }
         public string ProductionName { get; set; }
         public int? ProductionSystemId { get; set; }
         public string ProductionsystemName { get; set; }
         public string ProductionSystemNo { get; set; }
         public DateTime InerCheckDate { get; set; }
-        public List<string> ChargerName { get; set; }
+        public List<string> ChargerName { get; set; } = new List<string>();
         public StatueType Status { get; set; }
         public int Id { get; set; }
         public string No { get; set; }
@@ -40,8 +40,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? ProductorId { get; set; }
         public int? DebugerId { get; set; }
         public int? CheckerId { get; set; }
-        public List<StatueType> QueryStatuses { get; set; }
-        public List<WholeProcessState> WholeProcessStates { get; set; }
+        public List<StatueType> QueryStatuses { get; set; } = new List<StatueType>();
+        public List<WholeProcessState> WholeProcessStates { get; set; } = new List<WholeProcessState>();
         public int SystemTypeId { get; set; }
         public int Type { get; set; }
     }

@@ -25,7 +25,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string ProjecName { get; set; }
         public string ProductName { get; set; }
         public string ExtendEx { get; set; }
-        public List<ProductionTaskImage> ProductionTaskImages { get; set; }
+        public List<ProductionTaskImage> ProductionTaskImages { get; set; } = new List<ProductionTaskImage>();
         public string ChangeStaffName { get; set; }
         public int sortId { get; set; }
         public string Describle { get; set; }
