@@ -96,7 +96,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             List<ProductSystemInerType> types = new List<ProductSystemInerType>();
             // Inner types are listed by Type and then by TypeName, so clients get a stable order.
             // The history conversion uses the same order.
-            foreach (ProductSystemInerType type in proSystemInerTypes.Where(t => t.ProductionSystemId == model.Id).OrderBy(t => t.Type).ThenBy(t => t.TypeName).ToList())
+            foreach (ProductSystemInerType type in proSystemInerTypes.Where(t => t.ProductSystemId == model.Id).OrderBy(t => t.Type).ThenBy(t => t.TypeName).ToList())
             {
                 productionSystemInfo.ProductionSystemInerTypeInfos.Add(ConverToProductionSystemInerTypeInfo(type, proDevices, prosoftwares, proDocments, proTasks, softwareInfos, docments, devices,staffInfos));
             }
@@ -251,13 +251,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
             List<ProductionDocmentInfo> docments1 = new List<ProductionDocmentInfo>();
             List<ProductionTask> tasks1 = new List<ProductionTask>();
 
-            devices1 = proDevices.Where(d => d.ProductionSystemInerTypeId == model.Id).ToList();
-            softwares1 = proSoftWares.Where(s => s.ProductionSystemInerTypeId == model.Id).ToList();
-            foreach (ProductionDocment docment in proDocments.Where(d=>d.ProductionSystemInerTypeId==model.Id))
+            devices1 = proDevices.Where(d => d.InnerTypeId == model.Id).ToList();
+            softwares1 = proSoftWares.Where(s => s.InerTypeId == model.Id).ToList();
+            foreach (ProductionDocment docment in proDocments.Where(d=>d.InerTypeId==model.Id))
             {
                 docments1.Add(ConverToProductionDocmentInfo(docment, docments));
             }
-            foreach(ProductionTask task in proTasks.Where(t=>t.ProductionSystemInerTypeId==model.Id))
+            foreach(ProductionTask task in proTasks.Where(t=>t.InerTypeId==model.Id))
             {
                 // This writes defaults straight into the task entities passed in by the caller.
                 // For example, a task with no FileSize leaves here with FileSize 0.0, and the

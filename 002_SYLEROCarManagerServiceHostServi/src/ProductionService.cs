@@ -68,6 +68,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             db.ProductionSystems.Add(ConverToProductionSystem(s));
 
                         });
+                        db.SaveChanges();
 
 
                         // The result holds the SaveChanges row count until here. A positive count

@@ -14,8 +14,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? ProductSystemId { get; set; }
         public int Id { get; set; }
         public int? ProductInerTypId { get; set; }
-        [NotMapped]
-        public IEnumerable<HistoryProductionDevice> HistoryProductionDevices { get; set; }
+        [ForeignKey("InnerTypeId")]
+        public virtual List<HistoryProductionDevice> HistoryProductionDevices { get; set; }
         public int? Extend { get; set; }
         public string TypeName { get; set; }
     }

@@ -28,13 +28,14 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public DateTime? PlanManufactureDate { get; set; }
         public DateTime? RealManuFactureDate { get; set; }
         public DateTime? ProductionKnotTime { get; set; }
-        [NotMapped]
-        public IEnumerable<HistoryProductionPlatform> HistoryProductionPlatforms { get; set; }
+        [ForeignKey("ProductionId")]
+        public virtual List<HistoryProductionPlatform> HistoryProductionPlatforms { get; set; }
         public DateTime? ApplicatDate { get; set; }
         public DateTime? ApprovalDate { get; set; }
         public DateTime? CreateTime { get; set; }
         public int? Extend { get; set; }
-        public List<HistoryProductionSystem> HistoryProductionSystems { get; set; }
+        [ForeignKey("ProductionId")]
+        public virtual List<HistoryProductionSystem> HistoryProductionSystems { get; set; }
         public string OrderFilePath { get; set; }
         public string OrderNo { get; set; }
         public int? ProductTicketId { get; set; }

@@ -25,7 +25,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? DefinePersonId { get; set; }
         public int? FactoryId { get; set; }
         public int? TypeId { get; set; }
-        [NotMapped]
-        public IEnumerable<HistoryProductSystemInerType> HistoryProductSystemInerTypes { get; set; }
+        [ForeignKey("ProductSystemId")]
+        public virtual List<HistoryProductSystemInerType> HistoryProductSystemInerTypes { get; set; }
     }
 }

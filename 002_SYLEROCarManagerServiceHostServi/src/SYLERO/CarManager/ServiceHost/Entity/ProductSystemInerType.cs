@@ -16,7 +16,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? Type { get; set; }
         public int IsDelete { get; set; }
         public string ExtendEx { get; set; }
-        public int ProductionSystemId { get; set; }
         public int? ProductionId { get; set; }
         public int? Extend { get; set; }
         public string TypeName { get; set; }

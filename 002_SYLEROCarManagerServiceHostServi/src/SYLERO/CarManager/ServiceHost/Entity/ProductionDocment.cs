@@ -13,7 +13,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? DocmentId { get; set; }
         public int? Extend { get; set; }
         public int ProductionId { get; set; }
-        public int? ProductionSystemInerTypeId { get; set; }
         public int ParentId { get; set; }
         public string No { get; set; }
         public string ExtendEx { get; set; }

@@ -6,6 +6,7 @@ using System.Data.Entity;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure;
+using System.Data.Entity.Infrastructure.Interception;
 using System.Data.SQLite;
 using System.Data.SQLite.EF6;
 using System.IO;
@@ -22,6 +23,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
     public partial class SYLEROCarManagerEntities
     {
         private static readonly ConcurrentDictionary<string, SQLiteConnection> scopedConnections = new ConcurrentDictionary<string, SQLiteConnection>();
+        // 范围外创建、在范围内第一个登记到事务的自带连接：它就是该事务的连接
+        private static readonly ConcurrentDictionary<string, SQLiteConnection> enlistedConnections = new ConcurrentDictionary<string, SQLiteConnection>();
         private static readonly object schemaLock = new object();
         private static bool schemaReady;
 
@@ -70,6 +73,11 @@ namespace SYLERO.CarManager.ServiceHost.Entity
                 var own = new SQLiteConnection(ConnectionString);
                 own.Open();
                 return own;
+            }
+            SQLiteConnection enlisted;
+            if (enlistedConnections.TryGetValue(transaction.TransactionInformation.LocalIdentifier, out enlisted))
+            {
+                return enlisted;
             }
             return scopedConnections.GetOrAdd(transaction.TransactionInformation.LocalIdentifier, key =>
             {
@@ -142,6 +150,65 @@ namespace SYLERO.CarManager.ServiceHost.Entity
             }
         };
 
+        /// <summary>
+        /// 每个环境事务只登记一个连接：另一个连接（范围外创建的上下文在范围内读数据，如延迟加载）不再登记，
+        /// 以自动提交方式执行，否则它的 BEGIN 会被该事务的写锁挡住
+        /// </summary>
+        internal class OneConnectionPerTransaction : IDbConnectionInterceptor
+        {
+            public void EnlistingTransaction(DbConnection connection, EnlistTransactionInterceptionContext interceptionContext)
+            {
+                var transaction = interceptionContext.Transaction;
+                var own = connection as SQLiteConnection;
+                if (transaction == null || own == null)
+                {
+                    return;
+                }
+                var key = transaction.TransactionInformation.LocalIdentifier;
+                SQLiteConnection scoped;
+                if (!scopedConnections.TryGetValue(key, out scoped))
+                {
+                    if (enlistedConnections.TryAdd(key, own))
+                    {
+                        transaction.TransactionCompleted += (sender, e) =>
+                        {
+                            SQLiteConnection done;
+                            enlistedConnections.TryRemove(key, out done);
+                        };
+                    }
+                    enlistedConnections.TryGetValue(key, out scoped);
+                }
+                if (scoped != own)
+                {
+                    interceptionContext.SuppressExecution();
+                }
+            }
+
+            public void EnlistedTransaction(DbConnection connection, EnlistTransactionInterceptionContext interceptionContext) { }
+            public void BeginningTransaction(DbConnection connection, BeginTransactionInterceptionContext interceptionContext) { }
+            public void BeganTransaction(DbConnection connection, BeginTransactionInterceptionContext interceptionContext) { }
+            public void Closing(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void Closed(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void ConnectionStringGetting(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void ConnectionStringGot(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void ConnectionStringSetting(DbConnection connection, DbConnectionPropertyInterceptionContext<string> interceptionContext) { }
+            public void ConnectionStringSet(DbConnection connection, DbConnectionPropertyInterceptionContext<string> interceptionContext) { }
+            public void ConnectionTimeoutGetting(DbConnection connection, DbConnectionInterceptionContext<int> interceptionContext) { }
+            public void ConnectionTimeoutGot(DbConnection connection, DbConnectionInterceptionContext<int> interceptionContext) { }
+            public void DatabaseGetting(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void DatabaseGot(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void DataSourceGetting(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void DataSourceGot(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void Disposing(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void Disposed(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void Opening(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void Opened(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void ServerVersionGetting(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void ServerVersionGot(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void StateGetting(DbConnection connection, DbConnectionInterceptionContext<System.Data.ConnectionState> interceptionContext) { }
+            public void StateGot(DbConnection connection, DbConnectionInterceptionContext<System.Data.ConnectionState> interceptionContext) { }
+        }
+
         private static string CreateTableSql(EntitySet set)
         {
             var keys = set.ElementType.KeyMembers.Select(k => k.Name).ToList();
@@ -169,6 +236,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
             SetProviderFactory("System.Data.SQLite.EF6", SQLiteProviderFactory.Instance);
             SetProviderServices("System.Data.SQLite", (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices)));
             SetProviderFactoryResolver(new ProviderFactoryResolver());
+            AddInterceptor(new SYLEROCarManagerEntities.OneConnectionPerTransaction());
         }
 
         private class ProviderFactoryResolver : IDbProviderFactoryResolver

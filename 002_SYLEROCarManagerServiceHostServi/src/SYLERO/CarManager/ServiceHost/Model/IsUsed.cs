@@ -7,6 +7,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
 {
     public enum IsUsed
     {
-        是
+        是 = 1
     }
 }

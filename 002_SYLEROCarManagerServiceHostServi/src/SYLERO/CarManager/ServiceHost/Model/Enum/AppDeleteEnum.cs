@@ -7,6 +7,6 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum AppDeleteEnum
     {
-        是
+        是 = 1
     }
 }
