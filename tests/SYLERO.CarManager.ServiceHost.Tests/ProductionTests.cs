@@ -1,31 +1,257 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
 using System;
 using System.Linq;
 using Xunit;
 
 namespace SYLERO.CarManager.ServiceHost.Tests
 {
+    /// <summary>
+    /// Production orders, their contents and history (api/Production).
+    /// </summary>
     public class ProductionTests
     {
-        private static JObject Post(string action, object data, int pageIndex = 1, int pageSize = 10)
+        internal static JObject Post(string action, object data, int pageIndex = 1, int pageSize = 10)
         {
             return TestServer.Post("api/Production/" + action, new { Token = TestServer.Token, Data = JsonConvert.SerializeObject(data), pageIndex, pageSize });
         }
 
-        private static JObject Get(string action, string query)
+        internal static JObject Get(string action, string query)
         {
             return TestServer.Get("api/Production/" + action + "?token=" + TestServer.Token + "&" + query);
         }
 
-        [Fact]
-        public void AProductionOrderIsAddedAndReadBack()
+        /// <summary>
+        /// An order added through its route, with one platform car and one system; its staff, project and system rows.
+        /// </summary>
+        internal class Order
         {
-            var ticket = TestServer.Add(new ProductTicket { TicketNo = "T01" });
-            var answer = Post("AddProductionInfo", new { Name = "Bom甲", No = "B01", ProductTicketId = ticket.Id, ProjectId = 0, Status = 5 });
-            System.IO.File.WriteAllText("/tmp/h5/out.txt", answer.ToString());
-            Assert.True((bool)answer["IsSuccess"]);
+            public StaffInfo Staff;
+            public ProjectManagement Project;
+            public SystemInfo System;
+            public ProductTicket Ticket;
+            public JObject Data;
+            public int Id { get { return (int)Data["Id"]; } }
+            public int SystemId { get { return (int)Data["ProductionSystemInfos"][0]["Id"]; } }
+
+            public static Order Add(string name, ProjectStatusEnum status = ProjectStatusEnum.AgreedAndSelfed, DateTime? concluded = null)
+            {
+                var order = new Order();
+                string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+                order.Staff = TestServer.Add(new StaffInfo { Name = "员工" + tag });
+                order.Project = TestServer.Add(new ProjectManagement { ProjectName = "项目" + tag, ProjectNo = "P" + tag, Concludingdate = concluded });
+                order.System = TestServer.Add(new SystemInfo { Name = "系统" + tag, No = "S" + tag, Model = "M" + tag, TypeId = 7, DefinePersonId = 0 });
+                order.Ticket = TestServer.Add(new ProductTicket { TicketNo = "T" + tag });
+                var answer = Post("AddProductionInfo", new
+                {
+                    Name = name, No = "B" + tag, ProductTicketId = order.Ticket.Id, ProjectId = order.Project.Id,
+                    ChargerId = order.Staff.Id, ApplicatId = order.Staff.Id, Status = status,
+                    PlatformCarInfo = new { Name = "平台车" + tag, No = "C" + tag, FactoryId = 1 },
+                    ProductionSystemInfos = new[] { new { SystemId = order.System.Id, SystemName = order.System.Name, No = "PS" + tag, Number = 2, ProductStatus = 3 } }
+                });
+                Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+                order.Data = (JObject)answer["Data"];
+                return order;
+            }
+
+            /// <summary>
+            /// A team of the order whose charger is the order's staff.
+            /// </summary>
+            public void AddTeam(int systemId, int type = 0)
+            {
+                var team = TestServer.Add(new ProjectTeam { ProductionId = Id, SystemId = systemId, Type = type, Name = "班组" });
+                TestServer.Add(new TeamMenber { ProjectTeamId = team.Id, StaffId = Staff.Id, IsCharger = 1 });
+            }
+        }
+
+        [Fact]
+        public void AnOrderIsAddedWithItsNumberPlatformAndSystemAndReadBack()
+        {
+            var order = Order.Add("Bom新增");
+            Assert.Equal(order.Ticket.TicketNo + "01", (string)order.Data["No"]);
+
+            var read = Get("GetProductionById", "id=" + order.Id)["Data"];
+            Assert.Equal("Bom新增", (string)read["Name"]);
+            Assert.Equal(order.Project.ProjectName, (string)read["ProjectName"]);
+            Assert.Equal(order.Staff.Name, (string)read["ChargerName"]);
+            Assert.Equal("平台车" + order.Ticket.TicketNo.Substring(1), (string)read["PlatformCarInfo"]["Name"]);
+            Assert.Equal(order.System.Id, (int)read["ProductionSystemInfos"][0]["SystemId"]);
+            Assert.Equal(2, (int)read["ProductionSystemInfos"][0]["Number"]);
+        }
+
+        [Fact]
+        public void AnAddIsRefusedForATakenNumberAndNameOrAnUnknownTicket()
+        {
+            var order = Order.Add("Bom重复");
+            var again = Post("AddProductionInfo", new { Name = "Bom重复", No = (string)order.Data["No"], ProductTicketId = order.Ticket.Id, Status = 5 });
+            Assert.Equal(100000003, (int)again["Code"]);
+            Assert.Contains("已经存在", (string)again["Message"]);
+
+            var noTicket = Post("AddProductionInfo", new { Name = "Bom无单", No = "X1", ProductTicketId = -5, Status = 5 });
+            Assert.Equal(100000003, (int)noTicket["Code"]);
+        }
+
+        [Fact]
+        public void AnOrderIsModifiedAndAModifyToAnotherOrdersNumberAndNameIsRefused()
+        {
+            var order = Order.Add("Bom修改前");
+            var other = Order.Add("Bom另一个");
+            Assert.True((bool)Post("ModifyProductionInfo", new { Id = order.Id, Name = "Bom修改后", No = (string)order.Data["No"], ProjectId = order.Project.Id, ChargerId = order.Staff.Id, OrderNo = "O-1" })["Data"]);
+
+            var read = Get("GetProductionById", "id=" + order.Id)["Data"];
+            Assert.Equal("Bom修改后", (string)read["Name"]);
+            Assert.Equal("O-1", (string)read["OrderNo"]);
+
+            var refused = Post("ModifyProductionInfo", new { Id = order.Id, Name = "Bom另一个", No = (string)other.Data["No"] });
+            Assert.Equal(100000003, (int)refused["Code"]);
+        }
+
+        [Fact]
+        public void AStatusChangeIsStoredAndAnUnknownOrderIsRefused()
+        {
+            var order = Order.Add("Bom状态");
+            Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.编写, ModifyContent = "改了系统" })["Data"]);
+
+            using (var db = TestServer.Db())
+            {
+                var row = db.ProductionInfoes.Single(p => p.Id == order.Id);
+                Assert.Equal((int)ProjectStatusEnum.编写, row.Status);
+                Assert.Equal("改了系统", row.ModifyContent);
+            }
+            var unknown = Post("ChangeProductionInfo", new { Id = -1, Status = ProjectStatusEnum.编写 });
+            Assert.Equal(100000003, (int)unknown["Code"]);
+            Assert.Contains("不存在Id为-1", (string)unknown["Message"]);
+        }
+
+        [Fact]
+        public void AnOrderIsDeletedWithItsSystemsAndAnUnknownOneIsRefused()
+        {
+            var order = Order.Add("Bom删除");
+            TestServer.Add(new ProductSystemInerType { ProductSystemId = order.SystemId, ProductionId = order.Id, TypeName = "设备", Type = 1, Extend = 0 });
+            Assert.True((bool)Post("DeleteProductionInfo", new[] { new { Id = order.Id } })["Data"]);
+
+            using (var db = TestServer.Db())
+            {
+                Assert.False(db.ProductionInfoes.Any(p => p.Id == order.Id));
+                Assert.False(db.ProductionSystems.Any(s => s.ProductionId == order.Id));
+                Assert.False(db.ProductSystemInerTypes.Any(t => t.ProductSystemId == order.SystemId));
+                Assert.False(db.ProductionPlatforms.Any(p => p.ProductionId == order.Id));
+            }
+            Assert.Equal(100000003, (int)Post("DeleteProductionInfo", new[] { new { Id = order.Id } })["Code"]);
+        }
+
+        [Fact]
+        public void TheLargestNumberOfTodayIsGiven()
+        {
+            var order = Order.Add("Bom编号");
+            string max;
+            using (var db = TestServer.Db())
+            {
+                max = db.ProductionInfoes.Max(p => p.No);
+            }
+            Assert.Equal(max, (string)Get("GetProductionNo", "")["Data"]);
+        }
+
+        [Fact]
+        public void PagedQueriesListTheOrdersOfTheStaffsTeamsAboveTheStatus()
+        {
+            var order = Order.Add("Bom分页甲");
+            order.AddTeam(0);
+            string query = "pageIndex=1&pageSize=50&keyWord=分页甲&staffId=" + order.Staff.Id;
+
+            foreach (var action in new[] { "GetProductionsByPage", "GetProductionsOfManagerByPage", "GetProductionsOfAgreedAndSelfsByPage" })
+            {
+                var page = Get(action, query);
+                Assert.Equal(1, (int)page["TotalCount"]);
+                Assert.Equal(order.Id, (int)page["Data"][0]["Id"]);
+            }
+            // An order without a team of the staff is not listed.
+            var noTeam = Order.Add("Bom分页乙");
+            Assert.Equal(0, (int)Get("GetProductionsByPage", "pageIndex=1&pageSize=50&keyWord=分页乙&staffId=" + noTeam.Staff.Id)["TotalCount"]);
+        }
+
+        [Fact]
+        public void PreciseQueriesFilterByTheGivenFields()
+        {
+            var order = Order.Add("Bom精确");
+            foreach (var action in new[] { "QueryProductionsByPage", "QueryProductionsOfManagerByPage", "QueryProductionsOfAgreedAndSelfsByPage" })
+            {
+                var page = Post(action, new { Name = "Bom精确", Status = -1, ChargerId = order.Staff.Id, Extend = order.Staff.Id });
+                Assert.Equal(1, (int)page["TotalCount"]);
+                Assert.Equal(order.Id, (int)page["Data"][0]["Id"]);
+                Assert.Equal(0, (int)Post(action, new { Name = "Bom精确", Status = -1, ChargerId = order.Staff.Id + 1000 })["TotalCount"]);
+            }
+        }
+
+        [Fact]
+        public void OrdersAreListedByProjectByManagerAndWhenApproved()
+        {
+            var order = Order.Add("Bom列表");
+            var byProject = Get("GetProductionsByProjectId", "projectId=" + order.Project.Id)["Data"];
+            Assert.Equal(order.Id, (int)byProject.Single()["Id"]);
+
+            var byManager = Get("GetproductionsByManager", "pageIndex=1&pageSize=10&keyWord=Bom列表&staffId=" + order.Staff.Id);
+            Assert.Equal(1, (int)byManager["TotalCount"]);
+            Assert.Equal(order.System.Name, (string)byManager["Data"][0]["ProductionSystemInfos"][0]["SystemInfo"]["Name"]);
+
+            var approved = Get("GetproductionsOfApproved", "pageIndex=1&pageSize=10&keyWord=Bom列表");
+            Assert.Equal(1, (int)approved["TotalCount"]);
+            var draft = Order.Add("Bom草稿", ProjectStatusEnum.Back);
+            Assert.Equal(0, (int)Get("GetproductionsOfApproved", "pageIndex=1&pageSize=10&keyWord=Bom草稿")["TotalCount"]);
+        }
+
+        [Fact]
+        public void AnOrdersSoftwarePlatformSystemsAndInnerTypesAreRead()
+        {
+            var order = Order.Add("Bom内容");
+            var iner = TestServer.Add(new ProductSystemInerType { ProductSystemId = order.SystemId, ProductionId = order.Id, TypeName = "软件", Type = 2, Extend = 0 });
+            TestServer.Add(new ProductionSoftWare { InerTypeId = iner.Id, SoftWareId = 9, No = "SW-9" });
+
+            // The software is selected by the id of its inner type.
+            Assert.Equal("SW-9", (string)Get("GetProductionSoftWareInfosByProductionId", "productionId=" + iner.Id)["Data"].Single()["SoftWareNo"]);
+            Assert.Equal((string)order.Data["PlatformCarInfo"]["No"], (string)Get("GetProductionPlatformInfosByProductionId", "productionId=" + order.Id)["Data"].Single()["No"]);
+            Assert.Equal(order.System.Name, (string)Get("GetProductionSystemInfosByProductionId", "productionId=" + order.Id)["Data"].Single()["SystemInfo"]["Name"]);
+            var types = Get("GetProductSystemInerTypeBySystemId", "systemId=" + order.SystemId)["Data"];
+            Assert.Equal("软件", (string)types.Single()["TypeName"]);
+            Assert.Equal("SW-9", (string)types.Single()["ProductionSoftWareInfos"].Single()["SoftWareNo"]);
+        }
+
+        [Fact]
+        public void AnApprovalKeepsAHistoryVersionThatIsReadAndDeleted()
+        {
+            var order = Order.Add("Bom历史");
+            var staff = order.Staff;
+            Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.批准, ApprovalPersonId = staff.Id })["Data"]);
+
+            var versions = Post("QueryHistoryProductionsByPage", new { Id = order.Id });
+            Assert.Equal(1, (int)versions["TotalCount"]);
+            Assert.Equal(staff.Name, (string)versions["Data"][0]["ApprovalPersonName"]);
+
+            var nearest = Get("GetNearestHistoryProduction", "productionId=" + order.Id)["Data"];
+            Assert.True((bool)nearest["IsHistory"]);
+            Assert.Equal(order.Id, (int)nearest["ProductionId"]);
+            Assert.Equal(order.System.Id, (int)nearest["ProductionSystemInfos"][0]["SystemId"]);
+            var byId = Get("GetHistoryProductionById", "id=" + (int)nearest["Id"])["Data"];
+            Assert.Equal("Bom历史", (string)byId["Name"]);
+            Assert.Equal((string)order.Data["PlatformCarInfo"]["No"], (string)byId["PlatformCarInfo"]["No"]);
+
+            Assert.True((bool)Post("DeleteHistoryProduction", new[] { nearest })["Data"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.False(db.HistoryProductions.Any(h => h.ProductionId == order.Id));
+                Assert.False(db.HistoryProductionSystems.Any(h => h.ProductionSystemId == order.SystemId));
+            }
+            // Without a version there is no nearest one.
+            Assert.Equal(100000003, (int)Get("GetNearestHistoryProduction", "productionId=" + order.Id)["Code"]);
+        }
+
+        [Fact]
+        public void AnUnknownTokenIsRefused()
+        {
+            Assert.Equal(100000005, (int)TestServer.Get("api/Production/GetProductionById?id=1&token=unknown")["Code"]);
+            Assert.Equal(100000005, (int)TestServer.Post("api/Production/AddProductionInfo", new { Token = "unknown", Data = "{}" })["Code"]);
         }
     }
 }

@@ -66,5 +66,66 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Post("DeleteHistoryProduction", new[] { near["Data"] });
             Post("DeleteProductionInfo", new[] { new { Id = id } });
         }
+
+        [Fact]
+        public void Explore16()
+        {
+            var staff = TestServer.Add(new StaffInfo { Name = "李四" });
+            var project = TestServer.Add(new ProjectManagement { ProjectName = "项目丙", ProjectNo = "P03", Concludingdate = new DateTime(2026, 5, 1) });
+            var system = TestServer.Add(new SystemInfo { Name = "系统乙", No = "S02", Model = "M2", TypeId = 4, DefinePersonId = 0 });
+            var ticket = TestServer.Add(new ProductTicket { TicketNo = "T03" });
+            var add = Post("AddProductionInfo", new
+            {
+                Name = "Bom丙", No = "B03", ProductTicketId = ticket.Id, ProjectId = project.Id, ChargerId = staff.Id, ApplicatId = staff.Id, Status = 19,
+                ProductionSystemInfos = new[] { new { SystemId = system.Id, SystemName = "系统乙", No = "PS02", Number = 1, ProductStatus = 3 } }
+            });
+            int id = (int)add["Data"]["Id"];
+            int psId = (int)add["Data"]["ProductionSystemInfos"][0]["Id"];
+            var team = TestServer.Add(new ProjectTeam { ProductionId = id, SystemId = 0, Type = 0, Name = "整车" });
+            TestServer.Add(new TeamMenber { ProjectTeamId = team.Id, StaffId = staff.Id, IsCharger = 1 });
+            var team2 = TestServer.Add(new ProjectTeam { ProductionId = id, SystemId = psId, Type = 0, Name = "系统" });
+            TestServer.Add(new TeamMenber { ProjectTeamId = team2.Id, StaffId = staff.Id, IsCharger = 1 });
+            var iner = TestServer.Add(new ProductSystemInerType { ProductSystemId = psId, ProductionId = id, TypeName = "设备", Type = 1, Extend = 0 });
+            var type = TestServer.Add(new DeviceType { TypeName = "电缆" });
+            var dev = TestServer.Add(new DeviceInfo { Name = "电缆甲", No = "D01", TypeId = type.Id });
+            TestServer.Add(new ProductionDevice { ProductSystemId = psId, DeviceId = dev.Id, InnerTypeId = iner.Id, Num = 2, StaffId = staff.Id, Status = 0 });
+            var task = TestServer.Add(new ProductionTask { ProductionSystemId = psId, ChargerId = staff.Id, InerTypeId = iner.Id, Name = "装配", ProductStatus = 5 });
+            var rec = TestServer.Add(new ProductionSystemRecode { ProductionSystemId = psId, No = "R100", IsScrap = 0, State = 0, Status = 1, ChargerId = staff.Id, SystemName = "系统乙" });
+
+            Get("GetProductionsOfManufactureByCharger", "staffId=" + staff.Id);
+            Get("GetHistoryProductionsOfManufactureByCharger", "pageIndex=1&pageSize=10&staffId=" + staff.Id);
+            Get("GetProductionDevicesOfProductor", "staffId=" + staff.Id);
+            Get("GetProductionDevicesOfProductor", "pageIndex=1&pageSize=10&keyword=&staffId=" + staff.Id);
+            Get("GetHistoryProductionDevicesOfProductor", "pageIndex=1&pageSize=10&staffId=" + staff.Id);
+            Get("GetProductionSystemsByCharger", "pageIndex=1&pageSize=10&keyword=&staffId=" + staff.Id);
+            Post("SingeProductor", new[] { new { Id = rec.Id, ProductorId = staff.Id, DebugerId = staff.Id, CheckerId = staff.Id } });
+            Get("GetProductionSystemInfosOfCompleted", "pageIndex=1&pageSize=10&keyWord=");
+            Get("GetProductionSystemInfosOfBeingInstall", "pageIndex=1&pageSize=10&keyWord=");
+            Post("GetProductionSystemInfosOfCompleted", new { SystemName = "系统乙" });
+            Post("GetProductionSystemInfosOfBeingInstall", new { No = "R100" });
+            Get("IsproductionSystemComplete", "systemId=" + psId);
+            Get("GetDevicesBySystemId", "systemId=" + psId);
+            Get("GetProductionSystemInfoById", "systemId=" + psId);
+            Post("ModifyProductionSystemInfo", new { Id = psId, SystemId = system.Id, SystemName = "系统乙改", SystemNo = "S02A" });
+            Post("ChangProductionSystemInfoStatus", new { Id = psId, ProductStatus = 2 });
+            var added = Post("AddProductionSystemRecode", new { No = "R200", ChargerId = new[] { staff.Id }, SystemName = "系统乙", ProjectId = project.Id });
+            int rid = (int)added["Data"];
+            Post("ModifyProductionSystemRecode", new { Id = rid, No = "R201", ChargerId = new[] { staff.Id }, SystemName = "系统乙", Status = 1, Remark = "改" });
+            Post("DeleteProductionSystemRecode", new { Id = rid });
+            Post("ReCorverProductionSystemRecode", new { Id = rid });
+            Post("ScrapProductionSystemRecode", new { Id = rid, IsScrap = 1 });
+            Post("UseProductionSystemRecode", new { Id = rid });
+            Post("ChangeProductionSystemRecodeStatus", new { Id = rid, Status = 2, Remark = "状态", SelftState = 1 });
+            Get("ChangeProductionsystemRecodeUsed", "no=R100&isUsed=true");
+            Post("GetAllProductionSystemRecodes", new { No = "", SystemId = 0, SystemTypeId = 0 });
+            Post("GetAllStockSystemRecodes", new { No = "", SystemId = 0, SystemTypeId = 0 });
+            Get("SimpleQueryRecode", "pageIdx=1&pageSz=10&keyword=R&status=-1&showHide=0");
+            Post("GetAlldeleteProductionSystemRecodes", new { SystemId = 0, SystemTypeId = 0 });
+            Get("QuerySelfByHistoryID", "ID=" + rid);
+            Get("QuerySelfByID", "ID=" + rid);
+            Get("GetSelfByID", "Id=" + id);
+            Post("RealDelete", new { Id = rid });
+            Post("RebakToProducingByMaster", new { Id = id });
+        }
     }
 }

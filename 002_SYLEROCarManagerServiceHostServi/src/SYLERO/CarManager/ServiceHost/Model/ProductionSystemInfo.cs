@@ -19,8 +19,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string SystemNo { get; set; }
         public int TypeId { get; set; }
         public string TypeName { get; set; }
-        public string AssembleChargerName { get; set; }
-        public string ProductChargerName { get; set; }
+        public string AssembleChargerName { get; set; } = "";
+        public string ProductChargerName { get; set; } = "";
         public List<ProductionSystemInerTypeInfo> ProductionSystemInerTypeInfos { get; set; } = new List<ProductionSystemInerTypeInfo>();
         public int? ProductChargerId { get; set; }
         public ReSystemInfo SystemInfo { get; set; }
