@@ -113,6 +113,13 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var order = Order.Add("Bom完工");
             Record(order.SystemId, "R-在装");
             SetSystemStatus(order.SystemId, 4);
+            // These lists convert every stored system and match the keyword on every record number: systems that
+            // other tests stored without order and system keys get 0, records without a number an empty one.
+            using (var db = TestServer.Db())
+            {
+                db.Database.ExecuteSqlCommand("UPDATE ProductionSystems SET ProductionId = IFNULL(ProductionId, 0), SystemId = IFNULL(SystemId, 0)");
+                db.Database.ExecuteSqlCommand("UPDATE ProductionSystemRecodes SET No = IFNULL(No, '')");
+            }
 
             var completed = Get("GetProductionSystemInfosOfCompleted", "pageIndex=1&pageSize=10&keyWord=" + order.System.Name)["Data"];
             Assert.Equal(order.SystemId, (int)completed.Single()["Id"]);

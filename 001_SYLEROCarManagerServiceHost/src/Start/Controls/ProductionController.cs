@@ -664,7 +664,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                 }
                 foreach (Production m in productions)
                 {
-                    if (_productionService.GetProductionById(m.Id) == null)
+                    if (_productionService.GetHistoryProductionById(m.Id) == null)
                     {
                         return CustomResult.Fail(100000003, string.Format("没找到id为{0}的历史产品Bom表", m.Id));
                     }

@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
 namespace SYLERO.CarManager.ServiceHost.Model
 {
+    /// <summary>
+    /// 传输模型，不入库（基类 ProductionSystemInfo 经 Production 进入了上下文的模型）
+    /// </summary>
+    [NotMapped]
     public partial class PlatformSystemInfo : ProductionSystemInfo
     {
         public int PlatformCarConfigId { get; set; }
