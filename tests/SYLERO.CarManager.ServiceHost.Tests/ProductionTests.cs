@@ -243,6 +243,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
                 Assert.False(db.HistoryProductions.Any(h => h.ProductionId == order.Id));
                 Assert.False(db.HistoryProductionSystems.Any(h => h.ProductionSystemId == order.SystemId));
             }
+            Assert.Equal(100000003, (int)Post("DeleteHistoryProduction", new[] { nearest })["Code"]);
             // Without a version there is no nearest one.
             Assert.Equal(100000003, (int)Get("GetNearestHistoryProduction", "productionId=" + order.Id)["Code"]);
         }
