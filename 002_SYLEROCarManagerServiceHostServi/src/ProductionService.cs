@@ -65,9 +65,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
                             //添加生产系统信息
                             s.ProductionId = production.Id;
-                            db.ProductionSystems.Add(ConverToProductionSystemInfo(s));
+                            db.ProductionSystems.Add(ConverToProductionSystem(s));
 
                         });
+                        db.SaveChanges();
 
 
                         // The result holds the SaveChanges row count until here. A positive count

@@ -164,8 +164,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             var project = TestServer.Add(new ProjectManagement { ProjectName = "项目H7F", ProjectNo = "P-H7F" });
             var system = TestServer.Add(new SystemInfo { Name = "产品H7F", No = "CP-H7F", Model = "XH-H7F" });
-            TestServer.Add(new ProductionSystemRecordView { No = "SN-H7F-1", CheckDate = new DateTime(2020, 1, 1) });
-            TestServer.Add(new ProductionSystemRecordView { No = "SN-H7F-2", CheckDate = new DateTime(2015, 1, 1) });
+            TestServer.Add(new ProductionSystemRecode { No = "SN-H7F-1", CheckDate = new DateTime(2020, 1, 1) });
+            TestServer.Add(new ProductionSystemRecode { No = "SN-H7F-2", CheckDate = new DateTime(2015, 1, 1) });
             Action<string, DateTime> repair = (serial, date) => TestServer.Add(new RepairOrder { ProjectId = project.Id, PlatformSystemId = system.Id, SerialNo = serial, SubmitDate = date, Description = "故障" + serial });
             repair("SN-H7F-1", new DateTime(2021, 3, 1));   // 质保期内
             repair("SN-H7F-1", new DateTime(2021, 12, 30)); // 质保期内（731天以内）

@@ -7,6 +7,7 @@ using System.Data.Entity;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure;
+using System.Data.Entity.Infrastructure.Interception;
 using System.Data.SQLite;
 using System.Data.SQLite.EF6;
 using System.IO;
@@ -23,6 +24,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
     public partial class SYLEROCarManagerEntities
     {
         private static readonly ConcurrentDictionary<string, SQLiteConnection> scopedConnections = new ConcurrentDictionary<string, SQLiteConnection>();
+        // 范围外创建、在范围内第一个登记到事务的自带连接：它就是该事务的连接
+        private static readonly ConcurrentDictionary<string, SQLiteConnection> enlistedConnections = new ConcurrentDictionary<string, SQLiteConnection>();
         private static readonly object schemaLock = new object();
         private static bool schemaReady;
 
@@ -72,6 +75,11 @@ namespace SYLERO.CarManager.ServiceHost.Entity
                 own.Open();
                 return own;
             }
+            SQLiteConnection enlisted;
+            if (enlistedConnections.TryGetValue(transaction.TransactionInformation.LocalIdentifier, out enlisted))
+            {
+                return enlisted;
+            }
             return scopedConnections.GetOrAdd(transaction.TransactionInformation.LocalIdentifier, key =>
             {
                 var connection = new SQLiteConnection(ConnectionString);
@@ -106,14 +114,100 @@ namespace SYLERO.CarManager.ServiceHost.Entity
                     {
                         var workspace = ((IObjectContextAdapter)context).ObjectContext.MetadataWorkspace;
                         var container = workspace.GetItems<EntityContainer>(DataSpace.SSpace).Single();
-                        foreach (var set in container.BaseEntitySets.OfType<EntitySet>())
+                        foreach (var set in container.BaseEntitySets.OfType<EntitySet>().Where(s => !views.ContainsKey(s.Table)))
                         {
                             context.Database.ExecuteSqlCommand(CreateTableSql(set));
+                        }
+                        foreach (var view in views)
+                        {
+                            context.Database.ExecuteSqlCommand(string.Format("CREATE VIEW \"{0}\" AS {1}", view.Key, view.Value));
                         }
                     }
                 }
                 schemaReady = true;
             }
+        }
+
+        /// <summary>
+        /// 旧数据库的视图：这些实体集按表名建成视图，不建表
+        /// </summary>
+        private static readonly Dictionary<string, string> views = new Dictionary<string, string>
+        {
+            // 产品记录及其生产系统、生产信息、项目和系统
+            {
+                "ProductionSystemRecordViews",
+                "SELECT r.\"Id\", r.\"No\", r.\"CheckDate\", r.\"DeliverManagerId\", IFNULL(s.\"SystemId\", 0) AS \"SystemId\", " +
+                "IFNULL(r.\"ProductionSystemId\", 0) AS \"ProductionSystemId\", IFNULL(r.\"ChargerId\", 0) AS \"ChargerId\", r.\"SystemName\", " +
+                "IFNULL(p.\"ProjectId\", 0) AS \"ProjectId\", pm.\"ProjectName\", pm.\"ProjectNo\", r.\"InerCheckDate\", r.\"DeliverDate\", " +
+                "r.\"Status\", IFNULL(r.\"State\", 0) AS \"State\", p.\"Name\" AS \"productionName\", p.\"No\" AS \"productionNo\", " +
+                "r.\"IsDelete\" AS \"IsRecodeDelete\", p.\"Status\" AS \"pStatus\", r.\"SystemNo\", r.\"SystemModel\", " +
+                "IFNULL(si.\"TypeId\", 0) AS \"SystemTypeId\", IFNULL(r.\"IsScrap\", 0) AS \"IsScrap\", r.\"ProjectId\" AS \"OutProjectId\", " +
+                "r.\"Remark\", s.\"ProductionId\" AS \"productionId\" " +
+                "FROM \"ProductionSystemRecodes\" r " +
+                "LEFT JOIN \"ProductionSystems\" s ON s.\"Id\" = r.\"ProductionSystemId\" " +
+                "LEFT JOIN \"ProductionInfoes\" p ON p.\"Id\" = s.\"ProductionId\" " +
+                "LEFT JOIN \"ProjectManagements\" pm ON pm.\"Id\" = p.\"ProjectId\" " +
+                "LEFT JOIN \"SystemInfoes\" si ON si.\"Id\" = s.\"SystemId\""
+            }
+        };
+
+        /// <summary>
+        /// 每个环境事务只登记一个连接：另一个连接（范围外创建的上下文在范围内读数据，如延迟加载）不再登记，
+        /// 以自动提交方式执行，否则它的 BEGIN 会被该事务的写锁挡住
+        /// </summary>
+        internal class OneConnectionPerTransaction : IDbConnectionInterceptor
+        {
+            public void EnlistingTransaction(DbConnection connection, EnlistTransactionInterceptionContext interceptionContext)
+            {
+                var transaction = interceptionContext.Transaction;
+                var own = connection as SQLiteConnection;
+                if (transaction == null || own == null)
+                {
+                    return;
+                }
+                var key = transaction.TransactionInformation.LocalIdentifier;
+                SQLiteConnection scoped;
+                if (!scopedConnections.TryGetValue(key, out scoped))
+                {
+                    if (enlistedConnections.TryAdd(key, own))
+                    {
+                        transaction.TransactionCompleted += (sender, e) =>
+                        {
+                            SQLiteConnection done;
+                            enlistedConnections.TryRemove(key, out done);
+                        };
+                    }
+                    enlistedConnections.TryGetValue(key, out scoped);
+                }
+                if (scoped != own)
+                {
+                    interceptionContext.SuppressExecution();
+                }
+            }
+
+            public void EnlistedTransaction(DbConnection connection, EnlistTransactionInterceptionContext interceptionContext) { }
+            public void BeginningTransaction(DbConnection connection, BeginTransactionInterceptionContext interceptionContext) { }
+            public void BeganTransaction(DbConnection connection, BeginTransactionInterceptionContext interceptionContext) { }
+            public void Closing(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void Closed(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void ConnectionStringGetting(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void ConnectionStringGot(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void ConnectionStringSetting(DbConnection connection, DbConnectionPropertyInterceptionContext<string> interceptionContext) { }
+            public void ConnectionStringSet(DbConnection connection, DbConnectionPropertyInterceptionContext<string> interceptionContext) { }
+            public void ConnectionTimeoutGetting(DbConnection connection, DbConnectionInterceptionContext<int> interceptionContext) { }
+            public void ConnectionTimeoutGot(DbConnection connection, DbConnectionInterceptionContext<int> interceptionContext) { }
+            public void DatabaseGetting(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void DatabaseGot(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void DataSourceGetting(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void DataSourceGot(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void Disposing(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void Disposed(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void Opening(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void Opened(DbConnection connection, DbConnectionInterceptionContext interceptionContext) { }
+            public void ServerVersionGetting(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void ServerVersionGot(DbConnection connection, DbConnectionInterceptionContext<string> interceptionContext) { }
+            public void StateGetting(DbConnection connection, DbConnectionInterceptionContext<System.Data.ConnectionState> interceptionContext) { }
+            public void StateGot(DbConnection connection, DbConnectionInterceptionContext<System.Data.ConnectionState> interceptionContext) { }
         }
 
         private static string CreateTableSql(EntitySet set)
@@ -229,6 +323,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
             SetProviderFactory("System.Data.SQLite.EF6", SQLiteProviderFactory.Instance);
             SetProviderServices("System.Data.SQLite", (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices)));
             SetProviderFactoryResolver(new ProviderFactoryResolver());
+            AddInterceptor(new SYLEROCarManagerEntities.OneConnectionPerTransaction());
         }
 
         private class ProviderFactoryResolver : IDbProviderFactoryResolver

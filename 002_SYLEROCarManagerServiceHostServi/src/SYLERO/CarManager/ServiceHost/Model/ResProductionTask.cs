@@ -20,12 +20,12 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public DateTime? PlanStartTime { get; set; }
         public int? ProductStatus { get; set; }
         public DateTime? StartTime { get; set; }
-        public double FileSize { get; set; }
+        public double? FileSize { get; set; }
         public DateTime? AssignTime { get; set; }
         public string ProjecName { get; set; }
         public string ProductName { get; set; }
         public string ExtendEx { get; set; }
-        public List<ProductionTaskImage> ProductionTaskImages { get; set; }
+        public List<ProductionTaskImage> ProductionTaskImages { get; set; } = new List<ProductionTaskImage>();
         public string ChangeStaffName { get; set; }
         public int sortId { get; set; }
         public string Describle { get; set; }
