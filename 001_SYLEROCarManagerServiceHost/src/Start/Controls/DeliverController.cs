@@ -467,7 +467,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalCount = 0;
-                var result = _deliverService.GetDeliverManagerInfosByPage(pageIndex, pageSize, loginStaffId, keyword,ref totalCount);
+                var result = _deliverService.GetDeliverManagerInfosByPage(pageIndex, pageSize, loginStaffId, keyword, DateTime.MinValue, DateTime.MinValue, out totalCount);
                 if (result == null)
                 {
                     return CustomResult.Fail(100000003, null);
@@ -498,7 +498,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int totalCount = 0;
-                var result = _deliverService.GetDeliverManagerInfosByPage(json,param.UserId, param.pageIndex, param.pageSize, ref totalCount);
+                var result = _deliverService.GetDeliverManagerInfosByPage(json,param.UserId, param.pageIndex, param.pageSize, out totalCount);
                 if (result == null)
                 {
                     return CustomResult.Fail(100000003, null);

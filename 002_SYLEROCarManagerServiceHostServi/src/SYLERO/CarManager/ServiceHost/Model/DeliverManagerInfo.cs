@@ -9,8 +9,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
     {
         public string No { get; set; }
         public DateTime CreatDate { get; set; }
-        public List<OutStorageInfo> OutStorageInfos { get; set; }
-        public List<ResProductionSystemRecode> ProductionSystemRecodes { get; set; }
+        public List<OutStorageInfo> OutStorageInfos { get; set; } = new List<OutStorageInfo>();
+        public List<ResProductionSystemRecode> ProductionSystemRecodes { get; set; } = new List<ResProductionSystemRecode>();
         public int Id { get; set; }
         public int DeliverType { get; set; }
         public int ApplicatUserId { get; set; }
@@ -25,8 +25,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int ApprovalPersonId { get; set; }
         public int ChangeContractId { get; set; }
         public bool IsBreak { get; set; }
-        public List<ResDeliverInfo> DeliverInfos { get; set; }
-        public List<ResCheckInfo> CheckInfos { get; set; }
+        public List<ResDeliverInfo> DeliverInfos { get; set; } = new List<ResDeliverInfo>();
+        public List<ResCheckInfo> CheckInfos { get; set; } = new List<ResCheckInfo>();
         public string ApplicatUserName { get; set; }
         public string ApprovalPerson { get; set; }
         public string ContractInfoNo { get; set; }

@@ -8,7 +8,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
     public partial class ResDeliverInfo
     {
         public DateTime? DeliverDate { get; set; }
-        public List<DeliverFileInfo> DeliverFileInfoes { get; set; }
+        public List<DeliverFileInfo> DeliverFileInfoes { get; set; } = new List<DeliverFileInfo>();
         public int DeliverManagerId { get; set; }
         public string StaffNames { get; set; }
         public int Id { get; set; }
