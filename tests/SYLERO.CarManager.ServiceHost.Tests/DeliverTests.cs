@@ -1,0 +1,173 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SYLERO.CarManager.ServiceHost.Entity;
+using System;
+using System.Linq;
+using Xunit;
+
+namespace SYLERO.CarManager.ServiceHost.Tests
+{
+    public class DeliverTests
+    {
+        private static JObject Post(string action, object data, int pageIndex = 0)
+        {
+            return TestServer.Post("api/Deliver/" + action, new { Token = TestServer.Token, pageIndex = pageIndex, Data = JsonConvert.SerializeObject(data) });
+        }
+
+        private static JObject Get(string action, string query)
+        {
+            return TestServer.Get("api/Deliver/" + action + "?" + query + "&token=" + TestServer.Token);
+        }
+
+        private static int AddDeliver(int systemId, string orderNo, params string[] files)
+        {
+            var answer = Post("AddDeliverInfo", new
+            {
+                ProductionSystemId = systemId,
+                OrderNo = orderNo,
+                StaffIds = "",
+                DeliverDate = new DateTime(2021, 3, 4),
+                DeliverFileInfoes = files.Select(f => new { Name = f, FilePath = "/d/" + f })
+            });
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            return (int)answer["Data"];
+        }
+
+        [Fact]
+        public void AddDeliverInfoStoresTheDeliveryAndItsFilesAndTheQueriesReadIt()
+        {
+            var one = TestServer.Add(new StaffInfo { Name = "发货甲" });
+            var two = TestServer.Add(new StaffInfo { Name = "发货乙" });
+            var answer = Post("AddDeliverInfo", new
+            {
+                ProductionSystemId = 1101,
+                DeliverDate = new DateTime(2021, 3, 4),
+                DeliverWay = "物流",
+                DeliveryAddress = "北京",
+                DeliveryName = "收货人",
+                DeliveryPhone = "123",
+                OrderNo = "WL001",
+                StaffIds = one.Id + ",x," + two.Id,
+                DeliverFileInfoes = new[] { new { Name = "a.jpg", FilePath = "/d/a.jpg" } }
+            });
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            int id = (int)answer["Data"];
+
+            var deliver = Get("QueryById", "Id=" + id)["Data"];
+            Assert.Equal("WL001", (string)deliver["OrderNo"]);
+            Assert.Equal("物流", (string)deliver["DeliverWay"]);
+            Assert.Equal(new DateTime(2021, 3, 4), (DateTime)deliver["DeliverDate"]);
+            Assert.Equal("发货甲,发货乙", (string)deliver["StaffNames"]);
+            Assert.Equal("a.jpg", (string)deliver["DeliverFileInfoes"].Single()["Name"]);
+
+            AddDeliver(1101, "WL002");
+            AddDeliver(1102, "WL003");
+            var page = Get("GetDeliverInfosByPage", "pageIndex=1&pageSize=1&systemId=1101");
+            Assert.Equal(2, (int)page["TotalCount"]);
+            Assert.Equal("WL002", (string)page["Data"].Single()["OrderNo"]);
+            Assert.Equal("WL001", (string)Get("GetDeliverInfosByPage", "pageIndex=2&pageSize=1&systemId=1101")["Data"].Single()["OrderNo"]);
+
+            Assert.False((bool)Get("QueryById", "Id=99999")["IsSuccess"]);
+        }
+
+        [Fact]
+        public void ModifyDeliverInfoWritesTheFieldsAndKeepsOnlyTheSentFiles()
+        {
+            int id = AddDeliver(1111, "旧单号", "a.jpg", "b.jpg");
+            var deliver = Get("QueryById", "Id=" + id)["Data"];
+            var keep = deliver["DeliverFileInfoes"].First(f => (string)f["Name"] == "a.jpg");
+            keep["Name"] = "a2.jpg";
+            var answer = Post("ModifyDeliverInfo", new { Id = id, ProductionSystemId = 1111, OrderNo = "新单号", DeliverWay = "自提", StaffIds = "", DeliverFileInfoes = new object[] { keep, new { Name = "c.jpg" } } });
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+
+            deliver = Get("QueryById", "Id=" + id)["Data"];
+            Assert.Equal("新单号", (string)deliver["OrderNo"]);
+            Assert.Equal("自提", (string)deliver["DeliverWay"]);
+            Assert.Equal(new[] { "a2.jpg", "c.jpg" }, deliver["DeliverFileInfoes"].Select(f => (string)f["Name"]).OrderBy(n => n).ToArray());
+            Assert.False((bool)Post("ModifyDeliverInfo", new { Id = 99999, StaffIds = "" })["IsSuccess"]);
+        }
+
+        [Fact]
+        public void DeleteDeliverInfosRemovesDeliveriesWithTheirFilesAndRefusesAnUnknownId()
+        {
+            int one = AddDeliver(1121, "一", "a.jpg");
+            int two = AddDeliver(1121, "二");
+            var answer = Post("DeleteDeliverInfos", new[] { new { Id = one }, new { Id = 99999 } });
+            Assert.False((bool)answer["IsSuccess"]);
+            Assert.Contains("99999", (string)answer["Message"]);
+
+            Assert.True((bool)Post("DeleteDeliverInfos", new[] { new { Id = one }, new { Id = two } })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.False(db.DeliverInfoes.Any(d => d.ProductionSystemId == 1121));
+                Assert.False(db.DeliverFileInfoes.Any(f => f.DeliverId == one));
+            }
+        }
+
+        [Fact]
+        public void SureDeliverInfoShipsTheSystemItsTaskAndTheOrderOnceEverySystemIsShipped()
+        {
+            var production = TestServer.Add(new ProductionInfo { Name = "发货订单", Status = 7, CurentStatus = 7 });
+            var first = TestServer.Add(new ProductionSystem { ProductionId = production.Id, ProductStatus = 5 });
+            var second = TestServer.Add(new ProductionSystem { ProductionId = production.Id, ProductStatus = 5 });
+            var manager = TestServer.Add(new DeliverManager { Name = "任务", Statue = 3, CreatDate = DateTime.Now });
+            TestServer.Add(new DeliverInfo { ProductionSystemId = first.Id, DeliverManagerId = manager.Id, StaffIds = "" });
+            TestServer.Add(new DeliverInfo { ProductionSystemId = second.Id, StaffIds = "" });
+
+            Assert.True((bool)Post("SureDeliverInfo", first.Id)["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(6, db.ProductionSystems.Single(s => s.Id == first.Id).ProductStatus);
+                Assert.Equal(5, db.DeliverManagers.Single(m => m.Id == manager.Id).Statue);
+                Assert.Equal(7, db.ProductionInfoes.Single(p => p.Id == production.Id).Status);
+            }
+            Assert.True((bool)Post("SureDeliverInfo", second.Id)["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                var order = db.ProductionInfoes.Single(p => p.Id == production.Id);
+                Assert.Equal(8, order.Status);
+                Assert.Equal(8, order.CurentStatus);
+            }
+            // A system that is gone answers a failure.
+            Assert.False((bool)Post("SureDeliverInfo", 99999)["IsSuccess"]);
+        }
+
+        [Fact]
+        public void AddDeviceAndDeliverInfoLinksRecordsAndGetResDeliverInfosReadsTheirDeliveries()
+        {
+            var system = TestServer.Add(new ProductionSystem { ProductionId = 0 });
+            var record = TestServer.Add(new ProductionSystemRecode { No = "CP-1", ProductionSystemId = system.Id });
+            int linked = AddDeliver(1131, "关联");
+            int other = AddDeliver(1131, "改关联");
+            int own = AddDeliver(system.Id, "本系统");
+
+            var answer = Post("AddDeviceAndDeliverInfo", new[] { new { Id = record.Id, DeliverDate = new DateTime(2021, 5, 6) } }, linked);
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            // Linking the record again moves its one link row.
+            Assert.True((bool)Post("AddDeviceAndDeliverInfo", new[] { new { Id = record.Id, DeliverDate = DateTime.MinValue } }, other)["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(other, db.SystemRecodeDeliverOrCheckInfoes.Single(l => l.ProductionSystemRecordId == record.Id).DeliverId);
+                Assert.Equal(new DateTime(1900, 1, 1), db.ProductionSystemRecodes.Single(r => r.Id == record.Id).DeliverDate);
+            }
+
+            var delivers = Get("GetResDeliverInfos", "reordId=" + record.Id)["Data"];
+            Assert.Equal(new[] { other, own }, delivers.Select(d => (int)d["Id"]).ToArray());
+        }
+
+        [Fact]
+        public void AddResaveDeliverFilesStoresVoucherPhotosThatGetRecveDeliverFileInfoByReadsByOrder()
+        {
+            var production = TestServer.Add(new ProductionInfo { Name = "凭证订单" });
+            var system = TestServer.Add(new ProductionSystem { ProductionId = production.Id });
+            int id = AddDeliver(system.Id, "凭证", "普通.jpg");
+
+            var answer = Post("AddResaveDeliverFiles", new[] { new { DeliverId = id, Name = "凭证.jpg", FilePath = "/d/p.jpg" } });
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+
+            var files = Get("GetRecveDeliverFileInfoBy", "productionId=" + production.Id)["Data"];
+            Assert.Equal("凭证.jpg", (string)files.Single()["Name"]);
+            Assert.Equal(1, (int)files.Single()["Type"]);
+        }
+    }
+}
