@@ -169,5 +169,64 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal("凭证.jpg", (string)files.Single()["Name"]);
             Assert.Equal(1, (int)files.Single()["Type"]);
         }
+
+        private static int AddManager(object manager)
+        {
+            var answer = Post("AddDeliverManagerInfo", manager);
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            return (int)answer["Data"];
+        }
+
+        [Fact]
+        public void AddDeliverManagerInfoNumbersTheTaskWithItsOutStoragesAndRecordsAndGetDeliverManagerInfoByIdReadsIt()
+        {
+            var applicant = TestServer.Add(new StaffInfo { Name = "申请人" });
+            var customer = TestServer.Add(new CustomerInfo { Name = "任务客户" });
+            var contract = TestServer.Add(new ContractInfo { No = "HT-1101" });
+            var project = TestServer.Add(new ProjectManagement { ProjectName = "任务项目", ProjectNo = "XM-1" });
+            var factory = TestServer.Add(new FactoryInfo { FactoryName = "发货厂" });
+            var system = TestServer.Add(new ProductionSystem { ProductionId = 0 });
+            var record = TestServer.Add(new ProductionSystemRecode { No = "CP-2", ProductionSystemId = system.Id, Status = 0 });
+            string today = "FH" + DateTime.Now.ToString("yyyyMMdd");
+
+            int id = AddManager(new
+            {
+                Name = "发货任务",
+                Statue = 0,
+                ApplicatUserId = applicant.Id,
+                CustomerId = customer.Id,
+                ContractInfoId = contract.Id,
+                ProjectId = project.Id,
+                DeliverFactoryId = factory.Id,
+                ReceivingPersonName = "收货人",
+                OutStorageInfos = new[] { new { Type = 1, Remark = "随货出库" } },
+                ProductionSystemRecodes = new[] { new { Id = record.Id } }
+            });
+            TestServer.Add(new DeliverInfo { ProductionSystemId = system.Id, DeliverManagerId = id, DeliverDate = new DateTime(2021, 7, 8), StaffIds = "" });
+            TestServer.Add(new CheckInfo { ProductionSystemId = system.Id, DeliverManagerId = id, CheckType = 3, CheckDate = new DateTime(2021, 8, 9) });
+
+            var manager = Get("GetDeliverManagerInfoById", "id=" + id)["Data"];
+            string no = (string)manager["No"];
+            Assert.StartsWith(today, no);
+            Assert.Equal("发货任务", (string)manager["Name"]);
+            Assert.Equal("申请人", (string)manager["ApplicatUserName"]);
+            Assert.Equal("任务客户", (string)manager["CustomerName"]);
+            Assert.Equal("HT-1101", (string)manager["ContractInfoNo"]);
+            Assert.Equal("XM-1", (string)manager["ProjectNo"]);
+            Assert.Equal("发货厂", (string)manager["DeliverFactory"]);
+            Assert.Equal(new DateTime(2021, 7, 8).ToShortDateString(), (string)manager["DeliverDate"]);
+            Assert.Equal("CP-2", (string)manager["ProductionSystemRecodes"].Single()["No"]);
+            Assert.Equal(id, (int)manager["DeliverInfos"].Single()["DeliverManagerId"]);
+            Assert.Equal(3, (int)manager["CheckInfos"].Single()["CheckType"]);
+            var outStorage = manager["OutStorageInfos"].Single();
+            Assert.StartsWith("JL" + DateTime.Now.ToString("yyyyMMdd"), (string)outStorage["No"]);
+            Assert.Equal("随货出库", (string)outStorage["Remark"]);
+            Assert.Equal(no + "发货任务出库单", (string)outStorage["SystemRemark"]);
+
+            // The next task of the day takes the next number.
+            int next = AddManager(new { Name = "第二个任务" });
+            string nextNo = (string)Get("GetDeliverManagerInfoById", "id=" + next)["Data"]["No"];
+            Assert.Equal(int.Parse(no.Substring(10)) + 1, int.Parse(nextNo.Substring(10)));
+        }
     }
 }
