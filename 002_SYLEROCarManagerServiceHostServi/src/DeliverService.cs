@@ -591,7 +591,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     foreach (DeliverManagerInfo model in models)
                     {
                         var dm = db.DeliverManagers.FirstOrDefault(d => d.Id == model.Id);
-                        var oldOutStroage = db.DeviceOutStorages.Where(o => o.DeliverManagerId == model.Id);
+                        // Read in full first: an open SQLite reader blocks the stock service's delete on its own connection.
+                        var oldOutStroage = db.DeviceOutStorages.Where(o => o.DeliverManagerId == model.Id).ToList();
                         foreach (var outstorage in oldOutStroage)
                         {
                             var o = _stockService.GetOutStorageById(outstorage.Id);
@@ -813,9 +814,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         skip = skip - rowCount;
                     }
                         // Non-priority rows are the exact complement of the priority filter,
-                        // ordered the same way by No, descending. Up to pageSize of them are
-                        // appended after the priority rows.
-                        foreach (var model in query.Where(s => s.Statue != (int)DeliverStatus.Saving && s.Statue != (int)DeliverStatus.Aduit && s.Statue != 6 && s.Statue != (int)DeliverStatus.ChangeContract).OrderByDescending(s => s.No).Skip(skip).Take(pageSize).ToList())
+                        // ordered the same way by No, descending. They fill the needsure slots
+                        // left after the priority rows.
+                        foreach (var model in query.Where(s => s.Statue != (int)DeliverStatus.Saving && s.Statue != (int)DeliverStatus.Aduit && s.Statue != 6 && s.Statue != (int)DeliverStatus.ChangeContract).OrderByDescending(s => s.No).Skip(skip).Take(needsure).ToList())
                         {
                             list.Add(ConverToDeliverManagerInfo(model, staffInfos, projects, customerInfos, contractInfos, factorys, deliverInfos, checkInfos));
                         }

@@ -228,5 +228,153 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             string nextNo = (string)Get("GetDeliverManagerInfoById", "id=" + next)["Data"]["No"];
             Assert.Equal(int.Parse(no.Substring(10)) + 1, int.Parse(nextNo.Substring(10)));
         }
+
+        private static DeviceOutStorage OutStorage(int managerId, int statue)
+        {
+            return TestServer.Add(new DeviceOutStorage { No = "CK-" + managerId + "-" + statue, DeliverManagerId = managerId, Statue = statue, Conclusion = false, TotalAmount = 0, IsToTovoid = 0 });
+        }
+
+        [Fact]
+        public void ModifyDeliverManagerInfoWritesTheTaskItsOutStoragesAndItsRecords()
+        {
+            var first = TestServer.Add(new ProductionSystemRecode { No = "CP-3", Status = 0 });
+            var second = TestServer.Add(new ProductionSystemRecode { No = "CP-4", Status = 0 });
+            int id = AddManager(new { Name = "待修改", ProductionSystemRecodes = new[] { new { Id = first.Id } } });
+            var kept = OutStorage(id, 1);
+            var dropped = OutStorage(id, 0);
+            var notDeletable = OutStorage(id, 2);
+
+            var manager = Get("GetDeliverManagerInfoById", "id=" + id)["Data"];
+            manager["Name"] = "已修改";
+            manager["Statue"] = "Aduit";
+            manager["OutStorageInfos"] = new JArray(new JObject { ["Id"] = kept.Id, ["Remark"] = "改过" }, new JObject { ["Type"] = 2, ["Remark"] = "新出库单" });
+            manager["ProductionSystemRecodes"] = new JArray(new JObject { ["Id"] = second.Id });
+            var answer = Post("ModifyDeliverManagerInfo", manager);
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+
+            using (var db = TestServer.Db())
+            {
+                var task = db.DeliverManagers.Single(m => m.Id == id);
+                Assert.Equal("已修改", task.Name);
+                Assert.Equal(1, task.Statue);
+                // Only a removed order in status 0 or 5 is deleted.
+                var orders = db.DeviceOutStorages.Where(o => o.DeliverManagerId == id).OrderBy(o => o.Id).ToList();
+                Assert.Equal(new[] { kept.Id, notDeletable.Id }, orders.Take(2).Select(o => o.Id).ToArray());
+                Assert.Equal("改过", orders[0].Remark);
+                Assert.Equal("新出库单", orders[2].Remark);
+                Assert.StartsWith("CK", orders[2].No);
+                Assert.Equal(0, db.ProductionSystemRecodes.Single(r => r.Id == first.Id).DeliverManagerId);
+                Assert.Equal(id, db.ProductionSystemRecodes.Single(r => r.Id == second.Id).DeliverManagerId);
+            }
+        }
+
+        [Fact]
+        public void DeleteDeliverManagerInfoRemovesTheTaskAndItsOutStoragesAndFreesItsRecords()
+        {
+            var record = TestServer.Add(new ProductionSystemRecode { No = "CP-5", Status = 0 });
+            int id = AddManager(new { Name = "待删除", ProductionSystemRecodes = new[] { new { Id = record.Id } } });
+            OutStorage(id, 0);
+
+            Assert.True((bool)Post("DeleteDeliverManagerInfo", new[] { new { Id = id } })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.False(db.DeliverManagers.Any(m => m.Id == id));
+                Assert.False(db.DeviceOutStorages.Any(o => o.DeliverManagerId == id));
+                Assert.Equal(0, db.ProductionSystemRecodes.Single(r => r.Id == record.Id).DeliverManagerId);
+            }
+            // A task that is gone answers a failure.
+            Assert.False((bool)Post("DeleteDeliverManagerInfo", new[] { new { Id = id } })["IsSuccess"]);
+        }
+
+        [Fact]
+        public void ChangeStatueDeliverManagerInfoCarriesTheStatusToTheTaskAndItsOutStorages()
+        {
+            var contract = TestServer.Add(new ContractInfo { No = "HT-替换" });
+            int id = AddManager(new { Name = "状态任务" });
+            var order = OutStorage(id, 0);
+
+            Assert.True((bool)Post("ChangeStatueDeliverManagerInfo", new { Id = id, Statue = "Aduit", ApplicatUserId = 7 })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(7, db.DeliverManagers.Single(m => m.Id == id).ApplicatUserId);
+                Assert.Equal(1, db.DeviceOutStorages.Single(o => o.Id == order.Id).Statue);
+            }
+            var stored = OutStorage(id, 4);
+            Assert.True((bool)Post("ChangeStatueDeliverManagerInfo", new { Id = id, Statue = "Pass", ApprovalPersonId = 8 })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(5, db.DeviceOutStorages.Single(o => o.Id == order.Id).Statue);
+                Assert.Equal(8, db.DeviceOutStorages.Single(o => o.Id == order.Id).ApprovalPersonId);
+                // An order already in status 4 keeps it.
+                Assert.Equal(4, db.DeviceOutStorages.Single(o => o.Id == stored.Id).Statue);
+            }
+            Assert.True((bool)Post("ChangeStatueDeliverManagerInfo", new { Id = id, Statue = "Convelesce", ConclusionMark = "结论" })["IsSuccess"]);
+            Assert.True((bool)Post("ChangeStatueDeliverManagerInfo", new { Id = id, Statue = "ChangeContract", ChangeContractId = contract.Id })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                var task = db.DeliverManagers.Single(m => m.Id == id);
+                Assert.Equal("结论", task.ConclusionMark);
+                Assert.Equal(contract.Id, task.ContractInfoId);
+                Assert.Equal(8, task.Statue);
+                Assert.Equal("HT-替换", db.DeviceOutStorages.Single(o => o.Id == order.Id).ContractNo);
+            }
+            Assert.False((bool)Post("ChangeStatueDeliverManagerInfo", new { Id = 99999, Statue = "Aduit" })["IsSuccess"]);
+        }
+
+        [Fact]
+        public void GetDeliverManagerInfosByPageListsOpenTasksFirstAndHidesOthersSavedOrPassedTasks()
+        {
+            var me = TestServer.Add(new StaffInfo { Name = "查看人" });
+            TestServer.Add(new UserInfo { UserName = "查看人", StaffId = me.Id, Right = 1 });
+            Func<string, int, int, DeliverManager> task = (no, statue, applicant) =>
+                TestServer.Add(new DeliverManager { No = no, Name = "分页任务", Statue = statue, ApplicatUserId = applicant });
+            task("FY-1", 0, me.Id);
+            task("FY-2", 0, me.Id + 1000);
+            task("FY-3", 3, me.Id + 1000);
+            task("FY-4", 2, 0);
+            task("FY-5", 1, 0);
+            task("FY-6", 7, 0);
+
+            Func<int, string[]> page = index =>
+            {
+                var answer = Get("GetDeliverManagerInfosByPage", "pageIndex=" + index + "&pageSize=3&loginStaffId=" + me.Id + "&keyword=分页任务");
+                Assert.Equal(4, (int)answer["TotalCount"]);
+                return answer["Data"].Select(m => (string)m["No"]).ToArray();
+            };
+            Assert.Equal(new[] { "FY-5", "FY-1", "FY-6" }, page(1));
+            Assert.Equal(new[] { "FY-4" }, page(2));
+            // A staff id that no user has answers a failure.
+            Assert.False((bool)Get("GetDeliverManagerInfosByPage", "pageIndex=1&pageSize=3&loginStaffId=99999&keyword=")["IsSuccess"]);
+        }
+
+        [Fact]
+        public void GetDeliverManagerInfosByPagePostFiltersByTheGivenKeysAndShowsAPlainUserOnlyHisOwnTasks()
+        {
+            var customer = TestServer.Add(new CustomerInfo { Name = "筛选客户" });
+            var admin = TestServer.Add(new StaffInfo { Name = "管理员" });
+            var plain = TestServer.Add(new StaffInfo { Name = "普通用户" });
+            TestServer.Add(new UserInfo { UserName = "管理员", StaffId = admin.Id, Right = 1 });
+            TestServer.Add(new UserInfo { UserName = "普通用户", StaffId = plain.Id, Right = 2 });
+            TestServer.Add(new DeliverManager { No = "SX-1", CustomerId = customer.Id, Statue = 2, ApplicatUserId = plain.Id, ApplicatDate = new DateTime(2021, 1, 1) });
+            TestServer.Add(new DeliverManager { No = "SX-2", CustomerId = customer.Id, Statue = 1, ApplicatUserId = admin.Id, ApplicatDate = new DateTime(2021, 1, 1) });
+            TestServer.Add(new DeliverManager { No = "SX-3", CustomerId = customer.Id, Statue = 2, ApplicatUserId = admin.Id, ApplicatDate = new DateTime(2021, 2, 1) });
+            TestServer.Add(new DeliverManager { No = "SX-4", Statue = 2, ApplicatUserId = admin.Id });
+
+            Func<int, JToken> query = staffId => TestServer.Post("api/Deliver/GetDeliverManagerInfosByPage",
+                new { Token = TestServer.Token, UserId = staffId, pageIndex = 1, pageSize = 10, Data = JsonConvert.SerializeObject(new { CustomerId = customer.Id }) });
+            Assert.Equal(new[] { "SX-2", "SX-3", "SX-1" }, query(admin.Id)["Data"].Select(m => (string)m["No"]).ToArray());
+            Assert.Equal("筛选客户", (string)query(admin.Id)["Data"][0]["CustomerName"]);
+            Assert.Equal(new[] { "SX-1" }, query(plain.Id)["Data"].Select(m => (string)m["No"]).ToArray());
+            Assert.False((bool)query(99999)["IsSuccess"]);
+        }
+
+        [Fact]
+        public void AnUnknownTokenAnswers100000005()
+        {
+            var answer = TestServer.Get("api/Deliver/GetDeliverManagerInfoById?id=1&token=unknown");
+            Assert.Equal(100000005, (int)answer["Code"]);
+            answer = TestServer.Post("api/Deliver/AddDeliverInfo", new { Token = "unknown", Data = "{}" });
+            Assert.Equal(100000005, (int)answer["Code"]);
+        }
     }
 }
