@@ -226,7 +226,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var kept = Record(order.SystemId, "RQ-1");
             var destroyed = TestServer.Add(new ProductionSystemRecode { ProductionSystemId = order.SystemId, No = "RQ-2", IsScrap = 0, State = 0, Status = (int)StatueType.已銷毀 });
             var deleted = TestServer.Add(new ProductionSystemRecode { ProductionSystemId = order.SystemId, No = "RQ-3", IsScrap = 0, State = 0, Status = 1, IsDelete = 1 });
-            var query = new { No = "RQ-", QueryStatuses = new[] { StatueType.已銷毀 }, SystemId = order.System.Id, SystemTypeId = 7 };
+            var query = new { No = "RQ-", QueryStatuses = new[] { StatueType.已銷毀 }, SystemId = order.System.Id, SystemTypeId = order.System.TypeId };
 
             var all = Post("GetAllProductionSystemRecodes", query);
             Assert.Equal(1, (int)all["TotalCount"]);

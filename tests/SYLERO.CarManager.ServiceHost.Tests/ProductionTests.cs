@@ -42,7 +42,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
                 string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
                 order.Staff = TestServer.Add(new StaffInfo { Name = "员工" + tag });
                 order.Project = TestServer.Add(new ProjectManagement { ProjectName = "项目" + tag, ProjectNo = "P" + tag, Concludingdate = concluded });
-                order.System = TestServer.Add(new SystemInfo { Name = "系统" + tag, No = "S" + tag, Model = "M" + tag, TypeId = 7, DefinePersonId = 0 });
+                order.System = TestServer.Add(new SystemInfo { Name = "系统" + tag, No = "S" + tag, Model = "M" + tag, TypeId = TestServer.Add(new SystemType { TypeName = "类型" + tag }).Id, DefinePersonId = 0 });
                 order.Ticket = TestServer.Add(new ProductTicket { TicketNo = "T" + tag });
                 var answer = Post("AddProductionInfo", new
                 {
