@@ -22,7 +22,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             // Copies a production system into its history row. An install date of
             // DateTime.MinValue is stored as 1900-01-01. model.SystemInfo must be non-null because
             // Name is read from it. The same model.Id fills Id, ProductionSystemId and
-            // PlatformProductionSystemInfoId.
+            // PlatformProductionSystemInfoId; HistoryPlatformCarInfoId links it to its header.
             return new HistoryPlatformProductionSystemInfo
             {
                 ProductionSystemId = model.Id,
@@ -33,7 +33,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 Name = model.SystemInfo.Name,
                 No = model.No,
                 PlatformProductionSystemInfoId = model.Id,
-                SystemId = model.SystemId
+                SystemId = model.SystemId,
+                HistoryPlatformConfigInfoId = model.HistoryPlatformCarInfoId
             };
         }
 
@@ -63,15 +64,16 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <returns>model</returns>
         private HistoryPlatformConfigGroup ConverToHistoryPlatformConfigGroup(PlatformConfigGroupInfo model)
         {
-            // The history row gets its link from PlatformConfigGroupId, and its own Id is left for
-            // the store to assign.
+            // The history row gets its link from PlatformConfigGroupId and its header from
+            // HistoryPlatformCarInfoConfigId; its own Id is left for the store to assign.
             return new HistoryPlatformConfigGroup
             {
                 Extend = model.Extend,
                 ExtendEx = model.ExtendEx,
                 PlatformConfigGroupId = model.Id,
                 Type = (int)(PlatGroupType)model.Type,
-                TypeName = model.Name
+                TypeName = model.Name,
+                HistoryPlatformCarConfigId = model.HistoryPlatformCarInfoConfigId
             };
         }
 

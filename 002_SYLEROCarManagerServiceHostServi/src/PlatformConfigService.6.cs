@@ -43,14 +43,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
 
                             s.HistoryPlatformCarInfoId = config.Id;
-                            db.HistoryPlatformProductionSystemInfoes.Add(s.ConverToHistroyPlatformSystmInfo());
+                            db.HistoryPlatformProductionSystemInfoes.Add(ConverToHistoryPlatformProductionSystemInfo(s));
                             s.PlatformSystemInerTypeInfos.ForEach(inerType =>
                             {
                                 // The inner type takes its parent key from the system model's
                                 // HistoryPlatformSystemInfoId, not from a database-generated
                                 // value, so that property must already be set when this runs.
                                 inerType.HistroyPlatformSystemInfoId = s.HistoryPlatformSystemInfoId;
-                                db.HistoryPlatformSystemInerTypes.Add(inerType.ConverTHistorySystemInerTypeInfo());
+                                db.HistoryPlatformSystemInerTypes.Add(CoverToHistoryPlatformSystemInerType(inerType));
                                 // Only Document, Device and SoftWare inner types carry child rows;
                                 // any other type is saved with no children.
                                 switch (inerType.Type)
@@ -59,21 +59,21 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                         inerType.PlatformSystemDocmentInfos.ForEach(doc =>
                                         {
                                             doc.HistroyPlatformSystemInerTypeInfoId = inerType.HistoryPlatformSystemInerTypeInfoId;
-                                            db.HistoryPlatformSystemDocments.Add(doc.ConverToHistoryPlatformDocmentInfo());
+                                            db.HistoryPlatformSystemDocments.Add(ConverToHistoryPlatformSystemDocment(doc));
                                         });
                                         break;
                                     case InrgroupType.Device:
                                         inerType.PlatformSystemDeviceInfos.ForEach(dev =>
                                         {
                                             dev.HistroyPlatformSystemInerTypeInfoId = inerType.HistoryPlatformSystemInerTypeInfoId;
-                                            db.HistoryPlatformSystemDevices.Add(dev.ConverToHistoryPlatformEquipmentInfo());
+                                            db.HistoryPlatformSystemDevices.Add(CoverToHistoryPlatformSystemDevice(dev));
                                         });
                                         break;
                                     case InrgroupType.SoftWare:
                                         inerType.PlatformSystemSoftWareInfos.ForEach(soft =>
                                         {
                                             soft.HistroyPlatformSystemInerTypeInfoId = inerType.HistoryPlatformSystemInerTypeInfoId;
-                                            db.HistoryPlatformSystemSoftWares.Add(soft.ConverToHistoryPlatformSoftWareInfo());
+                                            db.HistoryPlatformSystemSoftWares.Add(CoverToHistoryPlatformSystemSoftWare(soft));
                                         });
                                         break;
                                 }
@@ -85,29 +85,29 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         model.PlatformConfigGorupInfos.ForEach(g =>
                         {
                             g.HistoryPlatformCarInfoConfigId = config.Id;
-                            db.HistoryPlatformConfigGroups.Add(g.ConverToHistoryPlatformConfigGroup());
+                            db.HistoryPlatformConfigGroups.Add(ConverToHistoryPlatformConfigGroup(g));
                             g.PlatformParameterInfos.ForEach(p =>
                             {
                                 // Parameters, equipment, documents and software are linked through
                                 // the group model's HistoryPlatformConfigGroupInfoId, which must
                                 // be set before this call.
                                 p.HistoryPlatformConfigGroupId = g.HistoryPlatformConfigGroupInfoId;
-                                db.HistoryPlatformParameters.Add(p.ConverToHisryPlatformParameter());
+                                db.HistoryPlatformParameters.Add(ConverToHistoryPlatformParameter(p));
                             });
                             g.PlatformEquipmentInfos.ForEach(e =>
                             {
                                 e.HistoryPlatformConfigGroupId = g.HistoryPlatformConfigGroupInfoId;
-                                db.HistoryPlatformEquipments.Add(e.ConverToHistoryPlatformEquipmentInfo());
+                                db.HistoryPlatformEquipments.Add(ConverToHistoryPlatformEquipment(e));
                             });
                             g.DocmentInfos.ForEach(d =>
                             {
                                 d.HistroyPlatformConfigGroupId = g.HistoryPlatformConfigGroupInfoId;
-                                db.HistoryPlatformDocments.Add(d.ConverToHistoryPlatformDocmentInfo());
+                                db.HistoryPlatformDocments.Add(ConverToHistoryPlatformDocment(d));
                             });
                             g.SoftWareInfos.ForEach(s =>
                             {
                                 s.HistroyPlatformConfigGroupId = g.HistoryPlatformConfigGroupInfoId;
-                                db.HistoryPlatformSoftWares.Add(s.ConverToHistoryPlatformSoftWareInfo());
+                                db.HistoryPlatformSoftWares.Add(ConverToHistoryPlatformSoftWare(s));
                             });
                         });
                         //提交事务

@@ -95,8 +95,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         allPlatformProductionSystemInfoes = db.RepairPlatformProductionSystemInfoes.Where(s => s.PlatformConfigInfoId == carConfig.Id).ToList();
                         // Stored subsystems go into the keep-list as well as the incoming ones, so
                         // the later subsystem pass compares against both.
-                        allPlatformProductionSystemInfoes.ForEach(s => oldPlatformSystemInfos.Add(ConverToPlatformSystemInfo(s)));
-                        allPlatformSystemInerTypes.ForEach(s => oldPlatformSystemInerTypeInfos.Add(ConverToPlatformSystemInerTypeInfo(s)));
+                        allPlatformProductionSystemInfoes.ForEach(s => oldPlatformSystemInfos.Add(ConverToPlatformSystemInfo(s, null, null, new List<StaffInfo>(), new List<FactoryInfo>(), new List<SystemType>())));
+                        allPlatformSystemInerTypes.ForEach(s => oldPlatformSystemInerTypeInfos.Add(CoverToPlatformSystemInerTypeInfo(s)));
 
                         //机组零件表
                         allPlatformConfigGroups = db.RepairPlatformConfigGroups.Where(g => g.PlatformCarConfigId == carConfig.Id).ToList();
@@ -158,13 +158,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             oldPlatformSystemInerTypeInfos.AddRange(systemInfo.PlatformSystemInerTypeInfos);
                             systemInfo.PlatformSystemInerTypeInfos.ForEach(p =>
                             {
-                                var systemIner = db.RepairPlatformSystemInerTypes.FirstOrDefault(s => s.Id == p.HistoryPlatformSystemInerTypeId);
+                                var systemIner = db.RepairPlatformSystemInerTypes.FirstOrDefault(s => s.Id == p.HistoryPlatformSystemInerTypeInfoId);
                                 if (systemIner == null)
                                 {
-                                    var performanceInerType = ConverToRepairPlatformSystemInerType(p);
+                                    var performanceInerType = CoverToRepairPlatformSystemInerType(p);
                                     // New inner types hang off the subsystem row found or created
                                     // above, so that row must already have its Id.
-                                    performanceInerType.ProductionSystemId = system.Id;
+                                    performanceInerType.PlatformProductSystemId = system.Id;
                                     db.RepairPlatformSystemInerTypes.Add(performanceInerType);
                                 }
                                 else
@@ -299,9 +299,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     parameter.ProductionSystemName = parameInfo.ProductionSystemName;
                                     parameter.ProductionSystemNo = parameInfo.ProductionSystemNo;
                                     parameter.Remark = parameInfo.Remark;
-                                    // Only the update path maps a MinValue set date to 1900-01-01.
-                                    // The value the parameter cleanup pass compares is the stored,
-                                    // already mapped date.
+                                    // A MinValue set date is stored as 1900-01-01; the parameter
+                                    // cleanup pass maps the incoming date the same way to compare.
                                     parameter.SetDate = parameInfo.SetDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : parameInfo.SetDate;
                                     parameter.FileIcon = parameInfo.FileIcon;
                                     parameter.FileName = parameInfo.FileName;
@@ -431,20 +430,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         //子系统
                         foreach (var system in allPlatformProductionSystemInfoes)
                         {
-                            // Subsystems are compared on content, install date and overhaul
-                            // figures included. The lists hold the tracked entities, so a row
-                            // updated above already carries the new values when it is compared
+                            // Subsystems are matched on the stored row's Id, as in the save loop
+                            // above. The stored rows are in the keep-list too, so none is removed
                             // here.
-                            if (oldPlatformSystemInfos.FirstOrDefault(
-                                    s => s.PlatformConfigInfoId == system.PlatformConfigInfoId &&
-                                         s.No == system.No && s.ProductionSystemId == system.ProductionSystemId &&
-                                         s.ProductionSystemName == system.ProductionSystemName &&
-                                         s.SystemId == system.SystemId && s.CarType == system.CarType &&
-                                         s.InStallDate == system.InStallDate && s.InstallPostion == system.InstallPostion &&
-                                         s.LastOverHaulDate == system.LastOverHaulDate &&
-                                         s.OverhaulMileage == system.OverhaulMileage &&
-                                         s.QualityControlMileage == system.QualityControlMileage &&
-                                         s.ReCoverPositionNumber == system.ReCoverPositionNumber) == null)
+                            if (oldPlatformSystemInfos.FirstOrDefault(s => s.HistoryPlatformSystemInfoId == system.Id) == null)
                             {
                                 var carSystem = db.RepairPlatformProductionSystemInfoes.FirstOrDefault(d => d.Id == system.Id);
                                 if (carSystem != null)
@@ -549,7 +538,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                          s.EquipmentName == parameter.EquipmentName && s.EquipmentNo == parameter.EquipmentNo && s.ItemName == parameter.ItemName &&
                                          s.ItemValue == parameter.ItemValue && s.ProductionSystemName == parameter.ProductionSystemName &&
                                          s.ProductionSystemNo == parameter.ProductionSystemNo && s.Remark == parameter.Remark &&
-                                         s.SetDate == parameter.SetDate && s.FileIcon == parameter.FileIcon && s.FileName == parameter.FileName &&
+                                         (s.SetDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : s.SetDate) == parameter.SetDate && s.FileIcon == parameter.FileIcon && s.FileName == parameter.FileName &&
                                          s.FilePath == parameter.FilePath && s.FileSize == parameter.FileSize) == null)
                             {
                                 var performaceSoftWares = db.RepairPlatformParameters.FirstOrDefault(d => d.Id == parameter.Id);

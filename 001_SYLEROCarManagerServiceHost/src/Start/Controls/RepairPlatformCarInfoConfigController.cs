@@ -31,13 +31,11 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                // Every failure in this controller, a failed token included, returns code
-                // 100000003, so callers can tell the cases apart only by the message.
                 var m = Newtonsoft.Json.JsonConvert.DeserializeObject<RepairPlatformCarInfoConfigInfo>(param.Data.ToString());
 
                 if (!Session.Instance.CheckeToken(param.Token))
                 {
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
 
                 int result = -1;
@@ -85,7 +83,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 
                 if (!Session.Instance.CheckeToken(param.Token))
                 {
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
 
                 // A status change applies only to an existing pair. A missing record fails here
@@ -125,7 +123,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             {
                 if (!Session.Instance.CheckeToken(token))
                 {
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 RepairPlatformCarInfoConfigInfo m = repairPlatformCarInfoConfigService.GetRepairPlatformCarInfoConfigInfo(repairOrderOrTaskId, type);
                 // A missing record is reported as a failure, not as an empty success.
@@ -156,7 +154,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try {
                 if (!Session.Instance.CheckeToken(token))
                 {
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 int count = 0;
                 // count receives the total number of matching records across all pages, while list

@@ -179,8 +179,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public virtual DbSet<DeviceInDetailStock> DeviceInDetailStocks { get; set; }
         public virtual DbSet<DeviceInStock> DeviceInStocks { get; set; }
         public virtual DbSet<DeviceInStockInfo> DeviceInStockInfoes { get; set; }
-        public virtual DbSet<RepairPlatformSystemInfoConfig> RepairPlatformSystemInfoConfigs { get; set; }
-        public virtual DbSet<RepairPlatformConfigGorupInfoConfig> RepairPlatformConfigGorupInfoConfigs { get; set; }
+        public virtual DbSet<SystemConfigInfo> RepairPlatformSystemInfoConfigs { get; set; }
+        public virtual DbSet<ConfigGroupConfigInfo> RepairPlatformConfigGorupInfoConfigs { get; set; }
         public virtual DbSet<HistoryFunctionRequestInfo> HistoryFunctionRequestInfoes { get; set; }
         public virtual DbSet<HistoryPlanGroupStaffInfo> HistoryPlanGroupStaffInfoes { get; set; }
     }

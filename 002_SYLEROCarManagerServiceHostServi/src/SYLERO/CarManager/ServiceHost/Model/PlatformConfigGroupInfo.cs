@@ -17,11 +17,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public List<PlatformDocmentInfo> DocmentInfos { get; set; } = new List<PlatformDocmentInfo>();
         public List<PlatformSoftWareInfo> SoftWareInfos { get; set; } = new List<PlatformSoftWareInfo>();
         public int HistoryPlatformCarInfoConfigId { get; set; }
-        public HistoryPlatformConfigGroup ConverToHistoryPlatformConfigGroup()
-        {
-            throw new NotImplementedException();
-        }
-        public int? HistoryPlatformConfigGroupInfoId { get; set; }
+        public int HistoryPlatformConfigGroupInfoId { get; set; }
         public string ExtendEx { get; set; }
         public string Name { get; set; }
         public List<PlatformSoftWareInfo> PlatformSoftWareInfos { get; set; } = new List<PlatformSoftWareInfo>();

@@ -21,10 +21,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int TypeId { get; set; }
         public string TypeName { get; set; }
         public DateTime? UpTime { get; set; }
-        public HistoryPlatformDocment ConverToHistoryPlatformDocmentInfo()
-        {
-            throw new NotImplementedException();
-        }
         public byte[] FileIcon { get; set; }
         public string FTPPath { get; set; }
         public string Name { get; set; }

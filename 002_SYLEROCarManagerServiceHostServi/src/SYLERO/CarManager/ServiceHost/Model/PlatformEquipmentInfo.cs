@@ -14,10 +14,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public DateTime ServiceTime { get; set; }
         public bool IsHistory { get; set; }
         public int HistoryPlatformEquipmentInfoId { get; set; }
-        public HistoryPlatformEquipment ConverToHistoryPlatformEquipmentInfo()
-        {
-            throw new NotImplementedException();
-        }
         public int? HistoryPlatformConfigGroupId { get; set; }
         public string MainParameter { get; set; }
         public string Model { get; set; }

@@ -15,10 +15,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public bool IsHistory { get; set; }
         public int HistoryPlatformParameterInfoId { get; set; }
         public byte[] FileIcon { get; set; }
-        public HistoryPlatformParameter ConverToHisryPlatformParameter()
-        {
-            throw new NotImplementedException();
-        }
         public int? HistoryPlatformConfigGroupId { get; set; }
         public string EquipmentName { get; set; }
         public string EquipmentNo { get; set; }

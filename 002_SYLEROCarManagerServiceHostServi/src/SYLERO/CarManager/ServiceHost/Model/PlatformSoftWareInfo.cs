@@ -23,10 +23,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string TypeName { get; set; }
         public string Maintenancer { get; set; }
         public DateTime? OperaTime { get; set; }
-        public HistoryPlatformSoftWare ConverToHistoryPlatformSoftWareInfo()
-        {
-            throw new NotImplementedException();
-        }
         public int? HistroyPlatformConfigGroupId { get; set; }
         public string FileIcon { get; set; }
         public string Name { get; set; }

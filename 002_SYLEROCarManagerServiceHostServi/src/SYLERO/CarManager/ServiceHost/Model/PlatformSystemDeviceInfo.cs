@@ -26,10 +26,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string Unit { get; set; }
         public int? Extend { get; set; }
         public int? HistroyPlatformSystemInerTypeInfoId { get; set; }
-        public HistoryPlatformSystemDevice ConverToHistoryPlatformEquipmentInfo()
-        {
-            throw new NotImplementedException();
-        }
         public string No { get; set; }
         public string ExtendEx { get; set; }
         public int ParentId { get; set; }

@@ -24,10 +24,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? IsDelete { get; set; }
         public DateTime? UpTime { get; set; }
         public int? HistroyPlatformSystemInerTypeInfoId { get; set; }
-        public HistoryPlatformSystemDocment ConverToHistoryPlatformDocmentInfo()
-        {
-            throw new NotImplementedException();
-        }
         public string ExtendEx { get; set; }
         public int ParentId { get; set; }
         public string No { get; set; }

@@ -9,7 +9,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
     {
         public int Id { get; set; }
         public InrgroupType Type { get; set; }
-        public int? HistoryPlatformSystemInerTypeInfoId { get; set; }
+        public int HistoryPlatformSystemInerTypeInfoId { get; set; }
         public int platSystemId { get; set; }
         public bool IsHistory { get; set; }
         public int Extend { get; set; }
@@ -19,10 +19,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public List<PlatformSystemSoftWareInfo> PlatformSystemSoftWareInfos { get; set; } = new List<PlatformSystemSoftWareInfo>();
         public int IsDelete { get; set; }
         public int? HistroyPlatformSystemInfoId { get; set; }
-        public HistoryPlatformSystemInerType ConverTHistorySystemInerTypeInfo()
-        {
-            throw new NotImplementedException();
-        }
         public int HistoryPlatformSystemInerTypeId { get; set; }
         public string TypeName { get; set; }
         public string Name { get; set; }

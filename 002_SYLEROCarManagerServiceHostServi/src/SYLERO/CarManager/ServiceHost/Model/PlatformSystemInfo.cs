@@ -16,16 +16,12 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int ProductionSystemId { get; set; }
         public DateTime InstallDate { get; set; }
         public int InstallPersonId { get; set; }
-        public int? HistoryPlatformSystemInfoId { get; set; }
+        public int HistoryPlatformSystemInfoId { get; set; }
         public bool IsHistory { get; set; }
         public List<PlatformSystemInerTypeInfo> PlatformSystemInerTypeInfos { get; set; } = new List<PlatformSystemInerTypeInfo>();
         public string InstallPersonName { get; set; }
         public int PlanId { get; set; }
         public int HistoryPlatformCarInfoId { get; set; }
-        public HistoryPlatformProductionSystemInfo ConverToHistroyPlatformSystmInfo()
-        {
-            throw new NotImplementedException();
-        }
         public int? PlatformConfigInfoId { get; set; }
         public DateTime? InStallDate { get; set; }
         public List<PlatformSystemDeviceInfo> PlatformSystemDviceInfos { get; set; } = new List<PlatformSystemDeviceInfo>();

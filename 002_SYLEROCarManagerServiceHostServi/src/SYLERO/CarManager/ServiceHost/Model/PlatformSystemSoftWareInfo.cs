@@ -25,10 +25,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? TypeId { get; set; }
         public DateTime? OperaTime { get; set; }
         public int? HistroyPlatformSystemInerTypeInfoId { get; set; }
-        public HistoryPlatformSystemSoftWare ConverToHistoryPlatformSoftWareInfo()
-        {
-            throw new NotImplementedException();
-        }
         public string Maintenancer { get; set; }
         public string MobilePhone { get; set; }
         public string Phone { get; set; }

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
-namespace SYLERO.CarManager.ServiceHost.Model
+namespace SYLERO.CarManager.ServiceHost.Entity
 {
     public partial class ConfigGroupConfigInfo
     {

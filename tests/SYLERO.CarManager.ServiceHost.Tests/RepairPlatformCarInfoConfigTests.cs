@@ -1,0 +1,172 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SYLERO.CarManager.ServiceHost.Entity;
+using SYLERO.CarManager.ServiceHost.Model.Enum;
+using System;
+using System.Linq;
+using Xunit;
+
+namespace SYLERO.CarManager.ServiceHost.Tests
+{
+    /// <summary>
+    /// Platform configurations of a repair order or task (api/RepairPlatformCarInfoConfig).
+    /// </summary>
+    public class RepairPlatformCarInfoConfigTests
+    {
+        private static int next = new Random().Next(100000, 900000);
+
+        internal static JObject Post(string action, object data)
+        {
+            return TestServer.Post("api/RepairPlatformCarInfoConfig/" + action, new { Token = TestServer.Token, Data = data is JObject ? data.ToString() : JsonConvert.SerializeObject(data) });
+        }
+
+        internal static JObject Get(int repairOrderOrTaskId, RepairPlatformCarInfoConfigType type = RepairPlatformCarInfoConfigType.RepairOrder)
+        {
+            return TestServer.Get("api/RepairPlatformCarInfoConfig/GetRepairPlatformCarInfoConfigInfo?token=" + TestServer.Token + "&repairOrderOrTaskId=" + repairOrderOrTaskId + "&type=" + (int)type);
+        }
+
+        /// <summary>
+        /// A platform car, its live configuration and a repair order id of its own.
+        /// </summary>
+        internal class Setup
+        {
+            public PlatformCarInfo Car = TestServer.Add(new PlatformCarInfo { Name = "维修平台车", Model = "PM" });
+            public PlatformCarInfoConfig Live;
+            public StaffInfo Staff = TestServer.Add(new StaffInfo { Name = "维修员" });
+            public SystemInfo System = TestServer.Add(new SystemInfo { Name = "制动系统", No = "ZD", TypeId = 1, DefinePersonId = 0 });
+            public int OrderId = next++;
+
+            public Setup()
+            {
+                Live = TestServer.Add(new PlatformCarInfoConfig { CarNo = "在用", PlatformCarInfoId = Car.Id, Status = 0 });
+            }
+
+            public JObject Save(object fields)
+            {
+                var data = JObject.FromObject(new { RepairOrderOrTaskId = OrderId, Type = 0, PlatformCarInfoId = Car.Id, PlatformCarInfoConfigId = Live.Id, RepairStaffId = Staff.Id, MaximumSpeed = 80, TectonicSpeed = 90 });
+                data.Merge(JObject.FromObject(fields));
+                var answer = Post("SaveRepairPlatformCarInfoConfigInfo", data);
+                Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+                return answer;
+            }
+
+            /// <summary>
+            /// A modify that gives the configuration a system with an inner type and a group with each kind of item.
+            /// </summary>
+            public JObject SaveContents(int id)
+            {
+                return Save(new
+                {
+                    Id = id, CarNo = "修后", Bogie = "转向架",
+                    PlatformSystemInfos = new[] { new { SystemId = System.Id, No = "S-1", SystemInfo = new { System.Name }, PlatformSystemInerTypeInfos = new[] { new { Type = 0, TypeName = "文档类" } } } },
+                    PlatformConfigGorupInfos = new[]
+                    {
+                        new
+                        {
+                            Name = "装备组", Type = PlatGroupType.EquipmentConfig,
+                            PlatformEquipmentInfos = new[] { new { Name = "轮对", No = "E-1" } },
+                            PlatformParameterInfos = new[] { new { ItemName = "压力", ItemValue = "5" } },
+                            DocmentInfos = new[] { new { Name = "说明书", FTPPath = "/doc/1" } },
+                            SoftWareInfos = new[] { new { Name = "监控软件", FTPPath = "/soft/1" } }
+                        }
+                    }
+                });
+            }
+        }
+
+        [Fact]
+        public void SaveAddsAConfigurationThatTheQueryAndThePageReturn()
+        {
+            var s = new Setup();
+            int id = (int)s.Save(new { CarNo = "C-1", Bogie = "B-1", PlatformSystemInfos = new[] { new { Id = 3, Name = "系统一" } } })["Data"];
+
+            var read = Get(s.OrderId)["Data"];
+            Assert.Equal(id, (int)read["Id"]);
+            Assert.Equal("C-1", (string)read["CarNo"]);
+            Assert.Equal("维修平台车", (string)read["Name"]);
+            Assert.Equal("维修员", (string)read["RepairStaffName"]);
+            Assert.Equal(80, (double)read["MaximumSpeed"]);
+            Assert.Equal((int)ProjectStatusEnum.新增, (int)read["Status"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal("系统一", db.RepairPlatformSystemInfoConfigs.Single(c => c.RepairPlatformCarInfoConfigId == id).PlatformSystemInfoName);
+            }
+
+            var page = TestServer.Get("api/RepairPlatformCarInfoConfig/GetRepairPlatformCarInfoConfigInfosOfRepairBypage?token=" + TestServer.Token + "&pageIndex=1&pageSize=10&platformConfigId=" + s.Live.Id);
+            Assert.Equal(1, (int)page["TotalCount"]);
+            Assert.Equal(id, (int)page["Data"][0]["Id"]);
+        }
+
+        [Fact]
+        public void SaveOfAnExistingPairStoresItsContentsAndKeepsThemWhenSentBack()
+        {
+            var s = new Setup();
+            int id = (int)s.Save(new { CarNo = "C-1" })["Data"];
+            Assert.Equal(id, (int)s.SaveContents(id)["Data"]);
+
+            var read = (JObject)Get(s.OrderId)["Data"];
+            Assert.Equal("修后", (string)read["CarNo"]);
+            Assert.Equal("S-1", (string)read["PlatformSystemInfos"][0]["No"]);
+            Assert.Equal("文档类", (string)read["PlatformSystemInfos"][0]["PlatformSystemInerTypeInfos"][0]["TypeName"]);
+            var group = read["PlatformConfigGorupInfos"].Single();
+            Assert.Equal("装备组", (string)group["Name"]);
+            Assert.Equal("轮对", (string)group["PlatformEquipmentInfos"][0]["Name"]);
+            Assert.Equal("压力", (string)group["PlatformParameterInfos"][0]["ItemName"]);
+            Assert.Equal("说明书", (string)group["DocmentInfos"][0]["Name"]);
+            Assert.Equal("监控软件", (string)group["SoftWareInfos"][0]["Name"]);
+
+            // Sent back as read, nothing is added or lost; a document left out is removed.
+            read["CarNo"] = "再修";
+            ((JArray)group["DocmentInfos"]).Clear();
+            s.Save(read);
+            var again = Get(s.OrderId)["Data"];
+            Assert.Equal("再修", (string)again["CarNo"]);
+            Assert.Single(again["PlatformSystemInfos"][0]["PlatformSystemInerTypeInfos"]);
+            var kept = again["PlatformConfigGorupInfos"].Single();
+            Assert.Single(kept["PlatformEquipmentInfos"]);
+            Assert.Single(kept["PlatformParameterInfos"]);
+            Assert.Single(kept["SoftWareInfos"]);
+            Assert.Empty(kept["DocmentInfos"]);
+        }
+
+        [Fact]
+        public void ApprovalAppliesTheRepairToThePlatformConfigurationAndAddsItsHistory()
+        {
+            var s = new Setup();
+            int id = (int)s.Save(new { CarNo = "C-1" })["Data"];
+            s.SaveContents(id);
+            var read = (JObject)Get(s.OrderId)["Data"];
+
+            read["Status"] = (int)ProjectStatusEnum.Approving;
+            Assert.True((bool)Post("ChangeRepairPlatformCarInfoStatus", read)["Data"]);
+            Assert.Equal((int)ProjectStatusEnum.Approving, (int)Get(s.OrderId)["Data"]["Status"]);
+
+            int histories = TestServer.Db().HistoryPlatformCarInfoConfigs.Count();
+            read["Status"] = (int)ProjectStatusEnum.审核通过;
+            Assert.True((bool)Post("ChangeRepairPlatformCarInfoStatus", read)["Data"]);
+            using (var db = TestServer.Db())
+            {
+                var live = db.PlatformCarInfoConfigs.Single(c => c.Id == s.Live.Id);
+                Assert.Equal("修后", live.CarNo);
+                Assert.Equal("转向架", live.Bogie);
+                Assert.Equal("S-1", db.PlatformProductionSystemInfoes.Single(p => p.PlatformConfigInfoId == s.Live.Id).No);
+                Assert.Equal("装备组", db.PlatformConfigGroups.Single(g => g.PlatformCarConfigId == s.Live.Id).TypeName);
+                Assert.Equal(histories + 1, db.HistoryPlatformCarInfoConfigs.Count());
+                Assert.Equal((int)ProjectStatusEnum.审核通过, db.RepairPlatformCarInfoConfigs.Single(c => c.Id == id).Status);
+            }
+        }
+
+        [Fact]
+        public void AMissingConfigurationAndAnUnknownTokenAreRefused()
+        {
+            var s = new Setup();
+            var missing = Get(s.OrderId);
+            Assert.Equal(100000003, (int)missing["Code"]);
+            Assert.Equal("该维修单没有维修车辆配置信息", (string)missing["Message"]);
+            Assert.Equal(100000003, (int)Post("ChangeRepairPlatformCarInfoStatus", new { RepairOrderOrTaskId = s.OrderId, Type = 0, Status = ProjectStatusEnum.Approving })["Code"]);
+
+            var token = TestServer.Get("api/RepairPlatformCarInfoConfig/GetRepairPlatformCarInfoConfigInfo?token=unknown&repairOrderOrTaskId=1&type=0");
+            Assert.Equal(100000005, (int)token["Code"]);
+        }
+    }
+}
