@@ -204,7 +204,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             int id = AddPlan("PL-EQ", 2, 9);
             var group = TestServer.Add(new PlanGroup { PlanId = id, Type = 4 });
-            TestServer.Add(new PlanChangeEquipment { GroupId = group.Id, Type = 7, Operation = 4, NewName = "新装备PL-EQ", NewNo = "N1" });
+            TestServer.Add(new PlanChangeEquipment { GroupId = group.Id, Type = (int)Model.Enum.EquipemtType.PlatformEquipment, Operation = 4, NewName = "新装备PL-EQ", NewNo = "N1" });
 
             Assert.True((bool)Post("ChangePlatformconfigByPlanChangeEquipment", new { Id = id, Status = 8 })["IsSuccess"]);
             using (var db = TestServer.Db())

@@ -160,13 +160,10 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                // This GET endpoint reports an invalid token with 100000003, the same code as
-                // other failures, not 100000005. Clients cannot tell the need to log in again from
-                // the code alone.
                 if (!Session.Instance.CheckeToken(token))
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 int totalCount = 0;
-                IEnumerable<RepairOrderInfo> infos = _repairOrderService.GetRepairOrderInfoByPage(pageIndex, pageSize, staffId, keyWord, out totalCount);
+                IEnumerable<RepairOrderInfo> infos = _repairOrderService.GetRepairOrderInfoByPage(pageIndex, pageSize, staffId, keyWord, Model.Enum.RepairStatus.None, -1, out totalCount);
                 if (infos == null)
                     return CustomResult.Fail(100000003);
                 // The count is the number of rows actually returned, which can fall below pageSize
@@ -189,7 +186,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try
             {
                 if (!Session.Instance.CheckeToken(token))
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 int totalCount = 0;
                 IEnumerable<RepairOrderInfo> infos = _repairOrderService.GetRepairOrderInfoByDispatchId(pageIndex, pageSize, dispatchId, out totalCount);
                 if (infos == null)
@@ -244,7 +241,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try
             {
                 if (!Session.Instance.CheckeToken(token))
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 RepairOrderInfo info = _repairOrderService.GetRepairOrderInfoById(id);
                 // An unknown id yields null and is reported as failure with no message, the same
                 // as any other failed lookup.
@@ -268,7 +265,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try
             {
                 if (!Session.Instance.CheckeToken(token))
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 IEnumerable<RepairOrderDealRecodeInfo> infos = _repairOrderService.GetRepairOrderDealRecodeInfos(repairOrderId);
                 // Only null fails here. An order without records gives a successful empty list.
                 if (infos == null)
@@ -291,7 +288,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try
             {
                 if (!Session.Instance.CheckeToken(token))
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 // The service value is wrapped as success without any check. Only an exception
                 // leads to failure.
                 return CustomResult.Success(_repairOrderService.OrderMaxId());
@@ -394,7 +391,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try
             {
                 if (!Session.Instance.CheckeToken(token))
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 IEnumerable<ResRepairDeliveryInfo> infos = _repairOrderService.GetRepairDeliveryInfoByRepairId(repairId);
                 // Unlike the other list lookups, an empty result is a failure here. A null result
                 // makes Count() throw ArgumentNullException, which ends in the catch.
@@ -416,7 +413,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try
             {
                 if (!Session.Instance.CheckeToken(token))
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 // Whatever the service returns, null included, is sent as success. Callers must
                 // inspect the payload.
                 return CustomResult.Success(_repairOrderService.GetResProductionSystemRecodeByProductionSystemRecordNo(recordNo));
@@ -433,7 +430,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try
             {
                 if (!Session.Instance.CheckeToken(token))
-                    return CustomResult.Fail(100000003, "安全验证失败，请重新登录");
+                    return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 // A negative existence check is still a success reply. The answer lives in the
                 // payload, not in the result code.
                 return CustomResult.Success(_repairOrderService.CheckedproductionRecordNo(recordNo));

@@ -48,7 +48,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string LogisticsCompany { get; set; }
         public string RepetitionWay { get; set; }
         public string ReworkStatus { get; set; }
-        public string Type { get; set; }
+        public int? Type { get; set; }
         public string ApprovalSuggestion { get; set; }
     }
 }

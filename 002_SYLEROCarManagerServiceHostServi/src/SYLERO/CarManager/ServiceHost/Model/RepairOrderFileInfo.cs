@@ -12,7 +12,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public byte[] FileIcon { get; set; }
         public string FileName { get; set; }
         public string FilePath { get; set; }
-        public string FileSize { get; set; }
+        public int FileSize { get; set; }
         public int Id { get; set; }
     }
 }

@@ -27,8 +27,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string SerialNo { get; set; }
         public string NewNo { get; set; }
         public string CustomerName { get; set; }
-        public List<RepairOrderFileInfo> FileInfos { get; set; }
-        public List<RepairEquipmentInfo> RepairEquipmentInfos { get; set; }
+        public List<RepairOrderFileInfo> FileInfos { get; set; } = new List<RepairOrderFileInfo>();
+        public List<RepairEquipmentInfo> RepairEquipmentInfos { get; set; } = new List<RepairEquipmentInfo>();
         public int LoginStaffId { get; set; }
         public DateTime ConfirmDate { get; set; }
         public DateTime SolutionDate { get; set; }
@@ -60,7 +60,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string RepetitionWay { get; set; }
         public string ReworkStatus { get; set; }
         public string SolutionRemark { get; set; }
-        public string Type { get; set; }
+        public int Type { get; set; }
         public string ApprovalSuggestion { get; set; }
     }
 }

@@ -7,8 +7,8 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum EquipemtType
     {
-        Config,
-        Device,
+        Config = 1,
+        Device = 2,
         Document,
         SoftWare,
         System,

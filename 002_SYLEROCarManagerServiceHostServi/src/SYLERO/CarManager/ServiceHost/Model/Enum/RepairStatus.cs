@@ -9,7 +9,7 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
     {
         None,
         Submited,
-        RepairComplete,
+        RepairComplete = 6,
         PlatformConfirm,
         OnSolution
     }
