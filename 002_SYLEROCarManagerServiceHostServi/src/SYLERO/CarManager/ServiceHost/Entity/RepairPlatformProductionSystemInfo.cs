@@ -18,12 +18,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string No { get; set; }
         public int IsDelete { get; set; }
         public string Name { get; set; }
-        public string ProductionSystemName { get; set; }
-        public string CarType { get; set; }
-        public string InstallPostion { get; set; }
-        public DateTime LastOverHaulDate { get; set; }
-        public string OverhaulMileage { get; set; }
-        public string QualityControlMileage { get; set; }
-        public int ReCoverPositionNumber { get; set; }
     }
 }

@@ -19,7 +19,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public List<PlatformSystemSoftWareInfo> PlatformSystemSoftWareInfos { get; set; } = new List<PlatformSystemSoftWareInfo>();
         public int IsDelete { get; set; }
         public int? HistroyPlatformSystemInfoId { get; set; }
-        public int HistoryPlatformSystemInerTypeId { get; set; }
         public string TypeName { get; set; }
         public string Name { get; set; }
         public string ExtendEx { get; set; }

@@ -22,8 +22,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string InstallPersonName { get; set; }
         public int PlanId { get; set; }
         public int HistoryPlatformCarInfoId { get; set; }
-        public int? PlatformConfigInfoId { get; set; }
-        public DateTime? InStallDate { get; set; }
         public List<PlatformSystemDeviceInfo> PlatformSystemDviceInfos { get; set; } = new List<PlatformSystemDeviceInfo>();
         public List<PlatformSystemDocmentInfo> PlatformDocmentInfos { get; set; } = new List<PlatformSystemDocmentInfo>();
         public List<PlatformSystemSoftWareInfo> PlatformSoftWareInfos { get; set; } = new List<PlatformSystemSoftWareInfo>();
@@ -31,13 +29,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string Name { get; set; }
         public string Type { get; set; }
         public string Undeletable { get; set; }
-        public string ProductionSystemName { get; set; }
-        public string CarType { get; set; }
-        public string InstallPostion { get; set; }
-        public DateTime LastOverHaulDate { get; set; }
-        public string OverhaulMileage { get; set; }
-        public string QualityControlMileage { get; set; }
-        public int ReCoverPositionNumber { get; set; }
         public string Code { get; set; }
     }
 }
