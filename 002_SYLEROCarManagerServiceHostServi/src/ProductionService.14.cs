@@ -107,6 +107,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 						IsScrap = model.IsScrap,
 						No = model.No,
 						ProjectId = model.ProjectId,
+						ProductionSystemId = model.ProductionSystemId,
 						SystemModel = model.SystemModel,
 						SystemName = model.SystemName,
 						SystemNo = model.ProductionSystemNo,

@@ -241,7 +241,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 ExtendEx = model.ExtendEx,
                 Id = model.Id,
                 ProductionId = model.ProductionId.Value,
-                ProductionSystemId = model.ProductionId.Value,
+                ProductionSystemId = model.ProductSystemId,
                 TypeName = model.TypeName,
                 IsMixed = model.IsMixed == null || model.IsMixed.Value==0 ? false : true,
                 Type = model.Type == null ? 0 : (InrgroupType)model.Type.Value,

@@ -35,12 +35,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             // rows.
                             return -1;
                         }
-                        var code = productions.Count();
+                        var code = productions.Count()+1;
                         if (code == 0) {
                             model.No= string.Format("{0}01",eh.TicketNo);
                         } else {
-                            // The suffix is the count of existing entries under the ticket, padded
-                            // to two digits: 7 existing gives TicketNo + "07", and 12 gives
+                            // The suffix is the count of existing entries under the ticket plus one, padded
+                            // to two digits: 6 existing gives TicketNo + "07", and 11 gives
                             // TicketNo + "12".
                             model.No = string.Format("{0}{1}", eh.TicketNo, code < 10 ? string.Format("0{0}",code.ToString()) : code.ToString());
                         }

@@ -82,6 +82,14 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void TheSecondOrderOfATicketGetsTheNextNumber()
+        {
+            var order = Order.Add("Bom第一");
+            var second = Post("AddProductionInfo", new { Name = "Bom第二", No = "X2", ProductTicketId = order.Ticket.Id, Status = 5 });
+            Assert.Equal(order.Ticket.TicketNo + "02", (string)second["Data"]["No"]);
+        }
+
+        [Fact]
         public void AnAddIsRefusedForATakenNumberAndNameOrAnUnknownTicket()
         {
             var order = Order.Add("Bom重复");
@@ -216,6 +224,28 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var types = Get("GetProductSystemInerTypeBySystemId", "systemId=" + order.SystemId)["Data"];
             Assert.Equal("软件", (string)types.Single()["TypeName"]);
             Assert.Equal("SW-9", (string)types.Single()["ProductionSoftWareInfos"].Single()["SoftWareNo"]);
+        }
+
+        [Fact]
+        public void AnInnerTypeIsReadUnderItsOwnSystem()
+        {
+            var order = Order.Add("Bom类型");
+            // Two systems of the order: at least one id differs from the order's.
+            foreach (int system in new[] { order.SystemId, TestServer.Add(new ProductionSystem { ProductionId = order.Id }).Id })
+            {
+                TestServer.Add(new ProductSystemInerType { ProductSystemId = system, ProductionId = order.Id, TypeName = "设备", Type = 1, Extend = 0 });
+                Assert.Equal(system, (int)Get("GetProductSystemInerTypeBySystemId", "systemId=" + system)["Data"].Single()["ProductionSystemId"]);
+            }
+        }
+
+        [Fact]
+        public void ARecordIsAddedWithItsSystemAndFoundAndRead()
+        {
+            var order = Order.Add("Bom记录");
+            string no = "R" + order.Ticket.TicketNo;
+            var id = (int)Post("AddProductionSystemRecode", new { No = no, ProductionSystemId = order.SystemId })["Data"];
+            Assert.Equal(order.System.Name, (string)Get("SimpleQueryRecode", "pageIdx=1&pageSz=10&status=0&showHide=0&keyword=" + no)["Data"].Single()["ProductionName"]);
+            Assert.Equal(order.SystemId, (int)Get("QuerySelfByID", "ID=" + id)["Data"]["ProductionSystemId"]);
         }
 
         [Fact]
