@@ -262,10 +262,44 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         model.PlatformSystemInfos.ForEach(c =>
                         {
                             //添加子系统
+                            var system = ConverToPlanProductionSystem(c);
+                            system.PlanId = plan.Id;
+                            db.PlanProductionSystems.Add(system);
+                            db.SaveChanges();
+                            c.PlatformSystemInerTypeInfos.ForEach(s =>
+                            {
+                                var inetrType = CoverToPlanSystemInerType(s);
+                                inetrType.PlanId = plan.Id;
+                                inetrType.PlanSystemId = system.Id;
+                                db.PlanSystemInerTypes.Add(inetrType);
+                                db.SaveChanges();
+                                s.PlatformSystemDocmentInfos.ForEach(d => { var e = ConverToPlanSystemDocment(d); e.InerTypeId = inetrType.Id; db.PlanSystemDocments.Add(e); });
+                                s.PlatformSystemDeviceInfos.ForEach(d => { var e = CoverToPlanSystemDevice(d); e.PlanSystemId = system.Id; e.InnerTypeId = inetrType.Id; db.PlanSystemDevices.Add(e); });
+                                s.PlatformSystemSoftWareInfos.ForEach(d => { var e = CoverToPlanSystemSoftWare(d); e.InerTypeId = inetrType.Id; db.PlanSystemSoftWares.Add(e); });
+                            });
                         });
                         model.PlanGroupInfos.ForEach(c =>
                         {
                             //添加项目
+                            var group = ConverToPlanGroup(c);
+                            group.PlanId = plan.Id;
+                            db.PlanGroups.Add(group);
+                            db.SaveChanges();
+                            c.PlatformEquipmentInfos.ForEach(e => { var pdoc = ConverToPlanEquipMent(e); pdoc.PlanGroupId = group.Id; db.PlanEquipMents.Add(pdoc); });
+                            c.DocmentInfos.ForEach(e => { var pdoc = ConverToPlanDocment(e); pdoc.PlanGroupId = group.Id; db.PlanDocments.Add(pdoc); });
+                            c.PlatformParameterInfos.ForEach(e => { var pdoc = ConverToPlanParameter(e); pdoc.PlanGorupId = group.Id; db.PlanParameters.Add(pdoc); });
+                            c.SoftWareInfos.ForEach(e => { var psoft = ConverToPlanSoftWare(e); psoft.PlanGorupId = group.Id; db.PlanSoftWares.Add(psoft); });
+                            c.RepairEquipmentInfos.ForEach(e => { var sc = ConverToPlanChangeEquipment(e); sc.GroupId = group.Id; db.PlanChangeEquipments.Add(sc); });
+                            c.YearlySpectionItemInfos.ForEach(e => { var ta = ConverToPlanYearlyInspectionItem(e); ta.GroupId = group.Id; db.PlanYearlyInspectionItems.Add(ta); });
+                            c.PlanTaskInfos.ForEach(e =>
+                            {
+                                var ta = ConvertToPlantask(e);
+                                ta.GroupId = group.Id;
+                                ta.PlanId = plan.Id;
+                                db.PlanTasks.Add(ta);
+                                db.SaveChanges();
+                                e.PlanTaskFileInfos.ForEach(f => { var file = ConverToPlanTaskFile(f); file.PlanTaskId = ta.Id; db.PlanTaskFiles.Add(file); });
+                            });
                         });
                         // The result of this second save is not checked. The scope completes even
                         // when it saved nothing.

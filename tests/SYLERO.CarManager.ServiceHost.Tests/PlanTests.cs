@@ -59,6 +59,25 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             return Get($"GetPlanInfoById?id={id}")["Data"];
         }
 
+        /// <summary>
+        /// A plan added with one platform system (a device inner type with one device) and two groups:
+        /// two equipment lines and a yearly inspection item.
+        /// </summary>
+        private static JToken AddedPlan(string no)
+        {
+            var system = TestServer.Add(new SystemInfo { Name = "计划系统" + no, TypeId = TestServer.Add(new SystemType { TypeName = "类型" + no }).Id, DefinePersonId = 0 });
+            var platSystem = TestServer.Add(new PlatformProductionSystemInfo { SystemId = system.Id });
+            var device = TestServer.Add(new DeviceInfo { Name = "计划设备" + no });
+            var added = Post("AddPlanInfo", new
+            {
+                No = no, Name = "计划" + no, Type = 1,
+                PlatformSystemInfos = new[] { new { ProductionSystemId = platSystem.Id, PlatformSystemInerTypeInfos = new[] { new { Type = 1, PlatformSystemDeviceInfos = new[] { new { DeviceId = device.Id } } } } } },
+                PlanGroupInfos = new object[] { new { Type = 0, PlatformEquipmentInfos = new[] { new { Name = "装备一" }, new { Name = "装备二" } } }, new { Type = 6, YearlySpectionItemInfos = new[] { new { ItemName = "制动" } } } }
+            });
+            Assert.True((bool)added["IsSuccess"], (string)added["Message"]);
+            return Get($"GetPlanInfoById?id={(int)added["Data"]["Id"]}")["Data"];
+        }
+
         [Fact]
         public void AModifiedPlanReadsBackAsAWholeTree()
         {
@@ -78,6 +97,16 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
             var again = Get($"GetPlanInfoById?id={(int)plan["Id"]}")["Data"];
             Assert.Single(again["PlatformSystemInfos"].Single()["PlatformSystemInerTypeInfos"].Single()["PlatformSystemDocmentInfos"]);
+        }
+
+        [Fact]
+        public void AnAddedPlanReadsBackWithItsSystemAndGroups()
+        {
+            var plan = AddedPlan("PL-ADD");
+            Assert.Equal("计划设备PL-ADD", (string)plan["PlatformSystemInfos"].Single()["PlatformSystemInerTypeInfos"].Single()["PlatformSystemDeviceInfos"].Single()["DeviceName"]);
+            var groups = plan["PlanGroupInfos"];
+            Assert.Equal(new[] { "装备一", "装备二" }, groups.Single(g => (int)g["Type"] == 0)["PlatformEquipmentInfos"].Select(e => (string)e["Name"]));
+            Assert.Equal("制动", (string)groups.Single(g => (int)g["Type"] == 6)["YearlySpectionItemInfos"].Single()["ItemName"]);
         }
 
         [Fact]
