@@ -182,9 +182,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             if (doc == null)
                             {
                                 var pdoc = ConverToPlanEquipMent(equipmentInfo);
-                                // A new child is linked to the current group's Id. An updated
-                                // child instead takes its group id from PlatformConfigGorupId in
-                                // the request.
+                                // A new child is linked to the current group's Id.
                                 pdoc.PlanGroupId = group.Id;
                                 db.PlanEquipMents.Add(pdoc);
                             }
@@ -199,7 +197,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 doc.No = equipmentInfo.No;
                                 // ServiceTime below uses the same 1900-01-01 rule for an unset
                                 // date.
-                                doc.PlanGroupId = equipmentInfo.PlatformConfigGorupId;
+                                doc.PlanGroupId = group.Id;
                                 doc.SerialNumber = equipmentInfo.SerialNumber;
                                 doc.ServiceTime = equipmentInfo.ServiceTime == DateTime.MinValue ? new DateTime(1900, 1, 1) : equipmentInfo.ServiceTime;
                             }
@@ -217,9 +215,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             else
                             {
                                 doc.DocmentId = docmentInfo.DocmentId;
-                                // An existing document is moved to the group named in the request,
-                                // which can differ from the group it is listed under.
-                                doc.PlanGroupId = docmentInfo.PlatformConfigGorupId;
+                                doc.PlanGroupId = group.Id;
                             }
                         }
                         foreach (var parameInfo in groupinfo.PlatformParameterInfos)
@@ -239,9 +235,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 parameter.EquipmentNo = parameInfo.EquipmentNo;
                                 parameter.ItemName = parameInfo.ItemName;
                                 parameter.ItemValue = parameInfo.ItemValue;
-                                // An existing parameter likewise takes its group from the request
-                                // (PlatformConfigGroupId), not from group.Id.
-                                parameter.PlanGorupId = parameInfo.PlatformConfigGroupId;
+                                parameter.PlanGorupId = group.Id;
                                 parameter.ProductionSystemName = parameInfo.ProductionSystemName;
                                 parameter.ProductionSystemNo = parameInfo.ProductionSystemNo;
                                 parameter.Remark = parameInfo.Remark;
@@ -261,7 +255,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             }
                             else
                             {
-                                soft.PlanGorupId = softwareInfo.PlatformConfigGorupId;
+                                soft.PlanGorupId = group.Id;
                                 soft.SoftWareId = softwareInfo.SoftWareId;
                             }
                         }
@@ -350,9 +344,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             else
                             {
                                 t.Content = item.Content;
-                                // An existing yearly inspection item takes its GroupId from the
-                                // request, and a new one takes the current group's Id.
-                                t.GroupId = item.GroupId;
+                                t.GroupId = group.Id;
                                 t.Name = item.ItemName;
                                 t.Remark = item.Remark;
                             }

@@ -110,6 +110,19 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void APlanModifiedTwiceAsReadBackKeepsItsGroupItems()
+        {
+            var plan = AddedPlan("PL-TWICE");
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+                plan = Get($"GetPlanInfoById?id={(int)plan["Id"]}")["Data"];
+            }
+            Assert.Equal(2, plan["PlanGroupInfos"].Single(g => (int)g["Type"] == 0)["PlatformEquipmentInfos"].Count());
+            Assert.Single(plan["PlanGroupInfos"].Single(g => (int)g["Type"] == 6)["YearlySpectionItemInfos"]);
+        }
+
+        [Fact]
         public void ANumberIsUsedByOnePlanOnly()
         {
             int id = AddPlan("PL-NO1");
