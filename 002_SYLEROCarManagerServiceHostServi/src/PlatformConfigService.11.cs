@@ -225,10 +225,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
         private HistoryPlatformParameter ConverToHistoryPlatformParameter(PlatformParameterInfo model)
         {
             // Builds a history row from exchange form. PlatformParameterId holds the live Id, and
-            // the history row's own Id and group id are left unset. The date rule matches
+            // the history row's own Id is left unset. The date rule matches
             // ConverToPlatformParameter.
             return new HistoryPlatformParameter
             {
+                HistoryPlatformConfigGorupId = model.HistoryPlatformConfigGroupId,
                 DefineStaffId = model.DefineStaffId,
                 EquipmentName = model.EquipmentName,
                 EquipmentNo = model.EquipmentNo,
@@ -279,10 +280,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <returns>平台软件历史记录</returns>
         private HistoryPlatformSoftWare ConverToHistoryPlatformSoftWare(PlatformSoftWareInfo model)
         {
-            // PlatformSoftWareId holds the live Id, and the history row's own key and group id are
-            // left unset.
+            // PlatformSoftWareId holds the live Id, and the history row's own key is left unset.
             return new HistoryPlatformSoftWare
             {
+                HistoryPlatformConfigGorupId = model.HistroyPlatformConfigGroupId,
                 PlatformSoftWareId = model.Id,
                 SoftWareId = model.SoftWareId,
                 Describe = model.Describe,
@@ -399,10 +400,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <returns>平台文件历史记录</returns>
         private HistoryPlatformDocment ConverToHistoryPlatformDocment(PlatformDocmentInfo list)
         {
-            // PlatformDocmentId holds the live Id, and the history row's own key and group id are
-            // left unset.
+            // PlatformDocmentId holds the live Id, and the history row's own key is left unset.
             return new HistoryPlatformDocment
             {
+                HistoryPlatformConfigGorupId = list.HistroyPlatformConfigGroupId,
                 PlatformDocmentId = list.Id,
                 DocmentId = list.DocmentId,
                 Extend = list.Extend,

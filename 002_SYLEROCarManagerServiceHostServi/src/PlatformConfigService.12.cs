@@ -334,11 +334,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// </summary>
         private HistoryPlatformEquipment ConverToHistoryPlatformEquipment(PlatformEquipmentInfo model)
         {
-            // PlatformConfigGorupId is not carried into the history row, and PlatformEquipmentId
-            // records which live equipment it was copied from.
+            // HistoryPlatformConfigGroupId links the history row to its history group, and
+            // PlatformEquipmentId records which live equipment it was copied from.
             HistoryPlatformEquipment platEquip = new HistoryPlatformEquipment
             {
                 DeviceId = model.DeviceId,
+                HistoryPlatformConfigGorupId = model.HistoryPlatformConfigGroupId,
                 PlatformEquipmentId = model.Id,
                 MainParameter = model.MainParameter,
                 Model = model.Model,

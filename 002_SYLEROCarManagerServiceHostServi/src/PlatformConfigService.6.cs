@@ -24,7 +24,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
-                    // Both SaveChanges calls share this scope, so the header and all child rows
+                    // Every SaveChanges call shares this scope, so the header and all child rows
                     // commit together or not at all.
                     using (var transactionScope = new TransactionScope())
                     {
@@ -85,12 +85,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         model.PlatformConfigGorupInfos.ForEach(g =>
                         {
                             g.HistoryPlatformCarInfoConfigId = config.Id;
-                            db.HistoryPlatformConfigGroups.Add(ConverToHistoryPlatformConfigGroup(g));
+                            var group = db.HistoryPlatformConfigGroups.Add(ConverToHistoryPlatformConfigGroup(g));
+                            db.SaveChanges();
+                            g.HistoryPlatformConfigGroupInfoId = group.Id;
                             g.PlatformParameterInfos.ForEach(p =>
                             {
                                 // Parameters, equipment, documents and software are linked through
-                                // the group model's HistoryPlatformConfigGroupInfoId, which must
-                                // be set before this call.
+                                // the Id of the history group row saved just above.
                                 p.HistoryPlatformConfigGroupId = g.HistoryPlatformConfigGroupInfoId;
                                 db.HistoryPlatformParameters.Add(ConverToHistoryPlatformParameter(p));
                             });

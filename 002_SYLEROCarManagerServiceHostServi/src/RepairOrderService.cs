@@ -905,7 +905,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             }
                             else
                             {
-                                eq.DeviceId = e.ObjId;
+                                eq.DeviceId = e.FK_Id;
                                 eq.Id = e.Id;
                                 eq.InerTypeId = e.Type == EquipemtType.Config ? e.InerTypeId : e.GroupId;
                                 eq.NewSerialNumber = e.NewSerialNumber;

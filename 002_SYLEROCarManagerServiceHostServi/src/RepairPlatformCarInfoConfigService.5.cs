@@ -93,9 +93,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                         //子系统
                         allPlatformProductionSystemInfoes = db.RepairPlatformProductionSystemInfoes.Where(s => s.PlatformConfigInfoId == carConfig.Id).ToList();
-                        // Stored subsystems go into the keep-list as well as the incoming ones, so
-                        // the later subsystem pass compares against both.
-                        allPlatformProductionSystemInfoes.ForEach(s => oldPlatformSystemInfos.Add(ConverToPlatformSystemInfo(s, null, null, new List<StaffInfo>(), new List<FactoryInfo>(), new List<SystemType>())));
                         allPlatformSystemInerTypes.ForEach(s => oldPlatformSystemInerTypeInfos.Add(CoverToPlatformSystemInerTypeInfo(s)));
 
                         //机组零件表
@@ -431,8 +428,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         foreach (var system in allPlatformProductionSystemInfoes)
                         {
                             // Subsystems are matched on the stored row's Id, as in the save loop
-                            // above. The stored rows are in the keep-list too, so none is removed
-                            // here.
+                            // above.
                             if (oldPlatformSystemInfos.FirstOrDefault(s => s.HistoryPlatformSystemInfoId == system.Id) == null)
                             {
                                 var carSystem = db.RepairPlatformProductionSystemInfoes.FirstOrDefault(d => d.Id == system.Id);

@@ -80,6 +80,17 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void AnEquipmentLineSentBackAsReadKeepsItsDeviceId()
+        {
+            int id = Add(new { No = "R" + Tag(), Name = "设备" });
+            var order = (JObject)Get("GetRepairOrderInfoById", "id=" + id)["Data"];
+            order["RepairEquipmentInfos"] = JArray.FromObject(new[] { new { Type = EquipemtType.Device, FK_Id = 11, ObjId = 22 } });
+            Post("ModifyRepairOrderInfo", order);
+            Post("ModifyRepairOrderInfo", Get("GetRepairOrderInfoById", "id=" + id)["Data"]);
+            Assert.Equal(11, (int)Get("GetRepairOrderInfoById", "id=" + id)["Data"]["RepairEquipmentInfos"].Single()["FK_Id"]);
+        }
+
+        [Fact]
         public void StatusChangesRecordTheirDealingAndCompletionClosesTheDispatchAndTheRepairConfiguration()
         {
             string tag = Tag();

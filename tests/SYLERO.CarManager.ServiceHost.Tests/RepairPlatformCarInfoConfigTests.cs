@@ -130,6 +130,18 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ASubsystemLeftOutIsRemoved()
+        {
+            var s = new Setup();
+            int id = (int)s.Save(new { CarNo = "C-1" })["Data"];
+            s.SaveContents(id);
+            var read = (JObject)Get(s.OrderId)["Data"];
+            ((JArray)read["PlatformSystemInfos"]).Clear();
+            s.Save(read);
+            Assert.Empty(Get(s.OrderId)["Data"]["PlatformSystemInfos"]);
+        }
+
+        [Fact]
         public void ApprovalAppliesTheRepairToThePlatformConfigurationAndAddsItsHistory()
         {
             var s = new Setup();
@@ -153,6 +165,25 @@ namespace SYLERO.CarManager.ServiceHost.Tests
                 Assert.Equal("装备组", db.PlatformConfigGroups.Single(g => g.PlatformCarConfigId == s.Live.Id).TypeName);
                 Assert.Equal(histories + 1, db.HistoryPlatformCarInfoConfigs.Count());
                 Assert.Equal((int)ProjectStatusEnum.审核通过, db.RepairPlatformCarInfoConfigs.Single(c => c.Id == id).Status);
+            }
+        }
+
+        [Fact]
+        public void ApprovalLinksTheHistoryItemsToTheirHistoryGroup()
+        {
+            TestServer.Add(new HistoryPlatformConfigGroup());   // 历史组的Id不同于维修组的Id
+            var s = new Setup();
+            int id = (int)s.Save(new { CarNo = "C-1" })["Data"];
+            s.SaveContents(id);
+            var read = (JObject)Get(s.OrderId)["Data"];
+            read["Status"] = (int)ProjectStatusEnum.审核通过;
+            Post("ChangeRepairPlatformCarInfoStatus", read);
+            using (var db = TestServer.Db())
+            {
+                int history = db.HistoryPlatformCarInfoConfigs.Max(h => h.Id);
+                int? group = db.HistoryPlatformConfigGroups.Single(g => g.HistoryPlatformCarConfigId == history).Id;
+                Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { db.HistoryPlatformEquipments.Count(e => e.HistoryPlatformConfigGorupId == group), db.HistoryPlatformParameters.Count(p => p.HistoryPlatformConfigGorupId == group),
+                    db.HistoryPlatformDocments.Count(d => d.HistoryPlatformConfigGorupId == group), db.HistoryPlatformSoftWares.Count(w => w.HistoryPlatformConfigGorupId == group) });
             }
         }
 

@@ -129,6 +129,17 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void DevicesSentOutPerProductionAnswerTheirPage()
+        {
+            var day = new DateTime(2021, 5, 12);
+            Out("CK-H7G-1", Device("H7G1").Id, 4, 0, day, 1, production: "SC-H7G");
+            Out("CK-H7G-2", Device("H7G2").Id, 4, 0, day, 1, production: "SC-H7G");
+
+            var page = TestServer.Get("api/Statistics/GetOutDebicesStatisticByProductionNo?pageIndex=2&pageSize=1&productionNo=SC-H7G" + T);
+            Assert.Equal(new[] { 2, 1, 2 }, new[] { (int)page["PageIndex"], (int)page["PageSize"], (int)page["TotalCount"] });
+        }
+
+        [Fact]
         public void OneDeviceSentOutListsItsSlipsPerProjectContractAndProduction()
         {
             var dev = Device("H7E");

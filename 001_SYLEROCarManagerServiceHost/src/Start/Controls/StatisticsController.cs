@@ -305,9 +305,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                 if (result == null)
                     return CustomResult.Fail();
 
-                // Unlike the other paged actions, this one returns only the list. The page index,
-                // page count and totalCount are not passed to the result.
-                return CustomResult.Success(result);
+                return CustomResult.Success(pageIndex, result.Count(), totalCount, result);
             }
             catch (Exception ex)
             {
