@@ -279,8 +279,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 List<ResCheckInfo> res = new List<ResCheckInfo>();
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
-                    // The total counts every check row in the table, not only those of systemId.
-                    totle = db.CheckInfoes.Count();
+                    totle = db.CheckInfoes.Count(c => c.ProductionSystemId == systemId);
                     var items = db.CheckInfoes.
                         Where(c => c.ProductionSystemId == systemId)
                         .OrderByDescending(c => c.Id)

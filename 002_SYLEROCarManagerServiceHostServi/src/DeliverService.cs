@@ -321,7 +321,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         product.Status = 8;//分量方式发布是已发货已发布
                         product.CurentStatus = 8;//分量方式发布是已发货已发布
                     }
-                    return db.SaveChanges() > 0;
+                    return db.SaveChanges() >= 0;
                 }
             }
             catch

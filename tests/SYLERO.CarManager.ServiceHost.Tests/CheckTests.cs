@@ -102,12 +102,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var page = TestServer.Get("api/Check/GetCheckInfosByPage?pageIndex=2&pageSize=2&systemId=904&token=" + TestServer.Token);
             Assert.Equal(first, (int)page["Data"].Single()["Id"]);
             Assert.Equal(1, (int)page["PageSize"]);
-            int all;
-            using (var db = TestServer.Db())
-            {
-                all = db.CheckInfoes.Count();
-            }
-            Assert.Equal(all, (int)page["TotalCount"]);
+            Assert.Equal(3, (int)page["TotalCount"]);
         }
 
         [Fact]

@@ -133,6 +133,16 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void SureDeliverInfoWithoutATaskAnswersSuccessWhileAnotherSystemWaits()
+        {
+            var production = TestServer.Add(new ProductionInfo { Status = 7, CurentStatus = 7 });
+            var first = TestServer.Add(new ProductionSystem { ProductionId = production.Id, ProductStatus = 5 });
+            TestServer.Add(new ProductionSystem { ProductionId = production.Id, ProductStatus = 5 });
+            TestServer.Add(new DeliverInfo { ProductionSystemId = first.Id, StaffIds = "" });
+            Assert.True((bool)Post("SureDeliverInfo", first.Id)["IsSuccess"]);
+        }
+
+        [Fact]
         public void AddDeviceAndDeliverInfoLinksRecordsAndGetResDeliverInfosReadsTheirDeliveries()
         {
             var system = TestServer.Add(new ProductionSystem { ProductionId = 0 });

@@ -79,6 +79,14 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ModyfySoftWareRefusesTheNameAndVersionOfAnotherSoftware()
+        {
+            AddSoftware("占用软件", "1.0");
+            var software = AddSoftware("改名软件", "1.0");
+            Assert.Contains("已经存在", (string)Post("ModyfySoftWare", Software("占用软件", "1.0", 0, software.Id))["Message"]);
+        }
+
+        [Fact]
         public void DeleteSoftWareVoidsAUsedSoftwareRemovesAnotherAndRefusesAMissingOne()
         {
             var used = AddSoftware("在用软件", "1.0");

@@ -160,7 +160,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 
                 var usInfo = softWareService.GetSoftWareInfoById(m.Id); 
 
-                if (!m.Id.Equals(usInfo.Id))
+                if (m.Name != usInfo.Name || m.Version != usInfo.Version)
                 {
                     if (softWareService.IsHaveSoftWareInfo(m.Name, m.Version))
                     {
