@@ -16,9 +16,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public DateTime Endtime { get; set; }
         public string Name { get; set; }
         public DateTime StartTime { get; set; }
-        public int? Statue { get; set; }
-        public int? PersonInChargeId { get; set; }
         public string Type { get; set; }
-        public string RebackResson { get; set; }
     }
 }

@@ -26,10 +26,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string SellModel { get; set; }
         public string SellName { get; set; }
         public string Category { get; set; }
-        public int? DeviceId { get; set; }
-        public int? Num { get; set; }
-        public int? StaffId { get; set; }
-        public int? ProductSystemId { get; set; }
-        public int InnerTypeId { get; set; }
     }
 }

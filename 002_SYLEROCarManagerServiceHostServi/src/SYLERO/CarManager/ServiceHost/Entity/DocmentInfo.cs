@@ -19,10 +19,7 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string StaffName { get; set; }
         public string TypeName { get; set; }
         public int? Extend { get; set; }
-        public string No { get; set; }
-        public string Describle { get; set; }
         public int? IsDelete { get; set; }
         public int? IsOverdue { get; set; }
-        public int DocmentCategoryId { get; set; }
     }
 }

@@ -21,19 +21,10 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? ApproveId { get; set; }
         public DateTime? ApproveDate { get; set; }
         public int? CustomerInfoId { get; set; }
-        public int ConfigStatus { get; set; }
-        public int HistoryPlatformConfigGorupId { get; set; }
-        public DateTime CreateDate { get; set; }
-        public string CarConfigName { get; set; }
         public string Bogie { get; set; }
         public string CarNo { get; set; }
-        public int? StaffInfoId { get; set; }
         public string ExtendEx { get; set; }
         public int? Extend { get; set; }
         public string RebackReason { get; set; }
-        public int HistoryPlatformCarInfoId { get; set; }
-        public PlatformCarInfo PlatformCarInfo { get; set; }
-        public StaffInfo StaffInfo { get; set; }
-        public HistoryPlatformConfigGroup HistoryPlatformConfigGroup { get; set; }
     }
 }

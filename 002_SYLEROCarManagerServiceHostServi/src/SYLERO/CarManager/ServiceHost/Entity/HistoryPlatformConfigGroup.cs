@@ -8,14 +8,11 @@ namespace SYLERO.CarManager.ServiceHost.Entity
     public partial class HistoryPlatformConfigGroup
     {
         public int? Type { get; set; }
-        public int HistoryInerTypeId { get; set; }
-        public string GroupName { get; set; }
         public int? Extend { get; set; }
         public int? PlatformConfigGroupId { get; set; }
         public int HistoryPlatformCarConfigId { get; set; }
         public int Id { get; set; }
         public string ExtendEx { get; set; }
         public string TypeName { get; set; }
-        public HistoryPlatformSystemInerType HistoryPlatformSystemInerType { get; set; }
     }
 }

@@ -17,6 +17,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string Name { get; set; }
         public string No { get; set; }
         public int? SystemId { get; set; }
-        public string BaseVersion { get; set; }
     }
 }

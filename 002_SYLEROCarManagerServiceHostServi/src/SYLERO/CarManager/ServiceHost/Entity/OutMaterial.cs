@@ -21,7 +21,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string Describe { get; set; }
         public int? CustomerId { get; set; }
         public string CustomerName { get; set; }
-        public string ProjectId { get; set; }
         public int? Amount { get; set; }
         public decimal? Price { get; set; }
         public int FactoryId { get; set; }

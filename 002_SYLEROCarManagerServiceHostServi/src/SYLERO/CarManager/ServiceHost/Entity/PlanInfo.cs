@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -31,9 +30,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string KnotRebackReason { get; set; }
         public string RebackReason { get; set; }
         public string ExtendEx { get; set; }
-        [NotMapped]
-        public List<PlatformSystemInfo> PlatformSystemInfos { get; set; }
-        [NotMapped]
-        public List<PlanGroupInfo> PlanGroupInfos { get; set; }
     }
 }

@@ -12,7 +12,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string FactoryName { get; set; }
         public string Name { get; set; }
         public int? TypId { get; set; }
-        public string PlatformCarType { get; set; }
         public string ExtendEx { get; set; }
         public int? FactoryId { get; set; }
         public string Model { get; set; }

@@ -20,19 +20,12 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? AplicationId { get; set; }
         public DateTime? ApplicationDate { get; set; }
         public int? CustomerInfoId { get; set; }
-        public int ConfigStatus { get; set; }
         public string Bogie { get; set; }
         public int? CurrentStatus { get; set; }
         public string ExtendEx { get; set; }
-        public string CarConfigName { get; set; }
         public DateTime CreateDate { get; set; }
-        public int HistoryPlatformConfigGorupId { get; set; }
-        public int? StaffInfoIdId { get; set; }
         public int? Extend { get; set; }
         public string RebackReason { get; set; }
         public int RepairsystemId { get; set; }
-        public StaffInfo StaffInfo { get; set; }
-        public PlatformCarInfo PlatformCarInfo { get; set; }
-        public HistoryPlatformConfigGroup HistoryPlatformConfigGroup { get; set; }
     }
 }

@@ -14,9 +14,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int Id { get; set; }
         public string ExtendEx { get; set; }
         public string TypeName { get; set; }
-        public List<PlatformParameter> PlatformParameters { get; set; }
-        public List<PlatformSoftWare> PlatformSoftWares { get; set; }
-        public List<PlatformDocment> PlatformDocments { get; set; }
-        public List<PlatformEquipment> PlatformEquipments { get; set; }
     }
 }

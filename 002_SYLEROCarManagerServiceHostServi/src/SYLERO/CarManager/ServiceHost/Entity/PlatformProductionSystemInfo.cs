@@ -17,6 +17,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? SystemId { get; set; }
         public string InstallPersonName { get; set; }
         public string Name { get; set; }
-        public string Version { get; set; }
     }
 }

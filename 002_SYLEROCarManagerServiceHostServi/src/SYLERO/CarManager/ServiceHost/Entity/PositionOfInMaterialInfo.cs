@@ -14,8 +14,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? Extend { get; set; }
         public string ExtendEx { get; set; }
         public int Id { get; set; }
-        public string DeviceName { get; set; }
-        public string DeviceNo { get; set; }
-        public string ModelName { get; set; }
     }
 }

@@ -20,6 +20,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? ProductionId { get; set; }
         public int? Extend { get; set; }
         public string TypeName { get; set; }
-        public int StatusId { get; set; }
     }
 }

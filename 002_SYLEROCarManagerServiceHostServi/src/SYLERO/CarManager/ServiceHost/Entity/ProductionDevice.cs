@@ -16,12 +16,10 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? StaffId { get; set; }
         public DateTime? StartTime { get; set; }
         public DateTime? EndTime { get; set; }
-        public int? ProductionSystemInerTypeId { get; set; }
         public int? ProductSystemId { get; set; }
         public string No { get; set; }
         public int? Num { get; set; }
         public int? IsOutStore { get; set; }
-        public string Name { get; set; }
         public int? Extend { get; set; }
     }
 }

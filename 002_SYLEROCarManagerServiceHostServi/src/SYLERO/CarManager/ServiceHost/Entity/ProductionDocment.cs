@@ -14,7 +14,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? Extend { get; set; }
         public int ProductionId { get; set; }
         public int? ProductionSystemInerTypeId { get; set; }
-        public int ParentId { get; set; }
         public string No { get; set; }
         public string ExtendEx { get; set; }
     }

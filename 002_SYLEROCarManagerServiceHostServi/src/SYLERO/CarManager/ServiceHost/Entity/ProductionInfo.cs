@@ -32,7 +32,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public string ModifyContent { get; set; }
         public DateTime? VersionDate { get; set; }
         public int IsSoftware { get; set; }
-        public int State { get; set; }
         public int IsBreak { get; set; }
         public DateTime? ApplicatDate { get; set; }
         public DateTime? ApprovalDate { get; set; }
@@ -45,15 +44,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? ProductTicketId { get; set; }
         public string OrderFilePath { get; set; }
         public string OrderNo { get; set; }
-        public DateTime CreateDate { get; set; }
-        public DateTime HairCheckDate { get; set; }
-        public decimal Price { get; set; }
-        public string Remark { get; set; }
         public DateTime? ApplicateKnotTime { get; set; }
-        [NotMapped]
-        public List<string> ProductionSoftwares { get; set; }
-        public List<ProductionDocment> ProductionDocments { get; set; }
-        public List<ProductionTask> ProductionTasks { get; set; }
-        public List<ProductionDevice> ProductionDevices { get; set; }
     }
 }

@@ -11,10 +11,8 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int Id { get; set; }
         public int IsDelete { get; set; }
         public int? SoftWareId { get; set; }
-        public int? ProductionSystemId { get; set; }
         public int? ProductionSystemInerTypeId { get; set; }
         public string No { get; set; }
-        public string Name { get; set; }
         public int? Extend { get; set; }
     }
 }

@@ -28,10 +28,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? DefinePersonId { get; set; }
         public int? FactoryId { get; set; }
         public int? TypeId { get; set; }
-        [NotMapped]
-        public List<string> ChildrenProduct { get; set; }
-        public virtual List<ProductionSystemRecode> ProductionSystemRecodes { get; set; }
-        [NotMapped]
-        public List<ProductionSystemInerTypeInfo> ProductionSystemInerTypeInfos { get; set; }
     }
 }

@@ -25,7 +25,6 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int IsDelete { get; set; }
         public string ExtendEx { get; set; }
         public int IsChangeTask { get; set; }
-        public int? ProductionSystemInerTypeId { get; set; }
         public string ChangeStaffName { get; set; }
         public string Describle { get; set; }
         public string No { get; set; }

@@ -173,15 +173,10 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public virtual DbSet<VersionInfo> VersionInfoes { get; set; }
         public virtual DbSet<DeviceFactoryInfo> DeviceFactoryInfoes { get; set; }
         public virtual DbSet<DeviceModel> DeviceModels { get; set; }
-        public virtual DbSet<ContractSystemInfo> ContractSystemInfoes { get; set; }
-        public virtual DbSet<HistoryPlatformSystemInfo> HistoryPlatformSystemInfoes { get; set; }
-        public virtual DbSet<HistoryPlanGroupInfo> HistoryPlanGroupInfoes { get; set; }
         public virtual DbSet<DeviceInDetailStock> DeviceInDetailStocks { get; set; }
         public virtual DbSet<DeviceInStock> DeviceInStocks { get; set; }
         public virtual DbSet<DeviceInStockInfo> DeviceInStockInfoes { get; set; }
         public virtual DbSet<SystemConfigInfo> RepairPlatformSystemInfoConfigs { get; set; }
         public virtual DbSet<ConfigGroupConfigInfo> RepairPlatformConfigGorupInfoConfigs { get; set; }
-        public virtual DbSet<HistoryFunctionRequestInfo> HistoryFunctionRequestInfoes { get; set; }
-        public virtual DbSet<HistoryPlanGroupStaffInfo> HistoryPlanGroupStaffInfoes { get; set; }
     }
 }

@@ -24,6 +24,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int? Extend { get; set; }
         public string ExtendEx { get; set; }
         public int? IsOverdue { get; set; }
-        public string No { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations.Schema;
 using SYLERO.CarManager.ServiceHost.Model;
 using SYLERO.CarManager.ServiceHost.Model.Enum;
 
@@ -27,7 +26,5 @@ namespace SYLERO.CarManager.ServiceHost.Entity
         public int Gender { get; set; }
         public DateTime BirthDay { get; set; }
         public string SignImage { get; set; }
-        [NotMapped]
-        public List<string> StaffInfo2 { get; set; }
     }
 }

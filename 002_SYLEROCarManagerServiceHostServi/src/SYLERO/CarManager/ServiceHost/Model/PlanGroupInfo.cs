@@ -11,6 +11,5 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public List<PlanTaskInfo> PlanTaskInfos { get; set; } = new List<PlanTaskInfo>();
         public List<YearlySpectionItemInfo> YearlySpectionItemInfos { get; set; } = new List<YearlySpectionItemInfo>();
         public int? PlanId { get; set; }
-        public List<string> PlanGroupStaffInfos { get; set; }
     }
 }

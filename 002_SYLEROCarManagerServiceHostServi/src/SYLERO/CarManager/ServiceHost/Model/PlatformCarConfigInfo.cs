@@ -28,19 +28,9 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public DateTime AplictionDate { get; set; }
         public DateTime ApproveDate { get; set; }
         public bool IsHistory { get; set; }
-        public int PlatformId { get; set; }
         public string AplicationName { get; set; }
         public string ApproveName { get; set; }
         public string CustomerName { get; set; }
-        public string CarConfigName { get; set; }
-        public DateTime CreateDate { get; set; }
-        public int ConfigStatus { get; set; }
-        public int? CarId { get; set; }
-        public int? CustomerId { get; set; }
-        public int PlatformConfigGroupId { get; set; }
-        public int? StaffId { get; set; }
         public string RebackReason { get; set; }
-        public string CarName { get; set; }
-        public string StaffName { get; set; }
     }
 }

@@ -20,8 +20,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int HistoryPlatformConfigGroupInfoId { get; set; }
         public string ExtendEx { get; set; }
         public string Name { get; set; }
-        public List<PlatformSoftWareInfo> PlatformSoftWareInfos { get; set; } = new List<PlatformSoftWareInfo>();
-        public List<PlatformDocmentInfo> PlatformDocmentInfos { get; set; } = new List<PlatformDocmentInfo>();
         public int PlatformConfigGroupInfoId { get; set; }
         public string PlatformConfigGroupInfoName { get; set; }
         public int OrderNumber { get; set; }

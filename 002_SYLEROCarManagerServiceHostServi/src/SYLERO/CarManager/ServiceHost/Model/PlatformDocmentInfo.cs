@@ -26,7 +26,5 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string Name { get; set; }
         public int? HistroyPlatformConfigGroupId { get; set; }
         public string ExtendEx { get; set; }
-        public int ProductionDocmentId { get; set; }
-        public int DocmmentId { get; set; }
     }
 }

@@ -22,7 +22,5 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int SerialNumber { get; set; }
         public string ExtendEx { get; set; }
         public string Postion { get; set; }
-        public int ProductionEquipmentId { get; set; }
-        public int EquipmentId { get; set; }
     }
 }

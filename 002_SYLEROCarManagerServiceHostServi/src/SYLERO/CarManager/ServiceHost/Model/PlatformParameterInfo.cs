@@ -25,8 +25,5 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int Remark { get; set; }
         public string FileName { get; set; }
         public string FilePath { get; set; }
-        public int PlatformConfigGorupId { get; set; }
-        public string PlatformParameter1 { get; set; }
-        public string PlatformParameter2 { get; set; }
     }
 }

@@ -29,6 +29,5 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string FTPPath { get; set; }
         public string Version { get; set; }
         public string ExtendEx { get; set; }
-        public int ProductionSoftWareId { get; set; }
     }
 }

@@ -20,15 +20,10 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public bool IsHistory { get; set; }
         public List<PlatformSystemInerTypeInfo> PlatformSystemInerTypeInfos { get; set; } = new List<PlatformSystemInerTypeInfo>();
         public string InstallPersonName { get; set; }
-        public int PlanId { get; set; }
         public int HistoryPlatformCarInfoId { get; set; }
         public List<PlatformSystemDeviceInfo> PlatformSystemDviceInfos { get; set; } = new List<PlatformSystemDeviceInfo>();
         public List<PlatformSystemDocmentInfo> PlatformDocmentInfos { get; set; } = new List<PlatformSystemDocmentInfo>();
         public List<PlatformSystemSoftWareInfo> PlatformSoftWareInfos { get; set; } = new List<PlatformSystemSoftWareInfo>();
-        public List<string> FunctionRequestInfos { get; set; } = new List<string>();
         public string Name { get; set; }
-        public string Type { get; set; }
-        public string Undeletable { get; set; }
-        public string Code { get; set; }
     }
 }

@@ -38,12 +38,6 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public string RebackReason { get; set; }
         public string OrderFilePath { get; set; }
         public string OrderNo { get; set; }
-        public DateTime CreateDate { get; set; }
-        public DateTime HairCheckDate { get; set; }
-        public decimal Price { get; set; }
-        public string Remark { get; set; }
-        public string Code { get; set; }
-        public List<string> BOM { get; set; } = new List<string>();
         public ProductionPlatformInfo PlatformCarInfo { get; set; }
         public ProjectStatusEnum CurentStatus { get; set; }
         public string ApplicatName { get; set; }

@@ -26,7 +26,5 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? DeviceId { get; set; }
         public string No { get; set; }
         public int Num { get; set; }
-        public List<string> Devices { get; set; } = new List<string>();
-        public int PartNum { get; set; }
     }
 }

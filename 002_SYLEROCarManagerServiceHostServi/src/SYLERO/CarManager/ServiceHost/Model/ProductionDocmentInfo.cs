@@ -12,12 +12,8 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public int? InerTypeId { get; set; }
         public DocmentInfo DocmentInfo { get; set; }
         public int ProductionId { get; set; }
-        public string CheckCompileMenber { get; set; }
-        public string ProcessMenber { get; set; }
-        public int ParentId { get; set; }
         public int Id { get; set; }
         public string No { get; set; }
         public string ExtendEx { get; set; }
-        public List<string> SubDocmentInfos { get; set; } = new List<string>();
     }
 }

@@ -24,23 +24,11 @@ namespace SYLERO.CarManager.ServiceHost.Model
         public List<ProductionSystemInerTypeInfo> ProductionSystemInerTypeInfos { get; set; } = new List<ProductionSystemInerTypeInfo>();
         public int? ProductChargerId { get; set; }
         public ReSystemInfo SystemInfo { get; set; }
-        public string ChargerName { get; set; }
-        public List<ProductionSystemInfo> ChildrenProductionSystemInfo { get; set; } = new List<ProductionSystemInfo>();
         public int? ProductionId { get; set; }
         public int? Number { get; set; }
         public int? AssembleChargerId { get; set; }
         public int SystemId { get; set; }
         public int Extend { get; set; }
         public int? RecodId { get; set; }
-        public string ModifiedType { get; set; }
-        public List<DeviceInfo> DeviceInfos { get; set; } = new List<DeviceInfo>();
-        public List<SoftWareInfo> SoftWareInfos { get; set; } = new List<SoftWareInfo>();
-        public List<string> Docments { get; set; } = new List<string>();
-        public List<string> AssemblingGuideLines { get; set; } = new List<string>();
-        public List<string> FloderGuides { get; set; } = new List<string>();
-        public List<string> MorePublicDevices { get; set; } = new List<string>();
-        public List<ProductionDocment> ProductionDocments { get; set; } = new List<ProductionDocment>();
-        public int ParentId { get; set; }
-        public string ParentName { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using SYLERO.CarManager.ServiceHost.Model;
 namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     /// <summary>
-    /// The controllers' names and the services' names of one date stand for the same value.
+    /// 控制器与服务为同一日期所起的不同名称取同一个值
     /// </summary>
     public enum StorDateQuerType
     {
