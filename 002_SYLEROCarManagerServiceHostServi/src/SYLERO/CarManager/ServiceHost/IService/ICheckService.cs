@@ -17,6 +17,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
         ResCheckInfo GetCheckInfoById(int id);
         CheckInfo QueryById(int id);
         bool SureChecked(int productionSystemId);
-        ResCheckInfo ConverToResCheckInfo(CheckInfo model);
     }
 }

@@ -22,12 +22,9 @@ namespace SYLERO.CarManager.ServiceHost.IService
         bool ModifyDeliverManagerInfo(DeliverManagerInfo model);
         bool DeleteDeliverManagerInfo(List<DeliverManagerInfo> models);
         bool ChangeStatueDeliverManagerInfo(DeliverManagerInfo model);
-        bool ProgressStatue(DeliverManagerInfo model);
         IEnumerable<DeliverManagerInfo> GetDeliverManagerInfosByPage(int pageIndex, int pageSize, int loginStaffId, string keyword, DateTime start, DateTime end, out int totle);
         IEnumerable<DeliverManagerInfo> GetDeliverManagerInfosByPage(DeliverManagerInfo model, int loginStaffId, int pageIndex, int pageSize, out int totle);
         DeliverManagerInfo GetDeliverManagerInfoById(int id);
         string GetDeliverManagerInfoOfTadys();
-        bool ChangeContractNo(DeliverManagerInfo model);
-        IEnumerable<DeliverStaticInfo> GetDeliverStaticInfos(int pageIndex, int pageSize, string keyword, DateTime start, DateTime end, out int totle);
     }
 }

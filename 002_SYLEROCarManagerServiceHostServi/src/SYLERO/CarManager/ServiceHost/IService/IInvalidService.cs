@@ -8,13 +8,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface IInvalidService
     {
-        bool AddInvalid(TovoidOrder model);
-        bool IsHaveInvalid(int type, string no);
-        bool ModifyInvalid(TovoidOrder model);
-        bool DelteInvalid(List<TovoidOrder> models);
-        bool ChangeStaues(TovoidOrder model);
-        List<InvalidOperationMode> QueryInvalids(int pageIndex, int pageSize, InvalidOperationMode model, out int totle);
-        InvalidOperationMode GetInvalidOperationMode(int id);
-        InvalidOperationMode GetInvalidOperationMode(int type, string no);
     }
 }

@@ -8,8 +8,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface IMemorandumService
     {
-        bool AddMemorandumInfo(Model.Memorandum model);
-        bool DeleteMemorandumInfo(Model.Memorandum model);
-        IEnumerable<Model.Memorandum> GetMemorandumInfos(int productionId);
     }
 }

@@ -15,7 +15,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
         IEnumerable<ResPlanInfo> GetPlanInfosByPageOfApproved(int pageIndex, int pageSize, string keyword, out int totle);
         IEnumerable<ResPlanInfo> GetPlanInfosOfTaskChagerByPage(int pageIndex, int pageSize, string key, int staffId, out int totle);
         bool IsHavePlanInfoOfNo(string no);
-        bool AddHistoryPlanInfo(ResPlanInfo model);
         IEnumerable<ResPlanInfo> GetHistoryPlanInfosByPage(int pageIndex, int pageSize, ResPlanInfo model, out int totle);
         IEnumerable<ResPlanInfo> GetHistoryPlanInfosByPage(int pageIndex, int pageSize, string key, out int totle);
         IEnumerable<ResPlanInfo> GetPlanInfosByPage(int pageIndex, int pageSize, ResPlanInfo model, out int totle);

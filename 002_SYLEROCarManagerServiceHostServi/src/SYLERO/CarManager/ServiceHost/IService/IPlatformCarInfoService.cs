@@ -8,12 +8,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface IPlatformCarInfoService
     {
-        bool AddPlatformCarInfo(ResPlatformCarInfo model);
-        bool DeletePlatformCarInfo(List<ResPlatformCarInfo> models);
-        ResPlatformCarInfo GetPlatformCarInfoById(int id);
-        IEnumerable<ResPlatformCarInfo> GetPlatformCarInfosByPage(int pageIndex, int pageSize, string key, int typeId, out int totle);
-        IEnumerable<ResPlatformCarInfo> GetPlatformCarInfosByPage(int pageIndex, int pageSize, ResPlatformCarInfo model, out int totle);
-        bool IsHavePlatformCarInfo(string name);
-        bool ModifyPlatformCarInfo(ResPlatformCarInfo model);
     }
 }

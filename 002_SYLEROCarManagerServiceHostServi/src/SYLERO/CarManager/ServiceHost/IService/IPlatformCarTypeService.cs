@@ -8,12 +8,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface IPlatformCarTypeService
     {
-        int AddPlatformCarType(PlatformCarType model);
-        bool DeletPlatformCarType(List<PlatformCarType> models);
-        PlatformCarType GetPlatformCarTypeById(int id);
-        IEnumerable<PlatformCarType> GetPlatformCarTypes();
-        bool IsHavePlatformCarType(string typeName);
-        bool ModifyPlatformCarType(PlatformCarType model);
-        IEnumerable<PlatformCarInfo> GetPlatformCarInfoByTypeId(int typeId);
     }
 }

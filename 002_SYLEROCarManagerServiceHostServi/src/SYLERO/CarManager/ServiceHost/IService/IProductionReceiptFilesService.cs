@@ -8,6 +8,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface IProductionReceiptFilesService
     {
-        bool AddProductionReceiptFile(SYLERO.CarManager.ServiceHost.Entity.ProductionReceiptFile model);
     }
 }

@@ -10,7 +10,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
     {
         bool SingeProductor(ResProductionSystemRecode model);
         bool ChangeStatus(Production model);
-        bool ProgressStatue(Production model);
         IEnumerable<Production> GetHistoryProductionsOfManufactureByCharger(int pageIndex, int pageSize, int staffId, int type, out int totle);
         IEnumerable<ProductionSystemInfo> GetProductionSystemInfosOfCompleted(int pageIndex, int pageSize, string keyword, out int totle);
         IEnumerable<ProductionSystemInfo> GetProductionSystemInfosOfBeingInstall(int pageIndex, int pageSize, string keyword, out int totle);
@@ -37,7 +36,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
         bool ModifyProduction(Production model);
         List<ResProductionSystemRecode> GetAllStockSystemRecodes(int pageIndex, int pageSize, string serialNum, List<StatueType> statuses, List< WholeProcessState> wholeProcessStates, int TypeId, int systemId, int isdelete, out int totle);
         IEnumerable<ProductionBuffer> GetProductionSystemsByCharger(int pageIndex, int pageSize, int staffId, string keyword, int type, out int totle);
-        void AddProductionSystemInterType(ProductionSystemInerTypeInfo t);
         List<ResProductionSystemRecode> SimpleQueryRecode(int pageIdx, int pageSz, string keyword, int status, int showHide, out int total);
         int AddProductionSystemRecode(ResProductionSystemRecode model);
         bool ModifyProductionSystemRecode(ResProductionSystemRecode model);
@@ -46,12 +44,8 @@ namespace SYLERO.CarManager.ServiceHost.IService
         bool UseProductionSystemRecode(int recordId, int isUsed);
         bool ChangeProductionSystemRecodeStatus(ResProductionSystemRecode model);
         bool RealDelete(ResProductionSystemRecode model);
-        int AddHistoryRecode(ResProductionSystemRecode model);
-        int AddHistoryRecode(HistoryProductionSystemRecode model);
         ResProductionSystemRecode QuerySelfByHistoryID(int ID);
         ResProductionSystemRecode QuerySelfByID(int ID);
-        ResProductionSystemRecode QueryResProductionSystemRecodeByNo(string No);
-        ResProductionSystemRecode ConverToResProductionSystemRecode(ProductionSystemRecode model);
         IEnumerable<Production> GetProductionDevicesOfProductor(int staffId);
         IEnumerable<ProductionBuffer> GetProductionDevicesOfProductor(int pageIndex, int pageSize, int staffId, string keyword, int type, out int totle);
         IEnumerable<Production> GetProductionsOfManufactureByCharger(int staffId, int type);

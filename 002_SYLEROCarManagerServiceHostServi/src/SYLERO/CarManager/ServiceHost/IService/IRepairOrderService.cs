@@ -10,7 +10,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
     {
         int AddRepairOrderInfo(RepairOrderInfo model);
         bool ChangeStatus(RepairOrderInfo model);
-        bool ChangePauseStatus(RepairOrderInfo model);
         bool ModifyPlatformConfigByRepairOrderInfo(RepairOrderInfo model);
         bool DeleteRepairOrder(List<RepairOrderInfo> models);
         bool ModifyRepairOrderInfo(RepairOrderInfo model);
@@ -27,6 +26,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
         IEnumerable<ResRepairDeliveryInfo> GetRepairDeliveryInfoByRepairId(int repairId);
         ResProductionSystemRecode GetResProductionSystemRecodeByProductionSystemRecordNo(string recordNo);
         bool CheckedproductionRecordNo(string seraNo);
-        void ModifyPlatFormSystemName();
     }
 }

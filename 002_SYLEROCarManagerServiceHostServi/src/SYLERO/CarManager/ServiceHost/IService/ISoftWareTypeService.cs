@@ -8,12 +8,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface ISoftWareTypeService
     {
-        int AddSofrtWareType(SoftWareType model);
-        bool DeletSofrtWareType(List<SoftWareType> models);
-        SoftWareType GetSofrtWareTypeById(int id);
-        IEnumerable<SoftWareType> GetSofrtWareTypes();
-        bool IsHaveSofrtWareType(string typeName);
-        bool ModifySofrtWareType(SoftWareType model);
-        IEnumerable<SoftWareInfo> GetSoftWareInfosByTypeId(int typeId);
     }
 }

@@ -8,9 +8,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface ISystemConfigService
     {
-        bool AddFTPHostInfo(FTPHostInfo model);
-        bool AddVersionInfo(VersionInfo model);
-        FTPHostInfo GetFTPHostInfo();
-        VersionInfo GetVersionInfo(int type);
     }
 }

@@ -16,7 +16,6 @@ namespace SYLERO.CarManager.ServiceHost.IService
         IEnumerable<ReSystemInfo> GetSystemInfosByPageOfManager(int pageIndex, int pageSize, string key, int typeId, int staffId, out int totle);
         IEnumerable<ReSystemInfo> GetSoftWareInfosByTypeId(int typeId);
         IEnumerable<ReSystemInfo> GetSystemSemplInfosByTypeId(int typeId);
-        bool IsHaveSystemInfoName(string systemName, string model);
         bool IsHaveSystemInfoNo(string no);
         bool ChangSystemStatus(ReSystemInfo model);
         bool ModifySystemInfo(ReSystemInfo model);

@@ -8,9 +8,5 @@ namespace SYLERO.CarManager.ServiceHost.IService
 {
     public interface IUnqualifiedInfoService
     {
-        bool ChangeUnqualifiedInfoStatus(UnqualifiedInfo model);
-        UnqualifiedInfo GetUnqualifiedInfoById(int id);
-        IEnumerable<UnqualifiedInfo> GetUnqualifiedInfoByPages(int pageIndex, int pageSize, UnqualifiedInfo model, out int totle);
-        IEnumerable<UnqualifiedInfo> GetUnqualifiedInfoByPages(int pageIndex, int pageSize, string key, out int totle);
     }
 }
