@@ -22,9 +22,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
             try
             {
                 DeviceInStorage model = ConverToDeviceInStorage(instorage);
-                using (TransactionScope tran = new TransactionScope())
+                using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
-                    using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
+                    using (TransactionScope tran = new TransactionScope())
                     {
                         DeviceInStorage storage = db.DeviceInStorages.FirstOrDefault(s => s.Id == model.Id);
                         if (storage == null)
@@ -376,9 +376,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         }
                         // Completing the scope here also commits the plan update; any earlier
                         // return leaves the scope incomplete.
-                        // The context is disposed before Complete: its disposal reads the ambient
-                        // transaction, which fails once the scope is complete.
-                        db.Dispose();
                         tran.Complete();
                         return result ? (int)OperateStatu.Succeed : (int)OperateStatu.Faild;
 

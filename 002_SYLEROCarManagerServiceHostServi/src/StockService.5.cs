@@ -70,14 +70,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <summary>
         /// Moves one stock-out order to the state named in model.Statue. Returns 1 after the change
         /// is saved, 2 when no order has model.Id, and 3 when the order's current state does not
-        /// allow the requested move. The context is created inside the TransactionScope, so it takes
-        /// the scope's connection.
+        /// allow the requested move. The context is created before the TransactionScope, so it sits
+        /// outside the scope.
         /// </summary>
         public int ChangeOutStorageStatue(OutStorageInfo model)
         {
-            using (TransactionScope scope = new TransactionScope())
+            using (var db = new SYLEROCarManagerEntities())
             {
-                using (var db = new SYLEROCarManagerEntities())
+                using (TransactionScope scope = new TransactionScope())
                 {
                     var outStorOrder = db.DeviceOutStorages.FirstOrDefault(s => s.Id == model.Id);
                     if (outStorOrder == null)
@@ -277,8 +277,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // SaveChanges never returns a negative count, so isAdd is always true and this
                     // path returns 1 even when nothing changed.
                     var isAdd = db.SaveChanges() >= 0;
-                    // Disposed before Complete, as in ChangeInStorageStatue.
-                    db.Dispose();
                     scope.Complete();
                     return isAdd ? 1 : 0; ;
                 }
