@@ -149,6 +149,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             dev.FactoryInfoId = model.FactoryInfoId;
                             dev.F_KId = model.F_KId;
                             dev.ManufacturerId = model.ManufacturerId;
+                            dev.Num = model.Num;
                             dev.Type = model.Type;
                             dev.Unit = model.Unit;
                             dev.XulieNo = model.XulieNo;

@@ -105,6 +105,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                          return false;
                      }
                      inStorage.Amount = model.Amount;
+                     inStorage.No = model.No;
                      // DateTime.MinValue (an unset date) is stored as 1900-01-01 instead; the same
                      // substitution is used for CreatDate, DateTime and OrderDate.
                      inStorage.ApplicatDate = model.ApplicatDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.ApplicatDate;

@@ -18,7 +18,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
-                    db.DeviceStockExtends.Add(new DeviceStockExtend()
+                    var extend = db.DeviceStockExtends.Add(new DeviceStockExtend()
                     {
                         DeviceId = model.DeviceId,
                         InStorageId = model.InStorageId,
@@ -33,11 +33,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     });
                     if (db.SaveChanges() > 0)
                     {
-                        // Returns the Id of the newest DeviceInStorages row, the one with the
-                        // highest Id, not the Id of the extend row just added. An empty
-                        // DeviceInStorages table makes FirstOrDefault return null and the .Id read
-                        // throws.
-                        int inid = db.DeviceInStorages.FirstOrDefault(s => s.Id == db.DeviceInStorages.Max(d => d.Id)).Id;
+                        int inid = extend.Id;
                         return inid;
                     }
                     else { return 0; }
@@ -66,10 +62,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     extend.DeviceCode = model.DeviceCode;
                     if (db.SaveChanges() > 0)
                     {
-                        // As in AddDeviceStockExtend, this is the highest DeviceInStorages Id, not
-                        // model.Id. Zero means no row matched or nothing changed, since an update
+                        // Zero means no row matched or nothing changed, since an update
                         // that writes the same values may save no rows.
-                        int inid = db.DeviceInStorages.FirstOrDefault(s => s.Id == db.DeviceInStorages.Max(d => d.Id)).Id;
+                        int inid = extend.Id;
                         return inid;
                     }
                     else { return 0; }

@@ -84,6 +84,14 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ModifyStoresANewCount()
+        {
+            var dev = TestServer.Add(new RebackDevice { Type = 9, F_KId = 90, Num = 1 });
+            Assert.True((bool)Post("ModifyRebackDeviceInfo", new[] { new { Id = dev.Id, Type = 9, F_KId = 90, Num = 5 } })["IsSuccess"]);
+            Assert.Equal(5, (int)Page(9, 90)["Data"].Single()["Num"]);
+        }
+
+        [Fact]
         public void RepairFiguresAddUpByCustomerCarAndDevice()
         {
             var customer = TestServer.Add(new CustomerInfo { Name = "统计客户" });

@@ -91,6 +91,15 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ModifyStoresAFreeNumber()
+        {
+            var order = (JObject)StockApi.AddInOrder(StockApi.Unique("厂家"), new object[0]);
+            order["No"] = "A" + order["No"];
+            StockApi.Ok(StockApi.Post("ModifyInStorageOrder", order));
+            Assert.Equal((string)order["No"], (string)StockApi.Get("GetInStorageOrderById?id=" + (int)order["Id"])["Data"]["No"]);
+        }
+
+        [Fact]
         public void DeleteRemovesTheOrdersWithTheirFilesAndRefusesAMissingOne()
         {
             var order = StockApi.AddInOrder(StockApi.Unique("厂家"), new object[0]);

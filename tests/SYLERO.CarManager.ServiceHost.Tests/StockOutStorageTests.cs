@@ -300,6 +300,19 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void AddAndModifyOfAStockExtendAnswerItsId()
+        {
+            var order = StockApi.InRow("厂家", 4, materials: new InMaterialInfo());
+            StockApi.InRow("厂家", 4);
+            var extend = new JObject { ["InStorageId"] = order.Id, ["InMaterialInfoId"] = order.InMaterialInfoes[0].Id, ["DeviceCode"] = "SN-2" };
+            int id = (int)StockApi.Ok(StockApi.Post("AddDeviceStockExtend", extend));
+            var listed = StockApi.Ok(StockApi.Get("GetResDeviceStockExtendByInMaterialInfoId?inMaterialInfoId=" + order.InMaterialInfoes[0].Id)).Single();
+            Assert.Equal(id, (int)listed["Id"]);
+            listed["DeviceCode"] = "SN-3";
+            Assert.Equal(id, (int)StockApi.Ok(StockApi.Post("ModifyDeviceStockExtend", listed)));
+        }
+
+        [Fact]
         public void ALoanRenewalIsSubmittedAndThenRefusedOrConfirmed()
         {
             var loan = StockApi.OutRow("厂家", 4, type: 1);
