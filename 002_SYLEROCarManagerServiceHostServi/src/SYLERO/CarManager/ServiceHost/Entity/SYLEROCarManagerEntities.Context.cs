@@ -61,7 +61,9 @@ namespace SYLERO.CarManager.ServiceHost.Entity
 
         private static string ConnectionString
         {
-            get { return new SQLiteConnectionStringBuilder { DataSource = DatabasePath, BusyTimeout = 5000 }.ConnectionString; }
+            // 预写日志（WAL）：读不挡提交。回滚日志下，一个边读边查的请求持有读锁，另一个事务提交时等它、它又等那个提交，
+            // 提交失败后该事务的连接一直持锁
+            get { return new SQLiteConnectionStringBuilder { DataSource = DatabasePath, BusyTimeout = 5000, JournalMode = SQLiteJournalModeEnum.Wal }.ConnectionString; }
         }
 
         private static DbConnection OpenConnection(Transaction transaction)
@@ -110,6 +112,9 @@ namespace SYLERO.CarManager.ServiceHost.Entity
                 if (!File.Exists(DatabasePath))
                 {
                     Directory.CreateDirectory(CommonHelper.DataDirectory);
+                    // 旧数据库留下的预写日志不能用到新文件上
+                    File.Delete(DatabasePath + "-wal");
+                    File.Delete(DatabasePath + "-shm");
                     using (var context = new SYLEROCarManagerEntities(new SQLiteConnection(ConnectionString)))
                     {
                         var workspace = ((IObjectContextAdapter)context).ObjectContext.MetadataWorkspace;
