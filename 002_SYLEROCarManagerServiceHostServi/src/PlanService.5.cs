@@ -301,7 +301,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 e.PlanTaskFileInfos.ForEach(f => { var file = ConverToPlanTaskFile(f); file.PlanTaskId = ta.Id; db.PlanTaskFiles.Add(file); });
                             });
                         });
-                        // The result of this second save is not checked. The scope completes even
+                        // The result of this last save is not checked. The scope completes even
                         // when it saved nothing.
                         result = db.SaveChanges() > 0;
                         // Complete must come before the scope is disposed. Without it, the plan

@@ -36,7 +36,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             return -1;
                         }
                         var code = productions.Count()+1;
-                        if (code == 0) {
+                        if (code == 1) {
                             model.No= string.Format("{0}01",eh.TicketNo);
                         } else {
                             // The suffix is the count of existing entries under the ticket plus one, padded
