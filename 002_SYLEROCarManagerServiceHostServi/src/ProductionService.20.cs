@@ -25,7 +25,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                                               ExtendEx = model.ExtendEx == null?"":model.ExtendEx,
                                                                               Id = model.Id,                                                                      
                                                                               ProductionId = model.ProductionId.Value,
-                                                                              ProductionSystemId = model.ProductionId.Value,
+                                                                              ProductionSystemId = model.ProductSystemId,
                                                                               TypeName = model.TypeName,
                                                                               Type = model.Type==null?(InrgroupType)0:(InrgroupType)(int)model.Type,
                                                                               IsMixed=false

@@ -253,6 +253,9 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             var order = Order.Add("Bom历史");
             var staff = order.Staff;
+            // The inner type sits under a second system, so its history system's id is not the history order's.
+            var second = TestServer.Add(new ProductionSystem { ProductionId = order.Id, SystemId = order.System.Id, Number = 1 });
+            TestServer.Add(new ProductSystemInerType { ProductSystemId = second.Id, ProductionId = order.Id, TypeName = "设备", Type = 1, Extend = 0 });
             Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.批准, ApprovalPersonId = staff.Id })["Data"]);
 
             var versions = Post("QueryHistoryProductionsByPage", new { Id = order.Id });
@@ -263,6 +266,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.True((bool)nearest["IsHistory"]);
             Assert.Equal(order.Id, (int)nearest["ProductionId"]);
             Assert.Equal(order.System.Id, (int)nearest["ProductionSystemInfos"][0]["SystemId"]);
+            var withType = nearest["ProductionSystemInfos"].Single(s => s["ProductionSystemInerTypeInfos"].Any());
+            Assert.Equal((int)withType["Id"], (int)withType["ProductionSystemInerTypeInfos"].Single()["ProductionSystemId"]);
             var byId = Get("GetHistoryProductionById", "id=" + (int)nearest["Id"])["Data"];
             Assert.Equal("Bom历史", (string)byId["Name"]);
             Assert.Equal((string)order.Data["PlatformCarInfo"]["No"], (string)byId["PlatformCarInfo"]["No"]);
