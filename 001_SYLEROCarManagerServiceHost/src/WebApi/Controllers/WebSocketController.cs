@@ -22,12 +22,13 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
             return Request.CreateResponse(HttpStatusCode.SwitchingProtocols);
         }
         static List<WebSocket> _sockets = new List<WebSocket>();
+        static System.Threading.SemaphoreSlim _sendLock = new System.Threading.SemaphoreSlim(1, 1);
 
         private async Task ProcessRequest(AspNetWebSocketContext context)
         {
+            WebSocket socket = context.WebSocket;
             try
             {
-                WebSocket socket = context.WebSocket;
                 lock (_sockets)
                 {
                     _sockets.Add(socket);
@@ -36,6 +37,12 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
                 {
                     ArraySegment<byte> buffer = new ArraySegment<byte>(new byte[1024]);
                     WebSocketReceiveResult receivedResult = await socket.ReceiveAsync(buffer, System.Threading.CancellationToken.None);
+                    List<byte> received = new List<byte>(buffer.Array.Take(receivedResult.Count));
+                    while (!receivedResult.EndOfMessage && receivedResult.MessageType != WebSocketMessageType.Close)
+                    {
+                        receivedResult = await socket.ReceiveAsync(buffer, System.Threading.CancellationToken.None);
+                        received.AddRange(buffer.Array.Take(receivedResult.Count));
+                    }
                     if (receivedResult.MessageType == WebSocketMessageType.Close)
                     {
                         await socket.CloseAsync(WebSocketCloseStatus.Empty, string.Empty, System.Threading.CancellationToken.None);
@@ -47,7 +54,7 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
                     }
                     if (socket.State == WebSocketState.Open)
                     {
-                        string userMessage = Encoding.UTF8.GetString(buffer.Array, 0, receivedResult.Count);
+                        string userMessage = Encoding.UTF8.GetString(received.ToArray());
                         byte[] sendBytes = Encoding.UTF8.GetBytes(userMessage);
                         ArraySegment<byte> sendBuffer = new ArraySegment<byte>(sendBytes);
                         List<WebSocket> targets;
@@ -55,10 +62,27 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
                         {
                             targets = _sockets.ToList();
                         }
-                        foreach (WebSocket item in targets)
+                        await _sendLock.WaitAsync();
+                        try
                         {
-                            if (item != socket && item.State == WebSocketState.Open)
-                                await item.SendAsync(sendBuffer, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+                            foreach (WebSocket item in targets)
+                            {
+                                if (item != socket && item.State == WebSocketState.Open)
+                                {
+                                    try
+                                    {
+                                        await item.SendAsync(sendBuffer, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        LogHelper.WriteLog(LogLevelEnum.Error, ex.Message, ex);
+                                    }
+                                }
+                            }
+                        }
+                        finally
+                        {
+                            _sendLock.Release();
                         }
                     }
                 }
@@ -66,6 +90,10 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
             catch (Exception ex)
             {
                 LogHelper.WriteLog(LogLevelEnum.Error, ex.Message, ex);
+                lock (_sockets)
+                {
+                    _sockets.Remove(socket);
+                }
             }
         }
     }
