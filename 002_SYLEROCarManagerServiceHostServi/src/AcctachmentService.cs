@@ -107,7 +107,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // together. An empty list saves nothing and returns 0.
                     foreach (var info in args)
                     {
-                        entiites.Attachments.Remove(entiites.Attachments.FirstOrDefault(x => x.Id == info.Id));
+                        var attachment = entiites.Attachments.FirstOrDefault(x => x.Id == info.Id);
+                        if (attachment != null)
+                            entiites.Attachments.Remove(attachment);
                     }
                     // Returns the count of deleted rows, not the count of entries passed in.
                     return entiites.SaveChanges();
