@@ -25,9 +25,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     db.CertificateInfoes.Add(model);
                     if(db.SaveChanges()>0)
                     {
-                        // Returns the largest Id in the table after the save, or -1 when nothing
+                        // Returns the Id of the saved row, or -1 when nothing
                         // was written.
-                        return db.CertificateInfoes.Max(c => c.Id);
+                        return model.Id;
                     }
                     return -1;
                 }
@@ -154,7 +154,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach(c=>
                     {
                         var certificate=db.CertificateInfoes.FirstOrDefault(dbc => dbc.Id == c.Id);
-                        certificateInfos.Add(certificate);
+                        if (certificate != null)
+                            certificateInfos.Add(certificate);
                     });
 
                     db.CertificateInfoes.RemoveRange(certificateInfos);
