@@ -84,9 +84,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     List<ContractInfo> ContractInfos = new List<ContractInfo>();
                     foreach (ResContractInfo model in models)
                     {
-                        // Rows with IsTemp 1 are not removed. They still count in models.Count(),
-                        // so any such row in the list makes the result false even though the other
-                        // rows are deleted.
+                        // Rows with IsTemp 1 are not removed, and they do not count in the result.
                         if (model.IsTemp != 1)
                         {
                             var contractInfo = dbc.ContractInfoes.FirstOrDefault(t => t.Id == model.Id);
@@ -94,9 +92,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         }
                     }
                     dbc.ContractInfoes.RemoveRange(ContractInfos);
-                    // Success means the number of rows written equals the number of models passed
-                    // in, and only then is the cache reloaded.
-                    bool result = dbc.SaveChanges() == models.Count();
+                    // Success means the number of rows written equals the number of rows removed,
+                    // and only then is the cache reloaded.
+                    bool result = dbc.SaveChanges() == ContractInfos.Count;
                     if (result)
                     {
                         Session.Instance.AllContractInfoes = dbc.ContractInfoes.ToList();
@@ -337,14 +335,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // when the first pass filled the page.
                         int haveOrder = pageSize - contractInfos.Count;
 
-                        int haveEOrder = eOrder.Count() % pageSize;
-                        int beginIndex = haveOrder * (pageIndex - 1);
-                        // A page with no status 1/-1 rows starts back by the remainder of the last
-                        // partial page. For example, pageSize 10 with 13 such rows on page 3 gives
-                        // beginIndex 10 * 2 - 3 = 17.
+                        int haveEOrder = eOrder.Count();
+                        int beginIndex = 0;
+                        // A page with no status 1/-1 rows starts past all of them. For example,
+                        // pageSize 10 with 13 such rows on page 3 gives
+                        // beginIndex 10 * 2 - 13 = 7.
                         if (contractInfos.Count <= 0)
                         {
-                            beginIndex = beginIndex - haveEOrder;
+                            beginIndex = pageSize * (pageIndex - 1) - haveEOrder;
                         }
                         var ordersn = from p in orders
                                           where !(p.Statue == 1 || p.Statue == -1)
@@ -375,11 +373,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         }
                         int haveOrder = pageSize - contractInfos.Count;
 
-                        int haveEOrder = eOrder.Count() % pageSize;
-                        int beginIndex = haveOrder * (pageIndex - 1);
+                        int haveEOrder = eOrder.Count();
+                        int beginIndex = 0;
                         if (contractInfos.Count <= 0)
                         {
-                            beginIndex = beginIndex - haveEOrder;
+                            beginIndex = pageSize * (pageIndex - 1) - haveEOrder;
                         }
                         var ordersn = from p in orders
                                       where !(p.Statue == 1 || p.Statue == -1)
