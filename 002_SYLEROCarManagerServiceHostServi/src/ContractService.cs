@@ -81,7 +81,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         }
                     }
                     db.ContractInfoes.RemoveRange(contractInfos);
-                    var result = db.SaveChanges() == Enumerable.Count(models);
+                    var result = db.SaveChanges() == contractInfos.Count;
                     if (result)
                     {
                         Session.Instance.AllContractInfoes = db.ContractInfoes.ToList();
