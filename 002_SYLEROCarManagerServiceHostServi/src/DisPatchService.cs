@@ -29,11 +29,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     model.Status = DispatchStatus.未提交;
                     model.SubmintDate = DateTime.Now;
                     model.SolveDate = model.SolveDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.SolveDate;
-                    db.DispatchInfoes.Add(ConverToDispatchInfo(model));
+                    var dispatchInfo = ConverToDispatchInfo(model);
+                    db.DispatchInfoes.Add(dispatchInfo);
                     db.SaveChanges();
 
                     //获取调度单的ID号
-                    var dispathId = db.DispatchInfoes.Max(d => d.Id);
+                    var dispathId = dispatchInfo.Id;
 
                     //保存图像URL
                     model.DispatchImageInfos.ForEach(m =>
@@ -89,9 +90,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
-                    db.DispatchOpinions.Add(ConverToDispatchOpinion(model));
+                    var dispatchOpinion = ConverToDispatchOpinion(model);
+                    db.DispatchOpinions.Add(dispatchOpinion);
                     db.SaveChanges();
-                    int dispathOpinionId = db.DispatchOpinions.Max(d => d.Id);
+                    int dispathOpinionId = dispatchOpinion.Id;
 
                     model.DeliverFileInfos.ForEach(m =>
                     {
@@ -215,8 +217,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 {
                     var dispatch = db.DispatchOpinions.FirstOrDefault(d => d.Id == model.Id);
 
-                    db.DispatchOpinions.Remove(dispatch);
-                    var list = db.DispatchOpinionFiles.Where(df => df.DispatchOpinionId == dispatch.Id);
+                    if (dispatch != null) db.DispatchOpinions.Remove(dispatch);
+                    var list = db.DispatchOpinionFiles.Where(df => df.DispatchOpinionId == model.Id);
                     db.DispatchOpinionFiles.RemoveRange(list);
                     return db.SaveChanges() >= 0;
                 }
@@ -647,6 +649,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             var productionTaskName = "";
             var productionName = "";
             var projectName = "";
+            var projectId = 0;
 
             using (var db = new SYLEROCarManagerEntities())
             {
@@ -658,6 +661,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     if (project != null)
                     {
                         projectName = project.ProjectName;
+                        projectId = project.Id;
                     }
 
                 }
@@ -699,7 +703,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     ProductionSystemName = "",
                     RightType = model.RightType ?? 0,
                     Status = DispatchType.问题调度 != (DispatchType)(model.Type ?? 0) ? (DispatchStatus)(model.Status ?? 0) : DispatchStatus.未提交,
-                    ProjectId = model.ProductionId ?? 0,
+                    ProjectId = projectId,
                     ProductionSystemId = model.ProductionSystemId ?? 0,
 
                 };
