@@ -26,11 +26,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // The shared list is reloaded only after a successful insert, so it stays
                         // in step with the table.
                         Session.Instance.AllFactoryInfos = db.FactoryInfoes.ToList();
-                        // Returns the highest Id in the table rather than the Id of the row just
-                        // added, so the two can differ if another insert lands between SaveChanges
-                        // and this query. An empty result cannot occur here because one row was
-                        // just saved.
-                        return db.FactoryInfoes.Max(f => f.Id);
+                        // Returns the Id of the row just added.
+                        return model.Id;
                     }
                     return 0;
                 }
@@ -56,10 +53,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     List<FactoryInfo> factoryInfos = new List<FactoryInfo>();
                     models.ForEach(f =>
                     {
-                        // An id with no matching row adds null to the list, and RemoveRange then
-                        // throws on that null. Each id costs one database round trip.
+                        // An id with no matching row is skipped, which leaves fewer deletes than
+                        // models.Count(). Each id costs one database round trip.
                         FactoryInfo factoryInfo = db.FactoryInfoes.FirstOrDefault(dbf => dbf.Id == f.Id);
-                        factoryInfos.Add(factoryInfo);
+                        if (factoryInfo != null)
+                        {
+                            factoryInfos.Add(factoryInfo);
+                        }
                     });
                     db.FactoryInfoes.RemoveRange(factoryInfos);
                     int count = db.SaveChanges();
