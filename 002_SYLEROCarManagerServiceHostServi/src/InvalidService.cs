@@ -141,7 +141,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // Each order is reloaded by Id so that the context tracks the entities it
                         // removes.
                         var tvoidOrder = db.TovoidOrders.FirstOrDefault(dbs => dbs.Id == s.Id);
-                        tvoidOrders.Add(tvoidOrder);
+                        if (tvoidOrder != null) tvoidOrders.Add(tvoidOrder);
                     });
                     // All removals are committed together in the SaveChanges below.
                     db.TovoidOrders.RemoveRange(tvoidOrders);
@@ -204,6 +204,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                 stor.Num = stor.Num - inmater.Num;
                                                 stor.OutNum = stor.OutNum - inmater.Num;
                                             }
+                                            if (stor == null) continue;
                                             // This stays a deferred query, so each FirstOrDefault
                                             // below runs against the database. Stock-in positions
                                             // are matched by their Position value, while the
@@ -268,6 +269,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                     // Num 5 plus an item Num of 2 gives 7.
                                                     stor.Num = stor.Num + outmater.Num;
                                                 }
+                                                if (stor == null) continue;
                                                 var posstors = db.PositionOfDeviceStores.Where(p => p.DeviceStockId == stor.Id);
                                                 var posouts = db.PositionOfOutMaterias.Where(p => p.OutMaterialId == outmater.Id);
                                                 //作废单的目的是对货品的存储位置进行恢复
