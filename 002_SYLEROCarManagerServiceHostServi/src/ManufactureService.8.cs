@@ -57,10 +57,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
             StaffInfo staff1 = staffInfos.FirstOrDefault(s => s.Id == model.SolverId);
 
-            // The initializer below casts ProductionId, productionTaskId, SolverId, StaffId, Type
-            // and Status straight to int and reads SolveDate and SubmintDate with .Value. The
-            // record must have all of these set. Grade, PlatformConfigId, RightType and
-            // ProductionSystemId default to 0 instead.
+            // The initializer below casts ProductionId, productionTaskId, StaffId, Type and Status
+            // straight to int and reads SolveDate and SubmintDate with .Value. The record must have
+            // all of these set. Grade, PlatformConfigId, RightType, ProductionSystemId and SolverId
+            // default to 0 instead.
             StaffInfo staff2 = staffInfos.FirstOrDefault(s => s.Id == model.StaffId);
 
             // 返回前台对象
@@ -78,7 +78,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 ProjectName = proname,
                 SolveDate = model.SolveDate.Value,
                 SolveOpinion = model.SolveOpinion,
-                SolverId = (int)model.SolverId,
+                SolverId = (int)(model.SolverId ?? 0),
                 SolvingName = staff1 == null ? "" : staff1.Name,
                 StaffId = (int)model.StaffId,
                 staffName = staff2 == null ? "" : staff2.Name,
