@@ -74,7 +74,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach(c => 
                         {
                             var protask = db.ProductionTasks.FirstOrDefault(dbc => dbc.Id == c.Id);
-                            query.Add(protask);
+                            if (protask != null)
+                            {
+                                query.Add(protask);
+                            }
                         });
 
                     // Nothing is removed until the SaveChanges below. The recount in the loop
@@ -95,11 +98,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // every one is 2, 3 or 4, it becomes 2. Otherwise the status is left as it
                         // was. For example, {4,3} gives 4, {4,2} gives 2 and {1,4} changes
                         // nothing. An empty set counts as 0 == 0, so it gives 4.
-                        if (pTasks.Where(t => t.ProductStatus == 4 || t.ProductStatus == 3).Count() == pTasks.Count())
+                        if (productionsystem != null && pTasks.Where(t => t.ProductStatus == 4 || t.ProductStatus == 3).Count() == pTasks.Count())
                         {
                             productionsystem.ProductStatus = 4;
                         }
-                        else if (pTasks.Where(t => t.ProductStatus == 4 || t.ProductStatus == 2 || t.ProductStatus == 3).Count() == pTasks.Count())
+                        else if (productionsystem != null && pTasks.Where(t => t.ProductStatus == 4 || t.ProductStatus == 2 || t.ProductStatus == 3).Count() == pTasks.Count())
                         {
                             productionsystem.ProductStatus = 2;
 
@@ -171,12 +174,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     query.AssignTime = DateTime.Now;
                     var pSystem = db.ProductionSystems.FirstOrDefault(t => t.Id == query.ProductionSystemId && t.IsDelete != 1);
 
-                    var production = db.ProductionInfoes.FirstOrDefault(p => p.Id == pSystem.ProductionId && p.IsDelete != 1);
+                    var production = pSystem == null ? null : db.ProductionInfoes.FirstOrDefault(p => p.Id == pSystem.ProductionId && p.IsDelete != 1);
 
                     // Any assignment puts the production back to 4, whatever state it was in
                     // before.
-                    production.Status = 4;
-                    production.CurentStatus = 4;
+                    if (production != null)
+                    {
+                        production.Status = 4;
+                        production.CurentStatus = 4;
+                    }
 
                     return db.SaveChanges() >= 0;
                 }
@@ -300,11 +306,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     model.Status = 0;
                     model.SubmintDate = DateTime.Now;
                     model.SolveDate = model.SolveDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.SolveDate; 
-                    db.DispatchInfoes.Add(ConverToDispatchInfo(model));
+                    var dispatch = ConverToDispatchInfo(model);
+                    db.DispatchInfoes.Add(dispatch);
                     db.SaveChanges();
 
-                    // The new report's Id is taken as the highest Id in the table after the save.
-                    var dispathId = db.DispatchInfoes.Max(d => d.Id);
+                    // The new report's Id is read from the saved entity after the save.
+                    var dispathId = dispatch.Id;
                     // Images are matched by Id. Unknown Ids are inserted under the new report.
                     // Known ones are overwritten from the incoming values, including their
                     // DispatchId.
@@ -364,7 +371,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             var images = db.DispatchImages.Where(dm=>dm.DispatchId == c.Id);
                             db.DispatchImages.RemoveRange(images);
                             var problem = db.DispatchInfoes.FirstOrDefault(d=>d.Id ==c.Id);
-                            db.DispatchInfoes.Remove(problem);
+                            if (problem != null)
+                            {
+                                db.DispatchInfoes.Remove(problem);
+                            }
                         });
                     return db.SaveChanges() >= 0;
 
