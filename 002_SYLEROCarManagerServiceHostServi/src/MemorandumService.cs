@@ -21,17 +21,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // writes no rows, nothing else is added and false is returned.
                     if (entities.SaveChanges() > 0)
                     {
-                        // The files take the largest note Id in the table after the first save,
-                        // not an Id read from the saved model.
-                        int modelId = entities.MemorandumInfoes.Max(m => m.Id);
+                        // The files take the Id that the first save assigned to the saved model.
+                        int modelId = model.Id;
                         foreach (var file in model.MemorandumFiles)
                         {
                             file.MemorandumId = modelId;
                             entities.MemorandumFiles.Add(file);
                         }
-                        // True only if the second save writes at least one row, so a note with no
-                        // files also returns false here.
-                        return entities.SaveChanges() > 0;
+                        // The note is already saved, so the result does not depend on how many
+                        // file rows the second save writes.
+                        entities.SaveChanges();
+                        return true;
                     }
                     else
                     {
