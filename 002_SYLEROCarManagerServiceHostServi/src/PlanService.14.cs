@@ -171,9 +171,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                     break;
                                                 case OperationType.Delete:
                                                     {
-                                                        // Platform equipment rows are found by PlatDeviceId,
-                                                        // while system device rows below are found by
-                                                        // DeviceId.
+                                                        // Platform equipment rows, like the system device
+                                                        // rows below, are found by PlatDeviceId.
                                                         var delete = db.PlatformEquipments.FirstOrDefault(w => w.Id == item.pc.PlatDeviceId);
                                                         if (delete == null)
                                                             continue;
@@ -222,14 +221,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                         // A missing system device is silently ignored, with
                                                         // the same effect as the continue used for platform
                                                         // equipment.
-                                                        var delete = db.PlatformSystemDevices.FirstOrDefault(w => w.Id == item.pc.DeviceId);
+                                                        var delete = db.PlatformSystemDevices.FirstOrDefault(w => w.Id == item.pc.PlatDeviceId);
                                                         if (delete != null)
                                                             db.PlatformSystemDevices.Remove(delete);
                                                     }
                                                     break;
                                                 case OperationType.Edit:
                                                     {
-                                                        var update = db.PlatformSystemDevices.FirstOrDefault(w => w.Id ==item.pc.DeviceId);
+                                                        var update = db.PlatformSystemDevices.FirstOrDefault(w => w.Id ==item.pc.PlatDeviceId);
                                                         if (update != null)
                                                         {
                                                             update.DeviceId = item.pc.DeviceId;
