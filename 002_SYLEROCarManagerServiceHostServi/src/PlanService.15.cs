@@ -25,7 +25,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 {
                     // The plan is converted to its entity form and saved on its own first, so its
                     // database key exists before any child row needs it.
-                    db.Plans.Add(buz.ConverToPlan(plan));
+                    var planEntity = buz.ConverToPlan(plan);
+                    db.Plans.Add(planEntity);
                     result = db.SaveChanges() > 0;
                     
 
@@ -33,9 +34,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // all need its key.
                     if (result)
                     {
-                        // The new plan's key is taken as the highest Id in the table once the save
-                        // has succeeded, and it is then written back onto the incoming plan.
-                        int planId = db.Plans.Max(p => p.Id);
+                        // The new plan's key is read from the saved entity once the save has
+                        // succeeded, and it is then written back onto the incoming plan.
+                        int planId = planEntity.Id;
 
                         plan.Id = planId;
 
@@ -54,9 +55,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                             if (result)
                             {
-                                // The system key is taken as the highest Id after the save, and
-                                // inner types below reference this value as their PlanSystemId.
-                                int systemId = db.PlanProductionSystems.Max(ps => ps.Id);
+                                // The system key is read from the saved entity, and inner types
+                                // below reference this value as their PlanSystemId.
+                                int systemId = prodSystem.Id;
                                 s.Id = systemId;
                                 
                                 // Inner types are saved one by one so that each one's key exists
@@ -70,10 +71,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                                     if (result)
                                     {
-                                        // typeId is the highest inner-type Id after the save, and
-                                        // it becomes the InerTypeId or InnerTypeId of every child
-                                        // row in the switch below.
-                                        var typeId = db.PlanSystemInerTypes.Max(t => t.Id);
+                                        // typeId is the saved inner type's Id, and it becomes the
+                                        // InerTypeId or InnerTypeId of every child row in the
+                                        // switch below.
+                                        var typeId = type.Id;
                                         inerType.Id = type.Id;
 
                                         // Only the list that matches the inner type's Type is
@@ -89,7 +90,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                         db.PlanSystemDocments.Add(dsm);
                                                         result = db.SaveChanges() > 0;
                                                         if (result)
-                                                            pd.Id = db.PlanSystemDocments.Max(d=>d.Id);
+                                                            pd.Id = dsm.Id;
                                                     });
                                                 break;
                                             case InrgroupType.DEVICE:
@@ -105,7 +106,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                         db.PlanSystemDevices.Add(dev);
                                                         result = db.SaveChanges() > 0;
                                                         if (result)
-                                                            pd.Id = db.PlanSystemDevices.Max(d => d.Id);
+                                                            pd.Id = dev.Id;
                                                     });
                                                 break;
                                             case InrgroupType.SOFTWARE:
@@ -117,7 +118,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                         db.PlanSystemSoftWares.Add(soft);
                                                         result = db.SaveChanges() > 0;
                                                         if (result)
-                                                            ps.Id = db.PlanSystemSoftWares.Max(d => d.Id);
+                                                            ps.Id = soft.Id;
                                                     });
                                                 break;
                                         }
@@ -137,11 +138,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 PlanGroup group = buz.ConverToPlanGroup(g);
                                 group.PlanId = plan.Id;
                                 db.PlanGroups.Add(group);
-                                // The group key is read back whether or not this save succeeded,
-                                // so groupId is the highest group Id present at this point.
+                                // The group key is read from the entity whether or not this save
+                                // succeeded.
                                 result = db.SaveChanges() > 0;
 
-                                int groupId = db.PlanGroups.Max(p => p.Id);
+                                int groupId = group.Id;
                                 g.Id = groupId;
                                 // Each group stores only the child list for its own PlatGroupType.
                                 // Any other lists on the same group are ignored.
@@ -155,7 +156,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                             db.PlanParameters.Add(pr);
                                             result = db.SaveChanges() > 0;
                                             if (result)
-                                                p.Id = db.PlanParameters.Max(d => d.Id);
+                                                p.Id = pr.Id;
                                         });
                                         break;
                                     case PlatGroupType.SOFTWARE:
@@ -167,7 +168,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                 db.PlanSoftWares.Add(soft);
                                                 result = db.SaveChanges() > 0;
                                                 if (result)
-                                                    p.Id = db.PlanSoftWares.Max(d => d.Id);
+                                                    p.Id = soft.Id;
                                             });
                                         break;
                                     case PlatGroupType.DOCMENT:
@@ -179,7 +180,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                 db.PlanDocments.Add(doc);
                                                 result = db.SaveChanges() > 0;
                                                 if (result)
-                                                    p.Id = db.PlanDocments.Max(d => d.Id);
+                                                    p.Id = doc.Id;
                                             });
                                         break;
                                     case PlatGroupType.EQUIPMENT:
@@ -191,7 +192,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                 db.PlanEquipMents.Add(doc);
                                                 result = db.SaveChanges() > 0;
                                                 if (result)
-                                                    p.Id = db.PlanEquipMents.Max(d => d.Id);
+                                                    p.Id = doc.Id;
                                             });
                                         break;
                                     case PlatGroupType.TASK:
@@ -209,7 +210,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                 result = db.SaveChanges() > 0;
                                                 if (result)
                                                 {
-                                                    t.Id = db.PlanTasks.Max(tk => tk.Id);
+                                                    t.Id = ent.Id;
                                                 }
 
                                                 // Task files are linked through t.Id. This holds the
@@ -223,7 +224,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                     result = db.SaveChanges() > 0;
                                                     if (result)
                                                     {
-                                                        tf.Id = db.PlanTaskFiles.Max(tk => tk.Id);
+                                                        tf.Id = file.Id;
                                                     }
                                                 });});
                                         break;
@@ -234,10 +235,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                 // No group key is assigned here, so the link between
                                                 // the repair equipment and its group rests entirely
                                                 // on the converter.
-                                                db.PlanChangeEquipments.Add(buz.ConverToPlanChangeEquipment(e));
+                                                var change = db.PlanChangeEquipments.Add(buz.ConverToPlanChangeEquipment(e));
                                                 result = db.SaveChanges() > 0;
                                                 if (result)
-                                                    e.Id = db.PlanChangeEquipments.Max(tk => tk.Id);
+                                                    e.Id = change.Id;
                                             });
                                         break;
                                     case PlatGroupType.YEARLYINSPECTION:
@@ -247,10 +248,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                 // conversion, so the converted entity takes GroupId
                                                 // from it.
                                                 e.GroupId = groupId;
-                                                db.PlanYearlyInspectionItems.Add(buz.ConverToPlanYearlyInspectionItem(e));
+                                                var item = db.PlanYearlyInspectionItems.Add(buz.ConverToPlanYearlyInspectionItem(e));
                                                 result = db.SaveChanges() > 0;
                                                 if (result)
-                                                    e.Id = db.PlanYearlyInspectionItems.Max(tk => tk.Id);
+                                                    e.Id = item.Id;
                                             });
                                         break;
                                 }
