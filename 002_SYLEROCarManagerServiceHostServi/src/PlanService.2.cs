@@ -275,7 +275,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 Extend = model.Extend ?? 0,
                 ExtendEx = model.ExtendEx,
                 Id = model.PlanGroupId ?? 0,
-                PlatformCarConfigId = model.HistoryPlanId ?? 0,
+                PlanId = model.HistoryPlanId ?? 0,
                 Type = (Model.Enum.PlatGroupType)model.Type.Value,
                 Name = model.TypeName,
                 IsHistory = true,
