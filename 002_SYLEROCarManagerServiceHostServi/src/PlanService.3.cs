@@ -312,7 +312,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
         /// <summary>
         /// Turns a stored replacement row back into the client model. Nullable ids and Type default
-        /// to 0. PlatformSystemId fills both FK_Id and PlatSystemId, and DeviceId fills ObjId.
+        /// to 0. PlatDeviceId fills FK_Id, PlatformSystemId fills PlatSystemId, and DeviceId fills ObjId.
         /// Operation is unwrapped with .Value and no null default, so a row with a null Operation
         /// throws InvalidOperationException here.
         /// </summary>
@@ -326,7 +326,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 NewSerialNumber = model.NewSerialNumber,
                 OldSerialNumber = model.OldSerialNumber,
                 Operation = (Model.Enum.OperationType)(model.Operation.Value),
-                FK_Id = model.PlatformSystemId == null ? 0 : model.PlatformSystemId.Value,
+                FK_Id = model.PlatDeviceId == null ? 0 : model.PlatDeviceId.Value,
                 RepairOrderId = model.PlanId == null ? 0 : model.PlanId.Value,
                 GroupId = model.GroupId == null ? 0 : model.GroupId.Value,
                 PlatSystemId = model.PlatformSystemId == null ? 0 : model.PlatformSystemId.Value,
