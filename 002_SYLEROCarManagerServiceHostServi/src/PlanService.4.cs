@@ -167,7 +167,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 Type = new int?((int)model.Type),
                 Extend = new int?(model.Extend),
                 ExtendEx = model.ExtendEx,
-                ApplyKnotRemark = model.RebackReason,
+                ApplyKnotRemark = model.ApplyKnotRemark,
                 KnotRebackReason = model.KnotRebackReason,
                 RebackReason = model.RebackReason,
                 EndTime = new DateTime?((model.EndTime == DateTime.MinValue) ? new DateTime(0x76c, 1, 1) : model.EndTime),
