@@ -147,9 +147,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
             // A null platSystem looks up staff id 0, so any staff record with id 0 would supply
             // the installer name.
             var staffName = staffInfos.FirstOrDefault(s => s.Id == (platSystem == null ? 0 : platSystem.InStallPersonId));
-            // system is read here before the null checks in the initializer below, so a null
-            // system fails at this line and the "system == null" branches are never reached.
-            var systemType = systemTypes.FirstOrDefault(s => s.Id == system.TypeId);
+            // A null system skips the type lookup, so the type name is left empty.
+            var systemType = system == null ? null : systemTypes.FirstOrDefault(s => s.Id == system.TypeId);
 
             // Charger, production and Number fields have no source in this entity and are always
             // 0.
@@ -196,12 +195,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                                 SystemInfo system, List<StaffInfo> staffInfos,
                                                                 List<SystemType> systemTypes)
         {
-            // Unlike the overload above, platSystem and system are dereferenced inside the lookups
-            // before any null check, so both must be non-null here even though the initializer
-            // below still tests them for null.
-            var staffName =
+            // A null platSystem or system skips the matching lookup, so the related name is left
+            // empty.
+            var staffName = platSystem == null ? null :
                 staffInfos.FirstOrDefault(s => s.Id == platSystem.InStallPersonId);
-            var systemType = systemTypes.FirstOrDefault(s => s.Id == system.TypeId);
+            var systemType = system == null ? null : systemTypes.FirstOrDefault(s => s.Id == system.TypeId);
 
             // Id carries the live plan system id the snapshot came from (0 if none).
             // HistoryPlatformSystemInfoId carries the snapshot's own id, so callers must use the
@@ -231,13 +229,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 DefinePersonId = system == null ? 0 : (system.DefinePersonId ?? 0),
                 Number = 0,
                 PlatformCarConfigId =
-                    (platSystem.PlatformConfigInfoId == null
+                    (platSystem == null || platSystem.PlatformConfigInfoId == null
                          ? 0
                          : (platSystem.PlatformConfigInfoId == null ? 0 : (platSystem.PlatformConfigInfoId ?? 0))),
                 ProductChargerId = 0,
                 ProductionId = 0,
                 ProductionSystemId =
-                    (platSystem.ProductionSystemId == null ? 0 : (platSystem.ProductionSystemId ?? 0)),
+                    (platSystem == null || platSystem.ProductionSystemId == null ? 0 : (platSystem.ProductionSystemId ?? 0)),
                 Extend = (model.Extend == null ? 0 : (model.Extend ?? 0)),
             };
             return platformSystem;
