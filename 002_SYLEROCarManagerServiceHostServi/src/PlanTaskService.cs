@@ -66,10 +66,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
 		private PlanTask ConvertToPlanTask(PlanTaskInfo model)
 		{
-			// When a task is added, dates at or before 1970-01-01 (DateTime.MinValue included) are
-			// stored as 1970-01-01, not as 1900-01-01. Because of that they are not read back as
+			// When a task is added, dates at or before 1900-01-01 (DateTime.MinValue included) are
+			// stored as 1900-01-01. Because of that they are read back as
 			// DateTime.MinValue.
-			var dateTime = new DateTime(1970, 1, 1);
+			var dateTime = new DateTime(1900, 1, 1);
 			return new PlanTask
 			{
 				AssignDate = model.AssignDate > dateTime ? model.AssignDate : dateTime,
@@ -88,7 +88,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 				IsDelete = model.IsDelete ? 1 : 0,
 				Name = model.Name,
 				PlanEndDate = model.PlanEndDate > dateTime ? model.PlanEndDate : dateTime,
-				PlanStartDate = model.StartData > dateTime ? model.StartData : dateTime,
+				PlanStartDate = model.PlanStartDate > dateTime ? model.PlanStartDate : dateTime,
 				RejectReason = model.RejectReason,
 				Status = (int)model.Status,
 				PlanId = model.PlanId,
@@ -168,8 +168,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
 		}
 
 		/// <summary>
-		/// RepairOrderId is filled from planTaskId rather than from PlanId, so on reading it
-		/// carries the task id.
+		/// RepairOrderId is filled from PlanId, so on reading it
+		/// carries the stored repair order id.
 		/// </summary>
 		private RepairEquipmentInfo ConverToPlanChangeEquipment(PlanChangeEquipment model)
 		{
@@ -197,7 +197,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 				NewObjId = model.NewDeviceId ?? 0,
 				NewBrand = model.NewBran,
 				OldBrand = model.OldBran,
-				RepairOrderId = model.planTaskId ?? 0
+				RepairOrderId = model.PlanId ?? 0
 			};
 
 		}
@@ -347,12 +347,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 r => r.Type == 1 && r.F_KId == planTask.Id && r.IsBackToPurchase == 1);
                             foreach (var rebackDevice in rebackDevices)
                             {
-                                // The lookup matches on task id alone, so every returned device
-                                // after the first updates the same record. Its factory and count
-                                // end up as the last device's values.
+                                // The lookup matches on task id and device id, checking records
+                                // added in this context first, so each returned device has its
+                                // own record.
+                                var deviceId = rebackDevice.DeviceId;
                                 var deviceOfUnqualified =
+                                    entity.DeviceOfUnqualifieds.Local.FirstOrDefault(
+                                        q => q.PlantaskId == planTask.Id && q.DeviceId == deviceId ) ??
                                     entity.DeviceOfUnqualifieds.FirstOrDefault(
-                                        q => q.PlantaskId == planTask.Id );
+                                        q => q.PlantaskId == planTask.Id && q.DeviceId == deviceId );
                                 if (deviceOfUnqualified == null)
                                 {
                                     entity.DeviceOfUnqualifieds.Add( new DeviceOfUnqualified
