@@ -46,9 +46,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
         private PlanTeamInfo ConverToProjectTeamInfo(PlanTeam model, List<PlanInfo> planInfos, List<PlanTeamMenber> planTeamMenbers, List<StaffInfo> staffInfos)
         {
-            // The team's plan must be present in planInfos, because Name is read straight from the
-            // lookup result.
-            string planName = planInfos.FirstOrDefault(p => p.Id == model.PlanId).Name;
+            // The plan name is looked up in planInfos and is null when the team's plan is not
+            // present there.
+            string planName = planInfos.Where(p => p.Id == model.PlanId).Select(p => p.Name).FirstOrDefault();
             var planteamMenbers = planTeamMenbers.Where(t => t.PlanTeamId == model.Id).ToList();
             PlanTeamInfo planTeamInfo = new PlanTeamInfo()
             {
@@ -96,11 +96,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // Any CreatTime sent by the caller is replaced with the server time.
                         model.CreatTime = DateTime.Now;
-                        db.PlanTeams.Add(ConverToPlanTeam(model));
+                        var planTeam = db.PlanTeams.Add(ConverToPlanTeam(model));
                         int result = db.SaveChanges();
-                        // Takes the row with the highest Id in the whole table as the team just
-                        // saved. Its Id becomes the PlanTeamId of every member.
-                        var planTeam = db.PlanTeams.FirstOrDefault(p => p.Id == db.PlanTeams.Max(s => s.Id));
+                        // The team just saved carries its database-assigned Id, which becomes the
+                        // PlanTeamId of every member.
 
                         //批量添加团队成员
                         model.ProjectMenbers.ForEach(m => {
