@@ -34,9 +34,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     List<PlatformCarInfo> platformCarInfos = new List<PlatformCarInfo>();
                     models.ForEach(p =>
                     {
-                        // An Id with no matching row adds null to the list.
+                        // An Id with no matching row is skipped.
                         PlatformCarInfo platformCarInfo = db.PlatformCarInfoes.FirstOrDefault(dbs => dbs.Id == p.Id);
-                        platformCarInfos.Add(platformCarInfo);
+                        if (platformCarInfo != null)
+                        {
+                            platformCarInfos.Add(platformCarInfo);
+                        }
                     });
                     db.PlatformCarInfoes.RemoveRange(platformCarInfos);
                     // True only if at least one row was deleted.
@@ -56,6 +59,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
                     PlatformCarInfo platformcarInfo = db.PlatformCarInfoes.FirstOrDefault(p => p.Id == id);
+                    if (platformcarInfo == null)
+                    {
+                        return null;
+                    }
                     return this.ConverToResPlatformCarInfo(platformcarInfo, db.PlatformCarTypes.ToList());
                 }
             }
@@ -127,8 +134,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     if (!string.IsNullOrEmpty(model.FactoryName))
                     {
-                        // FactoryName is matched against ExtendEx, not the FactoryName column.
-                        q = q.Where(s => s.ExtendEx == model.FactoryName);
+                        // FactoryName is matched against the FactoryName column.
+                        q = q.Where(s => s.FactoryName == model.FactoryName);
                     }
                     if (model.FactoryId > 0)
                     {
