@@ -19,9 +19,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                     if (db.SaveChanges() > 0)
                     {
-                        // Returns the highest Id after the insert, taken to be the new row's Id.
-                        // This assumes no other insert happens in between.
-                        return db.PlatformCarTypes.Max(d => d.Id);
+                        // The context fills in the new row's Id on the model after the insert.
+                        return model.Id;
                     }
 
                     // -1 signals that nothing was saved.
@@ -153,6 +152,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     deviceType.ExtendEx = model.ExtendEx;
                     // ParentId can be changed, which moves the type and its subtree within the
                     // tree.
+                    if (model.ParentId == deviceType.Id)
+                    {
+                        return false;
+                    }
+                    var descendants = GetChildrens(deviceType);
+                    if (descendants != null && descendants.Any(c => c.Id == model.ParentId))
+                    {
+                        return false;
+                    }
                     deviceType.ParentId = model.ParentId;
                     deviceType.TypeName = model.TypeName;
                     // Uses >= 0 so an edit that changes nothing still reports success.
