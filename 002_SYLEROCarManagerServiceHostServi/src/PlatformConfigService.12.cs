@@ -64,7 +64,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 InnerTypeId = model.InnerTypeId.HasValue ? model.InnerTypeId.Value : 0,
                 Num = model.Num.HasValue ? model.Num.Value : 0,
                 PlatformSystemId = model.PlatformSystemId.HasValue ? model.PlatformSystemId.Value : 0,
-                Unit = dev.Unit,
+                Unit = dev == null ? "" : dev.Unit,
                 ProductionDeviceId = model.ProductionDeviceId.HasValue ? model.ProductionDeviceId.Value : 0,
                 No = model.No
             };
@@ -87,7 +87,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 InnerTypeId = model.HistoryInnerTypeId.HasValue ? model.HistoryInnerTypeId.Value : 0,
                 Num = model.Num.HasValue ? model.Num.Value : 0,
                 PlatformSystemId = model.PlatformSystemId.HasValue ? model.PlatformSystemId.Value : 0,
-                Unit = dev.Unit,
+                Unit = dev == null ? "" : dev.Unit,
                 ProductionDeviceId = model.ProductionDeviceId.HasValue ? model.ProductionDeviceId.Value : 0,
                 HistoryPlatformSystemDeviceInfoId = model.Id,
                 IsHistory = true,
