@@ -26,11 +26,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 inerType.PlatformProductSystemId = system.Id;
                 db.PlatformSystemInerTypes.Add(inerType);
                 result = db.SaveChanges() > 0;
-                // After the save, the new row is fetched again as the one with the largest Id. Its
-                // Id is then used as the InerTypeId/InnerTypeId of the child rows below. This
-                // holds only while no other insert into this table lands between the save and the
-                // query.
-                inerType = db.PlatformSystemInerTypes.FirstOrDefault(t => t.Id == db.PlatformSystemInerTypes.Max(i => i.Id));
+                // The save fills in the new row's Id, which is then used as the
+                // InerTypeId/InnerTypeId of the child rows below.
             }
             else//修改
             {
@@ -116,9 +113,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
             return result;
         }
         /// <summary>
-        /// Upserts a production system. Inner types are processed only when the system is new. On
-        /// the update path the changes to SystemId and No stay pending, because this method does
-        /// not call SaveChanges for them.
+        /// Upserts a production system together with its inner types. On the update path the
+        /// changes to SystemId and No are saved before the inner types are processed.
         /// </summary>
         bool UpdatePlatformSystem(PlatformSystemInfo systemInfo)
         {
@@ -129,9 +125,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 system = cover.CoverToPlatformProductionSystemInfo(systemInfo);
                 db.PlatformProductionSystemInfoes.Add(system);
                 result = db.SaveChanges() > 0;
-                // The new system is fetched again by the largest Id, so that the inner types below
-                // get its Id as PlatformProductSystemId.
-                system = db.PlatformProductionSystemInfoes.FirstOrDefault(s => s.Id == db.PlatformProductionSystemInfoes.Max(i => i.Id));
+                // The save fills in the new system's Id, so that the inner types below get it as
+                // PlatformProductSystemId.
                 //同时更新inertypes
                 systemInfo.PlatformSystemInerTypeInfos.ForEach(pt => UpdatePlatformSystemInerType_Device(system, pt));
             }
@@ -140,18 +135,19 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 system.SystemId = systemInfo.SystemId;
                 system.No = systemInfo.No;
                 //更新
-
+                result = db.SaveChanges() > 0;
+                systemInfo.PlatformSystemInerTypeInfos.ForEach(pt => result |= UpdatePlatformSystemInerType_Device(system, pt));
             }
 
             return result;
         }
         /// <summary>
-        /// The result of UpdatePlatformSystem is discarded, so this method always returns false.
+        /// Returns the result of UpdatePlatformSystem.
         /// </summary>
         public bool PlatformSystemUpdate(PlatformSystemInfo systeminfo)
         {
             bool result = false;
-            this.UpdatePlatformSystem(systeminfo);
+            result = this.UpdatePlatformSystem(systeminfo);
             return result;
         }
         /// <summary>
@@ -244,23 +240,22 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 group = cover.CoverToPlatformConfigGroup(groupinfo);
                 db.PlatformConfigGroups.Add(group);
                 result = db.SaveChanges() > 0;
-                // The group is fetched again by the largest Id, but its Id is not passed on. The
-                // children keep the PlatformConfigGorupId they came with.
-                group = db.PlatformConfigGroups.FirstOrDefault(s => s.Id == db.PlatformConfigGroups.Max(i => i.Id));
+                // The save fills in the new group's Id, which is given to the children as their
+                // PlatformConfigGorupId.
                 //更新子项目
                 switch (groupinfo.Type)
                 {
                     case PlatGroupType.参数设置:
-                        groupinfo.PlatformParameterInfos.ForEach(p => UpdatePlatformParameter(p));
+                        groupinfo.PlatformParameterInfos.ForEach(p => { p.PlatformConfigGorupId = group.Id; UpdatePlatformParameter(p); });
                         break;
                     case PlatGroupType.装备:
-                        groupinfo.PlatformEquipmentInfos.ForEach(p => UpdatePlatformEquipment(p));
+                        groupinfo.PlatformEquipmentInfos.ForEach(p => { p.PlatformConfigGorupId = group.Id; UpdatePlatformEquipment(p); });
                         break;
                     case PlatGroupType.文档资料:
-                        groupinfo.DocmentInfos.ForEach(p => UpdatePlatformDocment(p));
+                        groupinfo.DocmentInfos.ForEach(p => { p.PlatformConfigGorupId = group.Id; UpdatePlatformDocment(p); });
                         break;
                     case PlatGroupType.软件包配置:
-                        groupinfo.SoftWareInfos.ForEach(p => UpdatePlatformSoftWare(p));
+                        groupinfo.SoftWareInfos.ForEach(p => { p.PlatformConfigGorupId = group.Id; UpdatePlatformSoftWare(p); });
                         break;
                     default:
                         break;
@@ -289,14 +284,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
         }
         /// <summary>
         /// Adds this system's inner types to the class-level list, then loads the child rows for
-        /// every inner type in that list. The list is never cleared here, so inner types added by
-        /// earlier calls are queried again and their children are appended a second time.
+        /// those inner types only. The list is never cleared here.
         /// </summary>
         void UpdatePlatformSystemInerType_Device(PlatformProductionSystemInfo system)
         {
             //得到inerTypes
-            allPlatformSystemInerTypes.AddRange(db.PlatformSystemInerTypes.Where(t => t.PlatformProductSystemId == system.Id));
-            allPlatformSystemInerTypes
+            var inerTypes = db.PlatformSystemInerTypes.Where(t => t.PlatformProductSystemId == system.Id).ToList();
+            allPlatformSystemInerTypes.AddRange(inerTypes);
+            inerTypes
                 .ForEach(pt =>
                 {
                     allPlatformSystemDevices.AddRange(db.PlatformSystemDevices.Where(d => d.InnerTypeId == pt.Id));
@@ -350,9 +345,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     result = db.SaveChanges() > 0;
                     if (result)
                     {
-                        // Max(Id) is taken as the row just inserted. A concurrent insert into the
-                        // same table would link the children to the wrong parent.
-                        int systemId = db.HistoryPlatformProductionSystemInfoes.Max(ps => ps.Id);
+                        // The save filled in the new system's Id.
+                        int systemId = system.Id;
                         //syteme item :inertypes
                         s.PlatformSystemInerTypeInfos.ForEach(inerType =>
                         {
@@ -364,10 +358,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             result = db.SaveChanges() > 0;
                             if (result)
                             {
-                                int typeId = db.HistoryPlatformSystemInerTypes.Max(t => t.Id);
+                                int typeId = htype.Id;
                                 // No case matches an InrgroupType other than 文档, 设备 or 软件, so
                                 // nothing is added for it. The SaveChanges below then writes
-                                // nothing and sets result to false.
+                                // nothing, and result stays true for the saved type row.
                                 switch (inerType.Type)
                                 {
                                     case InrgroupType.文档:
@@ -397,7 +391,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 }
                                 // This one save writes all the history children of this inner type
                                 // together.
-                                result = db.SaveChanges() > 0;
+                                db.SaveChanges();
                             }
                         });
                     }
@@ -408,14 +402,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     HistoryPlatformConfigGroup group = cover.ConverToHistoryPlatformConfigGroup(g);
                     group.HistoryPlatformCarConfigId = config.Id;
                     db.HistoryPlatformConfigGroups.Add(group);
-                    // Unlike the systems, this result is not checked. groupId comes from Max(Id)
-                    // even if the insert wrote nothing.
+                    // Unlike the systems, this result is not checked. groupId is the Id that the
+                    // save filled in.
                     result = db.SaveChanges() > 0;
-                    int groupId = db.HistoryPlatformConfigGroups.Max(p => p.Id);
-                    // The history children of each group are only added here. They are written by
-                    // the next group's first SaveChanges, but nothing saves after the last group,
-                    // so the children of the final group stay unsaved when the context is
-                    // disposed.
+                    int groupId = group.Id;
+                    // The history children of each group are added here and saved after the
+                    // switch.
                     switch (g.Type)
                     {
                         case Model.Enum.PlatGroupType.参数设置:
@@ -451,6 +443,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             });
                             break;
                     }
+                    db.SaveChanges();
 
                 });
 
