@@ -37,13 +37,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     bool result = db.SaveChanges() > 0;
                     if (result)
                     {
-                        // The new type's Id is read back as the table's maximum Id rather than
-                        // from the saved entity. A row inserted at the same moment by another
-                        // caller could be returned instead.
-                        int typeId = db.HistoryPlatformSystemInerTypes.Max(t => t.Id);
+                        // The new type's Id is read back from the saved entity.
+                        int typeId = model.Id;
                         // Only the child list that matches the type is copied. Any other enum
-                        // value adds no children, and the second SaveChanges then returns 0, so
-                        // the method reports false even though the type row was saved.
+                        // value adds no children, and the method still reports the saved type row.
                         switch (inerType.Type)
                         {
                             case InrgroupType.文档:
@@ -71,9 +68,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 });
                                 break;
                         }
-                        // If the matching child list is empty, nothing is added and this returns
-                        // false, even though the type row already exists.
-                        result = db.SaveChanges() > 0;
+                        // If the matching child list is empty, nothing is added and the result
+                        // stays true, since the type row already exists.
+                        db.SaveChanges();
                     }
                     return result;
                 }
@@ -119,9 +116,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         pinfo.BaseVersion = info.Version;
                         db.HistoryPlatformProductionSystemInfoes.Add(pinfo);
                         db.SaveChanges();
-                        // The new history Id is taken as the table maximum, so this has the same
-                        // concurrency exposure as the max-Id read in AddPlatformSystemInerType.
-                        productId = db.HistoryPlatformProductionSystemInfoes.Max(t => t.Id);
+                        // The new history Id is taken from the saved entity.
+                        productId = pinfo.Id;
                     }
 
                     HistoryPlatformSystemInerType newIner = db.HistoryPlatformSystemInerTypes.FirstOrDefault(t => t.Id == inerId);
@@ -230,10 +226,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     else
                     {
-                        // Matching car types are loaded into memory first, so the following Join
-                        // mixes a database query with a local list. Entity Framework translates
-                        // local lists only when they contain primitive types.
-                        List<PlatformCarInfo> carInfos = db.PlatformCarInfoes.Where(t => t.PlatformCarType.Contains(key)).ToList();
+                        // Matching car types stay a database query, so the following Join
+                        // is translated as a whole.
+                        IQueryable<PlatformCarInfo> carInfos = db.PlatformCarInfoes.Where(t => t.PlatformCarType.Contains(key));
                         var querys = db.HistoryPlatformCarInfoConfigs.Join(carInfos, pi => pi.HistoryPlatformCarInfoId, p => p.Id, (pi, p) => new { c = pi, p = p })
                             .Where(p => p.c.ConfigStatus != (int)PLatformSetStatus.作废 && p.c.HistoryPlatformConfigGorupId == platformConfigId).ToList();
                         querys.ForEach(p => {
