@@ -47,8 +47,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     if (!string.IsNullOrEmpty(model.FactoryName))
                     {
-                        // FactoryName is compared against the ExtendEx column, not FactoryName.
-                        cars = cars.Where(cp => cp.p.ExtendEx == model.FactoryName);
+                        // FactoryName is compared against the FactoryName column.
+                        cars = cars.Where(cp => cp.p.FactoryName == model.FactoryName);
                     }
                     if (model.FactoryId > 0)
                     {
