@@ -22,9 +22,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (SYLERO.CarManager.ServiceHost.Entity.SYLEROCarManagerEntities ctx = new Entity.SYLEROCarManagerEntities())
                 {
                     List<PlatformSystemInerTypeInfo> lstResult = new List<PlatformSystemInerTypeInfo>();
-                    // Unlike the device, document and software lists, subtypes marked deleted are
-                    // not filtered out here.
-                    foreach (PlatformSystemInerType pd in ctx.PlatformSystemInerTypes.Where(e => e.PlatformProductSystemId == platSystemId))
+                    // As with the device, document and software lists, subtypes marked deleted are
+                    // filtered out here.
+                    foreach (PlatformSystemInerType pd in ctx.PlatformSystemInerTypes.Where(e => e.PlatformProductSystemId == platSystemId && e.IsDelete != (int)FlagEnum.Yes))
                     {
                         lstResult.Add(CoverToPlatformSystemInerTypeInfo(pd));
                     }
