@@ -41,9 +41,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             // it rolls back anything written inside it.
                             return -1;
                         }
-                        // The highest Id is taken to be the row saved just above. The systems and
-                        // groups below are attached to whatever row that query returns.
-                        var config = db.PlatformCarInfoConfigs.Where(p => p.Id == db.PlatformCarInfoConfigs.Max(c => c.Id)).FirstOrDefault();
+                        // The row saved just above carries its generated Id. The systems and
+                        // groups below are attached to that row.
+                        var config = carHead;
                         model.PlatformSystemInfos.ForEach(p => SavePlatformSystem(db, p, config.Id));
                         //保存工艺文件和软件信息
                         model.PlatformConfigGorupInfos.ForEach(g => SavePlatformConfigGroup(db, g, config.Id));
@@ -85,21 +85,21 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         var result = db.SaveChanges() > 0;
                         if (result)
                         {
-                            // The highest system Id is taken to be the one just inserted. Each
+                            // The generated Id of the system just inserted is used. Each
                             // inner type below points at that system.
-                            var systemId = db.PlatformProductionSystemInfoes.Max(ps => ps.Id);
+                            var systemId = system.Id;
                             model.PlatformSystemInerTypeInfos.ForEach(inerType =>
                             {
                                 var type = CoverToPlatformSystemInerType(inerType);
                                 type.PlatformProductSystemId = systemId;
                                 db.PlatformSystemInerTypes.Add(type);
-                                // Each type is saved on its own so its Id can be read back with
-                                // Max before its documents, devices or software are attached to
+                                // Each type is saved on its own so its generated Id is available
+                                // before its documents, devices or software are attached to
                                 // it.
                                 result = db.SaveChanges() > 0;
                                 if (result)//添加类型项 如资料、软件、设备信息
                                 {
-                                    var typeId = db.PlatformSystemInerTypes.Max(t => t.Id);
+                                    var typeId = type.Id;
                                     switch (inerType.Type)
                                     {
                                         case InrgroupType.DOCUMNET:
@@ -114,7 +114,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     }
                                     // This assignment overwrites result for every type. The value
                                     // returned reflects only the last SaveChanges that ran.
-                                    result = db.SaveChanges() > 0;
+                                    result = db.SaveChanges() >= 0;
                                 }
                             });
                         }
