@@ -81,10 +81,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     int taskid = -1;
                     if (context.SaveChanges() > 0)
                     {
-                        // The new ticket's Id is read back as the table maximum after saving,
-                        // which assumes no other insert happened in between; if nothing was saved,
-                        // the child rows get -1 as their ticket id.
-                        taskid = context.ProductTickets.Max(d => d.Id);
+                        // The new ticket's Id is read back from the saved entity; if nothing was
+                        // saved, the child rows get -1 as their ticket id.
+                        taskid = task.Id;
                     }
                     foreach (var item in model.ProductTicketTaskInfos)
                     {
@@ -311,9 +310,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     if (!string.IsNullOrEmpty(model.LiableIds))
                     {
-                        // Matching is a substring match on the comma list, so the id 1 also
-                        // matches tickets whose list holds 11 or 21.
-                        tasks = tasks.Where(p => p.LiableIds.Contains(model.LiableIds));
+                        // Matching is on whole entries of the comma list, so the id 1 does not
+                        // match tickets whose list holds only 11 or 21.
+                        string liableKey = "," + model.LiableIds + ",";
+                        tasks = tasks.Where(p => ("," + p.LiableIds + ",").Contains(liableKey));
                     }
                     if (model.CompletionStatus >= 0)
                     {
@@ -495,8 +495,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 LiableIds = model.LiableIds
             };
             // LiableIds is a comma list of staff ids; parts that do not parse or match no staff
-            // member are skipped. A null LiableIds throws here.
-            string[] ids = model.LiableIds.Split(',');
+            // member are skipped. A null LiableIds gives no names.
+            string[] ids = (model.LiableIds ?? string.Empty).Split(',');
             foreach (var id in ids)
             {
                 int liableId = 0;
