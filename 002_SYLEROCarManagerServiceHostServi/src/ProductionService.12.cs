@@ -159,7 +159,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 CheckDate = recod.CheckDate.HasValue && recod.CheckDate != new DateTime(1900, 1, 1) ? recod.CheckDate.Value : (icheck == null ? DateTime.MinValue : (DateTime)icheck.CheckDate),
                                 DeliverDate = recod.DeliverDate.HasValue && recod.DeliverDate != new DateTime(1900, 1, 1) ? recod.DeliverDate.Value : (deliver == null ? DateTime.MinValue : (DateTime)deliver.DeliverDate),
                                 ChargerName = new List<string> { staff == null ? "" : staff.Name },
-                                Status = (StatueType)recod.Status,
+                                Status = recod.Status == null ? StatueType.Nopass : (StatueType)recod.Status,
                                 SelftState = recod.State,
                                 Remark = recod.Remark,
                                 ProductionId = recod.productionId,
