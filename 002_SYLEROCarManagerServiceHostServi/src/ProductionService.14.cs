@@ -58,12 +58,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
 					foreach (var recode in datas)
 					{
 						// ProductionName runs one lookup per row, and a record whose
-						// ProductionSystemId matches no system throws on SystemName.
+						// ProductionSystemId matches no system gets a null name.
 						records.Add(new ResProductionSystemRecode
 						{
 							Id = recode.Id,
 							ProductionSystemId = recode.ProductionSystemId ?? 0,
-							ProductionName = entities.ProductionSystems.FirstOrDefault(p => p.Id == recode.ProductionSystemId).SystemName,
+							ProductionName = entities.ProductionSystems.Where(p => p.Id == recode.ProductionSystemId).Select(p => p.SystemName).FirstOrDefault(),
 							ProductionSystemNo = recode.SystemNo,
 							No = recode.No,
 							IsScrap = recode.IsScrap ?? 0,
@@ -84,9 +84,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
 		}
 
 		/// <summary>
-		/// Inserts a new record with Status forced to 0 and returns the highest Id in the table, or
-		/// -1 when nothing was saved. Under concurrent inserts that maximum can belong to another
-		/// row.
+		/// Inserts a new record with Status forced to 0 and returns its Id, or -1 when nothing was
+		/// saved.
 		/// </summary>
 		public int AddProductionSystemRecode(ResProductionSystemRecode model)
 		{
@@ -96,7 +95,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 				{
 					// Unset dates (DateTime.MinValue) are stored as 1900-01-01. ChargerId keeps
 					// only the first entry, or 0 for an empty list.
-					entities.ProductionSystemRecodes.Add(new ProductionSystemRecode()
+					var recode = entities.ProductionSystemRecodes.Add(new ProductionSystemRecode()
 					{
 						ChargerId = model.ChargerId.FirstOrDefault(),
 						CheckDate = model.CheckDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.CheckDate,
@@ -119,7 +118,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 					// SaveChanges returns the number of rows written.
 					if (entities.SaveChanges() > 0)
 					{
-						return entities.ProductionSystemRecodes.Max(p => p.Id);
+						return recode.Id;
 					}
 
 					else
@@ -378,7 +377,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 					entities.HistoryProductionSystemRecodes.Add(history);
 					if (entities.SaveChanges() > 0)
 					{
-						return entities.HistoryProductionSystemRecodes.Max(p => p.Id);
+						return history.Id;
 					}
 
 					else
@@ -403,7 +402,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 					entities.HistoryProductionSystemRecodes.Add(model);
 					if (entities.SaveChanges() > 0)
 					{
-						return entities.HistoryProductionSystemRecodes.Max(p => p.Id);
+						return model.Id;
 					}
 
 					else
@@ -420,8 +419,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 		}
 
 		/// <summary>
-		/// Reads the newest history version of record ID. With no history, data is null and the
-		/// result or the State access throws.
+		/// Reads the newest history version of record ID. With no history, null is returned.
 		/// </summary>
 		public ResProductionSystemRecode QuerySelfByHistoryID(int ID)
 		{
@@ -431,6 +429,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
 				{
 					var data = entities.HistoryProductionSystemRecodes.OrderByDescending(r => r.Id)
 						.FirstOrDefault(history => history.ProductionSystemRecodeId == ID);
+					if (data == null)
+					{
+						return null;
+					}
+
 					var result = ConverToResProductionSystemRecode(data);
 					// A null State in the history becomes 0.
 					result.SelftState = data.State ?? 0;
