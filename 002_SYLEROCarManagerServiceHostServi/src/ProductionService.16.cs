@@ -54,10 +54,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
 					// Counts after the keyword filter but before paging, so totle is the full
 					// number of matches rather than the page length.
 					totle = query1.Count();
-					// Skip and Take need a stable order in LINQ to Entities; productionId is the
-					// only sort key, so rows that share a production keep no fixed order between
-					// pages.
-					query1 = query1.OrderByDescending(s => s.productionId).Skip((pageIndex - 1) * pageSize).Take(pageSize);
+					// Skip and Take need a stable order in LINQ to Entities; rows that share a
+					// production are ordered by ProductionSystemId so they keep a fixed order
+					// between pages.
+					query1 = query1.OrderByDescending(s => s.productionId).ThenByDescending(s => s.ProductionSystemId).Skip((pageIndex - 1) * pageSize).Take(pageSize);
 
 					foreach (var item in query1)
 					{
