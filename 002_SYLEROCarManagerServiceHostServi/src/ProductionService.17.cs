@@ -54,13 +54,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                     {
                         //历史产品信息表
-                        db.HistoryProductions.Add(ConverToHistoryProduction(model));
+                        HistoryProduction hP = db.HistoryProductions.Add(ConverToHistoryProduction(model));
                         
                         int ret = db.SaveChanges();
-                        // The new row's Id is taken as the largest Id in the table, so this relies
-                        // on no other insert landing between SaveChanges and this query; the same
-                        // holds for the system and inner-type lookups below.
-                        HistoryProduction hP = db.HistoryProductions.FirstOrDefault(p => p.Id == db.HistoryProductions.Max(pp => pp.Id));
 
                          //历史产品平台
                          foreach (ProductionPlatform modelPlatform in model.ProductionPlatforms)
@@ -86,21 +82,19 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 ret = db.SaveChanges();
 
                                 //获取历史系统Model对应的历史系统ID
-                                HistoryProductionSystem hPs = db.HistoryProductionSystems.FirstOrDefault(p => p.Id == db.HistoryProductionSystems.Max(ps => ps.Id));
+                                HistoryProductionSystem hPs = phs;
 
                             //历史系统记录单
                             foreach (ProductionSystemRecode r in db.ProductionSystemRecodes.Where(r => r.ProductionSystemId == productionSystem.Id))
                                  {
-                                      // These record rows are added without a SaveChanges of their
-                                      // own; they are written by the next SaveChanges in this
-                                      // loop, or lost from ret if no later save runs for this
-                                      // system.
+                                      // Each record row is saved as soon as it is added.
                                       var rs = ConverToHistoryProductionSystemRecode(r);
                                       // The record is re-pointed at the new history system Id, not
                                       // the live system Id, so history records link only within
                                       // the history tables.
                                       rs.ProductionSystemId = hPs.Id;
                                       db.HistoryProductionSystemRecodes.Add(rs);
+                                      ret = db.SaveChanges();
                                  }
 
 
@@ -118,7 +112,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 ret = db.SaveChanges();
 
                                 //获取历史部件Model对应的历史部件ID
-                                HistoryProductSystemInerType hpsit = db.HistoryProductSystemInerTypes.FirstOrDefault(p => p.Id == db.HistoryProductSystemInerTypes.Max(ps => ps.Id));
+                                HistoryProductSystemInerType hpsit = ph;
 
 
                                 foreach (ProductionDevice pd in productioninerType.ProductionDevices)
