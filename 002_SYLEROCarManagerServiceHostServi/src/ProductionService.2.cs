@@ -247,10 +247,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 if (ticketSystem.Num <= number)
                                     ticketSystem.CompletedDate = DateTime.Now;
                             }
-                            // This lookup matches the ticket Id against model.Id, the production
-                            // id, and not against ProductTicketId as the 实际结束时间 branch does.
-                            var tickets = conn.ProductTickets.FirstOrDefault(t => t.Id == model.Id);
-                            if (ticketSystems1.Where(t => t.CompletedDate == new DateTime(1900, 1, 1)) == null)
+                            // This lookup matches the ticket Id against ProductTicketId, as the
+                            // 实际结束时间 branch does.
+                            var tickets = conn.ProductTickets.FirstOrDefault(t => t.Id == model.ProductTicketId);
+                            if (!ticketSystems1.AsEnumerable().Any(t => t.CompletedDate == new DateTime(1900, 1, 1)))
                                 tickets.CompletionStatus = 3;
                             break;
                         default:
