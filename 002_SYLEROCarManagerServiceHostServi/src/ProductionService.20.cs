@@ -221,9 +221,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
             using (SYLEROCarManagerEntities instance = new SYLEROCarManagerEntities())
             {
                 deviceInfo = instance.DocmentInfoes.FirstOrDefault(s => s.Id ==model.DocmentId);
-                // If no DocmentInfo matches, deviceInfo is null and this line throws a
-                // NullReferenceException.
-                deviceInfo.Extend = model.DocmentId == null ? 0 : model.DocmentId;
+                // If no DocmentInfo matches, deviceInfo is null and Extend is not set.
+                if (deviceInfo != null)
+                    deviceInfo.Extend = model.DocmentId == null ? 0 : model.DocmentId;
             }
             return new ProductionDocmentInfo()
             {
