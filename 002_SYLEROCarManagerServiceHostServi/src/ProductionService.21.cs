@@ -27,11 +27,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
         {
 
             using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
+            using (DbContextTransaction tran = db.Database.BeginTransaction())
             {
                 int result = 0;
 
-                db.Productions.Add(new ProductionInfo()
+                ProductionInfo production = db.Productions.Add(new ProductionInfo()
                 {
+                    Code = model.Code,
                     CreateDate = model.CreateDate,
                     HairCheckDate = model.HairCheckDate,
                     Price = model.Price,
@@ -41,20 +43,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                 result = db.SaveChanges();
 
-                ProductionInfo production = db.Productions.FirstOrDefault(p => p.Code == model.Code);
-
                 model.BOM.ForEach(s =>
                 {
                     // The parent key is set on the model before conversion so the converted entity
                     // carries it.
                     s.ProductionId = production.Id;
-                    db.ProductionSystems.Add(ConverToProductionSystem(s));
+                    ProductionSystem system = db.ProductionSystems.Add(ConverToProductionSystem(s));
 
                     result = db.SaveChanges();
 
-                    // The row with the highest Id is taken as the system just saved, and its key
+                    // The system just saved gets its key from SaveChanges, and its key
                     // is given to the serial records and internal types below.
-                    ProductionSystem system = db.ProductionSystems.FirstOrDefault(p => p.Id == db.ProductionSystems.Max(ps => ps.Id));
 
                     s.ProductionSystemRecodes.ForEach(r =>
                     {
@@ -74,27 +73,26 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         t.ProductionId = production.Id;
                         t.ProductionSystemId = system.Id;
-                        db.ProductSystemInerTypes.Add(ConverToProductionSystemInerType(t));
+                        ProductSystemInerType inertype = db.ProductSystemInerTypes.Add(ConverToProductionSystemInerType(t));
 
                         result = db.SaveChanges();
 
-                        // The row with the highest Id is taken as the internal type just saved,
+                        // The internal type just saved gets its key from SaveChanges,
                         // and its key is given to the devices, software, documents and tasks
                         // below.
-                        ProductSystemInerType inertype = db.ProductSystemInerTypes.FirstOrDefault(p => p.Id == db.ProductSystemInerTypes.Max(ps => ps.Id));
 
                         t.ProductionDeviceInfos.ForEach(d =>
                         {
                             d.InnerTypeId = inertype.Id;
                             d.ProductSystemId = system.Id;
-                            db.ProductionDevices.Add(ConverToProductionDevice(d));
+                            ProductionDevice device = db.ProductionDevices.Add(ConverToProductionDevice(d));
                             // Sub-parts are added only when saving the parent device wrote at
                             // least one row, so they are never saved without a parent key.
                             if (db.SaveChanges() > 0)
                             {
-                                // The highest device Id is taken as the parent device just
-                                // inserted, and each sub-part points at it through ParentId.
-                                int id = db.ProductionDevices.Max(pd => pd.Id);
+                                // The key of the parent device just inserted is taken,
+                                // and each sub-part points at it through ParentId.
+                                int id = device.Id;
                                 d.子件集.ForEach(cd =>
                                 {
                                     cd.ParentId = id;
@@ -158,6 +156,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                 // This is the row count of the last SaveChanges only, not a total. With an empty
                 // BOM it is the count from the production insert.
+                tran.Commit();
                 return result;
             }
         }
