@@ -38,12 +38,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     });
                     // A record entry whose Id is not in the table is added. Otherwise its scrap
                     // flag, number and owner are copied onto the stored row.
+                    List<ProductionSystemRecode> systemRecodes = new List<ProductionSystemRecode>();
                     p.ProductionSystemRecodes.ForEach(pr => {
                         var presult = db.ProductionSystemRecodes.FirstOrDefault(r => r.Id == pr.Id);
                         if (presult == null)
                         {
                             pr.ProductionSystemId = p.Id;
-                            db.ProductionSystemRecodes.Add(ConverToProductionSystemRecode(pr));
+                            systemRecodes.Add(ConverToProductionSystemRecode(pr));
                         }
                         else
                         {
@@ -55,10 +56,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     });
                     // A system is matched on its Id alone; no match means it is added as new.
                     ProductionSystem modifySystem = productSystems.FirstOrDefault(s => s.Id == p.Id);
+                    ProductionSystem newSystem = null;
+                    p.ProductionId = query.Id;
 
                     if (modifySystem == null)
                     {
-                        db.ProductionSystems.Add(ConverToProductionSystem(p));
+                        newSystem = ConverToProductionSystem(p);
+                        db.ProductionSystems.Add(newSystem);
                     }
                     else
                     {
@@ -74,18 +78,18 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         modifySystem.TypeName = p.TypeName;
                         modifySystem.Number = p.Number;
                     }
-                    p.ProductionId = query.Id;
                     // Saving inside the loop is what makes a generated Id exist before the lookup
-                    // below. Record entries queued or changed for this system go out in the same
-                    // save.
+                    // below. Changes to existing record entries for this system go out in the same
+                    // save; new ones are added below once the system's Id is known.
                     db.SaveChanges();
                     // Each system is saved just above so the store can assign its Id. A new system
-                    // is assumed to hold the largest Id in the table, e.g. with rows 5 and 9 saved
-                    // it reads 9.
-                    var system = db.ProductionSystems.FirstOrDefault(s => s.Id == db.ProductionSystems.Max(m => m.Id));
+                    // reads that Id from the entity that was added for it.
+                    var system = newSystem;
                     // For an existing system the Id it was matched on is kept. Only a newly added
                     // one takes the Id read above.
                     p.Id = modifySystem == null ? system.Id : modifySystem.Id;
+                    systemRecodes.ForEach(r => r.ProductionSystemId = p.Id);
+                    db.ProductionSystemRecodes.AddRange(systemRecodes);
                     p.ProductionSystemInerTypeInfos.ForEach(t => allmodelTypes.Add(ConverToProductionSystemInerType(t)));
                 });
                 query.ProductionSystems.ForEach(s => s.ProductionSystemInerTypeInfos.ForEach(t => allmodelTypes.Add(ConverToProductionSystemInerType(t))));
@@ -97,8 +101,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 {
                     // The result is only the row count of this save; the saves for software,
                     // devices, documents and tasks below are not counted. If any save throws, the
-                    // exception is dropped and the count reached so far is returned, 0 if this
-                    // save failed.
+                    // exception is passed on to the caller.
                     result = db.SaveChanges();
 
                     // Each group is added and saved in turn, so an exception part way leaves the
@@ -118,6 +121,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 }
                 catch (Exception ex)
                 {
+                    throw;
 
 
                 }
