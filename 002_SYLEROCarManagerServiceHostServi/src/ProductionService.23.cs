@@ -33,19 +33,19 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 // throws before anything is saved.
                 ProductionQuery query = db.ProductionQuerys.FirstOrDefault();
 
-                Func<SYLERO.CarManager.ServiceHost.Entity.ProductionDevice, bool> deivicfunc = dev => dev.Id == 0;
+                Func<SYLERO.CarManager.ServiceHost.Entity.ProductionDevice, bool> deivicfunc = dev => dev.Id != 0;
                 // Device, software, document and task matches below are looked up in these lists,
-                // which hold only rows whose Id is 0, not in the whole tables.
+                // which hold every stored row of the tables.
                 var alldbproductionDevices = db.ProductionDevices.Where(deivicfunc).ToList();
 
                 var allproductionDevices = new List<ProductionDevice>();
                 var allproductionsoftWares = new List<ProductionSoftWare>();
-                var alldbproductionsoftWares = db.ProductionSoftWares.Where(softfunc => softfunc.Id == 0).ToList();
+                var alldbproductionsoftWares = db.ProductionSoftWares.Where(softfunc => softfunc.Id != 0).ToList();
 
-                var alldbproductiondocs = db.ProductionDocments.Where(docfunc => docfunc.Id == 0).ToList();
+                var alldbproductiondocs = db.ProductionDocments.Where(docfunc => docfunc.Id != 0).ToList();
                 var allproductiondocs = new List<ProductionDocment>();
 
-                var alldbproductiontasks = db.ProductionTasks.Where(tasksfunc => tasksfunc.Id == 0).ToList();
+                var alldbproductiontasks = db.ProductionTasks.Where(tasksfunc => tasksfunc.Id != 0).ToList();
                 var allproductiontasks = new List<ProductionTask>();
 
                 t.ProductionId = query.Id;
@@ -53,9 +53,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                 Func<SYLERO.CarManager.ServiceHost.Entity.ProductSystemInerType, bool> func = type => type.Id == t.Id;
                 var modifyInerType = allsystemInerTypes.FirstOrDefault(func);
+                SYLERO.CarManager.ServiceHost.Entity.ProductSystemInerType newInerType = null;
                 if (modifyInerType == null)
                 {
-                    db.ProductSystemInerTypes.Add(ConverToProductionSystemInerType(t));
+                    newInerType = ConverToProductionSystemInerType(t);
+                    db.ProductSystemInerTypes.Add(newInerType);
                 }
                 else
                 {
@@ -68,9 +70,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 // Saved here so that a newly added type has an Id before any child row refers to
                 // it.
                 db.SaveChanges();
-                // The new type is read back as the row with the highest Id. It is used only when
-                // no stored type matched t.Id.
-                var inertype = db.ProductSystemInerTypes.FirstOrDefault(s => s.Id == db.ProductSystemInerTypes.Max(m => m.Id));
+                // The new type is the row added above, whose Id the save has set. It is used only
+                // when no stored type matched t.Id.
+                var inertype = newInerType;
                 t.Id = modifyInerType == null ? inertype.Id : modifyInerType.Id;
                 t.ProductionDeviceInfos.ForEach(d =>
                 {
@@ -92,15 +94,16 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // This row is converted again after the ids above are set, so unlike
                         // product it carries the type and system ids.
-                        db.ProductionDevices.Add(ConverToProductionDevice(d));
+                        var addedDevice = ConverToProductionDevice(d);
+                        db.ProductionDevices.Add(addedDevice);
                         // Child devices are written only when saving the parent wrote at least one
                         // row.
                         if (db.SaveChanges() > 0)
                         {
 
-                            // The parent's new Id is taken as the table's highest Id and becomes
-                            // each child's ParentId.
-                            product.Id = db.ProductionDevices.Max(pd => pd.Id);
+                            // The parent's new Id, set by the save, becomes each child's
+                            // ParentId.
+                            product.Id = addedDevice.Id;
 
                             allproductionDevices.Add(product);
 
