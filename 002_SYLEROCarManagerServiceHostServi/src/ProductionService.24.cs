@@ -46,11 +46,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // unknown id, or with Id 0, is inserted as new.
                         if (dev == null)
                         {
-                            db.ProductionDevices.Add(Conver.ConverToProductionDevice(d));
+                            var addedDevice = db.ProductionDevices.Add(Conver.ConverToProductionDevice(d));
                             db.SaveChanges();
-                            // The new key is read back as the largest Id in the table right after
-                            // the save.
-                            product.Id = db.ProductionDevices.Max(a => a.Id);
+                            // The new key is read back from the added row right after the save.
+                            product.Id = addedDevice.Id;
                         }
                         else
                         {
@@ -72,7 +71,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             ps.InerTypeId = modifyInerType == null ? inertype.Id : modifyInerType.Id;
                             db.ProductionSoftWares.Add(ps);
                             db.SaveChanges();
-                            ps.Id = db.ProductionSoftWares.Max(a => a.Id);
                         }
                         else
                         {
@@ -89,9 +87,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         var dc = alldbproductiondocs.FirstOrDefault(a => a.Id == d.Id);
                         if (dc == null)
                         {
-                            db.ProductionDocments.Add(Conver.ConverToProductionDocment(d));
+                            var addedDocment = db.ProductionDocments.Add(Conver.ConverToProductionDocment(d));
                             db.SaveChanges();
-                            product.Id = db.ProductionDocments.Max(a => a.Id);
+                            product.Id = addedDocment.Id;
                         }
                         else
                         {
@@ -119,7 +117,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             s.AssignTime = s.AssignTime == DateTime.MinValue ? new DateTime(1900, 1, 1) : s.AssignTime;
                             db.ProductionTasks.Add(s);
                             db.SaveChanges();
-                            s.Id = db.ProductionTasks.Max(tk => tk.Id);
                         }
                         else
                         {
@@ -149,6 +146,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         }
                         allproductiontasks.Add(s);
                     }
+                    this.db.SaveChanges();
                     // Complete is the only commit point. An exception before it leaves the scope
                     // uncommitted, so every SaveChanges above is rolled back.
                     tran.Complete();
@@ -414,25 +412,25 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // Every entry in DeviceInfos is inserted as a new row, with no match
                         // against existing ids. It receives the assemble charger as staff and the
                         // view's Id as system.
+                        var parentDevice = allproductionDevices;
                         foreach (var d in systemView.DeviceInfos)
                         {
                             var product = Conver.ConverToProductionDevice(d);
                             d.InnerTypeId = modifyInerType == null ? inertype.Id : modifyInerType.Id;
                             d.StaffId = systemView.AssembleChargerId;
                             d.ProductSystemId = systemView.Id;
-                            db.ProductionDevices.Add(Conver.ConverToProductionDevice(d));
+                            product = Conver.ConverToProductionDevice(d);
+                            db.ProductionDevices.Add(product);
                             db.SaveChanges();
-                            // The new key is taken as the largest Id after the save, and the
-                            // device is then made its own parent (ParentId = Id). This marks it as
-                            // top-level.
-                            product.Id = db.ProductionDevices.Max(dev => dev.Id);
+                            // The save sets the new key, and the device is then made its own
+                            // parent (ParentId = Id). This marks it as top-level.
                             product.ParentId = product.Id;
                             db.SaveChanges();
                             allproductionDevices.Add(product);
+                            parentDevice.Add(product);
                         }
-                        // Folder devices below find their parent in this list by device No, so
+                        // Folder devices below find their parent in parentDevice by device No, so
                         // top-level devices must have a No equal to the folder's No.
-                        var parentDevice = allproductionDevices;
                         foreach (var d in systemView.FloderGuides)
                         {
 
@@ -454,7 +452,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     device.Id = 0;
                                     db.ProductionDevices.Add(device);
                                     db.SaveChanges();
-                                    device.Id = db.ProductionDevices.Max(a => a.Id);
                                     allproductionDevices.Add(device);
                                 }
                                 else{
@@ -488,7 +485,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                cdd.Id = 0;
                                 db.ProductionDevices.Add(cdd);
                                 db.SaveChanges();
-                                cdd.Id = db.ProductionDevices.Max(a => a.Id);
                                 allproductionDevices.Add(cdd);
                             }
                             else
@@ -518,7 +514,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 ps.ProductionSystemId = system == null ? systemView.Id : system.Id;
                                 db.ProductionSoftWares.Add(ps);
                                 db.SaveChanges();
-                                ps.Id = db.ProductionSoftWares.Max(a => a.Id);
                                 allproductionSoftWares.Add(ps);
                             }
                             else
@@ -539,9 +534,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             var dc = alldbproductiondocs.FirstOrDefault(a => a.Id == d.Id);
                             if (dc == null)
                             {
-                                db.ProductionDocments.Add(Conver.ConverToProductionDocment(d));
+                                var addedDocment = db.ProductionDocments.Add(Conver.ConverToProductionDocment(d));
                                 db.SaveChanges();
-                                product.Id = db.ProductionDocments.Max(a => a.Id);
+                                product.Id = addedDocment.Id;
                             }
                             else
                             {
@@ -566,7 +561,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 s.AssignTime = s.AssignTime == DateTime.MinValue ? new DateTime(1900, 1, 1) : s.AssignTime;
                                 db.ProductionTasks.Add(s);
                                 db.SaveChanges();
-                                s.Id = db.ProductionTasks.Max(tk => tk.Id);
                             }
                             else
                             {
@@ -596,6 +590,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             }
                             allproductiontasks.Add(s);
                         }
+                        this.db.SaveChanges();
                         // Reached only when every step succeeded. This is the single commit for
                         // the whole view.
                         tran.Complete();
@@ -874,7 +869,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// <returns></returns>
             public List<list<ProductionSystemInfo>> ProductionSystemsByProductID(int productId, List<list<ProductionSystemInfo>> allsystems)
             {
-                allsystems = new List<list<ProductionSystemInfo>>();
+                allsystems = allsystems ?? new List<list<ProductionSystemInfo>>();
                 do
                 {
                     // Only systems with Status 2 and Type 2 under the given parent id are
@@ -895,7 +890,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         allsystems = ProductionSystemsByProductID(s.Id, allsystems);
                     }
-                } while (allsystems.Count > 0);
+                } while (false);
                 return allsystems;
             }
         /// <summary>
