@@ -152,14 +152,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         datas = datas.Where(p => p.CreateTime == model.CreateTime);
                     }
 
-                    // The total counts every filtered record in both groups, so it can differ from
-                    // the number of items the pages return.
+                    // The total counts every filtered record in both groups.
                     totle = datas.Count();
 
 
-                    // Rejected and pending records are paged apart from the rest, and both groups
-                    // use the same Skip and Take. With pageSize 10 and pageIndex 2, each group
-                    // skips 10 and takes up to 10, so one call can return up to 20 items.
+                    // Rejected and pending records come first, then the rest; one page spans both
+                    // groups and returns at most pageSize items.
+                    var count1 = datas.Count(p => p.Status == (int)ProjectStatusEnum.已驳回 || p.Status == (int)ProjectStatusEnum.申请中);
                     var datas1 = datas.Where(p => p.Status == (int)ProjectStatusEnum.已驳回 || p.Status == (int)ProjectStatusEnum.申请中)
                         .OrderBy(p => p.Status).ThenByDescending(p => p.ApplicatDate)
                         .Skip(pageSize * (pageIndex - 1)).Take(pageSize);
@@ -178,7 +177,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     foreach (var pro in datas.Where(p => p.Status != (int)ProjectStatusEnum.已驳回 && p.Status != (int)ProjectStatusEnum.申请中).
                         OrderBy(p => p.Status).ThenByDescending(p => p.ApplicatDate)
-                        .Skip(pageSize * (pageIndex - 1)).Take(pageSize))
+                        .Skip(Math.Max(0, pageSize * (pageIndex - 1) - count1)).Take(Math.Max(0, pageSize - dazs.Count)))
                     {
                         dazs.Add(ConverToProduction(pro, staffs, customers, projects, documents, productionDocument, historys));
                     }
