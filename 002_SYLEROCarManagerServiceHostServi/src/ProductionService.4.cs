@@ -103,17 +103,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // Number of status-1 and rejected projects on their last, partly filled page.
                     var totalpageremednder = prdList1.Count() % pageSize;
 
-                    // Skip offset into the other projects, assuming each earlier page gave up the
-                    // same number of slots.
-                    var reminds = remindler * (pageIndex-1); 
+                    // Skip offset into the other projects; none while this page still holds
+                    // status-1 or rejected projects.
+                    var reminds = 0; 
 
 
                     if (prdList.Count <= 0)
                     {
-                        // A page with no status-1 or rejected projects comes after the partly
-                        // filled one. Example: pageSize 10, 23 such projects, page 4 gives 10*3 -
-                        // 3 = 27 skipped.
-                        reminds -= totalpageremednder;
+                        // A page with no status-1 or rejected projects comes after all of them.
+                        // Example: pageSize 10, 23 such projects, page 4 gives 10*3 -
+                        // 23 = 7 skipped.
+                        reminds = pageSize * (pageIndex - 1) - prdList1.Count();
                     }
 
 
