@@ -50,9 +50,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             if (itemP.IsDelete != 1)
                             {
                                 var system = db.SystemInfoes.FirstOrDefault(s => s.Id == itemP.SystemId);
-                                // Only the name is guarded; a missing system record still fails on
-                                // the Model, No and Id reads.
-                                ReSystemInfo data2 = new ReSystemInfo { Name = system == null ? "" : system.Name, Model = system.Model, No = system.No,Id=system.Id };
+                                // A missing system record gives an entry with an empty name.
+                                ReSystemInfo data2 = system == null ? new ReSystemInfo { Name = "" } : new ReSystemInfo { Name = system.Name, Model = system.Model, No = system.No,Id=system.Id };
                                 data1.ProductionSystemInfos.Add(new ProductionSystemInfo { Id = itemP.Id, SystemInfo = data2 });
                             }
                         }
@@ -76,10 +75,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
                     // The highest history Id stands for the newest saved version. With no history
-                    // rows for the plan, Max over an empty sequence of int throws instead of
-                    // returning a default.
-                    var time = db.HistoryProductions.Where(p => p.ProductionId == productionId).Max(p => p.Id);
-                    return GetHistoryProductionById(time);
+                    // rows for the plan, null is returned.
+                    var time = db.HistoryProductions.Where(p => p.ProductionId == productionId).Max(p => (int?)p.Id);
+                    if (time == null)
+                    {
+                        return null;
+                    }
+                    return GetHistoryProductionById(time.Value);
                 }
             }
             catch
