@@ -82,8 +82,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // 只有插入真正成功时才刷新缓存。
                         Session.Instance.AllProjectInfos = db.ProjectManagements.ToList();
-                        // 返回表中最大的 Id，并把它当作刚插入项目的 Id。保存失败时返回 -1。
-                        return db.ProjectManagements.Max(p => p.Id);
+                        // 返回刚插入项目的 Id。保存失败时返回 -1。
+                        return model.Id;
                     }
                     else
                         return -1;
@@ -137,7 +137,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach(c =>
                     {
                         var project = db.ProjectManagements.FirstOrDefault(dbc => dbc.Id == c.Id);
-                        projectInfos.Add(project);
+                        if (project != null)
+                            projectInfos.Add(project);
                         //删除外键引用
                         var systems = db.ProjectSystems.Where(p => p.ProjectManagementId == c.Id);
                         db.ProjectSystems.RemoveRange(systems);
@@ -145,9 +146,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     });
 
                     db.ProjectManagements.RemoveRange(projectInfos);
-                    // SaveChanges 的返回值把删除的关联行也算在内。因此只有受影响的总行数恰好等于传入项目数时，结果才为 true，缓存也才会刷新。例如 2
-                    // 个项目各带 1 个关联，共删 4 行，比较 4 == 2，结果为 false。
-                    bool result = db.SaveChanges() == models.Count();
+                    // SaveChanges 的返回值把删除的关联行也算在内。因此受影响的总行数不少于传入项目数时，结果为 true，缓存也会刷新。例如 2
+                    // 个项目各带 1 个关联，共删 4 行，比较 4 >= 2，结果为 true。
+                    bool result = db.SaveChanges() >= models.Count();
                     if (result)
                         Session.Instance.AllProjectInfos = db.ProjectManagements.ToList();
                     return result;
@@ -462,7 +463,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // 按关联行自身的 Id 删除，而不是按系统 Id 或项目 Id。
                         var system = db.ProjectSystems.FirstOrDefault(s => s.Id == model.Id);
-                        systems.Add(system);
+                        if (system != null)
+                            systems.Add(system);
                     }
                     db.ProjectSystems.RemoveRange(systems);
                     // 返回实际删除的行数。
