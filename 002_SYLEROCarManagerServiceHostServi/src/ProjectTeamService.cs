@@ -27,12 +27,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // The creation time is set on the caller's model before conversion, so the
                         // caller sees the same timestamp that is stored.
                         model.CreatTime = DateTime.Now;
-                        db.ProjectTeams.Add(this.ConverToProjectTeam(model));
+                        var projectTeam = db.ProjectTeams.Add(this.ConverToProjectTeam(model));
                         result = db.SaveChanges();
-                        // The new team's id is taken as the highest id in the table, which assumes
-                        // ids grow and that no other row was added in between; the id assigned to
-                        // the added entity is not read back.
-                        var projectTeam = db.ProjectTeams.FirstOrDefault(p => p.Id == db.ProjectTeams.Max(s => s.Id));
+                        // The new team's id is read back from the added entity, which the save
+                        // fills in with the id the database assigned.
                         model.ProjectMenbers.ForEach(m =>
                         {
                             TeamMenber teamMenber = this.ConverToTeamMenber(m);
