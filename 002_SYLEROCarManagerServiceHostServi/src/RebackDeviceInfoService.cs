@@ -153,6 +153,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             dev.Type = model.Type;
                             dev.Unit = model.Unit;
                             dev.XulieNo = model.XulieNo;
+                            dev.PlatformConfigId = model.PlatformConfigId;
                             // The bool flag is stored as 1 or 0, matching the conversion used when
                             // adding.
                             dev.IsBackToPurchase = (model.IsBackToPurchase==true)? 1:0;
@@ -296,10 +297,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 var deviceQurey = query.Where(q => q.rp.rd.DeviceId == deviceId);
                                 foreach (var q in deviceQurey)
                                 {
-                                    // Here rows merge on vehicle and repair system only, and the
-                                    // first device seen keeps its id and names in the merged
-                                    // entry.
-                                    var repair = repairInfos.FirstOrDefault(r => r.PlatformConfigId == q.rp.platcar.Id && r.PlatformSystemInfoId == q.ps.Id);
+                                    // Same merge key as the other groupings: vehicle, device and
+                                    // repair system.
+                                    var repair = repairInfos.FirstOrDefault(r => r.PlatformConfigId == q.rp.platcar.Id && r.DeviceId == q.rp.rd.DeviceId && r.PlatformSystemInfoId == q.ps.Id);
                                     if (repair == null)
                                     {
                                         var device = context.DeviceInfoes.FirstOrDefault(d => d.Id == q.rp.rd.DeviceId);
