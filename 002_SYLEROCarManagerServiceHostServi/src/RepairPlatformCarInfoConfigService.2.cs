@@ -73,8 +73,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         }
 
         /// <summary>
-        /// Device fields fall back to empty text or 0 when dev is null, except Unit, which reads
-        /// dev directly.
+        /// Device fields fall back to empty text or 0 when dev is null.
         /// </summary>
         private PlatformSystemDeviceInfo CoverToPlatformSystemDeviceInfo(RepairPlatformSystemDevice model, DeviceInfo dev) 
         {
@@ -89,7 +88,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                  InnerTypeId=model.InnerTypeId==null?0:(int)model.InnerTypeId,
                  Num=model.Num==null?0:(int)model.Num,
                  PlatformSystemId=model.PlatformSystemId==null?0:(int)model.PlatformSystemId,
-                 Unit=dev.Unit,
+                 Unit=dev==null?"":dev.Unit,
                  ProductionDeviceId=model.ProductionDeviceId==null?0:(int)model.ProductionDeviceId,
                  No=model.No,
                  Id=model.PlatformSystemDeviceId==null?0:(int)model.PlatformSystemDeviceId,
