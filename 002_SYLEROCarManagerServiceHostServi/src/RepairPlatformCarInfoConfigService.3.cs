@@ -83,10 +83,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         if (!result)
                             return -1;
 
-                        // The new row is found again as the one with the highest Id in the table,
-                        // not through the entity just added, so the returned Id and the child rows
-                        // depend on no other insert landing between the two saves.
-                        var config = db.RepairPlatformCarInfoConfigs.FirstOrDefault(p => p.Id == db.RepairPlatformCarInfoConfigs.Max(c => c.Id));
+                        // The new row is the entity just added, whose Id was filled in by the
+                        // first save, so the returned Id and the child rows refer to this request.
+                        var config = repairPlatformCarInfoConfig;
 
                         model.PlatformSystemInfos.ForEach(c => db.RepairPlatformSystemInfoConfigs.Add(new SystemConfigInfo()
                         {
