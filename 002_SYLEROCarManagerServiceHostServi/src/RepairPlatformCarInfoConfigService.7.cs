@@ -56,6 +56,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 system = cna.CoverToRepairPlatformProductionSystemInfo(systemInfo);
                 db.RepairPlatformProductionSystemInfos.Add(system);
+                result = db.SaveChanges();
             }
             else
             {
@@ -68,7 +69,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 system.Type = systemInfo.Type;
                 system.Undeletable = systemInfo.Undeletable;
             }
-            // Only new sub-types are saved inside this method. All other adds and in-place edits
+            // Only new systems and sub-types are saved inside this method. All other adds and in-place edits
             // stay pending in the context until it is saved again.
             systemInfo.PlatformSystemInerTypeInfos.ForEach(pt =>
                 {
@@ -82,17 +83,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // before its documents, devices and software point at it. Saved are all
                         // pending changes of the context, not only this sub-type.
                         result = db.SaveChanges();
-                        // The new sub-type is read back as the row with the highest Id. This gives
-                        // the row just added only if no other insert lands between the save and
-                        // this query.
-                        inerType = db.RepairPlatformSystemInerTypes.FirstOrDefault(t =>t.Id==(from i in db.RepairPlatformSystemInerTypes
-                                                                                              select i.Id).Max());
                     }
                     else
                     {
-                        // The owner is taken from the source's PlatformSystemInfoId, not from the
-                        // repair system row found above.
-                        inerType.PlatformProductSystemId = pt.PlatformSystemInfoId;
+                        // The owner is taken from the repair system row found above.
+                        inerType.PlatformProductSystemId = system.Id;
                         inerType.Type = (int)pt.Type;
                         inerType.TypeName = pt.TypeName;
                         inerType.PlatformSystemInerTypeId = pt.Id;
@@ -119,10 +114,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                         db.RepairPlatformSystemDocments.Add(docment);
                                     }
                                     else {                                       
-                                        // In the update branch, the owner comes from the source
-                                        // item's InerTypeId. A new copy takes the Id of the
-                                        // sub-type row handled above.
-                                        docment.InerTypeId = (int)doc.InerTypeId;
+                                        // In the update branch, as for a new copy, the owner is
+                                        // the Id of the sub-type row handled above.
+                                        docment.InerTypeId = (int)inerType.Id;
                                         docment.ProductionDocmentId = doc.ProductionDocmentId;
                                         docment.DocmentId = doc.DocmmentId;
                                         docment.PlatformSystemDocmentId = doc.Id;
@@ -143,7 +137,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 }
                                 else
                                 {
-                                    device.InnerTypeId = dev.InnerTypeId;
+                                    device.InnerTypeId = (int)inerType.Id;
                                     device.ProductionDeviceId = (int)(dev.ProductionDeviceId);
                                     device.DeviceId = dev.DeviceId;
                                     // The device is cast to ProductionDeviceInfo to read No. Any
@@ -167,7 +161,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 }
                                 else
                                 {
-                                    software.InerTypeId = soft.InerTypeId;
+                                    software.InerTypeId = (int)inerType.Id;
                                     software.ProductionSoftWareId = (int)(soft.ProductionSoftWareId);
                                     software.SoftWareId = soft.SoftWareId;
                                     software.PlatformSystemSoftWareId = (int)soft.Id;
@@ -191,6 +185,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 group = cna.CoverToRepairPlatformConfigGroup(groupinfo);
                 db.RepairPlatformConfigGroups.Add(group);
+                result = db.SaveChanges();
             }
             else
             {
