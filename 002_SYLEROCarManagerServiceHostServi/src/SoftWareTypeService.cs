@@ -20,10 +20,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     db.SoftWareTypes.Add(model);
                     if (db.SaveChanges() > 0)
                     {
-                        // Returns the highest Id in the table rather than the key of the added
-                        // row, so it assumes ids only grow and that no other insert lands between
-                        // the save and this query.
-                        return db.SoftWareTypes.Max(d => d.Id);
+                        // Returns the key of the added row, which the save filled in.
+                        return model.Id;
                     }
                     return -1;
                 }
@@ -153,8 +151,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     softWareType.Extend = model.Extend;
                     softWareType.ExtendEx = model.ExtendEx;
-                    // ParentId can be changed here without any check, so a category can be moved
-                    // under its own descendant and form a cycle.
+                    // ParentId may not point to the category itself or to any of its descendants.
+                    List<SoftWareType> childrens = GetChildrens(softWareType);
+                    if (model.ParentId == model.Id || (childrens != null && childrens.Any(c => c.Id == model.ParentId)))
+                    {
+                        return false;
+                    }
                     softWareType.ParentId = model.ParentId;
                     softWareType.TypeName = model.TypeName;
                     // ">= 0" treats a save with no changed values as success, so resubmitting
