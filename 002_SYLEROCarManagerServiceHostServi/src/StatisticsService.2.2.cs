@@ -25,10 +25,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // The total counts every matching device before paging, so callers can compute
                     // the page count.
                     totle = deviceList.Count();
-                    // Ordering by type name descending fixes which devices land on each page;
+                    // Ordering by type name descending, then by device id, fixes which devices land on each page;
                     // without an order Skip/Take would not give stable pages. pageIndex is
                     // 1-based: page 1 skips 0 rows, page 3 of size 20 skips 40.
-                    foreach (var dev in deviceList.OrderByDescending(d => d.TyName).Skip(pageSize * (pageIndex - 1)).Take(pageSize))
+                    foreach (var dev in deviceList.OrderByDescending(d => d.TyName).ThenBy(d => d.d.Id).Skip(pageSize * (pageIndex - 1)).Take(pageSize))
                     {
                         // These queries run once per device on the page, so each page costs
                         // several round trips per device.
