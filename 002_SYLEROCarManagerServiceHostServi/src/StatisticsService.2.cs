@@ -8,7 +8,7 @@ using SYLERO.CarManager.ServiceHost.Model;
 
 namespace SYLERO.CarManager.ServiceHost.Service
 {
-    public class StatisticsService : IStatisticsService
+    public partial class StatisticsService : IStatisticsService
     {
         public IEnumerable<DeviceStatistic> GetDeviceStatisticByTime(int pageIndex,int pageSize,DateTime startTime,DateTime endTime,string keyword,out int totle)
         {
@@ -22,14 +22,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // pageSize 20 skips 40 rows.
                     var devs = (from d in cm.DeviceInfoes
                                join t in cm.DeviceTypes on d.TypeId equals t.Id
-                               select new { d, TyName = t.TypeName }).OrderByDescending(d => d.TyName).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
+                               select new { d, TyName = t.TypeName }).OrderByDescending(d => d.TyName).ThenBy(d => d.d.Id).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
                     // A keyword replaces the page query with one matching name, model, number or
                     // type name, paged the same way.
                     if (!string.IsNullOrEmpty(keyword))
                     {
+                         totle = (from d in cm.DeviceInfoes
+                                       join t in cm.DeviceTypes on d.TypeId equals t.Id
+                                       select new { d, TyName = t.TypeName }).Where(d=>d.d.Name.Contains(keyword)||d.d.Model.Contains(keyword)||d.d.No.Contains(keyword)||d.TyName.Contains(keyword)).Count();
                          devs = (from d in cm.DeviceInfoes
                                        join t in cm.DeviceTypes on d.TypeId equals t.Id
-                                       select new { d, TyName = t.TypeName }).Where(d=>d.d.Name.Contains(keyword)||d.d.Model.Contains(keyword)||d.d.No.Contains(keyword)||d.TyName.Contains(keyword)).OrderByDescending(d => d.TyName).Skip(pageSize * (pageIndex - 1)).Take(pageSize);                     
+                                       select new { d, TyName = t.TypeName }).Where(d=>d.d.Name.Contains(keyword)||d.d.Model.Contains(keyword)||d.d.No.Contains(keyword)||d.TyName.Contains(keyword)).OrderByDescending(d => d.TyName).ThenBy(d => d.d.Id).Skip(pageSize * (pageIndex - 1)).Take(pageSize);                     
                     }
                     foreach (var dev in devs)
                     {
