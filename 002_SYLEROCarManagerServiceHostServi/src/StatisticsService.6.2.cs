@@ -46,8 +46,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // only add to num. Because the query has no ordering, which order supplies
                         // those details is not fixed.
                         StaticRepairInfo modelTemp = staticRepairInfolist.FirstOrDefault(s => s.SystemId == item.s.Id);
-                        // An order that passes the filters with a null SubmitDate makes this
-                        // throw.
+                        // An order that passes the filters with a null SubmitDate has no repair
+                        // time and is skipped.
+                        if (!item.r.SubmitDate.HasValue)
+                            continue;
                         DateTime repairTime = item.r.SubmitDate.Value;
                         // This runs a separate query for each order and takes the first record
                         // whose No matches the order's SerialNo.
