@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace SYLERO.CarManager.ServiceHost.Service
 {
-    public class StatisticsService : IStatisticsService
+    public partial class StatisticsService : IStatisticsService
     {
         /// <summary>
         /// Returns an empty list when no order falls in the requested category.
@@ -50,9 +50,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // is applied, so which order comes first depends on the database.
                         StaticRepairInfo statisticInfo = list.FirstOrDefault(r => r.SystemId == item.rs.s.Id);
 
-                        // SubmitDate must be set, since a null value throws here. Rows with a null
-                        // SubmitDate fail either date filter in SQL, so only a query without date
+                        // An order with a null SubmitDate has no repair time and is skipped. Such
+                        // rows fail either date filter in SQL, so only a query without date
                         // filters can reach this.
+                        if (!item.rs.r.SubmitDate.HasValue)
+                            continue;
                         var subDate = item.rs.r.SubmitDate.Value;
 
 
