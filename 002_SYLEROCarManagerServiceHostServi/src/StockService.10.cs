@@ -72,11 +72,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // The first query already skipped (pageIndex - 1) pages, so this works only on
                     // the pageSize rows loaded for the requested page.
                     var tempOutStorage = allOutStorages.Where(s=> s.Statue==1 || s.Statue==5 || s.Statue == -2);
-                    // This skips (pageIndex - 1) pages a second time, now over the in-memory rows.
-                    // With pageIndex 2 and pageSize 10, the Skip(10) runs against at most 10
-                    // loaded rows and returns nothing.
+                    // The loaded rows already belong to the requested page, so they are only
+                    // reordered here.
                     var paginOutStorages =
-                        tempOutStorage.OrderBy(s=>s.Statue).ThenByDescending(s=>s.Id).Skip(pageSize*(pageIndex - 1)).Take(pageSize).ToList();
+                        tempOutStorage.OrderBy(s=>s.Statue).ThenByDescending(s=>s.Id).Take(pageSize).ToList();
 
 
                     // These whole tables are loaded once so that ConverToOutStorageInfo can
@@ -99,9 +98,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // This is the count of priority rows, all loaded for this page, modulo
                     // pageSize. A full page of 10 gives 0.
                     var Count_mod = tempOutStorage.Count() % pageSize;
-                    // With 7 free slots on page 3, the other rows are skipped by 7 * 2 = 14 before
-                    // the free slots are taken.
-                    var temp_skip_cont = paginampty * (pageIndex - 1);
+                    // The other rows also come from the loaded page, so the free slots are taken
+                    // from its first row.
+                    var temp_skip_cont = 0;
                     // When no priority row landed on this page, the remainder of priority rows is
                     // deducted from the skip. This can make the skip negative, and Skip treats a
                     // negative count as zero.
