@@ -143,6 +143,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             db.InMaterialInfoes.Remove(dbmaterial);
                         }
                     }
+                    var addedMaterials = new Dictionary<object, InMaterialInfo>();
                     model.Materials.ForEach(m =>
                     {
                         // Looks the item up by Id across all slips, not only this one, so an Id
@@ -152,7 +153,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
                             // New items leave BackNum, QualifiedNum and FactoryId at their
                             // defaults, while updated items take them from the model.
-                            inStorage.InMaterialInfoes.Add(new InMaterialInfo()
+                            var newMaterial = new InMaterialInfo()
                             {
                                 Amount = m.Amount,
                                 TaxAmount = m.TaxAmount,
@@ -167,7 +168,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 TypeId = m.TypeId,
                                 Unit = m.Unit,
                                 ProductionSystemRecodeId = m.ProductionSystemRecodeIds
-                            });
+                            };
+                            inStorage.InMaterialInfoes.Add(newMaterial);
+                            addedMaterials[m] = newMaterial;
                             // Returning leaves only this lambda, not the method; the new item is
                             // added to the slip's collection and the loop moves to the next
                             // material.
@@ -189,23 +192,26 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         material.Unit = m.Unit;
                         material.ProductionSystemRecodeId = m.ProductionSystemRecodeIds;
                     });
-                    // Runs after the line-item loop, so new items added there have no database Id
-                    // yet; their position rows are looked up and removed by the Id sent in the
-                    // model, which is 0 for an unsaved item.
+                    // Line items are saved first so new items get their database Id; position
+                    // rows are then linked to that Id.
+                    db.SaveChanges();
                     model.Materials.ForEach(m =>
                        {
-                           var dbpositions = db.PositionOfInMaterialInfoes.Where(p => p.InMaterialInfoId == m.Id);
+                           var materialId = addedMaterials.ContainsKey(m) ? addedMaterials[m].Id : m.Id;
+                           var dbpositions = db.PositionOfInMaterialInfoes.Where(p => p.InMaterialInfoId == materialId);
                            db.PositionOfInMaterialInfoes.RemoveRange(dbpositions);
                            // Position rows are replaced wholesale: all existing rows for the item
                            // are removed and every entry in 入库明细 is added again, so an empty list
                            // leaves the item with no positions.
                            m.入库明细.ForEach(pm =>
                                {
-                                   db.PositionOfInMaterialInfoes.Add(ConverToPositionOfInMaterialInfo(pm));
+                                   var position = ConverToPositionOfInMaterialInfo(pm);
+                                   position.InMaterialInfoId = materialId;
+                                   db.PositionOfInMaterialInfoes.Add(position);
                                });
                        });
 
-                    // This first SaveChanges writes every change; the second has nothing pending
+                    // This SaveChanges writes the remaining changes; the next has nothing pending
                     // left, so it returns 0 and the method returns true once the first call
                     // succeeds.
                     db.SaveChanges();
