@@ -135,13 +135,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // pageSize 10 gives 3.
                     int firtPageSkip = stors.Where(s => s.Statue == (int)StorageStatuType.Submit || s.Statue == (int)StorageStatuType.Pretesting || s.Statue == (int)StorageStatuType.Canel || s.Statue == (int)StorageStatuType.Return).Count() % param.pageSize;
 
-                    // Multiplies this page's free slots by the earlier page count to reach the
+                    // Records before this page, less the unfinished ones on full pages, to reach the
                     // finished records already shown.
-                    int skip = firtPage * (param.pageIndex - 1);
+                    int skip = Math.Max(0, param.pageSize * (param.pageIndex - 1) - (noCompleteAry.Count() - firtPageSkip));
                     // On a page with no unfinished records, firtPage equals pageSize, and the
-                    // offset is pulled back by the finished records that filled the last partly
-                    // unfinished page. With 23 unfinished, page 4 skips 30 - 3 = 27, which misses
-                    // the 7 that page 3 showed.
+                    // offset is pulled back by the unfinished records on the last partly
+                    // unfinished page. With 23 unfinished, page 4 skips 30 - 20 - 3 = 7, the 7
+                    // that page 3 showed.
                     if (Stors.Count <= 0)
                     {
                         skip -= firtPageSkip;
