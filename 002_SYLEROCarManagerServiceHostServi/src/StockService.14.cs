@@ -172,28 +172,27 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     List<DeviceOutStorageRenew> renews = context.DeviceOutStorageRenews.ToList();
                     // The result is built in a fixed group order: status 1 or Extend 2, then
                     // to-be-voided, then status 5, extension or to-receipt. A row that matches
-                    // more than one group is added more than once.
+                    // more than one group is added only in the first of them.
                     foreach (DeviceOutStorage x in from s in temp2 where s.Statue == 1 || s.Extend==2 orderby s.Statue ascending select s)
                     {
                         result.Add(ConverToOutStorageInfo(x, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
-                    foreach (DeviceOutStorage y in temp2.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid))
+                    foreach (DeviceOutStorage y in temp2.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid && s.Statue != 1 && s.Extend != 2))
                     {
                         result.Add(ConverToOutStorageInfo(y, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
-                    foreach (DeviceOutStorage z in (from s in temp2 where s.Statue == 5 || s.Extend == (int?)Extend.Statue || s.Statue == (int?)StatueType.ToReceiptage orderby s.ApplicatDate descending, s.Statue ascending select s))
+                    foreach (DeviceOutStorage z in (from s in temp2 where (s.Statue == 5 || s.Extend == (int?)Extend.Statue || s.Statue == (int?)StatueType.ToReceiptage) && s.Statue != 1 && s.Extend != 2 && s.IsToTovoid != (int?)ToToVoid.ToToVoid orderby s.ApplicatDate descending, s.Statue ascending select s))
                     {
                         result.Add(ConverToOutStorageInfo(z, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
                     // The tail list fills only the slots the priority rows left free on this page.
-                    // Example: pageSize 10 with 3 priority rows gives count 7, so the tail skip is
-                    // 7 * (pageIndex - 1).
+                    // Example: pageSize 10 with 3 priority rows gives count 7.
                     int count=param.pageSize-result.Count();
                     // Remainder of the priority rows over the page size. Example: 23 priority rows
                     // with pageSize 10 gives 3, the number of priority rows on the last page that
                     // held any.
                     int surplus = itemp.Count() % param.pageSize;//余数
-                    int skip = count *(param.pageIndex - 1);
+                    int skip = param.pageSize * (param.pageIndex - 1) - (itemp.Count() - surplus);
                     // Once this page has no priority rows, the earlier pages already took part of
                     // the tail, so the skip is moved back by the remainder.
                     if (result.Count <= 0)
