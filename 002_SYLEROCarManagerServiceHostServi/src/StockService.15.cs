@@ -117,15 +117,19 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         foreach (var inmater in instor.InMaterialInfoes)
                         {
-                            // A row added in an earlier iteration is not saved yet, so this query
-                            // does not see it; a device on several receipt lines can get several
-                            // new stock rows.
-                            var stock = container.DeviceStocks.FirstOrDefault(s => s.DeviceId == inmater.DeviceId);
+                            // A row added in an earlier iteration is not saved yet, so the local
+                            // set is searched first to keep one stock row per device.
+                            var stock = container.DeviceStocks.Local.FirstOrDefault(s => s.DeviceId == inmater.DeviceId)
+                                ?? container.DeviceStocks.FirstOrDefault(s => s.DeviceId == inmater.DeviceId);
                             var device = container.DeviceInfoes.FirstOrDefault(d => d.Id == inmater.DeviceId);
                             if (stock == null)
                             {
-                                // The new row takes Num and OutNum from this single receipt line,
-                                // not from the device total computed above.
+                                // The new row takes Num, and OutNum alike, from the device totals
+                                // over all counted receipts and issues.
+                                var inTotal = container.InMaterialInfoes.Where(i => i.DeviceId == inmater.DeviceId &&
+                                    inStorages.Any(ci => ci.Id == i.InStorageId)).Sum(i => i.Num) ?? 0;
+                                var outTotal = container.OutMaterials.Where(o => o.DeviceId == inmater.DeviceId &&
+                                    outStorages.Any(co => co.Id == o.OutStorageId)).Sum(o => o.Num) ?? 0;
                                 container.DeviceStocks.Add(new DeviceStock()
                                 {
                                     DeviceId = inmater.DeviceId,
@@ -133,8 +137,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     DeviceName = inmater.DeviceName,
                                     TypeId = inmater.TypeId,
                                     ModelName = inmater.ModelName,
-                                    Num = inmater.Num,
-                                    OutNum = inmater.Num,
+                                    Num = inTotal - outTotal,
+                                    OutNum = inTotal - outTotal,
                                     FactoryName = device == null ? "" : device.FactoryName,
                                     Unit = inmater.Unit
                                 });
@@ -228,12 +232,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var entity = new SYLEROCarManagerEntities())
                 {
-                    entity.PositionOfDeviceStores.Add(ConverToPositionOfDeviceStore(model));
+                    var position = entity.PositionOfDeviceStores.Add(ConverToPositionOfDeviceStore(model));
                     if (entity.SaveChanges() > 0)
                     {
-                        // Returns the largest Id in the table, not the key of the added row; a
-                        // concurrent insert can make these differ.
-                        return entity.PositionOfDeviceStores.Max(p => p.Id);
+                        // Returns the key of the added row.
+                        return position.Id;
                     }
                     return 0;
                 }
@@ -338,9 +341,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (var entity = new SYLEROCarManagerEntities())
                 {
                     entity.InStorageFiles.Add(model);
-                    // Returns -1 when nothing was saved; otherwise returns the table's largest Id,
-                    // with the same concurrency caveat as AddPostionOfStockInfo.
-                    return entity.SaveChanges() > 0 ? entity.InStorageFiles.Max(f => f.Id) : -1;
+                    // Returns -1 when nothing was saved; otherwise returns the added row's Id.
+                    return entity.SaveChanges() > 0 ? model.Id : -1;
                 }
             }
             catch { throw; }
