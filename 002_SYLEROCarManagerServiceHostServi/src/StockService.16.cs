@@ -144,10 +144,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             model.SuerRemark = renewInfo.SuerRemark;
                             model.SureDate = DateTime.Now;
                             model.SureStaffId = renewInfo.SureStaffId;
-                            // Both stored return dates are overwritten with today, while the issue
-                            // record below receives the requested NewReturnDate.
-                            model.OldReturnDate = DateTime.Today;
-                            model.NewReturnDate = DateTime.Today;
+                            // The stored old return date is kept, and the new one is the
+                            // requested NewReturnDate that the issue record below receives.
+                            model.NewReturnDate = renewInfo.NewReturnDate;
                             // This save commits the request separately, so if the issue update
                             // below fails, the request stays confirmed and the issue keeps its old
                             // return date.
