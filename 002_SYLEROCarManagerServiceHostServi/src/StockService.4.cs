@@ -219,6 +219,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                             int recodId = 0;
                                             Int32.TryParse(str, out recodId);
                                             ProductionSystemRecode record = db.ProductionSystemRecodes.FirstOrDefault(r => r.Id == recodId);
+                                            if (record == null)
+                                            {
+                                                continue;
+                                            }
                                             record.State = 2;
                                             if (instorage.RepairId > 0)
                                             {
@@ -283,10 +287,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     outstorage.RetrunStatus = 1;
                                     // Return status ends as 2 when no out line has Num greater
                                     // than ReturnNum, and as 0 when no line has a non-zero return,
-                                    // which overrides 2. Otherwise it stays 1. In SQL a null
-                                    // ReturnNum does not satisfy Num > ReturnNum, so a line not
-                                    // yet returned does not keep the status at 1 by itself.
-                                    if (outmaterials.FirstOrDefault(o => o.Num > o.ReturnNum) == null)
+                                    // which overrides 2. Otherwise it stays 1. A line with a null
+                                    // ReturnNum counts as not yet returned and keeps the status
+                                    // below 2.
+                                    if (outmaterials.FirstOrDefault(o => o.ReturnNum == null || o.Num > o.ReturnNum) == null)
                                     {
                                         outstorage.RetrunStatus = 2;
                                     }
