@@ -113,12 +113,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 stor.Num = stor.Num - outmater.Num;
 
                                 var storPostions = db.PositionOfDeviceStores.Where(p => p.DeviceStockId == stor.Id);
-                                // This walks every line in model.OutMaterials, not only the line
-                                // for outmater. With two stored material lines, each position
-                                // detail is subtracted and added to PositionOfOutMaterias twice. A
-                                // detail is only deducted when its position belongs to the current
-                                // device's stock, but it is recorded on every pass.
-                                model.OutMaterials.ForEach(
+                                // This walks only the line in model.OutMaterials that matches
+                                // outmater, so each position detail is subtracted and added to
+                                // PositionOfOutMaterias once. A detail is only deducted when its
+                                // position belongs to the current device's stock.
+                                model.OutMaterials.Where(m => m.Id == outmater.Id).ToList().ForEach(
                                     m=>
                                     {
                                         m.出库明细.ForEach(pm=>{
@@ -151,7 +150,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     // Only runs when the request carries OutStorageId. The earlier
                                     // order's number is voided with the fixed reason text and
                                     // approved straight away through ChangeStaues.
-                                    _invalidService.AddInvalid(new TovoidOrder
+                                    var voidOrder = new TovoidOrder
                                     {
                                         AplicationDate = model.ApplicatDate,
                                         AplicationId = model.ApplicatUserId,
@@ -162,11 +161,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                         ApprovalDate = DateTime.Now,
                                         ApprovalPersonId = model.ApprovalPersonId,
                                         Status = 0
-                                    });
-                                    // The newest void order is taken as the highest Id, on the
-                                    // assumption that it is the one AddInvalid just created. A row
-                                    // added by another caller in between would be picked instead.
-                                    int orderId = db.TovoidOrders.Max(t => t.Id);
+                                    };
+                                    _invalidService.AddInvalid(voidOrder);
+                                    // The void order is the one AddInvalid just created, whose Id
+                                    // is set on voidOrder by its save.
+                                    int orderId = voidOrder.Id;
                                     var tovoidOrder = db.TovoidOrders.FirstOrDefault(t => t.Id == orderId);
                                     tovoidOrder.Status = 1;
                                     _invalidService.ChangeStaues(tovoidOrder);
@@ -351,7 +350,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
         /// <summary>
         /// Deletes stock-out orders and the position rows of the materials the caller listed. It
-        /// does not put back any stock those orders took off, and an unknown Id throws.
+        /// does not put back any stock those orders took off, and an unknown Id is skipped.
         /// </summary>
         public bool DeleteOutStorage(List<OutStorageInfo> models)
         {
@@ -364,8 +363,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach(d =>
                     {
                         var outStor = db.DeviceOutStorages.FirstOrDefault(dbc => dbc.Id == d.Id);
-                        outStor.OutMaterials.Clear();
-                        outStorages.Add(outStor);
+                        if (outStor != null)
+                        {
+                            outStor.OutMaterials.Clear();
+                            outStorages.Add(outStor);
+                        }
                     });
                     outStorages.ForEach(s =>
                     {
