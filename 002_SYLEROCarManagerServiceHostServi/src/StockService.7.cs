@@ -142,9 +142,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     //取余
                     var yu = data2.Count() % param.pageSize;
 
-                    // The offset into the remaining records grows with the room left on this page
-                    // times the number of earlier pages.
-                    var tempNum = num * (param.pageIndex - 1);
+                    // The offset into the remaining records is the number of them already shown on
+                    // earlier pages.
+                    var tempNum = Math.Max(0, param.pageSize * (param.pageIndex - 1) - (data2.Count() - yu));
                     //第一页没有数据执行
                     if (inStorages.Count <= 0)
                         tempNum -= yu;
@@ -274,7 +274,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     //取余
                     var yu = data2.Count() % pageSize;
 
-                   var tempNum = num * (pageIndex - 1);
+                   var tempNum = Math.Max(0, pageSize * (pageIndex - 1) - (data2.Count() - yu));
                     //第一页没有数据执行
                     if (inStorages.Count <= 0)
                         tempNum -= yu;
