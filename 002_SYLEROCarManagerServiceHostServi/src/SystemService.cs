@@ -35,29 +35,25 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     systemInfo.Status = 0;
                     db.SystemInfoes.Add(systemInfo);
                     result = db.SaveChanges();
-                    // The new row's Id is taken as the highest Id in the table after the save.
-                    // Every sub-type added below is attached to that Id, so this read has to
-                    // follow the save above.
-                    systemInfo = db.SystemInfoes.FirstOrDefault(s => s.Id == db.SystemInfoes.Max(si => si.Id));
+                    // The save sets the new row's Id on systemInfo. Every sub-type added below
+                    // is attached to that Id.
                     model.SystemInerTypes.ForEach(s =>
                         {
                             s.SystemId = systemInfo.Id;
-                            db.SystemInerTypes.Add(ConverToSystemInerType(s));
+                            SystemInerType inerTyper = db.SystemInerTypes.Add(ConverToSystemInerType(s));
                             result = db.SaveChanges();
-                            // The sub-type just saved is found the same way, as the highest Id.
-                            // Its Id becomes the InerTypeId of every device, software, document
-                            // and task in the loops below.
-                            SystemInerType inerTyper = db.SystemInerTypes.FirstOrDefault(t => t.Id == db.SystemInerTypes.Max(st => st.Id));
+                            // The save sets the sub-type's Id. It becomes the InerTypeId of every
+                            // device, software, document and task in the loops below.
 
                             s.SystemDevices.ForEach(d =>
                                 {
                                     d.InerTypeId = inerTyper.Id;
-                                    db.SystemDevices.Add(ConverToSystemDevice(d));
+                                    SystemDevice systemDev = db.SystemDevices.Add(ConverToSystemDevice(d));
                                     result = db.SaveChanges();
-                                    // The parent device's Id is read as the table maximum right
-                                    // after its save. Each part in 子件集 then gets it as ParentId,
-                                    // so parts must be added only after their parent is saved.
-                                    int systemDevId = db.SystemDevices.Max(sd => sd.Id);
+                                    // The parent device's Id is set by its save. Each part in
+                                    // 子件集 then gets it as ParentId, so parts must be added
+                                    // only after their parent is saved.
+                                    int systemDevId = systemDev.Id;
                                     d.子件集.ForEach(sd =>
                                     {
                                         sd.ParentId = systemDevId;
@@ -303,7 +299,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     query = query.Where(d => d.Status >= 0 || d.Status == null);
                     if (staffId != 0)
                     {
-                        var sysInfos = query.Where(sysInfo => sysInfo.DefinePersonId == staffId);
+                        query = query.Where(sysInfo => sysInfo.DefinePersonId == staffId);
                     }
                     // The total covers both status groups before paging, as in the non-manager
                     // listing.
@@ -465,10 +461,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         case ProjectStatusEnum.CheckSuccess:
                             //审核成功(通过审核后系统添加的第一次状态为此状态)
                             //第一步：添加一条历史
-                            db.HistoySystemInfoes.Add(ConverToHistoySystemInfo(query));
+                            HistoySystemInfo hsystem = db.HistoySystemInfoes.Add(ConverToHistoySystemInfo(query));
                             db.SaveChanges();
-                            //第二步：获取刚添加的历史
-                            HistoySystemInfo hsystem = db.HistoySystemInfoes.FirstOrDefault(s => s.Id == db.HistoySystemInfoes.Max(hs => hs.Id));
                             // History sub-types come from the incoming model's SystemInerTypes.
                             // The devices, documents, tasks and software under them are read from
                             // the stored rows by the model sub-type's Id, so model Ids must match
@@ -482,7 +476,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 db.HistorySystemInerTypes.Add(hinerType);
                                 db.SaveChanges();
                                 //第四步：添加系统类型下一级
-                                HistorySystemInerType hsinertype = db.HistorySystemInerTypes.FirstOrDefault(s=>s.Id == db.HistorySystemInerTypes.Max(hs=>hs.Id));
+                                HistorySystemInerType hsinertype = hinerType;
                                 #endregion
                                 #region 添加系统型号
                                 foreach (SystemDevice device in db.SystemDevices.Where(i => i.InerTypeId == inerType.Id))
@@ -512,8 +506,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 }
                                 #endregion
                                 // Each sub-type's children are saved before the next sub-type is
-                                // added, so the next highest-Id read returns the next sub-type and
-                                // not a child.
+                                // added.
                                 db.SaveChanges();
                             }
                             break;
@@ -637,11 +630,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             modifyInerType.Name = s.Name;
                         }
                         result = db.SaveChanges();
-                        // The highest sub-type Id is read after each save. It is used as the
-                        // sub-type Id only when the sub-type was just inserted; an updated one
-                        // keeps its own Id.
-                        SystemInerType inerTyper =
-                                                db.SystemInerTypes.FirstOrDefault(st => st.Id == db.SystemInerTypes.Max(t => t.Id));
+                        // The save sets the Id of a just-inserted sub-type. It is used as the
+                        // sub-type Id only in that case; an updated one keeps its own Id.
+                        SystemInerType inerTyper = addInerType;
                         // The converted copy gets the real Id, so the removal step below can tell
                         // which stored sub-types the model kept.
                         addInerType.Id = modifyInerType == null ? inerTyper.Id : modifyInerType.Id;
@@ -668,9 +659,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 device.ParentId = d.ParentId;
                             }
                             result = db.SaveChanges();
-                            // A new device's Id is taken as the table maximum after its save. Its
-                            // parts below need it as ParentId.
-                            addDevice.Id = device == null ? db.SystemDevices.Max(sd => sd.Id) : device.Id;
+                            // A new device's Id is set by its save. Its parts below need it as
+                            // ParentId.
+                            addDevice.Id = device == null ? addDevice.Id : device.Id;
                             d.子件集.ForEach(sd =>
                             {
 
@@ -720,9 +711,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 sw.SoftWareId = w.SoftWareId;
                             }
                             result = db.SaveChanges();
-                            // New software rows get their Id from the table maximum after the
-                            // save, so they are not taken as missing in the removal step.
-                            addsw.Id = sw == null ? db.SystemSoftWares.Max(ss => ss.Id) : sw.Id;
+                            // New software rows get their Id from the save, so they are not
+                            // taken as missing in the removal step.
+                            addsw.Id = sw == null ? addsw.Id : sw.Id;
                             allModelSystemSoftWare.Add(addsw);
                         });
                         s.SystemDocments.ForEach(doc =>
@@ -741,7 +732,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 sdoc.DocmentId = doc.DocmentId;
                             }
                             result = db.SaveChanges();
-                            sAdddoc.Id = sdoc == null ? db.SystemDocments.Max(sdoc1 => sdoc1.Id) : sdoc.Id;
+                            sAdddoc.Id = sdoc == null ? sAdddoc.Id : sdoc.Id;
                             allModelSystemDocment.Add(sAdddoc);
                         });
                         s.SystemTasks.ForEach(t =>
@@ -764,7 +755,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 st.FileSize = t.FileSize;
                             }
                             result = db.SaveChanges();
-                            sAddt.Id = st == null ? db.SystemTasks.Max(tak => tak.Id) : st.Id;
+                            sAddt.Id = st == null ? sAddt.Id : st.Id;
                             allModelSystemTask.Add(sAddt);
                         });
                     });
@@ -1295,9 +1286,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
             using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
             {
                 docment = db.DocmentInfoes.FirstOrDefault(s => s.Id == model.DocmentId);
-                // The referenced document record must exist; a missing one leaves docment null and
-                // this line throws.
-                docment.Extend = docment.Extend == null ? 0 : docment.Extend;
+                // A missing document record leaves docment null and Extend is not set.
+                if (docment != null)
+                    docment.Extend = docment.Extend == null ? 0 : docment.Extend;
             }
             return new ProductionDocmentInfo()
             {
@@ -1472,9 +1463,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
             using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
             {
                 docment = db.DocmentInfoes.FirstOrDefault(s => s.Id == model.DocmentId);
-                // As for live documents, the referenced document record must exist or this line
-                // throws.
-                docment.Extend = docment.Extend == null ? 0 : docment.Extend;
+                // As for live documents, a missing document record leaves Extend not set.
+                if (docment != null)
+                    docment.Extend = docment.Extend == null ? 0 : docment.Extend;
             }
             return new ProductionDocmentInfo()
             {
@@ -1553,7 +1544,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
             }
             return new ProductionSoftWareInfo()
             {
-                Id = (int)model.SoftWareId,
+                Id = (int)model.SystemSoftWareId,
                 InerTypeId = (int)model.SystemInerTypeId,
                 SoftWareId = (int)model.SoftWareId,
                 SoftWareInfo = sInfo,
