@@ -117,15 +117,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (var db = new SYLEROCarManagerEntities())
                 {
                     var list = new List<UnqualifiedInfo>();
-                    // The inner join on DeviceId drops every record whose DeviceId is null or
-                    // points at no DeviceInfo, so such records never appear in a page or in the
-                    // total even with no filters set.
-                    var query = db.DeviceOfUnqualifieds.Join(db.DeviceInfoes, u => u.DeviceId, d => d.Id, (u,d) =>new {u,d} ).Where(d=>d.u.Id>0);
+                    // The left join on DeviceId keeps records whose DeviceId is null or points at
+                    // no DeviceInfo; only the device filters below leave them out.
+                    var query = db.DeviceOfUnqualifieds.GroupJoin(db.DeviceInfoes, u => u.DeviceId, d => d.Id, (u, ds) => new { u, ds }).SelectMany(x => x.ds.DefaultIfEmpty(), (x, d) => new { x.u, d }).Where(d=>d.u.Id>0);
                     // Each date filter matches the whole day of the given value, from its start to
                     // its end.
-                    if (model.CreateDateTime != DateTime.MinValue) query = query.Where(q => q.u.CreateDateTime >= model.CreateDateTime.ToStartDateTime() && q.u.CreateDateTime <= model.CreateDateTime.ToEndDateTime());
-                    if (model.DealDateTime != DateTime.MinValue) query = query.Where(q => q.u.DealDateTime >= model.DealDateTime.ToStartDateTime() && q.u.DealDateTime <= model.DealDateTime.ToEndDateTime());
-                    if (model.QualityDateTime != DateTime.MinValue) query = query.Where(q => q.u.QualityDateTime >= model.QualityDateTime.ToStartDateTime() && q.u.QualityDateTime <= model.QualityDateTime.ToEndDateTime());
+                    if (model.CreateDateTime != DateTime.MinValue) { var start = model.CreateDateTime.ToStartDateTime(); var end = model.CreateDateTime.ToEndDateTime(); query = query.Where(q => q.u.CreateDateTime >= start && q.u.CreateDateTime <= end); }
+                    if (model.DealDateTime != DateTime.MinValue) { var start = model.DealDateTime.ToStartDateTime(); var end = model.DealDateTime.ToEndDateTime(); query = query.Where(q => q.u.DealDateTime >= start && q.u.DealDateTime <= end); }
+                    if (model.QualityDateTime != DateTime.MinValue) { var start = model.QualityDateTime.ToStartDateTime(); var end = model.QualityDateTime.ToEndDateTime(); query = query.Where(q => q.u.QualityDateTime >= start && q.u.QualityDateTime <= end); }
                     // Zero, empty strings and MinValue mean "not set"; each set field narrows the
                     // query with AND.
                     if (!string.IsNullOrEmpty(model.DelContent)) query = query.Where(q => q.u.DelContent == model.DelContent);
@@ -172,7 +171,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     var list = new List<UnqualifiedInfo>();
                     // Only the device name, model and number are projected, because the keyword
                     // search matches against them.
-                    var query = db.DeviceOfUnqualifieds.Join(db.DeviceInfoes, u => u.DeviceId, d => d.Id, (u, d) => new { u, d.Name, d.Model, d.No }).Where(d => d.u.Id > 0);
+                    var query = db.DeviceOfUnqualifieds.GroupJoin(db.DeviceInfoes, u => u.DeviceId, d => d.Id, (u, ds) => new { u, ds }).SelectMany(x => x.ds.DefaultIfEmpty(), (x, d) => new { x.u, d.Name, d.Model, d.No }).Where(d => d.u.Id > 0);
                     // The keyword is matched as a substring against the record's own text fields
                     // and the joined device fields; any single match includes the row. An empty
                     // key returns every joined record.
