@@ -61,7 +61,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     else
                     {
-                        var u = user.Where(User => User.UserName.Contains(key) || User.MobilePhone.Contains(key) || User.PersonName.Contains(key) || User.Phone.Contains(key) || User.Email.Contains(key));
+                        var u = user.Where(User => (User.UserName != null && User.UserName.Contains(key)) || (User.MobilePhone != null && User.MobilePhone.Contains(key)) || (User.PersonName != null && User.PersonName.Contains(key)) || (User.Phone != null && User.Phone.Contains(key)) || (User.Email != null && User.Email.Contains(key)));
                         totle = u.Count();
                         foreach (UserInfo l in u)
                         {
@@ -150,6 +150,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     var user = (from u in db.UserInfoes
                                where u.Id == id
                                 select u).FirstOrDefault();
+                    if (user == null)
+                        return null;
                     user.ProductRight = user.ProductRight == null ? "" : user.ProductRight;
                     user.Right = user.Right;
                     var staff = (from st in db.StaffInfoes
@@ -214,7 +216,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         var staff = (from s in db.StaffInfoes
                                      where s.IsDelete != 1 && s.No == user.StaffNo
                                   select s).FirstOrDefault();
-                        useritem.StaffId = staff.Id;
+                        if (staff != null)
+                            useritem.StaffId = staff.Id;
                     }
 
 
@@ -296,7 +299,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         UserInfo item = (from dbuser in db.UserInfoes
                                 where dbuser.Id == u.Id
                                          select dbuser).FirstOrDefault();
-                        dbusers.Add(item);
+                        if (item != null)
+                            dbusers.Add(item);
                     });
                     db.UserInfoes.RemoveRange(dbusers);
                     return db.SaveChanges() == users.Count();
