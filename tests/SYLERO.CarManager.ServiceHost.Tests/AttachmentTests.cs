@@ -66,8 +66,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(100000003, (int)Post("Modify", modify)["Code"]);
 
             var delete = Post("Delete", new[] { new AttachmentInfo { Id = kept.Id }, new AttachmentInfo { Id = 999999 } });
-            Assert.Null(delete["IsSuccess"]);
-            Assert.Single(ByTable("CheckInfo", "B-1"));
+            Assert.Equal(1, (int)delete["Data"]);
+            Assert.Empty(ByTable("CheckInfo", "B-1"));
         }
 
         [Fact]
