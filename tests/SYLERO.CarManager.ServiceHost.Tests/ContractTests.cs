@@ -88,6 +88,20 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ATemporaryContractIsLeftOutOfADeleteThatStillSucceeds()
+        {
+            Post("AddContractInfo", Contract("HT-301", "正式合同"));
+            var temporary = Contract("HT-302", "临时合同");
+            temporary.IsTemp = 1;
+            Post("AddContractInfo", temporary);
+
+            var both = new[] { new ContractInfo { Id = Stored("HT-301").Id }, new ContractInfo { Id = Stored("HT-302").Id, IsTemp = 1 } };
+            Assert.True((bool)Post("DeleteContractInfos", both)["IsSuccess"]);
+            Assert.Null(Stored("HT-301"));
+            Assert.NotNull(Stored("HT-302"));
+        }
+
+        [Fact]
         public void ConcludingAndCancellingSetTheDateAndNotifyWithTheId()
         {
             Post("AddContractInfo", Contract("HT-201", "结题合同"));
