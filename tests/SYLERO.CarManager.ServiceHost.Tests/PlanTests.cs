@@ -261,6 +261,37 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void AClosedPlansSystemDeviceRemovalTakesTheNamedRow()
+        {
+            int id = AddPlan("PL-SD", 2, 9);
+            var group = TestServer.Add(new PlanGroup { PlanId = id, Type = 4 });
+            var device = TestServer.Add(new DeviceInfo { Name = "系统设备PL-SD" });
+            var kept = TestServer.Add(new PlatformSystemDevice { DeviceId = device.Id, No = "SD1" });
+            var removed = TestServer.Add(new PlatformSystemDevice { DeviceId = device.Id, No = "SD2" });
+            TestServer.Add(new PlanChangeEquipment { GroupId = group.Id, Type = (int)Model.Enum.EquipemtType.PlatformSystemDevice, Operation = (int)Model.Enum.OperationType.Delete, DeviceId = device.Id, PlatDeviceId = removed.Id });
+
+            Assert.True((bool)Post("ChangePlatformconfigByPlanChangeEquipment", new { Id = id, Status = 9 })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.NotNull(db.PlatformSystemDevices.FirstOrDefault(d => d.Id == kept.Id));
+                Assert.Null(db.PlatformSystemDevices.FirstOrDefault(d => d.Id == removed.Id));
+            }
+        }
+
+        [Fact]
+        public void ARepairEquipmentLineKeepsItsLinkWhenReadBack()
+        {
+            int id = AddPlan("PL-FK");
+            var device = TestServer.Add(new DeviceInfo { Name = "维修设备PL-FK" });
+            var linked = TestServer.Add(new DeviceInfo { Name = "关联设备PL-FK" });
+            var plan = Get($"GetPlanInfoById?id={id}")["Data"];
+            plan["PlanGroupInfos"] = JArray.FromObject(new[] { new { Type = 4, Name = "维修", RepairEquipmentInfos = new[] { new { ObjId = device.Id, FK_Id = linked.Id, Operation = 5, Type = 9 } } } });
+            Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            var line = Get($"GetPlanInfoById?id={id}")["Data"]["PlanGroupInfos"].Single()["RepairEquipmentInfos"].Single();
+            Assert.Equal(linked.Id, (int)line["FK_Id"]);
+        }
+
+        [Fact]
         public void AnUnknownTokenIsRefused()
         {
             Assert.Equal(100000005, (int)TestServer.Get("api/Plan/GetPlanInfoById?id=1&token=unknown")["Code"]);
