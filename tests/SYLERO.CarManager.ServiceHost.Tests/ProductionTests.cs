@@ -284,6 +284,45 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ATestStatusMarksTheTicketCompleteWhenItsSystemsAreProduced()
+        {
+            var order = Order.Add("Bom测试");
+            TestServer.Add(new ProductTicketSystem { ProductTicktekId = order.Ticket.Id, SystemId = order.System.Id, Num = 2, CompletedDate = new DateTime(1900, 1, 1) });
+            Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.测试, ProductTicketId = order.Ticket.Id })["Data"]);
+
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(3, db.ProductTickets.Single(t => t.Id == order.Ticket.Id).CompletionStatus);
+            }
+        }
+
+        [Fact]
+        public void AnApprovalKeepsTheRecordsOfTheLastSystem()
+        {
+            var order = Order.Add("Bom记录历史");
+            string no = "H" + order.Ticket.TicketNo;
+            TestServer.Add(new ProductionSystemRecode { No = no, ProductionSystemId = order.SystemId });
+            Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.批准, ApprovalPersonId = order.Staff.Id })["Data"]);
+
+            using (var db = TestServer.Db())
+            {
+                Assert.True(db.HistoryProductionSystemRecodes.Any(r => r.No == no));
+            }
+        }
+
+        [Fact]
+        public void ARecordWithoutAStatusIsListedAsNotPassed()
+        {
+            var order = Order.Add("Bom无状态");
+            string no = "N" + order.Ticket.TicketNo;
+            TestServer.Add(new ProductionSystemRecode { No = no, ProductionSystemId = order.SystemId });
+
+            var page = Post("GetAllProductionSystemRecodes", new { No = no });
+            Assert.True((bool)page["IsSuccess"], (string)page["Message"]);
+            Assert.Equal((int)StatueType.Nopass, (int)page["Data"].Single()["Status"]);
+        }
+
+        [Fact]
         public void AnUnknownTokenIsRefused()
         {
             Assert.Equal(100000005, (int)TestServer.Get("api/Production/GetProductionById?id=1&token=unknown")["Code"]);
