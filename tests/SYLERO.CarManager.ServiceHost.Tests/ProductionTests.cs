@@ -194,6 +194,28 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void PagesRunOnFromThePendingOrdersIntoTheOthers()
+        {
+            var pending = Order.Add("Bom翻页", ProjectStatusEnum.申请中);
+            var other = Order.Add("Bom翻页");
+            for (int page = 1; page <= 2; page++)
+            {
+                var found = Post("QueryProductionsByPage", new { Name = "Bom翻页", Status = -1, Extend = pending.Staff.Id }, page, 1)["Data"];
+                Assert.Equal(page == 1 ? pending.Id : other.Id, (int)found.Single()["Id"]);
+            }
+
+            var back = Order.Add("Bom翻页乙", ProjectStatusEnum.Back);
+            back.AddTeam(0);
+            var approved = Order.Add("Bom翻页乙");
+            approved.AddTeam(0);
+            for (int page = 1; page <= 2; page++)
+            {
+                var found = Get("GetProductionsByPage", "pageIndex=" + page + "&pageSize=1&keyWord=翻页乙&staffId=" + back.Staff.Id)["Data"];
+                Assert.Equal(page == 1 ? back.Id : approved.Id, (int)found.Single()["Id"]);
+            }
+        }
+
+        [Fact]
         public void OrdersAreListedByProjectByManagerAndWhenApproved()
         {
             var order = Order.Add("Bom列表");
@@ -208,6 +230,10 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(1, (int)approved["TotalCount"]);
             var draft = Order.Add("Bom草稿", ProjectStatusEnum.Back);
             Assert.Equal(0, (int)Get("GetproductionsOfApproved", "pageIndex=1&pageSize=10&keyWord=Bom草稿")["TotalCount"]);
+            // A system link whose system is gone is listed with an empty name.
+            TestServer.Add(new ProductionSystem { ProductionId = order.Id, SystemId = -1 });
+            var systems = Get("GetproductionsOfApproved", "pageIndex=1&pageSize=10&keyWord=Bom列表")["Data"][0]["ProductionSystemInfos"];
+            Assert.Equal("", (string)systems.Single(s => (int)s["SystemInfo"]["Id"] == 0)["SystemInfo"]["Name"]);
         }
 
         [Fact]
