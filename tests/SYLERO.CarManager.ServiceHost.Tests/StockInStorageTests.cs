@@ -91,6 +91,20 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ModifyStoresThePositionsOfAnAddedMaterial()
+        {
+            var device = StockApi.Device();
+            var order = StockApi.AddInOrder(StockApi.Unique("厂家"), new object[0]);
+            var material = JObject.FromObject(StockApi.Material(device, 4));
+            material["入库明细"] = new JArray(new JObject { ["DeviceId"] = device.Id, ["Position"] = "A-03", ["Num"] = 4 });
+            order["Materials"] = new JArray(material);
+            StockApi.Ok(StockApi.Post("ModifyInStorageOrder", order));
+
+            var read = StockApi.Get("GetInStorageOrderById?id=" + (int)order["Id"])["Data"];
+            Assert.Equal("A-03", (string)read["Materials"].Single()["入库明细"].Single()["Position"]);
+        }
+
+        [Fact]
         public void ModifyStoresAFreeNumber()
         {
             var order = (JObject)StockApi.AddInOrder(StockApi.Unique("厂家"), new object[0]);
@@ -220,6 +234,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var all = StockApi.Ok(StockApi.Query("QueryInStorageOrdersByPage", new { FactoryName = factory, Statue = -1 }));
             Assert.Equal(new[] { submitted.Id, stored.Id, draft.Id }.OrderBy(i => i), all.Select(o => (int)o["Id"]).OrderBy(i => i));
             Assert.Equal(stored.Id, (int)StockApi.Ok(StockApi.Query("QueryInStorageOrdersByPage", new { FactoryName = factory, Statue = 4 })).Single()["Id"]);
+            // with one order a page, the submitted one comes first and the newest other order next
+            Assert.Equal(draft.Id, (int)StockApi.Ok(StockApi.Query("QueryInStorageOrdersByPage", new { FactoryName = factory, Statue = -1 }, pageIndex: 2, pageSize: 1)).Single()["Id"]);
 
             // the storeman's list leaves out drafts and the statuses asked to be left out
             var store = StockApi.Ok(StockApi.Query("StorageQueryInStorages", new { FactoryName = factory, Statue = -1 }, excluded: new[] { 4 }));
