@@ -205,6 +205,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
 
             var byDate = StockApi.Get("GetOutStorageOrdersOfCreatDateByPage?pageIndex=1&pageSize=10&startTime=2005-01-01&endTime=2005-12-31&applicatId=" + applicant);
             Assert.Equal(new[] { plain.Id, loan.Id, taken.Id, draft.Id }, Ids(StockApi.Ok(byDate)));
+            // the second page holds the two oldest orders
+            Assert.Equal(new[] { plain.Id, loan.Id }, Ids(StockApi.Ok(StockApi.Get("GetOutStorageOrdersOfCreatDateByPage?pageIndex=2&pageSize=2&startTime=2005-01-01&endTime=2005-12-31&applicatId=" + applicant))));
             Assert.Empty(StockApi.Ok(StockApi.Get("GetOutStorageOrdersOfCreatDateByPage?pageIndex=1&pageSize=10&startTime=2006-01-01&endTime=2006-12-31&applicatId=" + applicant)));
 
             Assert.Equal(new[] { plain.Id, taken.Id, draft.Id }, Ids(StockApi.Ok(StockApi.Query("QueryOutStorageOrdersByPage", new { FactoryName = factory, Statue = -1 }))));
@@ -340,6 +342,20 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal("不同意", (string)history.Single(r => (string)r["Id"] == first)["RebackReason"]);
             Assert.Equal((int)StatueType.SureSuccess, (int)history.Single(r => (string)r["Id"] == second)["Status"]);
             Assert.Equal(100000003, (int)StockApi.Post("ApproveOutStorageRenewInfo", new { Id = "无此记录", Status = (int)StatueType.SureSuccess })["Code"]);
+        }
+
+        [Fact]
+        public void AConfirmedRenewalKeepsItsReturnDates()
+        {
+            var loan = StockApi.OutRow("厂家", 4, type: 1);
+            var oldDate = DateTime.Today.AddDays(5);
+            var newDate = DateTime.Today.AddDays(20);
+            string id = (string)StockApi.Ok(StockApi.Post("SubmitOutStorageRenewInfo", new { OutStorageId = loan.Id, Reason = "项目延期", OldReturnDate = oldDate, NewReturnDate = newDate }));
+            StockApi.Ok(StockApi.Post("ApproveOutStorageRenewInfo", new { Id = id, OutStorageId = loan.Id, Status = (int)StatueType.SureSuccess, NewReturnDate = newDate }));
+
+            var renewal = StockApi.Ok(StockApi.Get("GetOutStorageRenewInfoByOutStorageId?outStorageId=" + loan.Id)).Single();
+            Assert.Equal(oldDate, (DateTime)renewal["OldReturnDate"]);
+            Assert.Equal(newDate, (DateTime)renewal["NewReturnDate"]);
         }
 }
 }
