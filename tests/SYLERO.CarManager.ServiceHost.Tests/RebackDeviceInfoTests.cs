@@ -87,8 +87,9 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         public void ModifyStoresANewCount()
         {
             var dev = TestServer.Add(new RebackDevice { Type = 9, F_KId = 90, Num = 1 });
-            Assert.True((bool)Post("ModifyRebackDeviceInfo", new[] { new { Id = dev.Id, Type = 9, F_KId = 90, Num = 5 } })["IsSuccess"]);
+            Assert.True((bool)Post("ModifyRebackDeviceInfo", new[] { new { Id = dev.Id, Type = 9, F_KId = 90, Num = 5, PlatformConfigId = 3 } })["IsSuccess"]);
             Assert.Equal(5, (int)Page(9, 90)["Data"].Single()["Num"]);
+            Assert.Equal(3, (int)Page(9, 90)["Data"].Single()["PlatformConfigId"]);
         }
 
         [Fact]
@@ -112,6 +113,23 @@ namespace SYLERO.CarManager.ServiceHost.Tests
                 Assert.Equal("TJ-1", (string)row["DeviceModel"]);
                 Assert.Equal("制动系统", (string)row["PlatformSystemTypeName"]);
             }
+        }
+
+        [Fact]
+        public void RepairFiguresByDeviceKeepEachDeviceApart()
+        {
+            var customer = TestServer.Add(new CustomerInfo { Name = "分设备客户" });
+            var system = TestServer.Add(new PlatformProductionSystemInfo { Name = "转向系统" });
+            var car = TestServer.Add(new PlatformCarInfoConfig { CarNo = "车-2", CustomerInfoId = customer.Id, RepairsystemId = system.Id, CreateDate = DateTime.Now });
+            var first = TestServer.Add(new DeviceInfo { Name = "设备甲", Model = "JA-1", No = "JA-1" });
+            var second = TestServer.Add(new DeviceInfo { Name = "设备乙", Model = "YI-1", No = "YI-1" });
+            TestServer.Add(new RebackDevice { PlatformConfigId = car.Id, DeviceId = first.Id, Num = 2 });
+            TestServer.Add(new RebackDevice { PlatformConfigId = car.Id, DeviceId = second.Id, Num = 3 });
+
+            var answer = TestServer.Get("api/RebackDeviceInfo/GetRepairStaticInfos?pageIndex=1&pageSize=10&statickey=2&startTime=2000-01-01&endtime=2100-01-01&token=" + TestServer.Token);
+            var rows = answer["Data"].Where(r => (string)r["CarNo"] == "车-2").ToList();
+            Assert.Equal(2, (int)rows.Single(r => (string)r["DeviceModel"] == "JA-1")["Num"]);
+            Assert.Equal(3, (int)rows.Single(r => (string)r["DeviceModel"] == "YI-1")["Num"]);
         }
 
         [Fact]
