@@ -148,6 +148,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(pending, (int)byOwner["Data"].Single()["Id"]);
             var ofManager = TestServer.Get($"api/System/GetSystemInfosByPageOfManager?pageIndex=1&pageSize=10&keyWord=SYS-Q2&typeId={type.Id}&staffId=0&token={TestServer.Token}");
             Assert.Equal(approved, (int)ofManager["Data"].Single()["Id"]);
+            var ofManagerByOwner = TestServer.Get($"api/System/GetSystemInfosByPageOfManager?pageIndex=1&pageSize=10&keyWord=SYS-Q&typeId={type.Id}&staffId={staff.Id}&token={TestServer.Token}");
+            Assert.Equal(pending, (int)ofManagerByOwner["Data"].Single()["Id"]);
         }
 
         [Fact]
