@@ -27,12 +27,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // DateTime.MinValue cannot be stored in a SQL Server datetime column.
                     // 1900-01-01 is stored instead, and the converters map it back to MinValue.
                     model.DeliverDate = model.DeliverDate ==DateTime.MinValue ? new DateTime(1900, 1, 1) : model.DeliverDate;
-                    db.DeliverInfoes.Add(ConverToDeliverInfo(model));
+                    var info = db.DeliverInfoes.Add(ConverToDeliverInfo(model));
                     int result = db.SaveChanges();
                     if (result <= 0) return -1;
-                    // The new id is taken as the largest Id after saving. This assumes no other
-                    // insert lands between SaveChanges and this query.
-                    model.Id = db.DeliverInfoes.Max(d => d.Id);
+                    // The new id is the one the save filled in on the added record.
+                    model.Id = info.Id;
 
                     // Files are attached only after the record exists, because they need its Id as
                     // DeliverId.
@@ -40,7 +39,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         return -1;
                     }
-                    if (result > 0) return db.DeliverInfoes.Max(d => d.Id);
+                    if (result > 0) return model.Id;
                     return -1;
 
                 }
@@ -196,7 +195,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach(c =>
                     {
                         DeliverInfo dbc = db.DeliverInfoes.FirstOrDefault(d => d.Id == c.Id);
-                        certificateInfos.Add(dbc);
+                        if (dbc != null)
+                            certificateInfos.Add(dbc);
                     });
                     foreach (var item in certificateInfos)
                     {
@@ -432,13 +432,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
                     model.CreatDate = DateTime.Now;
-                    db.DeliverManagers.Add(ConverToDeliverManager(model));
+                    var manager = db.DeliverManagers.Add(ConverToDeliverManager(model));
 
                     // Out-storage orders and record links are written only after the task row is
                     // saved and has an id.
                     if (db.SaveChanges() > 0)
                     {
-                        int id = db.DeliverManagers.Max(m => m.Id);
+                        int id = manager.Id;
 
                         foreach (var item in model.OutStorageInfos)
                         {
@@ -804,9 +804,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // With pageSize 10 and 13 priority rows, page 2 holds 3 priority rows, so
                     // needsure is 7 and rowCount is 3.
                     int  rowCount = priorityQuery.Count() % pageSize;
-                    // The offset into the non-priority rows grows by needsure per earlier page. In
-                    // the example, page 2 skips 7 of them.
-                    int skip = needsure * (pageIndex - 1);
+                    // The offset into the non-priority rows is the rows before this page less the
+                    // priority rows on full pages. In the example, page 2 skips none of them.
+                    int skip = Math.Max(0, pageSize * (pageIndex - 1) - (priorityQuery.Count() - rowCount));
                     // When the page holds no priority rows at all, the offset is moved back by the
                     // rows that the last partial priority page already shows.
                     if (list.Count <= 0)
@@ -985,7 +985,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 CheckDate = (recod.CheckDate != null && recod.CheckDate != new DateTime(1900, 1, 1)) ? recod.CheckDate.Value : (outs != null ? outs.CheckDate.Value : DateTime.MinValue),
                                 DeliverDate = (recod.DeliverDate != null && recod.DeliverDate != new DateTime(1900, 1, 1)) ? recod.DeliverDate.Value : (poffsetdedu != null ? poffsetdedu.DeliverDate.Value : DateTime.MinValue),
                                 ChargerName = new List<string>() { sti == null ? "" : sti.Name },
-                                Status = (StatueType)recod.Status,
+                                Status = recod.Status == null ? StatueType.False : (StatueType)recod.Status,
                                 SelftState = recod.State,
                                 Remark = recod.Remark,
                                 ProductionId = recod.productionId,
@@ -1170,7 +1170,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // A new file is saved at once so its Id is known and the removal step
                         // below keeps it.
                         db.SaveChanges();
-                        item.Id = db.DeliverFileInfoes.Max(f => f.Id);
                     }
                     else
                     {
