@@ -358,6 +358,16 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void GetDeliverManagerInfosByPageRunsOnFromTheOpenTasksIntoTheOthers()
+        {
+            foreach (var no in new[] { "FP-1", "FP-2" }) TestServer.Add(new DeliverManager { No = no, Name = "翻页任务", Statue = 2 });
+            foreach (var no in new[] { "FP-3", "FP-4", "FP-5" }) TestServer.Add(new DeliverManager { No = no, Name = "翻页任务", Statue = 1 });
+            Func<int, string[]> page = index => Get("GetDeliverManagerInfosByPage", "pageIndex=" + index + "&pageSize=2&loginStaffId=0&keyword=翻页任务")["Data"].Select(m => (string)m["No"]).ToArray();
+            Assert.Equal(new[] { "FP-3", "FP-2" }, page(2));
+            Assert.Equal(new[] { "FP-1" }, page(3));
+        }
+
+        [Fact]
         public void GetDeliverManagerInfosByPagePostFiltersByTheGivenKeysAndShowsAPlainUserOnlyHisOwnTasks()
         {
             var customer = TestServer.Add(new CustomerInfo { Name = "筛选客户" });
