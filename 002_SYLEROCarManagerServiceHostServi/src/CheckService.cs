@@ -22,18 +22,16 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         model.CheckDate = new DateTime(1900, 01, 01);
                     }
-                    db.CheckInfoes.Add(ConverToCheckInfo(model));
+                    var info = db.CheckInfoes.Add(ConverToCheckInfo(model));
                     int result = db.SaveChanges();
                     if (result <= 0) return -1;
-                    // The new Id is read as the table maximum rather than from the added entity,
-                    // so an insert by another caller between the save and this query would give
-                    // the wrong Id.
-                    model.Id = db.CheckInfoes.Max(c => c.Id);
+                    // The new Id is read from the added entity, which the save fills in.
+                    model.Id = info.Id;
                     // File rows are saved after the check row in separate SaveChanges calls, so a
                     // failure here leaves the check row already stored.
                     if (!ModifyCheckeFiles(model, db))
                         return -1;
-                    if (result > 0) return db.CheckInfoes.Max(c => c.Id);
+                    if (result > 0) return model.Id;
                     return -1;
                 }
             }
@@ -194,7 +192,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 var checkeFileInfo = db.CheckFileInfoes.FirstOrDefault(f => f.Id == c.Id);
                 if (checkeFileInfo == null)
                 {
-                    db.CheckFileInfoes.Add(new CheckFileInfo()
+                    var added = db.CheckFileInfoes.Add(new CheckFileInfo()
                     {
                         CheckInfoId = model.Id,
                         FilePath = c.FilePath,
@@ -202,11 +200,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         FileIcon = c.FileIcon,
                         FileSize = c.FileSize
                     });
-                    // Each new file is saved at once so its Id can be read back as the table
-                    // maximum and written into c. Without that Id, the removal pass below would
+                    // Each new file is saved at once so its Id can be read back from the added
+                    // row and written into c. Without that Id, the removal pass below would
                     // delete the file just added.
                     db.SaveChanges();
-                    c.Id = db.CheckFileInfoes.Max(f => f.Id);
+                    c.Id = added.Id;
                 }
                 else
                 {
@@ -238,7 +236,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
         #region 删除验收信息
         /// <summary>
-        /// An Id with no stored check adds null to the list, and the file lookup below then throws.
+        /// An Id with no stored check is skipped.
         /// File rows are removed first and all removals are saved together.
         /// </summary>
         public bool DeleteCheckInfo(List<ResCheckInfo> models)
@@ -251,7 +249,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach(c =>
                     {
                         var checkInfo = db.CheckInfoes.FirstOrDefault(dbc => dbc.Id == c.Id);
-                        checkInfos.Add(checkInfo);
+                        if (checkInfo != null)
+                            checkInfos.Add(checkInfo);
                     });
                     checkInfos.ForEach(c =>
                     {
