@@ -863,7 +863,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
                             return -1;
                         }
-                        return db.PurchasePlanDeviceStatus.Max(p => p.Id);
+                        return arg.Id;
                     }
                 }
             }
