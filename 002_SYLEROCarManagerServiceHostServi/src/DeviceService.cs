@@ -15,13 +15,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (var db = new SYLEROCarManagerEntities())
                 {
-                    db.DeviceInfoes.Add(ConverToDeviceInfo(model));
+                    var device = db.DeviceInfoes.Add(ConverToDeviceInfo(model));
                     if (db.SaveChanges() == 1)
                     {
-                        // The new id is taken as the highest Id in the table, so this relies on
-                        // ids rising and on no other insert landing between the save above and
-                        // this query.
-                        int deviceId = db.DeviceInfoes.Max(d => d.Id);
+                        // The new id is the one the save above filled in on the added row.
+                        int deviceId = device.Id;
                         // Every new device gets one stock row with all counts at zero; later edits
                         // in ModifyDeviceInfo copy name, code, model, type, unit and factory name
                         // onto it, so these fields must stay in step with DeviceInfo.
@@ -86,9 +84,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     db.DeviceTypes.Add(model);
                     if (db.SaveChanges() > 0)
                     {
-                        // The new type's id is read back as the highest Id, with the same reliance
-                        // on rising ids as in AddDeviceInfo.
-                        int resulet = db.DeviceTypes.Max(d => d.Id);
+                        // The new type's id is the one the save filled in on the model.
+                        int resulet = model.Id;
 
                         // The shared session type list is kept in step here by appending the
                         // stored row rather than reloading the whole table.
@@ -153,7 +150,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach((d) =>
                        {
                            var removeModel = db.DeviceModels.FirstOrDefault(dbc => dbc.Id == d.Id);
-                           deviceModels.Add(removeModel);
+                           if (removeModel != null)
+                           {
+                               deviceModels.Add(removeModel);
+                           }
                        });
                     db.DeviceModels.RemoveRange(deviceModels);
                     // True only when the count of deleted rows equals the count of requested
@@ -636,8 +636,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     type.Extend = model.Extend;
                     type.ExtendEx = model.ExtendEx;
-                    // Changing ParentId moves the type and its subtree; the code does not check
-                    // that the new parent is outside that subtree.
+                    // Changing ParentId moves the type and its subtree; the new parent may not be
+                    // the type itself or inside that subtree.
+                    var childrens = GetChildrens(type);
+                    if (model.ParentId == type.Id || (childrens != null && childrens.Any(c => c.Id == model.ParentId)))
+                    {
+                        return false;
+                    }
                     type.ParentId = model.ParentId;
                     type.TypeName = model.TypeName;
                     // The session list is reloaded before SaveChanges, so it holds the type as
