@@ -391,9 +391,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     db.DocmentTypes.Add(model);
                     if (db.SaveChanges() > 0)
                     {
-                        // Max(Id) is read after the save, which assumes no concurrent insert. EF
-                        // normally fills model.Id after SaveChanges anyway.
-                        return db.DocmentTypes.Max(d => d.Id);
+                        // EF fills model.Id after SaveChanges.
+                        return model.Id;
                     }
                     else
                     {
@@ -419,11 +418,16 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
                     // A missing id gives null here, and the next line throws
-                    // NullReferenceException. ParentId is copied as-is, with no check for a cycle
-                    // in the type tree.
+                    // NullReferenceException. ParentId may not point to the type itself or to
+                    // any of its sub-types.
                     var doctype = db.DocmentTypes.FirstOrDefault(d => d.Id == model.Id);
                     doctype.Extend = model.Extend;
                     doctype.ExtendEx = model.ExtendEx;
+                    List<DocmentType> childrens = GetChildrens(doctype);
+                    if (model.ParentId == doctype.Id || (childrens != null && childrens.Any(c => c.Id == model.ParentId)))
+                    {
+                        return false;
+                    }
                     doctype.ParentId = model.ParentId;
                     doctype.TypeName = model.TypeName;
                     // This is true whenever SaveChanges does not throw, even if nothing changed.
