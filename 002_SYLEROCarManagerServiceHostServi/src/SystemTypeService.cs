@@ -21,9 +21,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     db.SystemTypes.Add(model);
                     if (db.SaveChanges() > 0)
                     {
-                        // Returns the largest Id in the table, not the key of the inserted row. It
-                        // assumes ids always increase and no concurrent insert happens.
-                        return db.SystemTypes.Max(d => d.Id);
+                        // Returns the key of the inserted row, which the save filled in.
+                        return model.Id;
                     }
                     return -1;
                 }
