@@ -31,14 +31,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // The time is stamped on the incoming model before conversion, so the stored
                     // row carries it.
                     model.OperaTime = DateTime.Now;
-                    context.SoftWareInfoes.Add(ConverToSoftWareInfo(model));
+                    var info = context.SoftWareInfoes.Add(ConverToSoftWareInfo(model));
                     context.SaveChanges();
 
                     HistorySoftWare historyModel = ConverToHistorySoftWare(model);
 
-                    // This runs after the first SaveChanges, so the newly inserted row is already
-                    // included when the highest Id is read.
-                    historyModel.SoftWareId = context.SoftWareInfoes.Max(s => s.Id);
+                    // This runs after the first SaveChanges, so the inserted row already has its Id.
+                    historyModel.SoftWareId = info.Id;
                     historyModel.OperaString = "新增软件信息";
                     context.HistorySoftWares.Add(historyModel);
 
