@@ -363,7 +363,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         newRepairOrder.Status = (int)RepairStatus.Submited;
                         dataContext.RepairOrders.Add(newRepairOrder);
                         dataContext.SaveChanges();
-                        int repairId = dataContext.RepairOrders.Max(r => r.Id);
+                        int repairId = newRepairOrder.Id;
                         //添加
                         model.FileInfos.ForEach(f =>
                         {
@@ -504,10 +504,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
                             pro=dataContext.ProductionSystemRecodes.Add(new ProductionSystemRecode() {No=model.SerialNo,ProjectId=model.ProjectId,SystemModel=model.SysteamModel,
                                                                                             SystemName=model.PlatformSystemName,SystemNo=model.platformSystemNo,State=1,Type=model.Type});
-                            if(dataContext.SaveChanges()>0)
-                            {
-                                pro.Id=dataContext.ProductionSystemRecodes.Max(p=>p.Id);
-                            }
+                            dataContext.SaveChanges();
                         }else
                         {
                             pro.SystemNo=model.SerialNo;
@@ -1076,13 +1073,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                     //数据量小时将已完成的也查出来
                     int needCount = pageSize - infos.Count();
-                    int mod = needCount > 0 ? orders.Count() % needCount : 0;
 
-                    int atIndex = needCount * (pageIndex - 1);
+                    int atIndex = 0;
 
                     if (infos.Count() <= 0)
                     {
-                        atIndex = atIndex - mod;
+                        atIndex = pageSize * (pageIndex - 1) - orders.Count(s => s.Status != 6);
                     }
 
                     var complete = orders.Where(s => s.Status == 6).OrderByDescending(s => s.SubmitDate).Skip(atIndex).Take(needCount).ToList();
@@ -1328,10 +1324,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 using (SYLEROCarManagerEntities dataContext = new SYLEROCarManagerEntities())
                 {
-                    dataContext.RepairDeliveryInfoes.Add(ConverToRepairDeliveryInfo(model));
+                    var info = dataContext.RepairDeliveryInfoes.Add(ConverToRepairDeliveryInfo(model));
                     if (dataContext.SaveChanges() > 0)
                     {
-                        return dataContext.RepairDeliveryInfoes.Max(r => r.Id);
+                        return info.Id;
                     }
                     return -1;
                 }
