@@ -216,18 +216,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // Slots still open on this page after the first group. For example, pageSize
                     // 10 with 3 rows from the first group leaves 7.
                     var pageSize = param.pageSize - resul.Count();
-                    // Cs is the remainder when the first group is divided by the open slots, e.g.
-                    // 23 % 7 = 2. It is zero when the page is already full.
-                    var Cs = pageSize != 0 ? hasExend.Count() % pageSize : 0;
+                    // Cs is the size of the first group, e.g. 23.
+                    var Cs = hasExend.Count();
 
-                    // The offset into the second group uses the open-slot count instead of the
-                    // full page size.
-                    var skip = pageSize * (param.pageIndex - 1);
+                    // The offset into the second group is zero while this page still holds first-
+                    // group rows.
+                    var skip = 0;
                     if (resul.Count <= 0)
                     {
-                        // On pages the first group no longer reaches, the offset is pulled back by
-                        // Cs.
-                        skip -= Cs;
+                        // On pages the first group no longer reaches, the offset is the rows before
+                        // this page less Cs. For example, pageSize 10 on page 4 gives 30 - 23 = 7.
+                        skip = param.pageSize * (param.pageIndex - 1) - Cs;
                     }
                     // The second group is the complement of the first-group filter, so no record
                     // is returned twice on the same page.
