@@ -174,24 +174,20 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // The creation time is set on the model before conversion, so the caller's
                     // object also carries the stored time.
                     model.CreatDate = DateTime.Now;
-                    db.DeviceInStorages.Add(ConverToDeviceInStorage(model));
+                    var inStorage = db.DeviceInStorages.Add(ConverToDeviceInStorage(model));
                     if (db.SaveChanges() > 0)
                     {
                         model.Materials.ForEach(s =>
                         {
-                            // The new storage row's id is re-read as the highest id in the table,
-                            // not taken from the added entity, so a row saved by another caller in
-                            // between would be picked instead.
-                            s.DeviceInDetailStockId = db.DeviceInStorages.FirstOrDefault(x => x.Id == db.DeviceInStorages.Max(d => d.Id)).Id;
+                            // The new storage row's id is taken from the added entity.
+                            s.DeviceInDetailStockId = inStorage.Id;
                             DeviceInDetailStock ddStock = ConverToDeviceInDetailStock(s);
                             db.DeviceInDetailStocks.Add(ddStock);
                             if (db.SaveChanges() > 0)
                             {
-                                // Same rule as above: the detail id is the highest id in
-                                // DeviceInDetailStocks right after this save, and each material is
-                                // saved one at a time so every detail gets its own id before the
-                                // next is added.
-                                ddStock.Id = db.DeviceInDetailStocks.FirstOrDefault(x => x.Id == db.DeviceInDetailStocks.Max(d => d.Id)).Id;
+                                // Same rule as above: the detail id is set on ddStock by this save,
+                                // and each material is saved one at a time so every detail gets
+                                // its own id before the next is added.
                                 // Adds this material's quantity to the existing stock row; if no
                                 // row matches DeviceInStockId, FirstOrDefault yields null and this
                                 // line throws.
@@ -211,9 +207,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         });
                         db.SaveChanges();
 
-                        // Returns the highest storage id as the new entry's id; the same
-                        // concurrency rule as the material loop applies.
-                        return db.DeviceInStorages.FirstOrDefault(s => s.Id == db.DeviceInStorages.Max(d => d.Id)).Id;
+                        // Returns the id of the storage row just added.
+                        return inStorage.Id;
                     }
 
                     // Zero means the storage header was not saved; no material rows are written in
@@ -241,12 +236,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
                     model.CreatDate = DateTime.Now;
-                    db.DeviceOutStorages.Add(ConverToDeviceOutStorage(model));
+                    var outStorage = db.DeviceOutStorages.Add(ConverToDeviceOutStorage(model));
                     if (db.SaveChanges() > 0)
                     {
-                        // Returns the highest outgoing-storage id as the new record's id, which
-                        // assumes no other insert landed between the save and this query.
-                        return db.DeviceOutStorages.FirstOrDefault(s => s.Id == db.DeviceOutStorages.Max(d => d.Id)).Id;
+                        // Returns the id of the outgoing-storage record just added.
+                        return outStorage.Id;
                     }
 
                     // Zero means nothing was saved.
