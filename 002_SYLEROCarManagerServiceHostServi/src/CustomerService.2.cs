@@ -55,12 +55,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach(c =>
                     {
                         var customerInfo = db.CustomerInfoes.FirstOrDefault(dbc => dbc.Id == c.Id);
-                        customerInfos.Add(customerInfo);
+                        if (customerInfo != null)
+                        {
+                            customerInfos.Add(customerInfo);
+                        }
                     });
                     db.CustomerInfoes.RemoveRange(customerInfos);
                     // Each looked-up row counts as one deleted entity, so success means every
-                    // requested id matched a row. An id with no row adds null to the list, and
-                    // RemoveRange is then handed a null entry instead of just skipping it.
+                    // requested id matched a row. An id with no row is skipped.
                     var result = db.SaveChanges() == models.Count();
                     if (result)
                     {
