@@ -42,7 +42,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     models.ForEach(c =>
                     {
                         var customerInfo = db.CustomerInfoes.FirstOrDefault(dbc => dbc.Id == c.Id);
-                        customerInfos.Add(customerInfo);
+                        if (customerInfo != null)
+                        {
+                            customerInfos.Add(customerInfo);
+                        }
                     });
                     db.CustomerInfoes.RemoveRange(customerInfos);
                     // Success requires the number of removed rows to equal the number of models
