@@ -62,7 +62,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         ListInfo = ListInfo.Where(r => r.r.SerialNo.Contains(keyword));
                     foreach (var item in ListInfo.OrderBy(r => r.r.SubmitDate).ToList())
                     {
-                        if (IsWarranty(entity, item.r) != isWarranty)
+                        if (!item.r.SubmitDate.HasValue || IsWarranty(entity, item.r) != isWarranty)
                             continue;
                         var info = new StaticRepairInfo()
                         {
