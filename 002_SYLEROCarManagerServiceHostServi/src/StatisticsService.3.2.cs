@@ -10,7 +10,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
     /// <summary>
     /// 统计业务实现
     /// </summary>
-    public class StatisticsService:IStatisticsService
+    public partial class StatisticsService:IStatisticsService
     {
         /// <summary>
         /// 获取设备出库统计记录
