@@ -7,7 +7,7 @@ using SYLERO.CarManager.ServiceHost.Model;
 
 namespace SYLERO.CarManager.ServiceHost.Service
 {
-    public class StatisticsService : IStatisticsService
+    public partial class StatisticsService : IStatisticsService
     {
         public IEnumerable<DeviceHistory> DeviceInStorageHistory(int pageIndex, int pageSize, int deviceId, DateTime startTime, DateTime endTime, out int totle)
         {
