@@ -174,6 +174,23 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void PagesRunOnFromTheOpenOrdersIntoTheCompletedOnes()
+        {
+            string tag = Tag();
+            // Newest first: three open orders, then four completed ones.
+            var ids = Enumerable.Range(0, 7).Select(i => Add(new { No = "P" + i + tag, Name = "翻页" + tag, SubmitDate = new DateTime(2020, 1, 10 - i) })).ToArray();
+            using (var db = TestServer.Db())
+            {
+                var done = ids.Skip(3).ToArray();
+                foreach (var order in db.RepairOrders.Where(o => done.Contains(o.Id)))
+                    order.Status = (int)RepairStatus.RepairComplete;
+                db.SaveChanges();
+            }
+            var listed = Enumerable.Range(1, 4).SelectMany(page => Get("GetRepairOrderInfoByPage", "pageIndex=" + page + "&pageSize=2&staffId=0&keyWord=翻页" + tag)["Data"].Select(o => (int)o["Id"])).ToArray();
+            Assert.Equal(ids, listed);
+        }
+
+        [Fact]
         public void DeliveriesAreAddedModifiedReadAndDeleted()
         {
             var staff = TestServer.Add(new StaffInfo { Name = "发货人" });
