@@ -221,6 +221,17 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void OutPagesRunOnFromTheSubmittedOrdersIntoTheOthers()
+        {
+            string factory = StockApi.Unique("厂家");
+            // Newest first: three submitted orders, then four drafts.
+            var drafts = Enumerable.Range(0, 4).Select(i => StockApi.OutRow(factory, 0).Id).Reverse().ToArray();
+            var submitted = Enumerable.Range(0, 3).Select(i => StockApi.OutRow(factory, 1).Id).Reverse().ToArray();
+            var listed = Enumerable.Range(1, 4).SelectMany(page => StockApi.Ok(StockApi.Query("QueryOutStorageOrdersByPage", new { FactoryName = factory, Statue = -1 }, page, 2)).Select(o => (int)o["Id"])).ToArray();
+            Assert.Equal(submitted.Concat(drafts), listed);
+        }
+
+        [Fact]
         public void LoansAreListedByReturnStateAndRightsAndOverdueOnesAreFlagged()
         {
             Assert.True((bool)StockApi.Ok(StockApi.Get("SetNotifyDays?days=2")));
