@@ -47,11 +47,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         
 
                         //添加生产信息
-                        db.ProductionInfoes.Add(ConverToProductionInfo(model));
+                        var production = db.ProductionInfoes.Add(ConverToProductionInfo(model));
                         result = db.SaveChanges();
-                        // Takes the row with the largest Id as the entry just saved. This relies
-                        // on no other insert landing in between.
-                        var production = db.ProductionInfoes.FirstOrDefault(p => p.Id == db.ProductionInfoes.Max(pp => pp.Id));
 
                         //添加平台车信息
                         if (model.PlatformCarInfo != null)
@@ -75,8 +72,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // is replaced by the new Id; otherwise the count itself is returned.
                         if (result > 0)
                         {
-                            var ls = db.ProductionInfoes.FirstOrDefault(s => s.Id == db.ProductionInfoes.Max(d => d.Id));
-                            result = ls.Id;
+                            result = production.Id;
                         }
 
                         // If Complete is not reached, disposing the scope rolls back every save
