@@ -245,7 +245,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // The time is set on the model before conversion, so both the stored row
                         // and the returned model carry it.
                         model.CreatDate = DateTime.Now;
-                        db.PlanInfoes.Add(ConverToPlan(model));
+                        PlanInfo plan = db.PlanInfoes.Add(ConverToPlan(model));
                         result = db.SaveChanges() > 0;
                         // Leaving here without Complete means disposing the scope rolls back the
                         // transaction, and the caller gets null.
@@ -253,9 +253,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
                             return null;
                         }
-                        // The new plan's id is taken as the highest Id in the table. For example,
-                        // if the table held ids 1 to 41 before the insert, the new plan reads 42.
-                        PlanInfo plan = db.PlanInfoes.FirstOrDefault(p => p.Id == db.PlanInfoes.Max(c => c.Id));
+                        // The new plan's id is read back from the added entity, which the save
+                        // fills in with the id the database assigned.
                         // Later rows for subsystems and groups need this id, so it must be set
                         // before the loops below.
                         model.Id = plan.Id;//获取新生成的计划id
