@@ -125,8 +125,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             // The insert is saved at once so the database assigns the Id that the
                             // internal types below need.
                             result = db.SaveChanges() > 0;
-                            //需要重新读取一次系统数据
-                            system = db.PlanProductionSystems.FirstOrDefault(p => p.Id == db.PlanProductionSystems.Max(ps => ps.Id));
                         }
                         // These two assignments run for both a new system and a found one.
                         // PlatformSystemId takes the sent ProductionSystemId, not the system's own
@@ -159,8 +157,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             db.PlanGroups.Add(group);
                             //需要重新保存一次改装组
                             db.SaveChanges();
-                            //需要重新读取一次改装组
-                            group = db.PlanGroups.FirstOrDefault(p => p.Id == db.PlanGroups.Max(m => m.Id));
                         }
                         else
                         {
@@ -274,7 +270,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             else
                             {
                                 s.PlanId = plan.Id;
-                                // ObjId becomes DeviceId, and FK_Id becomes PlatformSystemId.
+                                // ObjId becomes DeviceId, and FK_Id becomes PlatDeviceId.
                                 s.DeviceId = eq.ObjId;
                                 s.InerTypeId = eq.InerTypeId;
                                 s.MainParameter = eq.MainParameter;
@@ -282,7 +278,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 s.OldSerialNumber = eq.OldSerialNumber;
                                 s.Operation = (int)eq.Operation;
                                 s.PlanId = plan.Id;
-                                s.PlatformSystemId = eq.FK_Id;
+                                s.PlatDeviceId = eq.FK_Id;
                                 s.Type = (int)eq.Type;
                                 s.GroupId = group.Id;
                                 // A change record can point to a plan task via PlanTaskId.
