@@ -25,15 +25,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // The plan row is saved on its own first so its Id exists before the child
                         // rows that carry it as PlanId.
-                        db.HistoryPlanInfoes.Add(ConverToHistoryPlanInfo(model));
+                        var plan = db.HistoryPlanInfoes.Add(ConverToHistoryPlanInfo(model));
                         var result = db.SaveChanges() > 0;
                         // Returning here leaves the scope without Complete, so the transaction
                         // rolls back.
                         if (!result)
                             return result;
-                        // Takes the highest Id as the plan just saved; this holds only if no other
-                        // insert lands between the two SaveChanges calls.
-                        var plan = db.HistoryPlanInfoes.FirstOrDefault(p => p.Id == db.HistoryPlanInfoes.Max(c => c.Id));
                         // The snapshot goes to the history tables that GetHistoryPlanInfoById reads:
                         // systems, their inner types and children, then groups and their children.
                         model.PlatformSystemInfos.ForEach(psf => {
