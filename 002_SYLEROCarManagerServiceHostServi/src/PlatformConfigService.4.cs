@@ -118,9 +118,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 // The system is saved at once so the store assigns its Id. The
                                 // child rows added below need that Id in ProductiveSystemId.
                                 result = db.SaveChanges() > 0;
-                                //需要重新取系统id,因为没有外键
-                                system = db.PlatformProductionSystemInfoes.FirstOrDefault(p => p.Id ==
-                                    db.PlatformProductionSystemInfoes.Max(ps => ps.Id));
+                                system = newPs;
                             }
                             else
                             {
@@ -274,9 +272,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 // The save result is not checked here. It is only needed so the
                                 // group gets its Id.
                                 db.SaveChanges();
-                                //需要重新取系统id,因为没有外键
-                                gp = db.PlatformConfigGroups.FirstOrDefault(p => p.Id ==
-                                    db.PlatformConfigGroups.Max(ps => ps.Id));
+                                gp = newGp;
                             }
                             else
                             {
