@@ -30,15 +30,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // The header is saved on its own before any child rows, because systems
                         // and groups need its database Id as their foreign key.
-                        db.HistoryPlatformCarInfoConfigs.Add(ConverToHistoryPlatformCarInfoConfig(model));
+                        var config = db.HistoryPlatformCarInfoConfigs.Add(ConverToHistoryPlatformCarInfoConfig(model));
                         var result = db.SaveChanges() > 0;
                         // If nothing was written, return false before any child rows are added;
                         // the scope is not completed, so nothing is committed.
                         if (!result) return result;
-                        // Only one SaveChanges has run so far, so the new header row must be read
-                        // back here to learn its generated Id; it is taken as the highest Id in
-                        // the table.
-                        var config = db.HistoryPlatformCarInfoConfigs.FirstOrDefault(p => p.Id == db.HistoryPlatformCarInfoConfigs.Max(c => c.Id));
+                        // The save has filled in the new header's generated Id on the added entity.
                         model.PlatformSystemInfos.ForEach(s =>
                         {
 
@@ -264,7 +261,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     if (!string.IsNullOrEmpty(model.Name))
                         query = query.Where(cp => cp.p.Name == model.Name);
                     if (!string.IsNullOrEmpty(model.FactoryName))
-                        query = query.Where(cp => cp.p.ExtendEx == model.FactoryName);
+                        query = query.Where(cp => cp.p.FactoryName == model.FactoryName);
                     if (model.FactoryId != null && model.FactoryId > 0)
                         query = query.Where(cp => cp.p.FactoryId == model.FactoryId);
                     if (!string.IsNullOrEmpty(model.Abbreviation))
