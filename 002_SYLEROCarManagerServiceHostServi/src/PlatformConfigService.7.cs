@@ -100,7 +100,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     if (!string.IsNullOrEmpty(model.FactoryName))
                     {
-                        query = query.Where(cp => cp.p.ExtendEx == model.FactoryName);
+                        query = query.Where(cp => cp.p.FactoryName == model.FactoryName);
                     }
                     if (model.FactoryId > 0)
                     {
