@@ -134,10 +134,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 // Saved at once so the new row gets its database Id before the
                                 // inner types below point to it.
                                 result = db.SaveChanges();
-                                // The new row is read back as the one with the highest Id. This
-                                // depends on Ids rising with each insert and on no other insert
-                                // landing in between.
-                                system = db.RepairPlatformProductionSystemInfoes.FirstOrDefault(p => p.Id == db.RepairPlatformProductionSystemInfoes.Max(ps => ps.Id));
+                                system = performanceSystem;
                             }
                             else
                             {
@@ -191,9 +188,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 // Saved right away so that equipment, documents, parameters and
                                 // software added below can use the new group's Id.
                                 db.SaveChanges();
-                                // Read back as the highest Id, under the same assumption as the
-                                // subsystem insert.
-                                configGroup = db.RepairPlatformConfigGroups.FirstOrDefault(p => p.Id == db.RepairPlatformConfigGroups.Max(m => m.Id));
+                                configGroup = performanceGroup;
                             }
                             else
                             {
