@@ -289,6 +289,13 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
             var line = Get($"GetPlanInfoById?id={id}")["Data"]["PlanGroupInfos"].Single()["RepairEquipmentInfos"].Single();
             Assert.Equal(linked.Id, (int)line["FK_Id"]);
+
+            var relinked = TestServer.Add(new DeviceInfo { Name = "改关联设备PL-FK" });
+            plan = Get($"GetPlanInfoById?id={id}")["Data"];
+            plan["PlanGroupInfos"].Single()["RepairEquipmentInfos"].Single()["FK_Id"] = relinked.Id;
+            Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            line = Get($"GetPlanInfoById?id={id}")["Data"]["PlanGroupInfos"].Single()["RepairEquipmentInfos"].Single();
+            Assert.Equal(relinked.Id, (int)line["FK_Id"]);
         }
 
         [Fact]
