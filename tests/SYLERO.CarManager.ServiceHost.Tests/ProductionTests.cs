@@ -194,6 +194,28 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void PagesRunOnFromThePendingOrdersIntoTheOthers()
+        {
+            var pending = Order.Add("Bom翻页", ProjectStatusEnum.申请中);
+            var other = Order.Add("Bom翻页");
+            for (int page = 1; page <= 2; page++)
+            {
+                var found = Post("QueryProductionsByPage", new { Name = "Bom翻页", Status = -1, Extend = pending.Staff.Id }, page, 1)["Data"];
+                Assert.Equal(page == 1 ? pending.Id : other.Id, (int)found.Single()["Id"]);
+            }
+
+            var back = Order.Add("Bom翻页乙", ProjectStatusEnum.Back);
+            back.AddTeam(0);
+            var approved = Order.Add("Bom翻页乙");
+            approved.AddTeam(0);
+            for (int page = 1; page <= 2; page++)
+            {
+                var found = Get("GetProductionsByPage", "pageIndex=" + page + "&pageSize=1&keyWord=翻页乙&staffId=" + back.Staff.Id)["Data"];
+                Assert.Equal(page == 1 ? back.Id : approved.Id, (int)found.Single()["Id"]);
+            }
+        }
+
+        [Fact]
         public void OrdersAreListedByProjectByManagerAndWhenApproved()
         {
             var order = Order.Add("Bom列表");
@@ -208,6 +230,10 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(1, (int)approved["TotalCount"]);
             var draft = Order.Add("Bom草稿", ProjectStatusEnum.Back);
             Assert.Equal(0, (int)Get("GetproductionsOfApproved", "pageIndex=1&pageSize=10&keyWord=Bom草稿")["TotalCount"]);
+            // A system link whose system is gone is listed with an empty name.
+            TestServer.Add(new ProductionSystem { ProductionId = order.Id, SystemId = -1 });
+            var systems = Get("GetproductionsOfApproved", "pageIndex=1&pageSize=10&keyWord=Bom列表")["Data"][0]["ProductionSystemInfos"];
+            Assert.Equal("", (string)systems.Single(s => (int)s["SystemInfo"]["Id"] == 0)["SystemInfo"]["Name"]);
         }
 
         [Fact]
@@ -281,6 +307,45 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal(100000003, (int)Post("DeleteHistoryProduction", new[] { nearest })["Code"]);
             // Without a version there is no nearest one.
             Assert.Equal(100000003, (int)Get("GetNearestHistoryProduction", "productionId=" + order.Id)["Code"]);
+        }
+
+        [Fact]
+        public void ATestStatusMarksTheTicketCompleteWhenItsSystemsAreProduced()
+        {
+            var order = Order.Add("Bom测试");
+            TestServer.Add(new ProductTicketSystem { ProductTicktekId = order.Ticket.Id, SystemId = order.System.Id, Num = 2, CompletedDate = new DateTime(1900, 1, 1) });
+            Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.测试, ProductTicketId = order.Ticket.Id })["Data"]);
+
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(3, db.ProductTickets.Single(t => t.Id == order.Ticket.Id).CompletionStatus);
+            }
+        }
+
+        [Fact]
+        public void AnApprovalKeepsTheRecordsOfTheLastSystem()
+        {
+            var order = Order.Add("Bom记录历史");
+            string no = "H" + order.Ticket.TicketNo;
+            TestServer.Add(new ProductionSystemRecode { No = no, ProductionSystemId = order.SystemId });
+            Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.批准, ApprovalPersonId = order.Staff.Id })["Data"]);
+
+            using (var db = TestServer.Db())
+            {
+                Assert.True(db.HistoryProductionSystemRecodes.Any(r => r.No == no));
+            }
+        }
+
+        [Fact]
+        public void ARecordWithoutAStatusIsListedAsNotPassed()
+        {
+            var order = Order.Add("Bom无状态");
+            string no = "N" + order.Ticket.TicketNo;
+            TestServer.Add(new ProductionSystemRecode { No = no, ProductionSystemId = order.SystemId });
+
+            var page = Post("GetAllProductionSystemRecodes", new { No = no });
+            Assert.True((bool)page["IsSuccess"], (string)page["Message"]);
+            Assert.Equal((int)StatueType.Nopass, (int)page["Data"].Single()["Status"]);
         }
 
         [Fact]
