@@ -18,9 +18,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
         {
             try
             {
-                using (SYLEROCarManagerEntities ntrCarManagerEntitie = new SYLEROCarManagerEntities())
+                using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
-                    var querys = ntrCarManagerEntitie.HistoryPlatformCarInfoConfigs.Where<HistoryPlatformCarInfoConfig>(hc => hc.PlatformCarInfoConfigId == platformConfigId);
+                    var querys = db.HistoryPlatformCarInfoConfigs.Where<HistoryPlatformCarInfoConfig>(hc => hc.PlatformCarInfoConfigId == platformConfigId);
                     // Returns null when the configuration has no history rows at all. Callers must
                     // handle null as "no snapshot" as well as a missing match.
                     if (querys == null || querys.Count<HistoryPlatformCarInfoConfig>() <= 0)
@@ -263,12 +263,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
         {
             // Opens its own context for the staff lookups, so each call to this method makes
             // database round trips.
-            using (SYLEROCarManagerEntities ntrCarManagerEntitie = new SYLEROCarManagerEntities())
+            using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
             {
                 // These comparisons are translated to SQL by Entity Framework. A null AplicationId
                 // compares against 0, as in the in-memory version.
-                StaffInfo staff = ntrCarManagerEntitie.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.AplicationId == null ? 0 : model.AplicationId));
-                StaffInfo staffInfo2 = ntrCarManagerEntitie.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.ApproveId == null ? 0 : model.ApproveId));
+                StaffInfo staff = db.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.AplicationId == null ? 0 : model.AplicationId));
+                StaffInfo staffInfo2 = db.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.ApproveId == null ? 0 : model.ApproveId));
                 // Unlike the other converter, a null CustomerInfoId here matches no customer: c.Id
                 // is never null, but nullable2 having no value still compares as 0. The customer
                 // with Id 0 can match, because only nullable3.HasValue is checked.
