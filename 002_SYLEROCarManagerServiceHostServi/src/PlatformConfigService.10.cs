@@ -81,7 +81,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         {
             // Matches the applicant by AplicationId. A null id becomes 0, so the applicant is
             // found only if a staff row with Id 0 exists; otherwise the name stays empty.
-            StaffInfo staff = staffInfos.FirstOrDefault<StaffInfo>((Func<StaffInfo, bool>)(s =>
+            StaffInfo applicant = staffInfos.FirstOrDefault<StaffInfo>((Func<StaffInfo, bool>)(s =>
             {
                 int id = s.Id;
                 int? nullable = !model.AplicationId.HasValue ? new int?(0) : model.AplicationId;
@@ -89,14 +89,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 return id == valueOrDefault && nullable.HasValue;
             }));
             // Same rule for the approver: a null ApproveId is treated as 0.
-            StaffInfo staffInfo2 = staffInfos.FirstOrDefault<StaffInfo>((Func<StaffInfo, bool>)(s =>
+            StaffInfo approver = staffInfos.FirstOrDefault<StaffInfo>((Func<StaffInfo, bool>)(s =>
             {
                 int id = s.Id;
                 int? nullable = !model.ApproveId.HasValue ? new int?(0) : model.ApproveId;
                 int valueOrDefault = nullable.GetValueOrDefault();
                 return id == valueOrDefault && nullable.HasValue;
             }));
-            PlatformCarConfigInfo model1 = new PlatformCarConfigInfo()
+            PlatformCarConfigInfo info = new PlatformCarConfigInfo()
             {
                 Bogie = model.Bogie,
                 CarNo = model.CarNo,
@@ -107,106 +107,106 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 FactoryId = car.FactoryId,
                 FactoryName = car.FactoryName
             };
-            DateTime? nullable1;
-            int num1;
+            DateTime? date;
+            int noLastInspection;
             if (model.LastYearlyInspectionDate.HasValue)
             {
-                nullable1 = model.LastYearlyInspectionDate;
+                date = model.LastYearlyInspectionDate;
                 DateTime dateTime = new DateTime(1900, 1, 1);
-                // num1 is 1 when the stored date is null or equals the 1900-01-01 placeholder;
-                // both cases map to DateTime.MinValue below.
-                num1 = nullable1.HasValue ? nullable1.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                // noLastInspection is 1 when the stored date is null or equals the 1900-01-01
+                // placeholder; both cases map to DateTime.MinValue below.
+                noLastInspection = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
             }
             else
-                num1 = 1;
-            DateTime dateTime1;
-            if (num1 != 0)
-                dateTime1 = DateTime.MinValue;
+                noLastInspection = 1;
+            DateTime lastInspection;
+            if (noLastInspection != 0)
+                lastInspection = DateTime.MinValue;
             else
-                dateTime1 = model.LastYearlyInspectionDate.Value;
-            model1.LastYearlyInspectionDate = dateTime1;
+                lastInspection = model.LastYearlyInspectionDate.Value;
+            info.LastYearlyInspectionDate = lastInspection;
             // MaximumSpeed and TectonicSpeed are read with .Value, so a null speed in the row
             // throws InvalidOperationException instead of defaulting.
-            model1.MaximumSpeed = (float)model.MaximumSpeed.Value;
-            ((PlatformCarInfo)model1).Model = car.Model;
-            ((PlatformCarInfo)model1).Name = car.Name;
-            model1.PlatformCarInfoId = car.Id;
-            model1.TectonicSpeed = (float)model.TectonicSpeed.Value;
-            ((PlatformCarInfo)model1).TypId = new int?(!car.TypId.HasValue ? 0 : car.TypId.Value);
+            info.MaximumSpeed = (float)model.MaximumSpeed.Value;
+            ((PlatformCarInfo)info).Model = car.Model;
+            ((PlatformCarInfo)info).Name = car.Name;
+            info.PlatformCarInfoId = car.Id;
+            info.TectonicSpeed = (float)model.TectonicSpeed.Value;
+            ((PlatformCarInfo)info).TypId = new int?(!car.TypId.HasValue ? 0 : car.TypId.Value);
             // A null status becomes -1 cast to ProjectStatusEnum, which may not be a named member;
             // code that switches on the enum has to allow for it.
-            model1.CurrentStatus = (ProjectStatusEnum)(model.CurrentStatus.HasValue ? model.CurrentStatus.Value : -1);
+            info.CurrentStatus = (ProjectStatusEnum)(model.CurrentStatus.HasValue ? model.CurrentStatus.Value : -1);
             // A current configuration has no snapshot id. IsHistory false marks it as the live
             // record.
-            model1.HistoryPlatformCarConfigInfoId = 0;
-            model1.IsHistory = false;
-            model1.Status = (ProjectStatusEnum)(model.Status.HasValue ? model.Status.Value : -1);
-            int num2;
+            info.HistoryPlatformCarConfigInfoId = 0;
+            info.IsHistory = false;
+            info.Status = (ProjectStatusEnum)(model.Status.HasValue ? model.Status.Value : -1);
+            int noProductionDate;
             if (model.DateOfProduction.HasValue)
             {
-                nullable1 = model.DateOfProduction;
+                date = model.DateOfProduction;
                 DateTime dateTime = new DateTime(1900, 1, 1);
-                num2 = nullable1.HasValue ? nullable1.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                noProductionDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
             }
             else
-                num2 = 1;
-            DateTime dateTime2;
-            if (num2 == 0)
+                noProductionDate = 1;
+            DateTime productionDate;
+            if (noProductionDate == 0)
             {
-                Nullable<DateTime> nullable4 = model.DateOfProduction;
-                dateTime2 = nullable4.Value;
+                Nullable<DateTime> storedDate = model.DateOfProduction;
+                productionDate = storedDate.Value;
             }
             else
-                dateTime2 = DateTime.MinValue;
-            model1.DateOfProduction = dateTime2;
-            model1.AplicationId = !model.AplicationId.HasValue ? 0 : model.AplicationId.Value;
+                productionDate = DateTime.MinValue;
+            info.DateOfProduction = productionDate;
+            info.AplicationId = !model.AplicationId.HasValue ? 0 : model.AplicationId.Value;
             // A missing staff row gives an empty name rather than null.
-            model1.AplicationName = staff == null ? "" : staff.Name;
+            info.AplicationName = applicant == null ? "" : applicant.Name;
             // ApproveId is taken from the matched staff row, so it becomes 0 when no staff row
             // matches, even if the stored ApproveId is non-zero. AplicationId above keeps the
             // stored value.
-            model1.ApproveId = staffInfo2 == null ? 0 : staffInfo2.Id;
-            model1.ApproveName = staffInfo2 == null ? "" : staffInfo2.Name;
-            int num3;
+            info.ApproveId = approver == null ? 0 : approver.Id;
+            info.ApproveName = approver == null ? "" : approver.Name;
+            int noApplicationDate;
             if (model.ApplicationDate.HasValue)
             {
-                nullable1 = model.ApplicationDate;
+                date = model.ApplicationDate;
                 DateTime dateTime = new DateTime(1900, 1, 1);
-                num3 = nullable1.HasValue ? nullable1.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                noApplicationDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
             }
             else
-                num3 = 1;
-            DateTime dateTime3;
-            if (num3 == 0)
+                noApplicationDate = 1;
+            DateTime applicationDate;
+            if (noApplicationDate == 0)
             {
-                Nullable<DateTime> nullable4 = model.ApplicationDate;
-                dateTime3 = nullable4.Value;
+                Nullable<DateTime> storedDate = model.ApplicationDate;
+                applicationDate = storedDate.Value;
             }
             else
-                dateTime3 = DateTime.MinValue;
-            model1.AplictionDate = dateTime3;
-            int num4;
+                applicationDate = DateTime.MinValue;
+            info.AplictionDate = applicationDate;
+            int noApproveDate;
             if (model.ApproveDate.HasValue)
             {
-                nullable1 = model.ApproveDate;
+                date = model.ApproveDate;
                 DateTime dateTime = new DateTime(1900, 1, 1);
-                num4 = nullable1.HasValue ? nullable1.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                noApproveDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
             }
             else
-                num4 = 1;
-            DateTime dateTime4;
-            if (num4 == 0)
+                noApproveDate = 1;
+            DateTime approveDate;
+            if (noApproveDate == 0)
             {
-                Nullable<DateTime> nullable4 = model.ApproveDate;
-                dateTime4 = nullable4.Value;
+                Nullable<DateTime> storedDate = model.ApproveDate;
+                approveDate = storedDate.Value;
             }
             else
-                dateTime4 = DateTime.MinValue;
-            model1.ApproveDate = dateTime4;
-            model1.CustomerInfoId = !model.CustomerInfoId.HasValue ? 0 : model.CustomerInfoId.Value;
+                approveDate = DateTime.MinValue;
+            info.ApproveDate = approveDate;
+            info.CustomerInfoId = !model.CustomerInfoId.HasValue ? 0 : model.CustomerInfoId.Value;
             // The customer lookup runs twice over the in-memory Session list: once to test for
             // null and once to read Name. A null CustomerInfoId is treated as 0, as with staff.
-            model1.CustomerName = (object)Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
+            info.CustomerName = (object)Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
             {
                 int id = c.Id;
                 int? nullable = !model.CustomerInfoId.HasValue ? new int?(0) : model.CustomerInfoId;
@@ -219,8 +219,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 int valueOrDefault = nullable.GetValueOrDefault();
                 return id == valueOrDefault && nullable.HasValue;
             })).Name;
-            model1.RebackReason = model.RebackReason;
-            return model1;
+            info.RebackReason = model.RebackReason;
+            return info;
         }
 
         /// <summary>
@@ -267,19 +267,19 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 // These comparisons are translated to SQL by Entity Framework. A null AplicationId
                 // compares against 0, as in the in-memory version.
-                StaffInfo staff = db.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.AplicationId == null ? 0 : model.AplicationId));
-                StaffInfo staffInfo2 = db.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.ApproveId == null ? 0 : model.ApproveId));
+                StaffInfo applicant = db.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.AplicationId == null ? 0 : model.AplicationId));
+                StaffInfo approver = db.StaffInfoes.FirstOrDefault<StaffInfo>(s => s.Id == (model.ApproveId == null ? 0 : model.ApproveId));
                 // Unlike the other converter, a null CustomerInfoId here matches no customer: c.Id
-                // is never null, but nullable2 having no value still compares as 0. The customer
-                // with Id 0 can match, because only nullable3.HasValue is checked.
+                // is never null, but customerId having no value still compares as 0. The customer
+                // with Id 0 can match, because only id.HasValue is checked.
                 CustomerInfo customerInfo1 = Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
                 {
-                    int? nullable3 = new int?(c.Id);
-                    int? nullable2 = model.CustomerInfoId;
-                    int valueOrDefault = nullable2.GetValueOrDefault();
-                    return nullable3.GetValueOrDefault() == valueOrDefault && nullable3.HasValue;
+                    int? id = new int?(c.Id);
+                    int? customerId = model.CustomerInfoId;
+                    int valueOrDefault = customerId.GetValueOrDefault();
+                    return id.GetValueOrDefault() == valueOrDefault && id.HasValue;
                 }));
-                PlatformCarConfigInfo model1 = new PlatformCarConfigInfo()
+                PlatformCarConfigInfo info = new PlatformCarConfigInfo()
                 {
                     Bogie = model.Bogie,
                     CarNo = model.CarNo,
@@ -289,37 +289,37 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     FactoryId = car.FactoryId,
                     FactoryName = car.FactoryName
                 };
-                DateTime? nullable1;
-                int num1;
+                DateTime? date;
+                int noLastInspection;
                 if (model.LastYearlyInspectionDate.HasValue)
                 {
-                    nullable1 = model.LastYearlyInspectionDate;
+                    date = model.LastYearlyInspectionDate;
                     DateTime dateTime = new DateTime(1900, 1, 1);
-                    num1 = nullable1.HasValue ? nullable1.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                    noLastInspection = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
                 }
                 else
-                    num1 = 1;
-                DateTime dateTime1;
-                if (num1 != 0)
-                    dateTime1 = DateTime.MinValue;
+                    noLastInspection = 1;
+                DateTime lastInspection;
+                if (noLastInspection != 0)
+                    lastInspection = DateTime.MinValue;
                 else
-                    dateTime1 = model.LastYearlyInspectionDate.Value;
-                model1.LastYearlyInspectionDate = dateTime1;
+                    lastInspection = model.LastYearlyInspectionDate.Value;
+                info.LastYearlyInspectionDate = lastInspection;
                 // Same as the live converter: null speeds throw.
-                model1.MaximumSpeed = (float)model.MaximumSpeed.Value;
-                ((PlatformCarInfo)model1).Model = car.Model;
-                ((PlatformCarInfo)model1).Name = car.Name;
-                model1.PlatformCarInfoId = car.Id;
-                model1.TectonicSpeed = (float)model.TectonicSpeed.Value;
-                ((PlatformCarInfo)model1).TypId = new int?(!car.TypId.HasValue ? 0 : car.TypId.Value);
-                model1.CurrentStatus = (ProjectStatusEnum)(model.CurrentStatus.HasValue ? model.CurrentStatus.Value : -1);
-                model1.HistoryPlatformCarConfigInfoId = model.Id;
+                info.MaximumSpeed = (float)model.MaximumSpeed.Value;
+                ((PlatformCarInfo)info).Model = car.Model;
+                ((PlatformCarInfo)info).Name = car.Name;
+                info.PlatformCarInfoId = car.Id;
+                info.TectonicSpeed = (float)model.TectonicSpeed.Value;
+                ((PlatformCarInfo)info).TypId = new int?(!car.TypId.HasValue ? 0 : car.TypId.Value);
+                info.CurrentStatus = (ProjectStatusEnum)(model.CurrentStatus.HasValue ? model.CurrentStatus.Value : -1);
+                info.HistoryPlatformCarConfigInfoId = model.Id;
                 // Marks the result as a snapshot so callers can tell it from the live record.
-                model1.IsHistory = true;
-                model1.Status = (ProjectStatusEnum)(model.Status.HasValue ? model.Status.Value : -1);
-                // car1 is the same object as model1, viewed as the base type so the base Id can be
+                info.IsHistory = true;
+                info.Status = (ProjectStatusEnum)(model.Status.HasValue ? model.Status.Value : -1);
+                // car1 is the same object as info, viewed as the base type so the base Id can be
                 // set.
-                PlatformCarInfo car1 = model1;
+                PlatformCarInfo car1 = info;
                 int num2;
                 if (model.PlatformCarInfoConfigId.HasValue)
                 {
@@ -331,25 +331,25 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 // Id holds the live configuration id the snapshot belongs to, or 0 if the snapshot
                 // has none.
                 car1.Id = num2;
-                int num3;
+                int noProductionDate;
                 if (model.DateOfProduction.HasValue)
                 {
-                    nullable1 = model.DateOfProduction;
+                    date = model.DateOfProduction;
                     DateTime dateTime = new DateTime(1900, 1, 1);
-                    num3 = nullable1.HasValue ? nullable1.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                    noProductionDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
                 }
                 else
-                    num3 = 1;
-                DateTime dateTime2;
-                if (num3 == 0)
+                    noProductionDate = 1;
+                DateTime productionDate;
+                if (noProductionDate == 0)
                 {
-                    Nullable<DateTime> nullable4 = model.DateOfProduction;
-                    dateTime2 = nullable4.Value;
+                    Nullable<DateTime> storedDate = model.DateOfProduction;
+                    productionDate = storedDate.Value;
                 }
                 else
-                    dateTime2 = DateTime.MinValue;
-                model1.DateOfProduction = dateTime2;
-                PlatformCarConfigInfo carConfigInfo = model1;
+                    productionDate = DateTime.MinValue;
+                info.DateOfProduction = productionDate;
+                PlatformCarConfigInfo carConfigInfo = info;
                 int valueOrDefault1;
                 if (!model.AplicationId.HasValue)
                 {
@@ -361,48 +361,48 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     valueOrDefault1 = aplicationId.Value;
                 }
                 carConfigInfo.AplicationId = valueOrDefault1;
-                model1.AplicationName = staff == null ? "" : staff.Name;
+                info.AplicationName = applicant == null ? "" : applicant.Name;
                 // ApproveId comes from the matched staff row, so an approver missing from
                 // StaffInfoes gives 0.
-                model1.ApproveId = staffInfo2 == null ? 0 : staffInfo2.Id;
-                model1.ApproveName = staffInfo2 == null ? "" : staffInfo2.Name;
-                int num4;
+                info.ApproveId = approver == null ? 0 : approver.Id;
+                info.ApproveName = approver == null ? "" : approver.Name;
+                int noApplicationDate;
                 if (model.ApplicationDate.HasValue)
                 {
-                    nullable1 = model.ApplicationDate;
+                    date = model.ApplicationDate;
                     DateTime dateTime = new DateTime(1900, 1, 1);
-                    num4 = nullable1.HasValue ? nullable1.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                    noApplicationDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
                 }
                 else
-                    num4 = 1;
-                DateTime dateTime3;
-                if (num4 == 0)
+                    noApplicationDate = 1;
+                DateTime applicationDate;
+                if (noApplicationDate == 0)
                 {
-                    Nullable<DateTime> nullable4 = model.ApplicationDate;
-                    dateTime3 = nullable4.Value;
+                    Nullable<DateTime> storedDate = model.ApplicationDate;
+                    applicationDate = storedDate.Value;
                 }
                 else
-                    dateTime3 = DateTime.MinValue;
-                model1.AplictionDate = dateTime3;
-                int num5;
+                    applicationDate = DateTime.MinValue;
+                info.AplictionDate = applicationDate;
+                int noApproveDate;
                 if (model.ApproveDate.HasValue)
                 {
-                    nullable1 = model.ApproveDate;
+                    date = model.ApproveDate;
                     DateTime dateTime = new DateTime(1900, 1, 1);
-                    num5 = nullable1.HasValue ? nullable1.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                    noApproveDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
                 }
                 else
-                    num5 = 1;
-                DateTime dateTime4;
-                if (num5 == 0)
+                    noApproveDate = 1;
+                DateTime approveDate;
+                if (noApproveDate == 0)
                 {
-                    Nullable<DateTime> nullable4 = model.ApproveDate;
-                    dateTime4 = nullable4.Value;
+                    Nullable<DateTime> storedDate = model.ApproveDate;
+                    approveDate = storedDate.Value;
                 }
                 else
-                    dateTime4 = DateTime.MinValue;
-                model1.ApproveDate = dateTime4;
-                PlatformCarConfigInfo carConfigInfo1 = model1;
+                    approveDate = DateTime.MinValue;
+                info.ApproveDate = approveDate;
+                PlatformCarConfigInfo carConfigInfo1 = info;
                 int num6;
                 if (!model.CustomerInfoId.HasValue)
                 {
@@ -416,8 +416,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 carConfigInfo1.CustomerInfoId = num6;
                 // A customer not found in the Session cache gives an empty name; the cache is not
                 // refreshed from the database.
-                model1.CustomerName = customerInfo1 == null ? "" : customerInfo1.Name;
-                return model1;
+                info.CustomerName = customerInfo1 == null ? "" : customerInfo1.Name;
+                return info;
             }
         }
 
