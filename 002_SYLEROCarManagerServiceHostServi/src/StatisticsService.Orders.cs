@@ -33,14 +33,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
         {
             try
             {
-                List<OutDeviceStatistic> o = new List<OutDeviceStatistic>();
+                List<OutDeviceStatistic> statistics = new List<OutDeviceStatistic>();
                 using (var ctx = new SYLEROCarManagerEntities())
                 {
                     // 只统计正式出库：状态4、6、7，类型不为1，且有项目编号
-                    var data = (from o1 in ctx.OutMaterials
+                    var data = (from material in ctx.OutMaterials
                                 join d in ctx.DeviceOutStorages
-                                on o1.OutStorageId equals d.Id
-                                select new { o = o1, d.ProjectName, d.ProjectNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ProjectNo));
+                                on material.OutStorageId equals d.Id
+                                select new { material = material, d.ProjectName, d.ProjectNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ProjectNo));
                     // 关键字匹配项目名称或项目编号
                     if (!string.IsNullOrEmpty(keyword))
                     {
@@ -51,14 +51,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         var device = (from d in ctx.DeviceInfoes
                                       join t in ctx.DeviceTypes
                                       on d.TypeId equals t.Id
-                                      select new { d, t }).FirstOrDefault(d => d.d.Id == item.o.DeviceId);
+                                      select new { d, t }).FirstOrDefault(d => d.d.Id == item.material.DeviceId);
 
-                        var temp = o.FirstOrDefault(r => r.ProjectNo == item.ProjectNo && r.DeviceId == item.o.DeviceId);
+                        var temp = statistics.FirstOrDefault(r => r.ProjectNo == item.ProjectNo && r.DeviceId == item.material.DeviceId);
                         if (temp == null)
                         {
-                            o.Add(new OutDeviceStatistic()
+                            statistics.Add(new OutDeviceStatistic()
                             {
-                                Num = item.o.Num.Value,
+                                Num = item.material.Num.Value,
                                 ProjectNo = item.ProjectNo,
                                 ProjectName = item.ProjectName,
                                 DeviceCode = device == null ? "" : device.d.No,
@@ -70,12 +70,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         }
                         else
                         {
-                            temp.Num += item.o.Num.Value;
+                            temp.Num += item.material.Num.Value;
                         }
                     }
-                    totle = o.Count();
+                    totle = statistics.Count();
                 }
-                return o.OrderBy(r => r.ProjectNo).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
+                return statistics.OrderBy(r => r.ProjectNo).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
             }
             catch
             {
@@ -90,14 +90,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
         {
             try
             {
-                List<OutDeviceStatistic> o = new List<OutDeviceStatistic>();
+                List<OutDeviceStatistic> statistics = new List<OutDeviceStatistic>();
                 using (var ctx = new SYLEROCarManagerEntities())
                 {
                     // 只统计正式出库：状态4、6、7，类型不为1，且有合同编号
-                    var data = (from o1 in ctx.OutMaterials
+                    var data = (from material in ctx.OutMaterials
                                 join d in ctx.DeviceOutStorages
-                                on o1.OutStorageId equals d.Id
-                                select new { o = o1, d.ProjectName, d.ContractNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ContractNo));
+                                on material.OutStorageId equals d.Id
+                                select new { material = material, d.ProjectName, d.ContractNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ContractNo));
                     if (!string.IsNullOrEmpty(contractNo))
                     {
                         data = data.Where(s => s.ContractNo == contractNo);
@@ -105,22 +105,22 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // 客户Id为0或负数时不按客户过滤
                     if (customerId > 0)
                     {
-                        data = data.Where(s => s.o.CustomerId == customerId);
+                        data = data.Where(s => s.material.CustomerId == customerId);
                     }
                     foreach (var item in data.ToList())
                     {
                         var device = (from d in ctx.DeviceInfoes
                                       join t in ctx.DeviceTypes
                                       on d.TypeId equals t.Id
-                                      select new { d, t }).FirstOrDefault(d => d.d.Id == item.o.DeviceId);
+                                      select new { d, t }).FirstOrDefault(d => d.d.Id == item.material.DeviceId);
 
-                        int itemCustomerId = item.o.CustomerId ?? 0;
-                        var temp = o.FirstOrDefault(r => r.OrderNo == item.ContractNo && r.CustomerId == itemCustomerId && r.DeviceId == item.o.DeviceId);
+                        int itemCustomerId = item.material.CustomerId ?? 0;
+                        var temp = statistics.FirstOrDefault(r => r.OrderNo == item.ContractNo && r.CustomerId == itemCustomerId && r.DeviceId == item.material.DeviceId);
                         if (temp == null)
                         {
-                            o.Add(new OutDeviceStatistic()
+                            statistics.Add(new OutDeviceStatistic()
                             {
-                                Num = item.o.Num.Value,
+                                Num = item.material.Num.Value,
                                 OrderNo = item.ContractNo,
                                 ProjectName = item.ProjectName,
                                 DeviceCode = device == null ? "" : device.d.No,
@@ -129,17 +129,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 DeviceType = device == null ? "" : device.t.TypeName,
                                 DeviceId = device == null ? 0 : device.d.Id,
                                 CustomerId = itemCustomerId,
-                                CustomerName = item.o.CustomerName == null ? "" : item.o.CustomerName
+                                CustomerName = item.material.CustomerName == null ? "" : item.material.CustomerName
                             });
                         }
                         else
                         {
-                            temp.Num += item.o.Num.Value;
+                            temp.Num += item.material.Num.Value;
                         }
                     }
-                    totle = o.Count();
+                    totle = statistics.Count();
                 }
-                return o.OrderBy(r => r.OrderNo).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
+                return statistics.OrderBy(r => r.OrderNo).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
             }
             catch
             {
