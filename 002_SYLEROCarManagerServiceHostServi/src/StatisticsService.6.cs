@@ -16,15 +16,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
             try
             {
-                List<OutDeviceStatistic> o = new List<OutDeviceStatistic>();
+                List<OutDeviceStatistic> statistics = new List<OutDeviceStatistic>();
                 using (var ctx = new SYLEROCarManagerEntities())
                 {
                     // Only outbound records with status 4, 6 or 7 are kept, type 1 is left out,
                     // and a production number is required.
-                    var data = (from o1 in ctx.OutMaterials
+                    var data = (from material in ctx.OutMaterials
                                 join d in ctx.DeviceOutStorages
-                                 on o1.OutStorageId equals d.Id
-                                 select new { o = o1, d.ProjectName, d.ProductionNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ProductionNo));
+                                 on material.OutStorageId equals d.Id
+                                 select new { material = material, d.ProjectName, d.ProductionNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ProductionNo));
                     // A null or empty production number leaves the query unfiltered.
                     if (!string.IsNullOrEmpty(productionNo))
                     {
@@ -37,20 +37,20 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         var device = (from d in ctx.DeviceInfoes
                                       join t in ctx.DeviceTypes
                                       on d.TypeId equals t.Id
-                                      select new { d, t }).FirstOrDefault(d => d.d.Id == item.o.DeviceId);
+                                      select new { d, t }).FirstOrDefault(d => d.d.Id == item.material.DeviceId);
 
-                        if (!item.o.CustomerId.HasValue)
+                        if (!item.material.CustomerId.HasValue)
                         {
-                            item.o.CustomerId = 0;
+                            item.material.CustomerId = 0;
                         }
-                        var temp = o.FirstOrDefault(r => r.ProductionNo == item.ProductionNo && r.DeviceId == item.o.DeviceId);
+                        var temp = statistics.FirstOrDefault(r => r.ProductionNo == item.ProductionNo && r.DeviceId == item.material.DeviceId);
 
                         if (temp == null)
                         {
                             // Num must have a value here, or reading Num.Value throws.
-                            o.Add(new OutDeviceStatistic()
+                            statistics.Add(new OutDeviceStatistic()
                             {
-                                Num = item.o.Num.Value,
+                                Num = item.material.Num.Value,
                                 ProductionNo = item.ProductionNo,
                                 ProjectName = item.ProjectName,
 
@@ -61,21 +61,21 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                                 DeviceId = device == null ? 0 : device.d.Id,
 
-                                CustomerName = item.o == null ? "" : (item.o.CustomerName == null ? "" : item.o.CustomerName)
+                                CustomerName = item.material == null ? "" : (item.material.CustomerName == null ? "" : item.material.CustomerName)
                             });
                         }
                         else
                         {
                             // A repeated order and device pair adds to the quantity already
                             // collected.
-                            temp.Num += item.o.Num.Value;
+                            temp.Num += item.material.Num.Value;
                         }
                     }
                     // The total counts grouped rows before paging.
-                    totle = o.Count();
+                    totle = statistics.Count();
                 }
                 // pageIndex starts at 1, so page 3 with size 20 skips 40 rows.
-                return o.OrderBy(r => r.CustomerId).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
+                return statistics.OrderBy(r => r.CustomerId).Skip(pageSize * (pageIndex - 1)).Take(pageSize);
             }
             catch
             {
