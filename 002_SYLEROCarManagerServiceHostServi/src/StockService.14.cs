@@ -149,18 +149,18 @@ namespace SYLERO.CarManager.ServiceHost.Service
                      // Priority rows come from the loaded list, so they are ordered and paged in
                      // memory. The Extend values tested here exist only on objects changed by the
                      // loop above.
-                     var itemp = from s in temp
-                                 where s.Statue == (int?)StatueType.CheckOpinion ||
-                                       s.Statue == (int?)StatueType.Cancel ||
-                                       s.IsToTovoid == (int?)ToToVoid.ToToVoid ||
-                                       s.Extend == (int?)Extend.Agree||
-                                       s.Extend == (int?)Extend.Statue||
-                                       s.Statue == (int?)StatueType.ToReceiptage
-                                 orderby s.ApplicatDate descending, s.Statue ascending
-                                 select s;
+                     var priorityRows = from s in temp
+                                        where s.Statue == (int?)StatueType.CheckOpinion ||
+                                              s.Statue == (int?)StatueType.Cancel ||
+                                              s.IsToTovoid == (int?)ToToVoid.ToToVoid ||
+                                              s.Extend == (int?)Extend.Agree||
+                                              s.Extend == (int?)Extend.Statue||
+                                              s.Statue == (int?)StatueType.ToReceiptage
+                                        orderby s.ApplicatDate descending, s.Statue ascending
+                                        select s;
                      // Pages the priority rows first. Example: pageSize 10, pageIndex 2 skips 10
                      // and takes 10. A pageIndex below 1 gives a negative skip.
-                     var temp2 = itemp.Skip(param.pageSize * (param.pageIndex - 1)).Take(param.pageSize).ToList();
+                     var priorityPage = priorityRows.Skip(param.pageSize * (param.pageIndex - 1)).Take(param.pageSize).ToList();
                     // Whole lookup tables are loaded once, so the conversion of each row needs no
                     // more queries.
                     List<StaffInfo> staffInfos = context.StaffInfoes.ToList();
@@ -173,17 +173,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // The result is built in a fixed group order: status 1 or Extend 2, then
                     // to-be-voided, then status 5, extension or to-receipt. A row that matches
                     // more than one group is added only in the first of them.
-                    foreach (DeviceOutStorage x in from s in temp2 where s.Statue == 1 || s.Extend==2 orderby s.Statue ascending select s)
+                    foreach (DeviceOutStorage row in from s in priorityPage where s.Statue == 1 || s.Extend==2 orderby s.Statue ascending select s)
                     {
-                        result.Add(ConverToOutStorageInfo(x, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
+                        result.Add(ConverToOutStorageInfo(row, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
-                    foreach (DeviceOutStorage y in temp2.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid && s.Statue != 1 && s.Extend != 2))
+                    foreach (DeviceOutStorage row in priorityPage.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid && s.Statue != 1 && s.Extend != 2))
                     {
-                        result.Add(ConverToOutStorageInfo(y, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
+                        result.Add(ConverToOutStorageInfo(row, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
-                    foreach (DeviceOutStorage z in (from s in temp2 where (s.Statue == 5 || s.Extend == (int?)Extend.Statue || s.Statue == (int?)StatueType.ToReceiptage) && s.Statue != 1 && s.Extend != 2 && s.IsToTovoid != (int?)ToToVoid.ToToVoid orderby s.ApplicatDate descending, s.Statue ascending select s))
+                    foreach (DeviceOutStorage row in (from s in priorityPage where (s.Statue == 5 || s.Extend == (int?)Extend.Statue || s.Statue == (int?)StatueType.ToReceiptage) && s.Statue != 1 && s.Extend != 2 && s.IsToTovoid != (int?)ToToVoid.ToToVoid orderby s.ApplicatDate descending, s.Statue ascending select s))
                     {
-                        result.Add(ConverToOutStorageInfo(z, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
+                        result.Add(ConverToOutStorageInfo(row, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
                     // The tail list fills only the slots the priority rows left free on this page.
                     // Example: pageSize 10 with 3 priority rows gives count 7.
@@ -191,8 +191,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // Remainder of the priority rows over the page size. Example: 23 priority rows
                     // with pageSize 10 gives 3, the number of priority rows on the last page that
                     // held any.
-                    int surplus = itemp.Count() % param.pageSize;//余数
-                    int skip = param.pageSize * (param.pageIndex - 1) - (itemp.Count() - surplus);
+                    int surplus = priorityRows.Count() % param.pageSize;//余数
+                    int skip = param.pageSize * (param.pageIndex - 1) - (priorityRows.Count() - surplus);
                     // Once this page has no priority rows, the earlier pages already took part of
                     // the tail, so the skip is moved back by the remainder.
                     if (result.Count <= 0)
