@@ -117,13 +117,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // The record is read again joined to its system so the details reflect the
                         // saved flag.
-                        var temp1 = from r in db.ProductionSystemRecodes
-                                    join s in db.ProductionSystems on r.ProductionSystemId equals s.Id
-                                    select new { r, s };
+                        var recodes = from r in db.ProductionSystemRecodes
+                                      join s in db.ProductionSystems on r.ProductionSystemId equals s.Id
+                                      select new { r, s };
                         // Only a system whose ProductStatus is 4 to 7 counts as still in
                         // production; for any other status null is returned even though the flag
                         // was already saved.
-                        var pro = temp1.FirstOrDefault(p => p.s.ProductStatus >= 4 && p.s.ProductStatus<8 &&  p.r.No == no);
+                        var pro = recodes.FirstOrDefault(p => p.s.ProductStatus >= 4 && p.s.ProductStatus<8 &&  p.r.No == no);
                        
                         if (pro!=null)
                         {
