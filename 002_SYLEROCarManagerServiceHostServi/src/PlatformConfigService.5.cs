@@ -136,56 +136,56 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             entity.ApproveId = model.ApproveId;
                             entity.ApproveDate = DateTime.Now;
                             //1.Delete Platform Production System Infos
-                            var entity1 = ctx.PlatformProductionSystemInfoes.Where(g => g.PlatformConfigInfoId == model.Id && g.IsDelete == (int)FlagEnum.Yes);
-                            ctx.PlatformProductionSystemInfoes.RemoveRange(entity1);
+                            var systems = ctx.PlatformProductionSystemInfoes.Where(g => g.PlatformConfigInfoId == model.Id && g.IsDelete == (int)FlagEnum.Yes);
+                            ctx.PlatformProductionSystemInfoes.RemoveRange(systems);
 
-                            // entity1 is a deferred query, so this loop re-runs it against the
+                            // systems is a deferred query, so this loop re-runs it against the
                             // database; RemoveRange has only marked the rows for deletion, so the
                             // same rows are still returned and their subtypes can be found.
-                            foreach (var system in entity1)
+                            foreach (var system in systems)
                             {
                                 // Only subtypes that are themselves marked deleted are removed
                                 // here, and only under systems that are being removed; a deleted
                                 // subtype under a kept system is left in place.
-                                var entity2 = ctx.PlatformSystemInerTypes.Where(t => t.PlatformProductSystemId == system.Id && t.IsDelete == (int)FlagEnum.Yes);
+                                var inerTypes = ctx.PlatformSystemInerTypes.Where(t => t.PlatformProductSystemId == system.Id && t.IsDelete == (int)FlagEnum.Yes);
                                 //2. Delete Platform System Inner Types
-                                ctx.PlatformSystemInerTypes.RemoveRange(entity2);
+                                ctx.PlatformSystemInerTypes.RemoveRange(inerTypes);
                                 // Devices, documents and software are purged only beneath subtypes
                                 // being removed in this pass, and only where each row carries the
                                 // deleted flag too.
-                                foreach (var type in entity2)
+                                foreach (var type in inerTypes)
                                 {
                                     //3. Delete Platform System Devices
-                                    var entity3 = ctx.PlatformSystemDevices.Where(s => s.InnerTypeId == type.Id && s.IsDelete == (int)FlagEnum.Yes);
-                                    ctx.PlatformSystemDevices.RemoveRange(entity3);
+                                    var devices = ctx.PlatformSystemDevices.Where(s => s.InnerTypeId == type.Id && s.IsDelete == (int)FlagEnum.Yes);
+                                    ctx.PlatformSystemDevices.RemoveRange(devices);
                                     //4. Delete Platform System Docments
-                                    var entity4 = ctx.PlatformSystemDocments.Where(d => d.InerTypeId == type.Id && d.IsDelete == (int)FlagEnum.Yes);
-                                    ctx.PlatformSystemDocments.RemoveRange(entity4);
+                                    var docments = ctx.PlatformSystemDocments.Where(d => d.InerTypeId == type.Id && d.IsDelete == (int)FlagEnum.Yes);
+                                    ctx.PlatformSystemDocments.RemoveRange(docments);
                                     //5. Delete Platform System SoftWares
-                                    var entity5 = ctx.PlatformSystemSoftWares.Where(s => s.InerTypeId == type.Id && s.IsDelete == (int)FlagEnum.Yes);
-                                    ctx.PlatformSystemSoftWares.RemoveRange(entity5);
+                                    var softWares = ctx.PlatformSystemSoftWares.Where(s => s.InerTypeId == type.Id && s.IsDelete == (int)FlagEnum.Yes);
+                                    ctx.PlatformSystemSoftWares.RemoveRange(softWares);
                                 }
                             }
                             //6. Delete Platform Config Groups
-                            var entity6 = ctx.PlatformConfigGroups.Where(g => g.PlatformCarConfigId == model.Id && g.IsDelete == (int)FlagEnum.Yes);
-                            ctx.PlatformConfigGroups.RemoveRange(entity6);
+                            var groups = ctx.PlatformConfigGroups.Where(g => g.PlatformCarConfigId == model.Id && g.IsDelete == (int)FlagEnum.Yes);
+                            ctx.PlatformConfigGroups.RemoveRange(groups);
                             // As with the systems, the group query is evaluated again here; the
                             // removals are all staged and nothing reaches the database until
                             // SaveChanges at the end.
-                            foreach (var group in entity6)
+                            foreach (var group in groups)
                             {
                                 //7. Delete Platform Equipments
-                                var entity7 = ctx.PlatformEquipments.Where(e => e.PlatformConfigGorupId == group.Id && e.IsDelete == (int)FlagEnum.Yes);
-                                ctx.PlatformEquipments.RemoveRange(entity7);
+                                var equipments = ctx.PlatformEquipments.Where(e => e.PlatformConfigGorupId == group.Id && e.IsDelete == (int)FlagEnum.Yes);
+                                ctx.PlatformEquipments.RemoveRange(equipments);
                                 //8. Delete Platform Docments
-                                var entity8 = ctx.PlatformDocments.Where(d => d.PlatformConfigGorupId == group.Id && d.IsDelete == (int)FlagEnum.Yes);
-                                ctx.PlatformDocments.RemoveRange(entity8);
+                                var groupDocments = ctx.PlatformDocments.Where(d => d.PlatformConfigGorupId == group.Id && d.IsDelete == (int)FlagEnum.Yes);
+                                ctx.PlatformDocments.RemoveRange(groupDocments);
                                 //9. Delete Platform Parameters
-                                var entity9 = ctx.PlatformParameters.Where(d => d.PlatformConfigGorupId == group.Id && d.IsDelete == (int)FlagEnum.Yes);
-                                ctx.PlatformParameters.RemoveRange(entity9);
+                                var parameters = ctx.PlatformParameters.Where(d => d.PlatformConfigGorupId == group.Id && d.IsDelete == (int)FlagEnum.Yes);
+                                ctx.PlatformParameters.RemoveRange(parameters);
                                 //10. Delete Platform SoftWares
-                                var entity10 = ctx.PlatformSoftWares.Where(d => d.PlatformConfigGorupId == group.Id && d.IsDelete == (int)FlagEnum.Yes);
-                                ctx.PlatformSoftWares.RemoveRange(entity10);
+                                var groupSoftWares = ctx.PlatformSoftWares.Where(d => d.PlatformConfigGorupId == group.Id && d.IsDelete == (int)FlagEnum.Yes);
+                                ctx.PlatformSoftWares.RemoveRange(groupSoftWares);
                             }
                             //Save History configinfo
                             if (!AddHistoryPlatformCarConfigInfo(model))
