@@ -33,8 +33,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     });
                     if (db.SaveChanges() > 0)
                     {
-                        int inid = extend.Id;
-                        return inid;
+                        return extend.Id;
                     }
                     else { return 0; }
                 }
@@ -64,8 +63,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // Zero means no row matched or nothing changed, since an update
                         // that writes the same values may save no rows.
-                        int inid = extend.Id;
-                        return inid;
+                        return extend.Id;
                     }
                     else { return 0; }
                 }
