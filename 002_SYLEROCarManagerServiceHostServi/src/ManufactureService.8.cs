@@ -78,7 +78,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 ProjectName = proname,
                 SolveDate = model.SolveDate.Value,
                 SolveOpinion = model.SolveOpinion,
-                SolverId = (int)(model.SolverId ?? 0),
+                SolverId = model.SolverId ?? 0,
                 SolvingName = staff1 == null ? "" : staff1.Name,
                 StaffId = (int)model.StaffId,
                 staffName = staff2 == null ? "" : staff2.Name,
