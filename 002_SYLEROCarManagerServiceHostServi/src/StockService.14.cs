@@ -173,15 +173,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // The result is built in a fixed group order: status 1 or Extend 2, then
                     // to-be-voided, then status 5, extension or to-receipt. A row that matches
                     // more than one group is added only in the first of them.
-                    foreach (DeviceOutStorage row in from s in priorityPage where s.Statue == 1 || s.Extend==2 orderby s.Statue ascending select s)
+                    foreach (DeviceOutStorage row in from s in priorityPage where s.Statue == 1 || s.Extend == (int?)Extend.Agree orderby s.Statue ascending select s)
                     {
                         result.Add(ConverToOutStorageInfo(row, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
-                    foreach (DeviceOutStorage row in priorityPage.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid && s.Statue != 1 && s.Extend != 2))
+                    foreach (DeviceOutStorage row in priorityPage.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid && s.Statue != 1 && s.Extend != (int?)Extend.Agree))
                     {
                         result.Add(ConverToOutStorageInfo(row, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
-                    foreach (DeviceOutStorage row in (from s in priorityPage where (s.Statue == 5 || s.Extend == (int?)Extend.Statue || s.Statue == (int?)StatueType.ToReceiptage) && s.Statue != 1 && s.Extend != 2 && s.IsToTovoid != (int?)ToToVoid.ToToVoid orderby s.ApplicatDate descending, s.Statue ascending select s))
+                    foreach (DeviceOutStorage row in (from s in priorityPage where (s.Statue == 5 || s.Extend == (int?)Extend.Statue || s.Statue == (int?)StatueType.ToReceiptage) && s.Statue != 1 && s.Extend != (int?)Extend.Agree && s.IsToTovoid != (int?)ToToVoid.ToToVoid orderby s.ApplicatDate descending, s.Statue ascending select s))
                     {
                         result.Add(ConverToOutStorageInfo(row, staffInfos, users, customers, deviceTypes, positions, deviceInfos, renews));
                     }
