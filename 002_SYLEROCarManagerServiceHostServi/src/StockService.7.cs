@@ -105,10 +105,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         switch (model.Statue)
                         {
                             case -2:
-                                DeviceInStorages = DeviceInStorages.Where(s => s.IsToTovoid == 1);
+                                DeviceInStorages = DeviceInStorages.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid);
                                 break;
                             case -3:
-                                DeviceInStorages = DeviceInStorages.Where(s => s.IsToTovoid == 2);
+                                DeviceInStorages = DeviceInStorages.Where(s => s.IsToTovoid == (int?)ToToVoid.Voided);
                                 break;
                             default:
                                 DeviceInStorages = DeviceInStorages.Where(s => s.Statue == model.Statue);
