@@ -87,10 +87,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         switch (model.Statue)
                         {
                             case -3:
-                                stors = stors.Where(s => s.IsToTovoid == 2);
+                                stors = stors.Where(s => s.IsToTovoid == (int?)ToToVoid.Voided);
                                 break;
                             case -2:
-                                stors = stors.Where(s => s.IsToTovoid == 1);
+                                stors = stors.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid);
                                 break;
 
                             default:
