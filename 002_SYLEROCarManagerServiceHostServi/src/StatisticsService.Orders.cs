@@ -1,3 +1,4 @@
+using SYLERO.CarManager.ServiceHost.Common;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
@@ -40,7 +41,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     var data = (from material in ctx.OutMaterials
                                 join d in ctx.DeviceOutStorages
                                 on material.OutStorageId equals d.Id
-                                select new { material = material, d.ProjectName, d.ProjectNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ProjectNo));
+                                select new { material = material, d.ProjectName, d.ProjectNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != (int)DeviceStorageType.BorrowDeviceBills && !string.IsNullOrEmpty(s.ProjectNo));
                     // 关键字匹配项目名称或项目编号
                     if (!string.IsNullOrEmpty(keyword))
                     {
@@ -97,7 +98,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     var data = (from material in ctx.OutMaterials
                                 join d in ctx.DeviceOutStorages
                                 on material.OutStorageId equals d.Id
-                                select new { material = material, d.ProjectName, d.ContractNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ContractNo));
+                                select new { material = material, d.ProjectName, d.ContractNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != (int)DeviceStorageType.BorrowDeviceBills && !string.IsNullOrEmpty(s.ContractNo));
                     if (!string.IsNullOrEmpty(contractNo))
                     {
                         data = data.Where(s => s.ContractNo == contractNo);
