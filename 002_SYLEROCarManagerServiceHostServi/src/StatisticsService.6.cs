@@ -1,3 +1,4 @@
+using SYLERO.CarManager.ServiceHost.Common;
 using SYLERO.CarManager.ServiceHost.Entity;
 using SYLERO.CarManager.ServiceHost.IService;
 using SYLERO.CarManager.ServiceHost.Model;
@@ -24,7 +25,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     var data = (from material in ctx.OutMaterials
                                 join d in ctx.DeviceOutStorages
                                  on material.OutStorageId equals d.Id
-                                 select new { material = material, d.ProjectName, d.ProductionNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != 1 && !string.IsNullOrEmpty(s.ProductionNo));
+                                 select new { material = material, d.ProjectName, d.ProductionNo, d.Statue, d.Type }).Where(s => s.Statue >= 4 && s.Statue < 8 && s.Statue != 5 && s.Type != (int)DeviceStorageType.BorrowDeviceBills && !string.IsNullOrEmpty(s.ProductionNo));
                     // A null or empty production number leaves the query unfiltered.
                     if (!string.IsNullOrEmpty(productionNo))
                     {
