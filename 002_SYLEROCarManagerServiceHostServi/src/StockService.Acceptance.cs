@@ -78,7 +78,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
         /// </summary>
         private static IQueryable<DeviceInStorage> AcceptedInStorages(SYLEROCarManagerEntities db)
         {
-            return db.DeviceInStorages.Where(s => s.Statue == (int)StatueType.Quality || s.Statue == 4 || s.Statue == 6 || s.Statue == 7 || s.Statue == -2 || s.Statue == -3);
+            return db.DeviceInStorages.Where(s => s.Statue == (int)StatueType.Quality || s.Statue == (int)StatueType.Storage || s.Statue == 6 || s.Statue == 7 || s.Statue == -2 || s.Statue == -3);
         }
 
         /// <summary>
