@@ -170,11 +170,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         switch (model.Statue)
                         {
                             case -3:
-                                query = query.Where(s => s.IsToTovoid == 2);
+                                query = query.Where(s => s.IsToTovoid == (int?)ToToVoid.Voided);
                                 break;
 
                             case -2:
-                                query = query.Where(s => s.IsToTovoid == 1);
+                                query = query.Where(s => s.IsToTovoid == (int?)ToToVoid.ToToVoid);
                                 break;
                             case 4:
                                 // Status 4 stands for 4 and above, except 5.
@@ -198,7 +198,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     totle = query.Count();
                     // The first group: status 1, 5 or -2, or marked as extended.
-                    var hasExend = query.Where(s => s.Statue == 1 || s.Statue == 5 || s.Statue == -2 || s.Extend == 1);
+                    var hasExend = query.Where(s => s.Statue == 1 || s.Statue == 5 || s.Statue == -2 || s.Extend == (int?)Extend.Statue);
                     // Sorted by status ascending, then newest id first, both here and in the
                     // second group.
                     var temp = hasExend.OrderBy(s => s.Statue).ThenByDescending(s => s.Id).Skip((param.pageSize) * (param.pageIndex - 1)).Take(param.pageSize).ToList();
@@ -230,7 +230,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     // The second group is the complement of the first-group filter, so no record
                     // is returned twice on the same page.
-                    var skipquery = query.Where(s => !(s.Statue == 1 || s.Statue == 5 || s.Statue == -2 || s.Extend == 1)).OrderBy(s => s.Statue).ThenByDescending(s => s.Id).Skip(skip).Take(pageSize).ToList();
+                    var skipquery = query.Where(s => !(s.Statue == 1 || s.Statue == 5 || s.Statue == -2 || s.Extend == (int?)Extend.Statue)).OrderBy(s => s.Statue).ThenByDescending(s => s.Id).Skip(skip).Take(pageSize).ToList();
                     foreach (var srm in skipquery)
                     {
                         resul.Add(ConverToOutStorageInfo(srm, staff, user, customer, devType, POOM, divc, devRenew));
