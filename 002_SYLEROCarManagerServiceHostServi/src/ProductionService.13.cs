@@ -123,7 +123,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 DeliverDate = (recod.DeliverDate.HasValue && recod.DeliverDate != new DateTime(1900, 1, 1)) ? recod.DeliverDate.Value : ((deliverInfo != null) ? deliverInfo.DeliverDate.Value : DateTime.MinValue),
                                 ChargerName = new List<string> { charger == null ? "" : charger.Name },
                                 Status = recod.Status == null ? StatueType.False : (StatueType)recod.Status,
-                                SelftState = (int)(recod.State == null ? WholeProcessState.False : (WholeProcessState)recod.State),
+                                SelftState = recod.State,
                                 Remark = recod.Remark == null ? "" : recod.Remark,
                                 ProductionId = recod.productionId == null ? 0 : recod.productionId,
                                 ProductionName = recod.productionName,
