@@ -1,10 +1,10 @@
 #!/usr/bin/env bash
-# Starts the program on 127.0.0.1: nginx on the Port setting (001_SYLEROCarManagerServiceHost/App_Data/ServiceConfig.json)
+# Starts the program on 127.0.0.1: nginx on the Port setting (SYLERO.CarManager.ServiceHost/App_Data/ServiceConfig.json)
 # in front of fastcgi-mono-server4 on Port+2; the application's socket server listens on Port+1.
 set -e
 cd "$(dirname "$0")"
 root=$PWD
-site=$root/001_SYLEROCarManagerServiceHost
+site=$root/SYLERO.CarManager.ServiceHost
 run=$root/run
 [ -f "$site/bin/SYLERO.CarManager.ServiceHost.dll" ] || dotnet build "$site" -v q
 port=$(sed -n 's/.*"Port": *"\([0-9]*\)".*/\1/p' "$site/App_Data/ServiceConfig.json")
