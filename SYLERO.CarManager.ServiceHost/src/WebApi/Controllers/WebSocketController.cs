@@ -22,7 +22,9 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
             return Request.CreateResponse(HttpStatusCode.SwitchingProtocols);
         }
         static List<WebSocket> _sockets = new List<WebSocket>();
-        static System.Threading.SemaphoreSlim _sendLock = new System.Threading.SemaphoreSlim(1, 1);
+        // One send at a time on each socket; sends to different sockets don't wait on each other.
+        static System.Collections.Concurrent.ConcurrentDictionary<WebSocket, System.Threading.SemaphoreSlim> _sendLocks =
+            new System.Collections.Concurrent.ConcurrentDictionary<WebSocket, System.Threading.SemaphoreSlim>();
 
         private async Task ProcessRequest(AspNetWebSocketContext context)
         {
@@ -50,6 +52,8 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
                         {
                             _sockets.Remove(socket);
                         }
+                        System.Threading.SemaphoreSlim removedLock;
+                        _sendLocks.TryRemove(socket, out removedLock);
                         return;
                     }
                     if (socket.State == WebSocketState.Open)
@@ -62,27 +66,25 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
                         {
                             targets = _sockets.ToList();
                         }
-                        await _sendLock.WaitAsync();
-                        try
+                        foreach (WebSocket item in targets)
                         {
-                            foreach (WebSocket item in targets)
+                            if (item != socket && item.State == WebSocketState.Open)
                             {
-                                if (item != socket && item.State == WebSocketState.Open)
+                                var sendLock = _sendLocks.GetOrAdd(item, _ => new System.Threading.SemaphoreSlim(1, 1));
+                                await sendLock.WaitAsync();
+                                try
                                 {
-                                    try
-                                    {
-                                        await item.SendAsync(sendBuffer, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
-                                    }
-                                    catch (Exception ex)
-                                    {
-                                        LogHelper.WriteLog(LogLevelEnum.Error, ex.Message, ex);
-                                    }
+                                    await item.SendAsync(sendBuffer, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+                                }
+                                catch (Exception ex)
+                                {
+                                    LogHelper.WriteLog(LogLevelEnum.Error, ex.Message, ex);
+                                }
+                                finally
+                                {
+                                    sendLock.Release();
                                 }
                             }
-                        }
-                        finally
-                        {
-                            _sendLock.Release();
                         }
                     }
                 }
@@ -94,6 +96,8 @@ namespace SYLERO.CarManager.ServiceHost.WebApi.Controllers
                 {
                     _sockets.Remove(socket);
                 }
+                System.Threading.SemaphoreSlim removedLock;
+                _sendLocks.TryRemove(socket, out removedLock);
             }
         }
     }
