@@ -24,12 +24,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         model.UpTime = DateTime.Now;
                         db.DocmentInfoes.Add(model);
                         db.SaveChanges();
-                        // Takes the highest Id in the table as the new document's key after the
-                        // first save. This assumes no other insert lands between the save and this
-                        // query.
-                        int id = db.DocmentInfoes.Max(d => d.Id);
+                        // The first save gives the new document its Id.
+                        int id = model.Id;
                         HistoryDocment hdoc = ConverToHistoryDocment(model);
-                        // HistoryDocment.ProductionDocId gets the id from Max, while
+                        // HistoryDocment.ProductionDocId gets the saved Id, while
                         // ConverToHistoryDocment set DocmentId from model.Id before the save.
                         hdoc.ProductionDocId = id;
                         hdoc.OperaString = "新增文档";
