@@ -203,7 +203,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         {
                             return null;
                         }
-                        model.Id = db.PurchasePlans.Max(p => p.Id);
+                        model.Id = plan.Id;
                         model.PurchasePlanDeviceInfos.ForEach(d =>
                         {
                             var device = db.DeviceInfoes.FirstOrDefault(dev => dev.No == d.DeviceNo);
@@ -217,13 +217,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             }
                             db.DeviceFactoryInfoes.Where(f => f.DeviceId == device.Id);
                             d.PurchasePlanId = model.Id;
-                            db.PurchasePlanDevices.Add(ConverToPurchasePlanDevice(d));
+                            var planDevice = db.PurchasePlanDevices.Add(ConverToPurchasePlanDevice(d));
                             res = db.SaveChanges();
                             if (res < 0)
                             {
                                 return;
                             }
-                            d.Id = db.PurchasePlanDevices.Max(p => p.Id);
+                            d.Id = planDevice.Id;
                         });
                         te.Complete();
                         return model;
