@@ -118,11 +118,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 // arrived with.
                                 deviceChild.Id = 0;
                                 db.ProductionDevices.Add(deviceChild);
-                                // Each child is saved on its own so that the following Max read
-                                // returns that child's Id.
+                                // Each child is saved on its own, which gives it its Id.
                                 db.SaveChanges();
 
-                                deviceChild.Id = db.ProductionDevices.Max(dev => dev.Id);
                                 allproductionDevices.Add(deviceChild);
                             });
                             result = db.SaveChanges();
@@ -158,8 +156,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 modifychild.Id = 0;
                                 db.ProductionDevices.Add(modifychild);
                                 db.SaveChanges();
-
-                                modifychild.Id = db.ProductionDevices.Max(dev => dev.Id);
                             }
                             else
                             {
@@ -195,9 +191,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // As with devices, the added row is converted after InerTypeId is set,
                         // while sw keeps the incoming values.
-                        db.ProductionSoftWares.Add(ConverToProductionSoftWare(s));
+                        var addedSoftWare = db.ProductionSoftWares.Add(ConverToProductionSoftWare(s));
                         db.SaveChanges();
-                        sw.Id = db.ProductionSoftWares.Max(sf => sf.Id);
+                        sw.Id = addedSoftWare.Id;
                     }
                     else
                     {
@@ -216,9 +212,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     var modifydoc = alldbproductiondocs.FirstOrDefault(func5);
                     if (modifydoc == null)
                     {
-                        db.ProductionDocments.Add(ConverToProductionDocment(d));
+                        var addedDocment = db.ProductionDocments.Add(ConverToProductionDocment(d));
                         db.SaveChanges();
-                        doc.Id = db.ProductionDocments.Max(dc => dc.Id);
+                        doc.Id = addedDocment.Id;
                     }
                     else
                     {
@@ -244,11 +240,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         s.PlanEndTime = s.PlanEndTime == DateTime.MinValue ? new DateTime(1900, 1, 1) : s.PlanEndTime;
                         s.AssignTime = s.AssignTime == DateTime.MinValue ? new DateTime(1900, 1, 1) : s.AssignTime;
 
+                        // The save gives the new task its Id in the returned list.
                         db.ProductionTasks.Add(s);
                         db.SaveChanges();
-                        // Reading the highest Id straight after the save gives the new task its Id
-                        // in the returned list.
-                        s.Id = db.ProductionTasks.Max(tk => tk.Id);
                     }
                     else
                     {
