@@ -206,6 +206,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     foreach (var group in queryGroup)
                     {
                         var platformGroupInfo = ConverToPlanGroup(group);
+                        platformGroupInfo.PlanId = query.PlanId ?? 0;
                         var queryGroupEquipment=dbcontext.HistoryPlanEquipMents.Where(e=>e.HistoryPlanGroupId==group.Id);
                         foreach (var equipment in queryGroupEquipment)
                         {

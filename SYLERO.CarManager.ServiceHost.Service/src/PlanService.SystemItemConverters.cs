@@ -275,14 +275,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 Extend = model.Extend ?? 0,
                 ExtendEx = model.ExtendEx,
                 Id = model.PlanGroupId ?? 0,
-                PlanId = model.HistoryPlanId ?? 0,
                 Type = (Model.Enum.PlatGroupType)model.Type.Value,
                 Name = model.TypeName,
                 IsHistory = true,
                 HistoryPlatformConfigGroupInfoId = model.Id,
             };
             // Id is the current group's id, with 0 when PlanGroupId is null. The history row's key
-            // goes to HistoryPlatformConfigGroupInfoId.
+            // goes to HistoryPlatformConfigGroupInfoId. PlanId, the plan's own id, is set by the
+            // caller, which reads it from the history plan.
             return pm;
         }
         /// <summary>

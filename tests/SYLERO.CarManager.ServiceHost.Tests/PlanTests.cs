@@ -179,6 +179,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         [Fact]
         public void ApprovalTakesASnapshotThatTheHistoryReadsReturn()
         {
+            AddPlan("PL-HIS0"); // so that the plan's id and its history's id differ
             var plan = FilledPlan("PL-HIS");
             int id = (int)plan["Id"];
             plan["Status"] = 2; // ApproveOutside
@@ -196,6 +197,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal("计划系统PL-HIS", (string)system["SystemInfo"]["Name"]);
             Assert.Equal("系统文档PL-HIS", (string)system["PlatformSystemInerTypeInfos"].Single()["PlatformSystemDocmentInfos"].Single()["Name"]);
             var groups = history["PlanGroupInfos"];
+            Assert.All(groups, g => Assert.Equal(id, (int)g["PlanId"]));
             Assert.Equal("装备一", (string)groups.Single(g => (int)g["Type"] == 0)["PlatformEquipmentInfos"].Single()["Name"]);
             Assert.Equal("年检任务", (string)groups.Single(g => (int)g["Type"] == 5)["PlanTaskInfos"].Single()["TaskType"]);
             Assert.Equal("制动", (string)groups.Single(g => (int)g["Type"] == 6)["YearlySpectionItemInfos"].Single()["ItemName"]);
