@@ -250,7 +250,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             // This lookup matches the ticket Id against ProductTicketId, as the
                             // 实际结束时间 branch does.
                             var tickets = conn.ProductTickets.FirstOrDefault(t => t.Id == model.ProductTicketId);
-                            if (!ticketSystems1.AsEnumerable().Any(t => t.CompletedDate == new DateTime(1900, 1, 1)))
+                            if (tickets != null && !ticketSystems1.AsEnumerable().Any(t => t.CompletedDate == new DateTime(1900, 1, 1)))
                                 tickets.CompletionStatus = 3;
                             break;
                         default:

@@ -314,6 +314,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             var order = Order.Add("Bom测试");
             TestServer.Add(new ProductTicketSystem { ProductTicktekId = order.Ticket.Id, SystemId = order.System.Id, Num = 2, CompletedDate = new DateTime(1900, 1, 1) });
+            Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.测试 })["Data"]);
             Assert.True((bool)Post("ChangeProductionInfo", new { Id = order.Id, Status = ProjectStatusEnum.测试, ProductTicketId = order.Ticket.Id })["Data"]);
 
             using (var db = TestServer.Db())
