@@ -46,13 +46,13 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 				{
 					return CustomResult.Fail(100000003, $"已经存在编号为{resPlanInfo.No}的计划任务书", null);
 				}
-				ResPlanInfo val = _planService.AddPlanInfo(resPlanInfo);
+				ResPlanInfo added = _planService.AddPlanInfo(resPlanInfo);
 				// A null result from the service is reported as 100000003 with no message.
-				if (val == null)
+				if (added == null)
 				{
 					return CustomResult.Fail(100000003, null, null);
 				}
-				return CustomResult.Success(val, string.Empty);
+				return CustomResult.Success(added, string.Empty);
 			}
 			catch (Exception ex)
 			{
@@ -79,14 +79,14 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 				{
 					return CustomResult.Fail(100000003, $"已经存在编号为{resPlanInfo.No}的计划任务书", null);
 				}
-				bool flag = _planService.ModifyPlanInfo(resPlanInfo);
+				bool modified = _planService.ModifyPlanInfo(resPlanInfo);
 				// The service reports failure only through false, so the client gets the code
 				// without a reason.
-				if (!flag)
+				if (!modified)
 				{
 					return CustomResult.Fail(100000003, null, null);
 				}
-				return CustomResult.Success(flag, string.Empty);
+				return CustomResult.Success(modified, string.Empty);
 			}
 			catch (Exception ex)
 			{
@@ -100,19 +100,19 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 		{
 			try
 			{
-				List<ResPlanInfo> list = JsonConvert.DeserializeObject<List<ResPlanInfo>>(param.Data.ToString());
+				List<ResPlanInfo> plans = JsonConvert.DeserializeObject<List<ResPlanInfo>>(param.Data.ToString());
 				if (!Session.Instance.CheckeToken(param.Token))
 				{
 					return CustomResult.Fail(100000005, "安全验证失败，请重新登录", null);
 				}
 				// The whole list goes to the service in one call. A false result fails the request
 				// without saying which plans were affected.
-				bool flag = _planService.DeletePlanInfos(list);
-				if (!flag)
+				bool deleted = _planService.DeletePlanInfos(plans);
+				if (!deleted)
 				{
 					return CustomResult.Fail(100000003, null, null);
 				}
-				return CustomResult.Success(flag, string.Empty);
+				return CustomResult.Success(deleted, string.Empty);
 			}
 			catch (Exception ex)
 			{
@@ -133,12 +133,12 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 				}
 				// The new status is taken from the posted plan; the service decides whether the
 				// change is allowed.
-				bool flag = _planService.ChangePlanInfoStatus(resPlanInfo);
-				if (!flag)
+				bool changed = _planService.ChangePlanInfoStatus(resPlanInfo);
+				if (!changed)
 				{
 					return CustomResult.Fail(100000003, null, null);
 				}
-				return CustomResult.Success(flag, string.Empty);
+				return CustomResult.Success(changed, string.Empty);
 			}
 			catch (Exception ex)
 			{
@@ -295,58 +295,58 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 				}
 				// Each level is loaded with its own service call. For 3 systems with 4 inner types
 				// each, that is 1 + 3 × (1 + 4 + 1) = 19 calls before the groups are read.
-				List<PlatformSystemInfo> list = _planService.GetPlanSystemInfosbyPlanId(plan.Id).ToList();
-				foreach (PlatformSystemInfo item in list)
+				List<PlatformSystemInfo> systems = _planService.GetPlanSystemInfosbyPlanId(plan.Id).ToList();
+				foreach (PlatformSystemInfo system in systems)
 				{
-					List<PlatformSystemInerTypeInfo> list2 = _planService.GetPlanSystemInerTypesByPlanSystemId(((ProductionSystemInfo)item).Id).ToList();
-					foreach (PlatformSystemInerTypeInfo item2 in list2)
+					List<PlatformSystemInerTypeInfo> innerTypes = _planService.GetPlanSystemInerTypesByPlanSystemId(system.Id).ToList();
+					foreach (PlatformSystemInerTypeInfo innerType in innerTypes)
 					{
 						// Only Instrument, Equipment and SoftWare types get child rows. Any other
 						// type leaves all three child lists as the service returned them.
-						switch (item2.Type)
+						switch (innerType.Type)
 						{
 						case InrgroupType.Instrument:
-							item2.PlatformSystemDocmentInfos = _planService.GetPlatformSystemDocmentInfosByInerTypeId(item2.Id).ToList();
+							innerType.PlatformSystemDocmentInfos = _planService.GetPlatformSystemDocmentInfosByInerTypeId(innerType.Id).ToList();
 							break;
 						case InrgroupType.Equipment:
-							item2.PlatformSystemDeviceInfos = _planService.GetPlatformSystemDeviceInfosByInerTypeId(item2.Id).ToList();
+							innerType.PlatformSystemDeviceInfos = _planService.GetPlatformSystemDeviceInfosByInerTypeId(innerType.Id).ToList();
 							break;
 						case InrgroupType.SoftWare:
-							item2.PlatformSystemSoftWareInfos = _planService.GetPlatformSystemSoftWareInfosByInerTypeId(item2.Id).ToList();
+							innerType.PlatformSystemSoftWareInfos = _planService.GetPlatformSystemSoftWareInfosByInerTypeId(innerType.Id).ToList();
 							break;
 						}
 					}
 					// Assigned only after every inner type has its children, so the plan returned
 					// carries the full tree.
-					item.PlatformSystemInerTypeInfos = list2.ToList();
-					((ProductionSystemInfo)item).SystemInfo = _systemService.GetSystemInfoById(((ProductionSystemInfo)item).SystemId);
+					system.PlatformSystemInerTypeInfos = innerTypes.ToList();
+					system.SystemInfo = _systemService.GetSystemInfoById(system.SystemId);
 				}
-				plan.PlatformSystemInfos = list;
-				List<PlanGroupInfo> list3 = _planService.GetPlatformConfigGroupInfosByPlanId(plan.Id).ToList();
-				foreach (PlanGroupInfo item3 in list3)
+				plan.PlatformSystemInfos = systems;
+				List<PlanGroupInfo> groups = _planService.GetPlatformConfigGroupInfosByPlanId(plan.Id).ToList();
+				foreach (PlanGroupInfo group in groups)
 				{
 					// Each group type fills exactly one of its child lists. Types not listed here
 					// are returned without children.
-					switch (((PlatformConfigGroupInfo)item3).Type)
+					switch (group.Type)
 					{
 					case PlatGroupType.EquipmentConfig:
-						((PlatformConfigGroupInfo)item3).PlatformEquipmentInfos = _planService.GetPlatformEquipmentInfosByGroupId(((PlatformConfigGroupInfo)item3).Id).ToList();
+						group.PlatformEquipmentInfos = _planService.GetPlatformEquipmentInfosByGroupId(group.Id).ToList();
 						break;
 					case PlatGroupType.DocumentConfig:
-						((PlatformConfigGroupInfo)item3).DocmentInfos = _planService.GetPlatformDocmentInfosByGroupId(((PlatformConfigGroupInfo)item3).Id).ToList();
+						group.DocmentInfos = _planService.GetPlatformDocmentInfosByGroupId(group.Id).ToList();
 						break;
 					case PlatGroupType.ParameterConfig:
-						((PlatformConfigGroupInfo)item3).PlatformParameterInfos = _planService.GetPlatformParameterInfosByGroupId(((PlatformConfigGroupInfo)item3).Id).ToList();
+						group.PlatformParameterInfos = _planService.GetPlatformParameterInfosByGroupId(group.Id).ToList();
 						break;
 					case PlatGroupType.SoftWareConfig:
-						((PlatformConfigGroupInfo)item3).SoftWareInfos = _planService.GetPlatformSoftWareInfosByGroupId(((PlatformConfigGroupInfo)item3).Id).ToList();
+						group.SoftWareInfos = _planService.GetPlatformSoftWareInfosByGroupId(group.Id).ToList();
 						break;
 					case PlatGroupType.RepairTask:
-						item3.RepairEquipmentInfos = _planService.GetRepairEquipmentInfosByGrouId(((PlatformConfigGroupInfo)item3).Id).ToList();
+						group.RepairEquipmentInfos = _planService.GetRepairEquipmentInfosByGrouId(group.Id).ToList();
 						break;
 					case PlatGroupType.InspectionTask:
-						item3.PlanTaskInfos = _planService.GetPlanTaskInfosByGroupId(((PlatformConfigGroupInfo)item3).Id).ToList();
-						item3.PlanTaskInfos.ForEach(delegate(PlanTaskInfo t)
+						group.PlanTaskInfos = _planService.GetPlanTaskInfosByGroupId(group.Id).ToList();
+						group.PlanTaskInfos.ForEach(delegate(PlanTaskInfo t)
 						{
 							// The task label depends on the owning plan's Type, not on the task.
 							// 则检计划 and any unlisted plan type keep whatever TaskType the service
@@ -368,11 +368,11 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 						});
 						break;
 					case PlatGroupType.YearlySpectionTask:
-						item3.YearlySpectionItemInfos = _planService.GetYearlySpectionItemInfosByGroupId(((PlatformConfigGroupInfo)item3).Id).ToList();
+						group.YearlySpectionItemInfos = _planService.GetYearlySpectionItemInfosByGroupId(group.Id).ToList();
 						break;
 					}
 				}
-				plan.PlanGroupInfos = list3;
+				plan.PlanGroupInfos = groups;
 				return CustomResult.Success(plan, string.Empty);
 			}
 			catch (Exception ex)
@@ -460,7 +460,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 				// PlatformSystemInfos throws here and returns 100000003.
 				historyPlanInfoById.PlatformSystemInfos.ForEach(delegate(PlatformSystemInfo s)
 				{
-					((ProductionSystemInfo)s).SystemInfo = _systemService.GetSystemInfoById(((ProductionSystemInfo)s).SystemId);
+					s.SystemInfo = _systemService.GetSystemInfoById(s.SystemId);
 				});
 				return CustomResult.Success(historyPlanInfoById, string.Empty);
 			}
@@ -489,7 +489,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 				}
 				nearrestHistoryPlanInfoById.PlatformSystemInfos.ForEach(delegate(PlatformSystemInfo s)
 				{
-					((ProductionSystemInfo)s).SystemInfo = _systemService.GetSystemInfoById(((ProductionSystemInfo)s).SystemId);
+					s.SystemInfo = _systemService.GetSystemInfoById(s.SystemId);
 				});
 				return CustomResult.Success(nearrestHistoryPlanInfoById, string.Empty);
 			}
@@ -514,12 +514,12 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
 				{
 					return CustomResult.Fail(100000005, "安全验证失败，请重新登录", null);
 				}
-				bool flag = _planService.ChangePlatformconfigByPlanChangeEquipment(resPlanInfo);
-				if (!flag)
+				bool changed = _planService.ChangePlatformconfigByPlanChangeEquipment(resPlanInfo);
+				if (!changed)
 				{
 					return CustomResult.Fail(100000003, null, null);
 				}
-				return CustomResult.Success(flag, string.Empty);
+				return CustomResult.Success(changed, string.Empty);
 			}
 			catch (Exception ex)
 			{
