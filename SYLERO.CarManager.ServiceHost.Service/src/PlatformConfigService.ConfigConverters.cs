@@ -57,9 +57,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 Bogie = model.Bogie,
                 CarNo = model.CarNo,
-                Extend = ((PlatformCarInfo)model).Extend,
-                ExtendEx = ((PlatformCarInfo)model).ExtendEx,
-                Id = ((PlatformCarInfo)model).Id,
+                Extend = model.Extend,
+                ExtendEx = model.ExtendEx,
+                Id = model.Id,
                 LastYearlyInspectionDate = new DateTime?(model.LastYearlyInspectionDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.LastYearlyInspectionDate),
                 MaximumSpeed = new float?(model.MaximumSpeed),
                 PlatformCarInfoId = new int?(model.PlatformCarInfoId),
@@ -70,7 +70,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 ApproveId = new int?(model.ApproveId),
                 ApproveDate = new DateTime?(model.ApproveDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.ApproveDate),
                 Status = new int?((int)model.Status),
-                CustomerInfoId = new int?((int)model.CustomerInfoId)
+                CustomerInfoId = new int?(model.CustomerInfoId)
             };
         }
 
@@ -84,17 +84,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
             StaffInfo applicant = staffInfos.FirstOrDefault<StaffInfo>((Func<StaffInfo, bool>)(s =>
             {
                 int id = s.Id;
-                int? nullable = !model.AplicationId.HasValue ? new int?(0) : model.AplicationId;
-                int valueOrDefault = nullable.GetValueOrDefault();
-                return id == valueOrDefault && nullable.HasValue;
+                int? applicantId = !model.AplicationId.HasValue ? new int?(0) : model.AplicationId;
+                int valueOrDefault = applicantId.GetValueOrDefault();
+                return id == valueOrDefault && applicantId.HasValue;
             }));
             // Same rule for the approver: a null ApproveId is treated as 0.
             StaffInfo approver = staffInfos.FirstOrDefault<StaffInfo>((Func<StaffInfo, bool>)(s =>
             {
                 int id = s.Id;
-                int? nullable = !model.ApproveId.HasValue ? new int?(0) : model.ApproveId;
-                int valueOrDefault = nullable.GetValueOrDefault();
-                return id == valueOrDefault && nullable.HasValue;
+                int? approverId = !model.ApproveId.HasValue ? new int?(0) : model.ApproveId;
+                int valueOrDefault = approverId.GetValueOrDefault();
+                return id == valueOrDefault && approverId.HasValue;
             }));
             PlatformCarConfigInfo info = new PlatformCarConfigInfo()
             {
@@ -112,10 +112,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
             if (model.LastYearlyInspectionDate.HasValue)
             {
                 date = model.LastYearlyInspectionDate;
-                DateTime dateTime = new DateTime(1900, 1, 1);
+                DateTime placeholder = new DateTime(1900, 1, 1);
                 // noLastInspection is 1 when the stored date is null or equals the 1900-01-01
                 // placeholder; both cases map to DateTime.MinValue below.
-                noLastInspection = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                noLastInspection = date.HasValue ? date.GetValueOrDefault() == placeholder ? 1 : 0 : 1;
             }
             else
                 noLastInspection = 1;
@@ -128,11 +128,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
             // MaximumSpeed and TectonicSpeed are read with .Value, so a null speed in the row
             // throws InvalidOperationException instead of defaulting.
             info.MaximumSpeed = (float)model.MaximumSpeed.Value;
-            ((PlatformCarInfo)info).Model = car.Model;
-            ((PlatformCarInfo)info).Name = car.Name;
+            info.Model = car.Model;
+            info.Name = car.Name;
             info.PlatformCarInfoId = car.Id;
             info.TectonicSpeed = (float)model.TectonicSpeed.Value;
-            ((PlatformCarInfo)info).TypId = new int?(!car.TypId.HasValue ? 0 : car.TypId.Value);
+            info.TypId = new int?(!car.TypId.HasValue ? 0 : car.TypId.Value);
             // A null status becomes -1 cast to ProjectStatusEnum, which may not be a named member;
             // code that switches on the enum has to allow for it.
             info.CurrentStatus = (ProjectStatusEnum)(model.CurrentStatus.HasValue ? model.CurrentStatus.Value : -1);
@@ -145,16 +145,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
             if (model.DateOfProduction.HasValue)
             {
                 date = model.DateOfProduction;
-                DateTime dateTime = new DateTime(1900, 1, 1);
-                noProductionDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                DateTime placeholder = new DateTime(1900, 1, 1);
+                noProductionDate = date.HasValue ? date.GetValueOrDefault() == placeholder ? 1 : 0 : 1;
             }
             else
                 noProductionDate = 1;
             DateTime productionDate;
             if (noProductionDate == 0)
             {
-                Nullable<DateTime> storedDate = model.DateOfProduction;
-                productionDate = storedDate.Value;
+                productionDate = model.DateOfProduction.Value;
             }
             else
                 productionDate = DateTime.MinValue;
@@ -171,16 +170,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
             if (model.ApplicationDate.HasValue)
             {
                 date = model.ApplicationDate;
-                DateTime dateTime = new DateTime(1900, 1, 1);
-                noApplicationDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                DateTime placeholder = new DateTime(1900, 1, 1);
+                noApplicationDate = date.HasValue ? date.GetValueOrDefault() == placeholder ? 1 : 0 : 1;
             }
             else
                 noApplicationDate = 1;
             DateTime applicationDate;
             if (noApplicationDate == 0)
             {
-                Nullable<DateTime> storedDate = model.ApplicationDate;
-                applicationDate = storedDate.Value;
+                applicationDate = model.ApplicationDate.Value;
             }
             else
                 applicationDate = DateTime.MinValue;
@@ -189,16 +187,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
             if (model.ApproveDate.HasValue)
             {
                 date = model.ApproveDate;
-                DateTime dateTime = new DateTime(1900, 1, 1);
-                noApproveDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                DateTime placeholder = new DateTime(1900, 1, 1);
+                noApproveDate = date.HasValue ? date.GetValueOrDefault() == placeholder ? 1 : 0 : 1;
             }
             else
                 noApproveDate = 1;
             DateTime approveDate;
             if (noApproveDate == 0)
             {
-                Nullable<DateTime> storedDate = model.ApproveDate;
-                approveDate = storedDate.Value;
+                approveDate = model.ApproveDate.Value;
             }
             else
                 approveDate = DateTime.MinValue;
@@ -206,18 +203,18 @@ namespace SYLERO.CarManager.ServiceHost.Service
             info.CustomerInfoId = !model.CustomerInfoId.HasValue ? 0 : model.CustomerInfoId.Value;
             // The customer lookup runs twice over the in-memory Session list: once to test for
             // null and once to read Name. A null CustomerInfoId is treated as 0, as with staff.
-            info.CustomerName = (object)Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
+            info.CustomerName = Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
             {
                 int id = c.Id;
-                int? nullable = !model.CustomerInfoId.HasValue ? new int?(0) : model.CustomerInfoId;
-                int valueOrDefault = nullable.GetValueOrDefault();
-                return id == valueOrDefault && nullable.HasValue;
+                int? customerId = !model.CustomerInfoId.HasValue ? new int?(0) : model.CustomerInfoId;
+                int valueOrDefault = customerId.GetValueOrDefault();
+                return id == valueOrDefault && customerId.HasValue;
             })) == null ? "" : Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
             {
                 int id = c.Id;
-                int? nullable = !model.CustomerInfoId.HasValue ? new int?(0) : model.CustomerInfoId;
-                int valueOrDefault = nullable.GetValueOrDefault();
-                return id == valueOrDefault && nullable.HasValue;
+                int? customerId = !model.CustomerInfoId.HasValue ? new int?(0) : model.CustomerInfoId;
+                int valueOrDefault = customerId.GetValueOrDefault();
+                return id == valueOrDefault && customerId.HasValue;
             })).Name;
             info.RebackReason = model.RebackReason;
             return info;
@@ -234,14 +231,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
             {
                 Bogie = model.Bogie,
                 CarNo = model.CarNo,
-                Extend = ((PlatformCarInfo)model).Extend,
-                ExtendEx = ((PlatformCarInfo)model).ExtendEx,
+                Extend = model.Extend,
+                ExtendEx = model.ExtendEx,
                 Id = model.HistoryPlatformCarConfigInfoId,
                 LastYearlyInspectionDate = new DateTime?(model.LastYearlyInspectionDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.LastYearlyInspectionDate),
                 MaximumSpeed = new float?(model.MaximumSpeed),
                 PlatformCarInfoId = new int?(model.PlatformCarInfoId),
                 TectonicSpeed = new float?(model.TectonicSpeed),
-                PlatformCarInfoConfigId = new int?(((PlatformCarInfo)model).Id),
+                PlatformCarInfoConfigId = new int?(model.Id),
                 CurrentStatus = new int?((int)model.CurrentStatus),
                 Status = new int?((int)model.Status),
                 DateOfProduction = new DateTime?(model.DateOfProduction == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.DateOfProduction),
@@ -272,7 +269,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 // Unlike the other converter, a null CustomerInfoId here matches no customer: c.Id
                 // is never null, but customerId having no value still compares as 0. The customer
                 // with Id 0 can match, because only id.HasValue is checked.
-                CustomerInfo customerInfo1 = Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
+                CustomerInfo customer = Session.Instance.AllCustomerInfos.FirstOrDefault<CustomerInfo>((Func<CustomerInfo, bool>)(c =>
                 {
                     int? id = new int?(c.Id);
                     int? customerId = model.CustomerInfoId;
@@ -294,8 +291,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 if (model.LastYearlyInspectionDate.HasValue)
                 {
                     date = model.LastYearlyInspectionDate;
-                    DateTime dateTime = new DateTime(1900, 1, 1);
-                    noLastInspection = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                    DateTime placeholder = new DateTime(1900, 1, 1);
+                    noLastInspection = date.HasValue ? date.GetValueOrDefault() == placeholder ? 1 : 0 : 1;
                 }
                 else
                     noLastInspection = 1;
@@ -306,61 +303,54 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     lastInspection = model.LastYearlyInspectionDate.Value;
                 info.LastYearlyInspectionDate = lastInspection;
                 // Same as the live converter: null speeds throw.
-                info.MaximumSpeed = (float)model.MaximumSpeed.Value;
-                ((PlatformCarInfo)info).Model = car.Model;
-                ((PlatformCarInfo)info).Name = car.Name;
+                info.MaximumSpeed = model.MaximumSpeed.Value;
+                info.Model = car.Model;
+                info.Name = car.Name;
                 info.PlatformCarInfoId = car.Id;
-                info.TectonicSpeed = (float)model.TectonicSpeed.Value;
-                ((PlatformCarInfo)info).TypId = new int?(!car.TypId.HasValue ? 0 : car.TypId.Value);
+                info.TectonicSpeed = model.TectonicSpeed.Value;
+                info.TypId = new int?(!car.TypId.HasValue ? 0 : car.TypId.Value);
                 info.CurrentStatus = (ProjectStatusEnum)(model.CurrentStatus.HasValue ? model.CurrentStatus.Value : -1);
                 info.HistoryPlatformCarConfigInfoId = model.Id;
                 // Marks the result as a snapshot so callers can tell it from the live record.
                 info.IsHistory = true;
                 info.Status = (ProjectStatusEnum)(model.Status.HasValue ? model.Status.Value : -1);
-                // car1 is the same object as info, viewed as the base type so the base Id can be
-                // set.
-                PlatformCarInfo car1 = info;
-                int num2;
+                int liveConfigId;
                 if (model.PlatformCarInfoConfigId.HasValue)
                 {
-                    int? platformCarInfoConfigId = model.PlatformCarInfoConfigId;
-                    num2 = platformCarInfoConfigId.Value;
+                    liveConfigId = model.PlatformCarInfoConfigId.Value;
                 }
                 else
-                    num2 = 0;
-                // Id holds the live configuration id the snapshot belongs to, or 0 if the snapshot
-                // has none.
-                car1.Id = num2;
+                    liveConfigId = 0;
+                // Id, inherited from PlatformCarInfo, holds the live configuration id the snapshot
+                // belongs to, or 0 if the snapshot has none.
+                info.Id = liveConfigId;
                 int noProductionDate;
                 if (model.DateOfProduction.HasValue)
                 {
                     date = model.DateOfProduction;
-                    DateTime dateTime = new DateTime(1900, 1, 1);
-                    noProductionDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                    DateTime placeholder = new DateTime(1900, 1, 1);
+                    noProductionDate = date.HasValue ? date.GetValueOrDefault() == placeholder ? 1 : 0 : 1;
                 }
                 else
                     noProductionDate = 1;
                 DateTime productionDate;
                 if (noProductionDate == 0)
                 {
-                    Nullable<DateTime> storedDate = model.DateOfProduction;
-                    productionDate = storedDate.Value;
+                    productionDate = model.DateOfProduction.Value;
                 }
                 else
                     productionDate = DateTime.MinValue;
                 info.DateOfProduction = productionDate;
-                PlatformCarConfigInfo carConfigInfo = info;
-                int valueOrDefault1;
+                int applicantId;
                 if (!model.AplicationId.HasValue)
                 {
-                    valueOrDefault1 = 0;
+                    applicantId = 0;
                 }
                 else
                 {
-                    int? aplicationId = model.AplicationId;
-                    valueOrDefault1 = aplicationId.Value;
+                    applicantId = model.AplicationId.Value;
                 }
-                carConfigInfo.AplicationId = valueOrDefault1;
+                info.AplicationId = applicantId;
                 info.AplicationName = applicant == null ? "" : applicant.Name;
                 // ApproveId comes from the matched staff row, so an approver missing from
                 // StaffInfoes gives 0.
@@ -370,16 +360,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 if (model.ApplicationDate.HasValue)
                 {
                     date = model.ApplicationDate;
-                    DateTime dateTime = new DateTime(1900, 1, 1);
-                    noApplicationDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                    DateTime placeholder = new DateTime(1900, 1, 1);
+                    noApplicationDate = date.HasValue ? date.GetValueOrDefault() == placeholder ? 1 : 0 : 1;
                 }
                 else
                     noApplicationDate = 1;
                 DateTime applicationDate;
                 if (noApplicationDate == 0)
                 {
-                    Nullable<DateTime> storedDate = model.ApplicationDate;
-                    applicationDate = storedDate.Value;
+                    applicationDate = model.ApplicationDate.Value;
                 }
                 else
                     applicationDate = DateTime.MinValue;
@@ -388,35 +377,32 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 if (model.ApproveDate.HasValue)
                 {
                     date = model.ApproveDate;
-                    DateTime dateTime = new DateTime(1900, 1, 1);
-                    noApproveDate = date.HasValue ? date.GetValueOrDefault() == dateTime ? 1 : 0 : 1;
+                    DateTime placeholder = new DateTime(1900, 1, 1);
+                    noApproveDate = date.HasValue ? date.GetValueOrDefault() == placeholder ? 1 : 0 : 1;
                 }
                 else
                     noApproveDate = 1;
                 DateTime approveDate;
                 if (noApproveDate == 0)
                 {
-                    Nullable<DateTime> storedDate = model.ApproveDate;
-                    approveDate = storedDate.Value;
+                    approveDate = model.ApproveDate.Value;
                 }
                 else
                     approveDate = DateTime.MinValue;
                 info.ApproveDate = approveDate;
-                PlatformCarConfigInfo carConfigInfo1 = info;
-                int num6;
+                int customerInfoId;
                 if (!model.CustomerInfoId.HasValue)
                 {
-                    num6 = 0;
+                    customerInfoId = 0;
                 }
                 else
                 {
-                    int? customerInfoId = model.CustomerInfoId;
-                    num6 = customerInfoId.Value;
+                    customerInfoId = model.CustomerInfoId.Value;
                 }
-                carConfigInfo1.CustomerInfoId = num6;
+                info.CustomerInfoId = customerInfoId;
                 // A customer not found in the Session cache gives an empty name; the cache is not
                 // refreshed from the database.
-                info.CustomerName = customerInfo1 == null ? "" : customerInfo1.Name;
+                info.CustomerName = customer == null ? "" : customer.Name;
                 return info;
             }
         }
@@ -430,14 +416,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
             return new PlatformProductionSystemInfo()
             {
                 ProductionSystemId = new int?(model.ProductionSystemId),
-                Id = ((Model.ProductionSystemInfo)model).Id,
+                Id = model.Id,
                 InStallDate = new DateTime?(model.InstallDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.InstallDate),
                 InStallPersonId = new int?(model.InstallPersonId),
                 InstallPersonName = model.InstallPersonName,
-                Name = ((Model.ProductionSystemInfo)model).SystemInfo.Name,
-                No = ((Model.ProductionSystemInfo)model).No,
+                Name = model.SystemInfo.Name,
+                No = model.No,
                 PlatformConfigInfoId = new int?(model.PlatformCarConfigId),
-                SystemId = new int?(((Model.ProductionSystemInfo)model).SystemId)
+                SystemId = new int?(model.SystemId)
             };
         }
 
