@@ -367,9 +367,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         //添加
                         model.FileInfos.ForEach(f =>
                         {
-                            RepairOrderFile model1 = ConverToRepairOrderFile(f);
-                            model1.RepairOrderId=repairId;
-                            dataContext.RepairOrderFiles.Add(model1);
+                            RepairOrderFile newFile = ConverToRepairOrderFile(f);
+                            newFile.RepairOrderId=repairId;
+                            dataContext.RepairOrderFiles.Add(newFile);
                         });
                         dataContext.SaveChanges();
                         trans.Complete();
