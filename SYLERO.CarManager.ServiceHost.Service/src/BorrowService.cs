@@ -116,9 +116,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                 // Each position row triggers ConverToPositionOfOutMateria, which opens its own
                 // context and queries once more for the device.
-                foreach (var item1 in entities.PositionOfOutMaterias.Where(p => p.OutMaterialId == item.Id))
+                foreach (var position in entities.PositionOfOutMaterias.Where(p => p.OutMaterialId == item.Id))
                 {
-                    getInDetail.出库明细.Add(ConverToPositionOfOutMateria(item1));
+                    getInDetail.出库明细.Add(ConverToPositionOfOutMateria(position));
                 }
 
                 ret.OutMaterials.Add(getInDetail);
