@@ -903,12 +903,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
             var id=model.ProjectId.GetValueOrDefault();
             // Returns the most recent notice for the project, or the argument itself when there is
             // none. A null ProjectId is looked up as 0.
-            var model1=(from nprog in db.NoticeProjects where nprog.ProjectId == id orderby nprog.NoticeTime descending select nprog).FirstOrDefault();
-            if (model1 == null)
+            var latest=(from nprog in db.NoticeProjects where nprog.ProjectId == id orderby nprog.NoticeTime descending select nprog).FirstOrDefault();
+            if (latest == null)
             {
                 return model;
             }
-            return model1;
+            return latest;
         }
            public List<ProductionInfo> Productions(MyFilter filter)
         {
