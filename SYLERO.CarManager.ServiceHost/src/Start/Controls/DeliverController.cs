@@ -551,13 +551,13 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             var nowMonth = month < 10 ? String.Format("0{0}", month) : month.ToString();
             var day = DateTime.Now.Day;
             var nowDay = day < 10 ? String.Format("0{0}", day) : day.ToString();
-            int no1 = 1;
+            int sequence = 1;
             var noStr = "";
             if (!String.IsNullOrEmpty(no))
             {
-                no1 = Int32.Parse(no.Substring(10)) + 1;
+                sequence = Int32.Parse(no.Substring(10)) + 1;
             }
-            noStr = no1 < 10 ? String.Format("00{0}", no1) : no1 < 100 ? String.Format("0{0}", no1) : no1.ToString();
+            noStr = sequence < 10 ? String.Format("00{0}", sequence) : sequence < 100 ? String.Format("0{0}", sequence) : sequence.ToString();
             return string.Format("FH{0}{1}{2}{3}", DateTime.Now.Year, nowMonth, nowDay, noStr);
         }
 
