@@ -422,9 +422,9 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                             applyUser == null ? "" : applyUser.Name, inStorage.No));
                         break;
                     case 1:
-                        StaffInfo applyUser1 = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == inStorage.ApplicatUserId);
+                        StaffInfo submitter = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == inStorage.ApplicatUserId);
                         CommonHelper.Instance.WritLogs(string.Format("{0}提交了一个入库单号为{1}的入库申请",
-                            applyUser1 == null ? "" : applyUser1.Name, inStorage.No));
+                            submitter == null ? "" : submitter.Name, inStorage.No));
                         break;
                     case 4:
                         StaffInfo storeman = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == inStorage.StockPersonId);
@@ -432,9 +432,9 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                             storeman == null ? "" : storeman.Name, inStorage.No));
                         break;
                     case 5:
-                        StaffInfo storeman1 = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == inStorage.StockPersonId);
+                        StaffInfo rejecter = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == inStorage.StockPersonId);
                         CommonHelper.Instance.WritLogs(string.Format("{0}打回了一个入库单号为{1}的入库申请",
-                            storeman1 == null ? "" : storeman1.Name, inStorage.No));
+                            rejecter == null ? "" : rejecter.Name, inStorage.No));
                         break;
                     default:
                         break;
@@ -1155,9 +1155,9 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                             applyUser == null ? "" : applyUser.Name, outStorage.No));
                         break;
                     case 1:
-                        StaffInfo applyUser1 = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.ApplicatUserId);
+                        StaffInfo submitter = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.ApplicatUserId);
                         CommonHelper.Instance.WritLogs(string.Format("{0}提交了一个出库单号为{1}的出库申请",
-                            applyUser1 == null ? "" : applyUser1.Name, outStorage.No));
+                            submitter == null ? "" : submitter.Name, outStorage.No));
                         break;
                     case 2:
                         StaffInfo checkMan = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.ApprovalPersonId);
@@ -1165,18 +1165,18 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                             checkMan == null ? "" : checkMan.Name, outStorage.No));
                         break;
                     case 4:
-                        StaffInfo applyUser2 = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.StockPersonId);
+                        StaffInfo storeman = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.StockPersonId);
                         CommonHelper.Instance.WritLogs(string.Format("{0}审核出库了一个出库单号为{1}的出库单",
-                            applyUser2 == null ? "" : applyUser2.Name, outStorage.No));
+                            storeman == null ? "" : storeman.Name, outStorage.No));
                         break;
                     case 5:
-                        StaffInfo storeman1 = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.StockPersonId);
+                        StaffInfo rejecter = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.StockPersonId);
                         if (oldOutStorage.Statue == 1)
                         {
-                            storeman1 = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.ApprovalPersonId);
+                            rejecter = Session.Instance.AllStaffOInfos.FirstOrDefault(s => s.Id == outStorage.ApprovalPersonId);
                         }
                         CommonHelper.Instance.WritLogs(string.Format("{0}打回了一个出库单号为{1}的出库单",
-                            storeman1 == null ? "" : storeman1.Name, outStorage.No));
+                            rejecter == null ? "" : rejecter.Name, outStorage.No));
                         break;
                     default:
                         break;
