@@ -28,7 +28,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
             try
             {
 
-                var model = JsonConvert.DeserializeObject<PurchasePlanInfo>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<PurchasePlanInfo>(param.Data.ToString());
 
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
@@ -101,7 +101,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                var model = JsonConvert.DeserializeObject<PurchasePlanInfo>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<PurchasePlanInfo>(param.Data.ToString());
 
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
@@ -135,7 +135,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                var lstEntitys = JsonConvert.DeserializeObject<List<PurchasePlanInfo>>(((object)param.Data).ToString());
+                var lstEntitys = JsonConvert.DeserializeObject<List<PurchasePlanInfo>>(param.Data.ToString());
 
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
@@ -170,7 +170,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                var model = JsonConvert.DeserializeObject<PurchasePlanInfo>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<PurchasePlanInfo>(param.Data.ToString());
 
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
@@ -205,7 +205,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                var model = JsonConvert.DeserializeObject<PurchasePlanDeviceInfo>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<PurchasePlanDeviceInfo>(param.Data.ToString());
 
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
@@ -239,7 +239,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                var model = JsonConvert.DeserializeObject<PurchasePlanDeviceInfo>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<PurchasePlanDeviceInfo>(param.Data.ToString());
 
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
@@ -273,7 +273,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                var model = JsonConvert.DeserializeObject<PurchasePlanInfo>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<PurchasePlanInfo>(param.Data.ToString());
 
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
@@ -378,7 +378,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
         {
             try
             {
-                var model = JsonConvert.DeserializeObject<PurchasePlanDeviceInfo>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<PurchasePlanDeviceInfo>(param.Data.ToString());
 
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
@@ -538,7 +538,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                 {
                     return CustomResult.Fail(ResultCode.NotAuth, "安全验证失败，请重新登录");
                 }
-                var model = JsonConvert.DeserializeObject<Entity.PurchasePlanDeviceStatu>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<Entity.PurchasePlanDeviceStatu>(param.Data.ToString());
 
                 int result = _purchasePlanService.AddPurchasePlanDeviceStatu(model);
 
@@ -570,7 +570,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                 {
                     return CustomResult.Fail(ResultCode.NotAuth, "安全验证失败，请重新登录");
                 }
-                var model = JsonConvert.DeserializeObject<Entity.PurchasePlanDeviceStatu>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<Entity.PurchasePlanDeviceStatu>(param.Data.ToString());
                 int result = _purchasePlanService.DeletePurchasePlanDeviceStatu(model);
 
                 if (result < 0)
@@ -600,7 +600,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                 {
                     return CustomResult.Fail(ResultCode.NotAuth, "安全验证失败，请重新登录");
                 }
-                var model = JsonConvert.DeserializeObject<Entity.PurchasePlanDeviceStatu>(((object)param.Data).ToString());
+                var model = JsonConvert.DeserializeObject<Entity.PurchasePlanDeviceStatu>(param.Data.ToString());
 
                 bool result = _purchasePlanService.ModifyPurchasePlanDeviceStatu(model);
                 if (result)
