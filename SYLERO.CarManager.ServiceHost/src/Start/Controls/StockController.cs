@@ -122,7 +122,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                 List<Object> searchConditionDic = null;
                 if (param.Data != null)
                 {
-                    searchConditionDic = JsonConvert.DeserializeObject<List<object>>(((object)param.Data).ToString());
+                    searchConditionDic = JsonConvert.DeserializeObject<List<object>>(param.Data.ToString());
                 }
                 //安全验证
                 bool checkToken = Session.Instance.CheckeToken(param.Token);
