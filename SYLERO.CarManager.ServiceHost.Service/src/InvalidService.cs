@@ -195,16 +195,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                         foreach (var inmater in instor.InMaterialInfoes)
                                         {
                                             var stor = db.DeviceStocks.FirstOrDefault(s => s.DeviceId == inmater.DeviceId);
-                                            if (stor != null)
-                                            {
-                                                // Voiding a stock-in removes the received quantity
-                                                // from both Num and OutNum. For example, Num 10,
-                                                // OutNum 4 and an item Num of 3 give Num 7 and
-                                                // OutNum 1.
-                                                stor.Num = stor.Num - inmater.Num;
-                                                stor.OutNum = stor.OutNum - inmater.Num;
-                                            }
                                             if (stor == null) continue;
+                                            // Voiding a stock-in removes the received quantity
+                                            // from both Num and OutNum. For example, Num 10,
+                                            // OutNum 4 and an item Num of 3 give Num 7 and
+                                            // OutNum 1.
+                                            stor.Num = stor.Num - inmater.Num;
+                                            stor.OutNum = stor.OutNum - inmater.Num;
                                             // This stays a deferred query, so each FirstOrDefault
                                             // below runs against the database. Stock-in positions
                                             // are matched by their Position value, while the
@@ -262,14 +259,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                             foreach (var outmater in outStor.OutMaterials)
                                             {
                                                 var stor = db.DeviceStocks.FirstOrDefault(s => s.DeviceId == outmater.DeviceId);
-                                                if (stor != null)
-                                                {
-                                                    // Voiding a stock-out puts the quantity back into
-                                                    // Num only; OutNum is left as it is. For example,
-                                                    // Num 5 plus an item Num of 2 gives 7.
-                                                    stor.Num = stor.Num + outmater.Num;
-                                                }
                                                 if (stor == null) continue;
+                                                // Voiding a stock-out puts the quantity back into
+                                                // Num only; OutNum is left as it is. For example,
+                                                // Num 5 plus an item Num of 2 gives 7.
+                                                stor.Num = stor.Num + outmater.Num;
                                                 var posstors = db.PositionOfDeviceStores.Where(p => p.DeviceStockId == stor.Id);
                                                 var posouts = db.PositionOfOutMaterias.Where(p => p.OutMaterialId == outmater.Id);
                                                 //作废单的目的是对货品的存储位置进行恢复
