@@ -43,15 +43,14 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         }
                         // The row saved just above carries its generated Id. The systems and
                         // groups below are attached to that row.
-                        var config = carHead;
-                        model.PlatformSystemInfos.ForEach(p => SavePlatformSystem(db, p, config.Id));
+                        model.PlatformSystemInfos.ForEach(p => SavePlatformSystem(db, p, carHead.Id));
                         //保存工艺文件和软件信息
-                        model.PlatformConfigGorupInfos.ForEach(g => SavePlatformConfigGroup(db, g, config.Id));
+                        model.PlatformConfigGorupInfos.ForEach(g => SavePlatformConfigGroup(db, g, carHead.Id));
                         // Zero rows is accepted here because a configuration may have no systems
                         // or groups. In that case nothing is pending and SaveChanges returns 0.
                         result = db.SaveChanges() >= 0;//存在车统信息为空的情况
                         scope.Complete();
-                        return config.Id;
+                        return carHead.Id;
                     }
                 }
             }

@@ -81,9 +81,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 db.HistoryProductionSystems.Add(phs);
                                 ret = db.SaveChanges();
 
-                                //获取历史系统Model对应的历史系统ID
-                                HistoryProductionSystem hPs = phs;
-
                             //历史系统记录单
                             foreach (ProductionSystemRecode r in db.ProductionSystemRecodes.Where(r => r.ProductionSystemId == productionSystem.Id))
                                  {
@@ -92,7 +89,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                       // The record is re-pointed at the new history system Id, not
                                       // the live system Id, so history records link only within
                                       // the history tables.
-                                      rs.ProductionSystemId = hPs.Id;
+                                      rs.ProductionSystemId = phs.Id;
                                       db.HistoryProductionSystemRecodes.Add(rs);
                                       ret = db.SaveChanges();
                                  }
@@ -107,12 +104,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 // ProductSystemId takes the history system Id, keeping the inner
                                 // type under the history copy of its system rather than the live
                                 // one.
-                                ph.ProductSystemId = hPs.Id;
+                                ph.ProductSystemId = phs.Id;
                                 db.HistoryProductSystemInerTypes.Add(ph);
                                 ret = db.SaveChanges();
-
-                                //获取历史部件Model对应的历史部件ID
-                                HistoryProductSystemInerType hpsit = ph;
 
 
                                 foreach (ProductionDevice pd in productioninerType.ProductionDevices)
@@ -121,8 +115,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     // Devices are re-pointed to the history inner type and history
                                     // system, so both keys must be set after those rows are saved
                                     // and their Ids read back.
-                                    pds.InnerTypeId = hpsit.Id;
-                                    pds.ProductSystemId = hPs.Id;
+                                    pds.InnerTypeId = ph.Id;
+                                    pds.ProductSystemId = phs.Id;
                                     db.HistoryProductionDevices.Add(pds);
                                     ret = db.SaveChanges();
                                 }
@@ -130,7 +124,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 foreach (ProductionDocment pdt in db.ProductionDocments.Where(d => d.InerTypeId == productioninerType.Id))
                                 {
                                     var pdts = ConverToHistoryProductionDocment(pdt);
-                                    pdts.InerTypeId = hpsit.Id;
+                                    pdts.InerTypeId = ph.Id;
                                     db.HistoryProductionDocments.Add(pdts);
                                     ret = db.SaveChanges();
                                 }
@@ -139,7 +133,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 foreach (ProductionTask rwjob in db.ProductionTasks.Where(d => d.InerTypeId == productioninerType.Id))
                                 {
                                     var pdts = ConverToHistoryProductionTask(rwjob);
-                                    pdts.InerTypeId = hpsit.Id;
+                                    pdts.InerTypeId = ph.Id;
                                     db.HistoryProductionTasks.Add(pdts);
                                     ret = db.SaveChanges();
                                 }
@@ -149,7 +143,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 foreach (ProductionSoftWare pm in db.ProductionSoftWares.Where(s => s.InerTypeId == productioninerType.Id))
                                 {
                                     var phpm = ConverToHistoryProductionSoftWare(pm);
-                                    phpm.InerTypeId = hpsit.Id;
+                                    phpm.InerTypeId = ph.Id;
                                     db.HistoryProductionSoftWares.Add(phpm);
                                     ret = db.SaveChanges();
                                 }

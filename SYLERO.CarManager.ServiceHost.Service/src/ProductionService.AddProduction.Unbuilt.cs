@@ -83,11 +83,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // save; new ones are added below once the system's Id is known.
                     db.SaveChanges();
                     // Each system is saved just above so the store can assign its Id. A new system
-                    // reads that Id from the entity that was added for it.
-                    var system = newSystem;
-                    // For an existing system the Id it was matched on is kept. Only a newly added
-                    // one takes the Id read above.
-                    p.Id = modifySystem == null ? system.Id : modifySystem.Id;
+                    // reads that Id from the entity that was added for it; an existing system keeps
+                    // the Id it was matched on.
+                    p.Id = modifySystem == null ? newSystem.Id : modifySystem.Id;
                     systemRecodes.ForEach(r => r.ProductionSystemId = p.Id);
                     db.ProductionSystemRecodes.AddRange(systemRecodes);
                     p.ProductionSystemInerTypeInfos.ForEach(t => allmodelTypes.Add(ConverToProductionSystemInerType(t)));

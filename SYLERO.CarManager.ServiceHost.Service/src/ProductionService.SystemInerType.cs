@@ -53,11 +53,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                 Func<SYLERO.CarManager.ServiceHost.Entity.ProductSystemInerType, bool> func = type => type.Id == t.Id;
                 var modifyInerType = allsystemInerTypes.FirstOrDefault(func);
-                SYLERO.CarManager.ServiceHost.Entity.ProductSystemInerType newInerType = null;
+                SYLERO.CarManager.ServiceHost.Entity.ProductSystemInerType inertype = null;
                 if (modifyInerType == null)
                 {
-                    newInerType = ConverToProductionSystemInerType(t);
-                    db.ProductSystemInerTypes.Add(newInerType);
+                    inertype = ConverToProductionSystemInerType(t);
+                    db.ProductSystemInerTypes.Add(inertype);
                 }
                 else
                 {
@@ -72,7 +72,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 db.SaveChanges();
                 // The new type is the row added above, whose Id the save has set. It is used only
                 // when no stored type matched t.Id.
-                var inertype = newInerType;
                 t.Id = modifyInerType == null ? inertype.Id : modifyInerType.Id;
                 t.ProductionDeviceInfos.ForEach(d =>
                 {

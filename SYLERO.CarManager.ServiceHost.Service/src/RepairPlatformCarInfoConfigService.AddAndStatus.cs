@@ -83,14 +83,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         if (!result)
                             return -1;
 
-                        // The new row is the entity just added, whose Id was filled in by the
-                        // first save, so the returned Id and the child rows refer to this request.
-                        var config = repairPlatformCarInfoConfig;
+                        // The entity just added has its Id filled in by the first save, so the
+                        // returned Id and the child rows refer to this request.
 
                         model.PlatformSystemInfos.ForEach(c => db.RepairPlatformSystemInfoConfigs.Add(new SystemConfigInfo()
                         {
                             Id = 0,
-                            RepairPlatformCarInfoConfigId = config.Id,
+                            RepairPlatformCarInfoConfigId = repairPlatformCarInfoConfig.Id,
                             PlatformSystemInfoId = c.Id,
                             PlatformSystemInfoName = c.Name,
                             Status = (byte)ProjectStatusEnum.新增
@@ -99,7 +98,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         model.PlatformConfigGorupInfos.ForEach(c => db.RepairPlatformConfigGorupInfoConfigs.Add(new ConfigGroupConfigInfo()
                         {
                             Id = 0,
-                            RepairPlatformCarInfoConfigId = config.Id,
+                            RepairPlatformCarInfoConfigId = repairPlatformCarInfoConfig.Id,
                             PlatformConfigGroupInfoId = c.PlatformConfigGroupInfoId,
                             PlatformConfigGroupInfoName = c.PlatformConfigGroupInfoName,
                             Status = (byte)ProjectStatusEnum.新增
@@ -113,7 +112,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         // together; an exception before this point discards all of them.
                         scope.Complete();
 
-                        return config.Id;
+                        return repairPlatformCarInfoConfig.Id;
                     }
                 }
             }
