@@ -661,7 +661,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             result = db.SaveChanges();
                             // A new device's Id is set by its save. Its parts below need it as
                             // ParentId.
-                            addDevice.Id = device == null ? addDevice.Id : device.Id;
+                            if (device != null) addDevice.Id = device.Id;
                             d.子件集.ForEach(sd =>
                             {
 
@@ -713,7 +713,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             result = db.SaveChanges();
                             // New software rows get their Id from the save, so they are not
                             // taken as missing in the removal step.
-                            addsw.Id = sw == null ? addsw.Id : sw.Id;
+                            if (sw != null) addsw.Id = sw.Id;
                             allModelSystemSoftWare.Add(addsw);
                         });
                         s.SystemDocments.ForEach(doc =>
@@ -732,7 +732,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 sdoc.DocmentId = doc.DocmentId;
                             }
                             result = db.SaveChanges();
-                            sAdddoc.Id = sdoc == null ? sAdddoc.Id : sdoc.Id;
+                            if (sdoc != null) sAdddoc.Id = sdoc.Id;
                             allModelSystemDocment.Add(sAdddoc);
                         });
                         s.SystemTasks.ForEach(t =>
@@ -755,7 +755,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 st.FileSize = t.FileSize;
                             }
                             result = db.SaveChanges();
-                            sAddt.Id = st == null ? sAddt.Id : st.Id;
+                            if (st != null) sAddt.Id = st.Id;
                             allModelSystemTask.Add(sAddt);
                         });
                     });
