@@ -152,12 +152,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     deviceType.ExtendEx = model.ExtendEx;
                     // ParentId can be changed, which moves the type and its subtree within the
                     // tree.
-                    if (model.ParentId == deviceType.Id)
-                    {
-                        return false;
-                    }
-                    var descendants = GetChildrens(deviceType);
-                    if (descendants != null && descendants.Any(c => c.Id == model.ParentId))
+                    var childrens = GetChildrens(deviceType);
+                    if (model.ParentId == deviceType.Id || (childrens != null && childrens.Any(c => c.Id == model.ParentId)))
                     {
                         return false;
                     }
