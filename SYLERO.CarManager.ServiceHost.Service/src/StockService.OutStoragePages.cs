@@ -70,19 +70,18 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 {
                     DateTime starttime = DateTime.Now.ToStartDateTime();
                     DateTime endtime = DateTime.Now.ToEndDateTime();
-                    var query = context.DeviceOutStorages.Where(u => u.CreatDate >= starttime && u.CreatDate <= endtime);
+                    var query = context.DeviceOutStorages.Where(u => u.CreatDate >= starttime && u.CreatDate <= endtime).ToList();
                     foreach (var model in query)
                     {
-                        // Replace returns a new string and the result is discarded, so the numbers
-                        // compared below still carry the prefix.
+                        // The prefix is taken off the loaded numbers only; nothing is saved.
                         if (model.No.Contains("DB"))
                         {
-                            model.No.Replace("DB", "");
+                            model.No = model.No.Replace("DB", "");
                         }
                     }
-                    // Max compares strings, so "10" ranks below "9"; with no records today the
-                    // result is the type's default.
-                    return query.Max(i => i.No);
+                    // The highest sequence wins whatever the letters before the date: the longer
+                    // number, then the larger digits; with no records today the result is null.
+                    return query.Select(i => i.No).OrderBy(i => i.Length).ThenBy(i => i.Substring(2)).LastOrDefault();
                 }
             }
             catch

@@ -63,6 +63,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var added = StockApi.AddOutOrder(StockApi.Unique("厂家"), new object[0]);
             Assert.NotEqual(next, (string)added["No"]);
             Assert.StartsWith("CK" + Today, (string)added["No"]);
+
+            // today's highest sequence is found past a DB before the letters, whatever the letters
+            TestServer.Add(new DeviceOutStorage { No = "DBCK" + Today + "700", CreatDate = DateTime.Now, Statue = 0 });
+            TestServer.Add(new DeviceOutStorage { No = "JL" + Today + "650", CreatDate = DateTime.Now, Statue = 0 });
+            Assert.Equal("CK" + Today + "701", (string)StockApi.AddOutOrder(StockApi.Unique("厂家"), new object[0])["No"]);
         }
 
         [Fact]
