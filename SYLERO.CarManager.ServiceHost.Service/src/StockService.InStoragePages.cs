@@ -175,17 +175,17 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // inclusive.
                     DateTime startTime = DateTime.Now.ToStartDateTime();
                     DateTime endTime = DateTime.Now.ToEndDateTime();
-                    var DeviceInStorages = entity.DeviceInStorages.Where(u => u.CreatDate >= startTime && u.CreatDate <= endTime);
+                    var DeviceInStorages = entity.DeviceInStorages.Where(u => u.CreatDate >= startTime && u.CreatDate <= endTime).ToList();
                     foreach(var u in DeviceInStorages)
                     {
                         if(u.No.Contains("DB"))
                         {
-                            u.No.Replace("DB","");
+                            u.No = u.No.Replace("DB","");
                         }
                     }
-                    // Max is taken over the No strings, so numbers compare as text rather than as
-                    // numbers.
-                    return  DeviceInStorages.Max(i=>i.No);
+                    // The highest sequence wins whatever the letters before the date: the longer
+                    // number, then the larger digits.
+                    return  DeviceInStorages.Select(i=>i.No).OrderBy(i=>i.Length).ThenBy(i=>i.Substring(2)).LastOrDefault();
                 }
             }
             catch

@@ -64,6 +64,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
 
             var back = StockApi.AddInOrder(StockApi.Unique("厂家"), new object[0], type: 1);
             Assert.StartsWith("HL" + Today, (string)back["No"]);
+
+            // today's highest sequence is found past a DB before the letters, whatever the letters
+            TestServer.Add(new DeviceInStorage { No = "DBHL" + Today + "700", CreatDate = DateTime.Now, Statue = 0 });
+            TestServer.Add(new DeviceInStorage { No = "RK" + Today + "650", CreatDate = DateTime.Now, Statue = 0 });
+            Assert.Equal("RK" + Today + "701", (string)StockApi.AddInOrder(StockApi.Unique("厂家"), new object[0])["No"]);
         }
 
         [Fact]
