@@ -185,9 +185,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         }
                     }
                     // Marks queried records that have an active renewal so they land in the first
-                    // group; the change is made on tracked entities and is never saved.
+                    // group; the records are read first so that the groups below see the marks,
+                    // which are never saved.
                     if (type == 1)
                     {
+                        query = query.ToList().AsQueryable();
                         foreach (var renew in context.DeviceOutStorageRenews.Where(r => r.Status == 1))
                         {
                             var db = query.FirstOrDefault(o => o.Id == renew.OutStorageId);

@@ -216,7 +216,9 @@ namespace SYLERO.CarManager.ServiceHost.Tests
 
             Assert.Equal(new[] { plain.Id, taken.Id, draft.Id }, Ids(StockApi.Ok(StockApi.Query("QueryOutStorageOrdersByPage", new { FactoryName = factory, Statue = -1 }))));
             Assert.Equal(new[] { taken.Id }, Ids(StockApi.Ok(StockApi.Query("QueryOutStorageOrdersByPage", new { FactoryName = factory, Statue = 4 }))));
-            Assert.Equal(new[] { loan.Id }, Ids(StockApi.Ok(StockApi.Query("QueryBorrowNum", new { FactoryName = factory, Statue = -1 }))));
+            // the renewed loan comes before a draft loan
+            var draftLoan = StockApi.OutRow(factory, 0, type: 1);
+            Assert.Equal(new[] { loan.Id, draftLoan.Id }, StockApi.Ok(StockApi.Query("QueryBorrowNum", new { FactoryName = factory, Statue = -1 })).Select(o => (int)o["Id"]));
 
             // the approver's and the storeman's lists start at the submitted orders
             Assert.Equal(new[] { plain.Id, loan.Id, taken.Id }, Ids(StockApi.Ok(StockApi.Query("QueryAllOutStarageByStatus", new { FactoryName = factory, Statue = -1 }))));
