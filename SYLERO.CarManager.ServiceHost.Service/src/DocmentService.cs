@@ -309,16 +309,16 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                     {
                         bool shouldCreateHistory = false;
-                        // If the id is missing, info is null and the next line throws. Any null
-                        // Name, Remark, StaffName, TypeName or FTPPath in the stored row also
-                        // throws on Equals.
+                        // A missing id fails the update. string.Equals also compares a null
+                        // Name, Remark, StaffName, TypeName or FTPPath of the stored row.
                         var info = db.DocmentInfoes.FirstOrDefault(d => d.Id == model.Id);
-                        if (!info.Name.Equals(model.Name))
+                        if (info == null) return false;
+                        if (!string.Equals(info.Name, model.Name))
                         {
                             shouldCreateHistory = true;
                         }
                         info.Name = model.Name;
-                        if (!info.Remark.Equals(model.Remark))
+                        if (!string.Equals(info.Remark, model.Remark))
                         {
                             shouldCreateHistory = true;
                         }
@@ -328,7 +328,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             shouldCreateHistory = true;
                         }
                         info.StaffId = model.StaffId;
-                        if (!info.StaffName.Equals(model.StaffName))
+                        if (!string.Equals(info.StaffName, model.StaffName))
                         {
                             shouldCreateHistory = true;
                         }
@@ -338,12 +338,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             shouldCreateHistory = true;
                         }
                         info.TypeId = model.TypeId;
-                        if (!info.TypeName.Equals(model.TypeName))
+                        if (!string.Equals(info.TypeName, model.TypeName))
                         {
                             shouldCreateHistory = true;
                         }
                         info.TypeName = model.TypeName;
-                        if (!info.FTPPath.Equals(model.FTPPath))
+                        if (!string.Equals(info.FTPPath, model.FTPPath))
                         {
                             shouldCreateHistory = true;
                         }

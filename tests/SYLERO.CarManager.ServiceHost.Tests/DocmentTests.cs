@@ -86,6 +86,24 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             // Only IsOverdue changed: saved without a new history row.
             Assert.True((bool)Post("ModifyDocmentInfo", new { doc.Id, Name = "修改后", Remark = "新备注", StaffId = staff.Id, StaffName = "李四", TypeName = "手册", TypeId = 9001, doc.FTPPath, IsOverdue = 0 })["IsSuccess"]);
             Assert.Equal(2, (int)TestServer.Get(Get("GetHistoryDocmentsByDocId?pageIndex=1&pageSize=5&id=" + doc.Id))["TotalCount"]);
+
+            // A document stored without a remark, staff name or type name is modified too.
+            Assert.True((bool)Post("AddDocmentInfo", new { Name = "无备注文档", TypeId = 9001, FTPPath = "/doc/无备注文档.pdf" })["IsSuccess"]);
+            int bareId;
+            using (var db = TestServer.Db())
+            {
+                bareId = db.DocmentInfoes.Single(d => d.Name == "无备注文档").Id;
+            }
+            var answer = Post("ModifyDocmentInfo", new { Id = bareId, Name = "无备注文档", Remark = "补上备注", TypeId = 9001, FTPPath = "/doc/无备注文档.pdf", IsOverdue = 0 });
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal("补上备注", db.DocmentInfoes.Single(d => d.Id == bareId).Remark);
+            }
+            // A missing document is a plain failure, not an exception.
+            answer = Post("ModifyDocmentInfo", new { Id = 99999, Name = "不存在", TypeId = 9001, IsOverdue = 0 });
+            Assert.Equal(100000003, (int)answer["Code"]);
+            Assert.Null((string)answer["Message"]);
         }
 
         [Fact]
