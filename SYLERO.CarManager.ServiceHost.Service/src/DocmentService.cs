@@ -552,9 +552,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     if (!string.IsNullOrEmpty(model.DocmentName))
                     {
-                        // If DocmentName is null on a row, Contains throws here because the filter
-                        // runs in memory.
-                        docs = docs.FindAll(d=>d.DocmentName.Contains(model.DocmentName));
+                        // The filter runs in memory, so a row with a null DocmentName is skipped
+                        // before Contains.
+                        docs = docs.FindAll(d=>d.DocmentName != null && d.DocmentName.Contains(model.DocmentName));
                     }
                     if (startDate != DateTime.MinValue && endDate != DateTime.MinValue)
                     {

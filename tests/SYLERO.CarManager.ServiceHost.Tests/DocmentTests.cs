@@ -154,6 +154,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             TestServer.Add(new ProductionDocment { ProductionId = production.Id, ProductionSystemInerTypeId = inerType.Id, DocmentId = doc.Id });
             // The same file twice on one system counts once.
             TestServer.Add(new ProductionDocment { ProductionId = production.Id, ProductionSystemInerTypeId = inerType.Id, DocmentId = doc.Id });
+            // A document stored without a name does not break the filter by name.
+            Assert.True((bool)Post("AddDocmentInfo", new { TypeId = 9001, FTPPath = "/doc/无名文档.pdf" })["IsSuccess"]);
 
             var page = TestServer.Post("api/Docment/GetAllDocmentsByPage", new { Token = TestServer.Token, pageIndex = 1, pageSize = 10, Data = JsonConvert.SerializeObject(new { ProjectId = project.Id }) });
             Assert.True((bool)page["IsSuccess"], (string)page["Message"]);
