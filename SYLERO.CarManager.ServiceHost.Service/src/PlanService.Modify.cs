@@ -88,20 +88,22 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     var allPlanTasks = new List<PlanTask>();
                     var allPlanYearlyInspectionItems = new List<PlanYearlyInspectionItem>();
 
-                    // All production systems of this plan are removed first. Together with the
-                    // group removal, they are committed by the SaveChanges below before any sent
-                    // item is looked up.
+                    // This plan's production systems and groups, with their internal types and
+                    // group items, are read first. They stay in place: a sent one is found by its
+                    // Id and updated, and the removal passes near the end delete or flag the rest.
                     oldSystem = db.PlanProductionSystems.Where(s => s.PlanId == plan.Id).ToList();
-                    oldSystem.ForEach(s => db.PlanProductionSystems.Remove(s));
-                    // Internal types are removed only from this list, which holds whatever was put
-                    // into it before this point.
-                    allPlanSystemInerTypes.ForEach(s => db.PlanSystemInerTypes.Remove(s));
+                    oldSystem.ForEach(s => allPlanSystemInerTypes.AddRange(db.PlanSystemInerTypes.Where(t => t.PlanSystemId == s.Id)));
 
                     oldGroups = db.PlanGroups.Where(g => g.PlanId == plan.Id).ToList();
-                    // This plan's existing groups are removed and then saved. A sent group
-                    // carrying one of their ids is therefore no longer found and goes down the
-                    // insert branch.
-                    oldGroups.ForEach(g => db.PlanGroups.Remove(g));
+                    oldGroups.ForEach(g =>
+                    {
+                        allPlanEquipMents.AddRange(db.PlanEquipMents.Where(e => e.PlanGroupId == g.Id));
+                        allPlanDocments.AddRange(db.PlanDocments.Where(d => d.PlanGroupId == g.Id));
+                        allPlanParameters.AddRange(db.PlanParameters.Where(p => p.PlanGorupId == g.Id));
+                        allPlanSoftWares.AddRange(db.PlanSoftWares.Where(s => s.PlanGorupId == g.Id));
+                        allPlanTasks.AddRange(db.PlanTasks.Where(t => t.GroupId == g.Id));
+                        allPlanYearlyInspectionItems.AddRange(db.PlanYearlyInspectionItems.Where(y => y.GroupId == g.Id));
+                    });
                     // Change records are captured before the groups are processed. The comparison
                     // near the end uses this list to find records that were not sent again.
                     oldChanges.AddRange(db.PlanChangeEquipments.Where(p => p.PlanId == plan.Id));
@@ -115,8 +117,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         systemInfos.Add(systemInfo);
                         var system = db.PlanProductionSystems.FirstOrDefault(s => s.Id == systemInfo.Id);
-                        // A system id that is not found (which covers this plan's systems, deleted
-                        // just above) is inserted as a new row.
+                        // A system id that is not found is inserted as a new row.
                         if (system == null)
                         {
                             system = ConverToPlanProductionSystem(systemInfo);
@@ -413,9 +414,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     //逻辑删除多余系统
                     foreach (var system in oldSystem.ToList())
                     {
-                        // A stored system is kept when some sent system has a ProductionSystemId
-                        // equal to that system's Id.
-                        if (systemInfos.FirstOrDefault(d => d.ProductionSystemId == system.Id) == null)
+                        // A stored system is kept when some sent system carries its Id.
+                        if (systemInfos.FirstOrDefault(d => d.Id == system.Id) == null)
                         {
                             var dev = db.PlanProductionSystems.FirstOrDefault(d => d.Id == system.Id);
                             if (dev != null)
@@ -522,8 +522,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     //逻辑删除组
                     foreach (var group in oldGroups.ToList())
                     {
-                        // Groups that were removed at the start and are not sent again are looked
-                        // up once more. A group that is no longer found is skipped.
+                        // Groups read at the start that are not sent again are looked up once
+                        // more. A group that is no longer found is skipped.
                         if (groupinfos.FirstOrDefault(d => d.Id == group.Id) == null)
                         {
                             var dev = db.PlanGroups.FirstOrDefault(d => d.Id == group.Id);

@@ -113,6 +113,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         public void APlanModifiedTwiceAsReadBackKeepsItsGroupItems()
         {
             var plan = AddedPlan("PL-TWICE");
+            var ids = plan["PlanGroupInfos"].Select(g => (int)g["Id"]).Append((int)plan["PlatformSystemInfos"].Single()["Id"]).ToList();
             for (int i = 0; i < 2; i++)
             {
                 Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
@@ -120,6 +121,38 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             }
             Assert.Equal(2, plan["PlanGroupInfos"].Single(g => (int)g["Type"] == 0)["PlatformEquipmentInfos"].Count());
             Assert.Single(plan["PlanGroupInfos"].Single(g => (int)g["Type"] == 6)["YearlySpectionItemInfos"]);
+            // The groups and the system keep their ids, and an equipment line left out is removed.
+            Assert.Equal(ids, plan["PlanGroupInfos"].Select(g => (int)g["Id"]).Append((int)plan["PlatformSystemInfos"].Single()["Id"]));
+            var lines = (JArray)plan["PlanGroupInfos"].Single(g => (int)g["Type"] == 0)["PlatformEquipmentInfos"];
+            int dropped = (int)lines[1]["Id"];
+            lines.RemoveAt(1);
+            Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Null(db.PlanEquipMents.FirstOrDefault(e => e.Id == dropped));
+            }
+        }
+
+        [Fact]
+        public void ALaterPlansLeftOutSystemAndGroupAreFlaggedDeleted()
+        {
+            var plan = AddedPlan("PL-FLAG");
+            int systemId = (int)plan["PlatformSystemInfos"].Single()["Id"];
+            var equipmentGroup = plan["PlanGroupInfos"].Single(g => (int)g["Type"] == 0);
+            int groupId = (int)equipmentGroup["Id"];
+            int keptId = (int)plan["PlanGroupInfos"].Single(g => (int)g["Type"] == 6)["Id"];
+            plan["Status"] = 4;
+            plan["PlatformSystemInfos"] = new JArray();
+            equipmentGroup.Remove();
+            Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(1, db.PlanProductionSystems.Single(s => s.Id == systemId).IsDelete);
+                Assert.Equal(1, db.PlanSystemInerTypes.Single(t => t.PlanSystemId == systemId).IsDelete);
+                Assert.Equal(1, db.PlanGroups.Single(g => g.Id == groupId).IsDelete);
+                Assert.Equal(new[] { 1, 1 }, db.PlanEquipMents.Where(e => e.PlanGroupId == groupId).Select(e => e.IsDelete).ToList());
+                Assert.Equal(0, db.PlanGroups.Single(g => g.Id == keptId).IsDelete);
+            }
         }
 
         [Fact]
