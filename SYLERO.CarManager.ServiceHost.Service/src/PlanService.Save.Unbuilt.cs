@@ -12,11 +12,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
     {
        /// <summary>
        /// A plan with Id 0 is treated as new and inserted together with all of its children. A plan
-       /// with any other Id writes nothing. In both cases the context is disposed.
+       /// with any other Id writes nothing and returns false. In both cases the context is disposed.
        /// </summary>
        public bool Save(PlanInfo plan)
         {
-            bool result;
+            bool result = false;
             try
             {
                 // Insertion only happens for unsaved plans. An Id of 0 means the plan has not been
@@ -123,7 +123,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                                 break;
                                         }
 
-                                        result = db.SaveChanges() > 0;
+                                        db.SaveChanges();
                                     }
                                 });
 
@@ -268,7 +268,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 Dispose();
             }
 
-            return true;
+            return result;
         }
     }
 }
