@@ -103,8 +103,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         allPlanSoftWares.AddRange(db.PlanSoftWares.Where(s => s.PlanGorupId == g.Id));
                         allPlanTasks.AddRange(db.PlanTasks.Where(t => t.GroupId == g.Id));
                         allPlanYearlyInspectionItems.AddRange(db.PlanYearlyInspectionItems.Where(y => y.GroupId == g.Id));
+                        oldChanges.AddRange(db.PlanChangeEquipments.Where(c => c.GroupId == g.Id && c.PlanId != plan.Id));
                     });
-                    // Change records are captured before the groups are processed. The comparison
+                    // Change records are captured before the groups are processed, those of this
+                    // plan's groups above and those that carry this plan's id here. The comparison
                     // near the end uses this list to find records that were not sent again.
                     oldChanges.AddRange(db.PlanChangeEquipments.Where(p => p.PlanId == plan.Id));
                     // This result is overwritten by the final SaveChanges. It does not decide the

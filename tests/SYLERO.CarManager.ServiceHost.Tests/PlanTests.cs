@@ -331,6 +331,20 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
             line = Get($"GetPlanInfoById?id={id}")["Data"]["PlanGroupInfos"].Single()["RepairEquipmentInfos"].Single();
             Assert.Equal(relinked.Id, (int)line["FK_Id"]);
+
+            // A line added and left out on the next save is removed.
+            plan = Get($"GetPlanInfoById?id={id}")["Data"];
+            ((JArray)plan["PlanGroupInfos"].Single()["RepairEquipmentInfos"]).Add(JObject.FromObject(new { ObjId = device.Id, Operation = 5, Type = 9 }));
+            Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            plan = Get($"GetPlanInfoById?id={id}")["Data"];
+            var lines = (JArray)plan["PlanGroupInfos"].Single()["RepairEquipmentInfos"];
+            int added = lines.Select(l => (int)l["Id"]).Single(i => i != (int)line["Id"]);
+            lines.Single(l => (int)l["Id"] == added).Remove();
+            Assert.True((bool)Post("ModifyPlanInfo", plan)["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Null(db.PlanChangeEquipments.FirstOrDefault(e => e.Id == added));
+            }
         }
 
         [Fact]
