@@ -596,7 +596,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         foreach (var outstorage in oldOutStroage)
                         {
                             var o = _stockService.GetOutStorageById(outstorage.Id);
-                            if (o.Statue >= 1 && o.Statue == 5 && o.Statue == 8) return false;
+                            if (o.Statue >= 1 && o.Statue != 5 && o.Statue != 8) return false;
                             _stockService.DeleteOutStorage(new List<OutStorageInfo>() { o });
                         }
                         foreach (var record in db.ProductionSystemRecodes.Where(r => r.DeliverManagerId == model.Id))

@@ -294,6 +294,16 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             }
             // A task that is gone answers a failure.
             Assert.False((bool)Post("DeleteDeliverManagerInfo", new[] { new { Id = id } })["IsSuccess"]);
+
+            // A task whose out-storage order is already written out is kept with its order.
+            int shipped = AddManager(new { Name = "已出库" });
+            var written = OutStorage(shipped, 4);
+            Assert.False((bool)Post("DeleteDeliverManagerInfo", new[] { new { Id = shipped } })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.True(db.DeliverManagers.Any(m => m.Id == shipped));
+                Assert.True(db.DeviceOutStorages.Any(o => o.Id == written.Id));
+            }
         }
 
         [Fact]
