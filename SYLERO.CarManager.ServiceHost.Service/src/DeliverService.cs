@@ -163,16 +163,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                     int result = db.SaveChanges();
 
-                    // If no column changed, SaveChanges returns 0 and the method returns false
-                    // before the files are updated.
-                    if (result <= 0) return false;
+                    // If no column changed, SaveChanges returns 0 and the files are still updated.
+                    if (result < 0) return false;
 
                     if (!ModifyDeliverFiles(model, db))
                     {
                         return false;
                     }
 
-                    return result > 0;
+                    return result >= 0;
                 }
             }
             catch
