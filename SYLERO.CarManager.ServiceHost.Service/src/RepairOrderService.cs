@@ -463,9 +463,11 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             {
                                 var oldpro = dataContext.ProductionSystemRecodes.FirstOrDefault(p => p.No == model.SerialNo);
                                 var newpro = dataContext.ProductionSystemRecodes.FirstOrDefault(p => p.No == model.NewNo);
-                                oldpro.IsScrap = 1;
+                                if (oldpro != null)
+                                    oldpro.IsScrap = 1;
                                     
-                                newpro.ProjectId = model.ProjectId;
+                                if (newpro != null)
+                                    newpro.ProjectId = model.ProjectId;
                                 dataContext.SaveChanges();
                             }
 

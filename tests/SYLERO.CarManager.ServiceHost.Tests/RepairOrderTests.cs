@@ -124,6 +124,22 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void CompletionWithANewNumberThatHasNoRecordScrapsTheOldOne()
+        {
+            string tag = Tag();
+            var old = TestServer.Add(new ProductionSystemRecode { No = "SN" + tag });
+            int id = Add(new { No = "R" + tag, Name = "换新" });
+            TestServer.Add(new RebackDevice { Type = 0, F_KId = id, IsBackToPurchase = 1, Num = 1 });
+
+            Assert.True((bool)Post("ChangeStatus", new { Id = id, Status = RepairStatus.RepairComplete, SerialNo = "SN" + tag, NewNo = "NEW" + tag, ReworkStatus = "换新" })["Data"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(1, db.ProductionSystemRecodes.Single(r => r.Id == old.Id).IsScrap);
+                Assert.Equal(1, db.DeviceOfUnqualifieds.Single(q => q.RepairOrderId == id).Num);
+            }
+        }
+
+        [Fact]
         public void ARepairsEquipmentIsAppliedToThePlatformConfiguration()
         {
             var car = TestServer.Add(new PlatformCarInfo { Name = "车" });
