@@ -216,13 +216,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     // Id > 0 只是构造一个可继续追加条件的 IQueryable 起点。
                     IQueryable<ProjectManagement> projectInfos = db.ProjectManagements.Where(p => p.Id > 0);
 
-                    // 各状态条件依次叠加(AND)。同时传 0 和 2 时，两个条件互相排斥，结果为空。status 为空列表时不做状态过滤。
+                    // 各状态条件依次叠加(AND)。status 为空列表时不做状态过滤。
                     foreach (var typeNumber in status)
                     {
                         // 如果选择未关闭
                         if (typeNumber == 0)
                         {
-                            projectInfos = projectInfos.Where(p => p.Concludingdate != new DateTime(1900, 1, 1));
+                            projectInfos = projectInfos.Where(p => p.Concludingdate == null || p.Concludingdate == new DateTime(1900, 1, 1));
                         }
 
                         // 如果选择未暂停
