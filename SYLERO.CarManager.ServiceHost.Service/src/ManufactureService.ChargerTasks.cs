@@ -111,6 +111,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         sql = sql.Where(t => t.t.ProductStatus == (int)status);
                     }
+                    if (!string.IsNullOrEmpty(keyword))
+                    {
+                        sql = sql.Where(t => t.t.Name.Contains(keyword));
+                    }
                     // Every ProjectTeams and ProductionTaskImages row is loaded once here and
                     // passed to each conversion, so the loop makes no further lookups per task.
                     var tasklist = entity.ProjectTeams.ToList();
