@@ -929,6 +929,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             var files = dataContext.RepairOrderFiles.FirstOrDefault(df => df.Id == f.Id);
                             if (files == null)
                             {
+                                f.RepairOrderId = model.Id;
                                 dataContext.RepairOrderFiles.Add(ConverToRepairOrderFile(f));
                             }
                             else

@@ -62,10 +62,12 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var order = (JObject)Get("GetRepairOrderInfoById", "id=" + id)["Data"];
             order["Name"] = "改后";
             order["RepairEquipmentInfos"] = JArray.FromObject(new[] { new { Type = EquipemtType.Device, Operation = OperationType.Insert, NewName = "新轮对", GroupId = 5 } });
+            order["FileInfos"] = JArray.FromObject(new[] { new { FileName = "补充.jpg", FilePath = "/f/2", FileSize = 4 } });
             Assert.True((bool)Post("ModifyRepairOrderInfo", order)["Data"]);
 
             order = (JObject)Get("GetRepairOrderInfoById", "id=" + id)["Data"];
             Assert.Equal("改后", (string)order["Name"]);
+            Assert.Equal("补充.jpg", (string)order["FileInfos"].Single()["FileName"]);
             var equipment = order["RepairEquipmentInfos"].Single();
             Assert.Equal("新轮对", (string)equipment["NewName"]);
             Assert.Equal(5, (int)equipment["GroupId"]);
