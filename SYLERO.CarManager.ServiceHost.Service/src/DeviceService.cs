@@ -576,6 +576,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             var deviceFc = db.DeviceFactoryInfoes.FirstOrDefault(df => df.Id == deviceFactory.Id);
                             if (deviceFc == null)
                             {
+                                deviceFactory.DeviceId = model.Id;
                                 db.DeviceFactoryInfoes.Add(ConverToDeviceFactoryInfo(deviceFactory));
                             }
                             else

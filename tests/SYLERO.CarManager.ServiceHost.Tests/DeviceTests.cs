@@ -106,13 +106,14 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var modified = Post("ModifyDeviceInfo", new
             {
                 Id = id, No = "WL-002", Name = "螺母", Model = "M10", Unit = "只", TypeId = type.Id,
-                DeviceFactoryInfos = new[] { new { Id = priceId, DeviceId = id, FactoryId = factory.Id, Price = 15 } }
+                DeviceFactoryInfos = new object[] { new { Id = priceId, DeviceId = id, FactoryId = factory.Id, Price = 15 }, new { FactoryId = factory.Id, Price = 20 } }
             });
             Assert.True((bool)modified["IsSuccess"], (string)modified["Message"]);
             var read = Get("GetDeviceInfoById?id=" + id)["Data"];
             Assert.Equal("WL-002", (string)read["No"]);
             Assert.Equal("只", (string)read["Unit"]);
-            Assert.Equal(15, (int)read["DeviceFactoryInfos"].Single()["Price"]);
+            // A price row added in the edit, as in the add, belongs to the device.
+            Assert.Equal(new[] { 15, 20 }, read["DeviceFactoryInfos"].Select(f => (int)f["Price"]).OrderBy(p => p).ToArray());
             using (var db = TestServer.Db())
             {
                 Assert.Equal("螺母", db.DeviceStocks.Single(s => s.DeviceId == id).DeviceName);
