@@ -795,6 +795,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 ManufacturerId = model.ManufacturerId??0,
                 ManufacturerName=factory==null?"":factory.FactoryName,
                 IsAssembly = model.IsAssembly == null ? false : (model.IsAssembly == 1 ? true : false),
+                AssemblyId = model.AssemblyId,
                 SellName = model.SellName,
                 SellModel = model.SellModel,
                 Category = model.Category

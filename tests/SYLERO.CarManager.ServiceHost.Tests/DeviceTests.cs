@@ -78,7 +78,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var factory = TestServer.Add(new FactoryInfo { FactoryName = "供应商甲", FactoryNo = "GYS1" });
             var added = Post("AddDeviceInfo", new
             {
-                No = "WL-001", Name = "螺栓", Model = "M8", Unit = "个", TypeId = type.Id, ManufacturerId = factory.Id, IsAssembly = true,
+                No = "WL-001", Name = "螺栓", Model = "M8", Unit = "个", TypeId = type.Id, ManufacturerId = factory.Id, IsAssembly = true, AssemblyId = 7,
                 DeviceFactoryInfos = new[] { new { FactoryId = factory.Id, Price = 12 } }
             });
             Assert.True((bool)added["IsSuccess"], (string)added["Message"]);
@@ -86,6 +86,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal("设备类型-增", (string)added["Data"]["TypeName"]);
             Assert.Equal("供应商甲", (string)added["Data"]["ManufacturerName"]);
             Assert.True((bool)added["Data"]["IsAssembly"]);
+            Assert.Equal(7, (int)added["Data"]["AssemblyId"]);
             Assert.Equal("GYS1", (string)added["Data"]["DeviceFactoryInfos"][0]["FactoryNo"]);
             Assert.Equal(12, (int)added["Data"]["DeviceFactoryInfos"][0]["Price"]);
             using (var db = TestServer.Db())
