@@ -161,17 +161,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     deliverInfo.ProductionSystemId = model.ProductionSystemId;
                     deliverInfo.StaffIds = model.StaffIds;
 
-                    int result = db.SaveChanges();
-
-                    // If no column changed, SaveChanges returns 0 and the files are still updated.
-                    if (result < 0) return false;
+                    // If no column changed, SaveChanges returns 0, and the files are updated all the same.
+                    db.SaveChanges();
 
                     if (!ModifyDeliverFiles(model, db))
                     {
                         return false;
                     }
 
-                    return result >= 0;
+                    return true;
                 }
             }
             catch
