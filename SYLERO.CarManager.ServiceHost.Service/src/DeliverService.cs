@@ -1039,16 +1039,16 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     DateTime startTime = DateTime.Now.ToStartDateTime();
                     DateTime endTime = DateTime.Now.ToEndDateTime();
                     // Only tasks created today, between the day's start and end, are considered.
-                    var ms = db.DeliverManagers.Where(u => u.CreatDate >= startTime && u.CreatDate <= endTime);
+                    var ms = db.DeliverManagers.Where(u => u.CreatDate >= startTime && u.CreatDate <= endTime).ToList();
                     foreach (var m in ms)
                     {
                         if (m.No.Contains("DB"))
                         {
-                            m.No.Replace("DB", "");
+                            m.No = m.No.Replace("DB", "");
                         }
                     }
-                    // The largest number is compared as a string. The result is null when no task
-                    // was created today.
+                    // The prefix is taken off the loaded numbers only; nothing is saved. The largest
+                    // number is compared as a string. The result is null when no task was created today.
                     return ms.Max(i => i.No);
                 }
             }

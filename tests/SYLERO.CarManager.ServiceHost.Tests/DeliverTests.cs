@@ -240,6 +240,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             int next = AddManager(new { Name = "第二个任务" });
             string nextNo = (string)Get("GetDeliverManagerInfoById", "id=" + next)["Data"]["No"];
             Assert.Equal(int.Parse(no.Substring(10)) + 1, int.Parse(nextNo.Substring(10)));
+
+            // A number of the day that carries the DB prefix counts without it.
+            TestServer.Add(new DeliverManager { No = "DB" + today + "700", CreatDate = DateTime.Now });
+            int third = AddManager(new { Name = "第三个任务" });
+            Assert.Equal(today + "701", (string)Get("GetDeliverManagerInfoById", "id=" + third)["Data"]["No"]);
         }
 
         private static DeviceOutStorage OutStorage(int managerId, int statue)
