@@ -114,6 +114,12 @@ namespace SYLERO.CarManager.ServiceHost.Tests
 
             var refused = Post("ModifyProductionInfo", new { Id = order.Id, Name = "Bom另一个", No = (string)other.Data["No"] });
             Assert.Equal(100000003, (int)refused["Code"]);
+
+            // A change of only the number, or only the name, to the other order's pair is refused too.
+            Assert.True((bool)Post("ModifyProductionInfo", new { Id = order.Id, Name = "Bom另一个", No = (string)order.Data["No"] })["Data"]);
+            Assert.Equal(100000003, (int)Post("ModifyProductionInfo", new { Id = order.Id, Name = "Bom另一个", No = (string)other.Data["No"] })["Code"]);
+            Assert.True((bool)Post("ModifyProductionInfo", new { Id = order.Id, Name = "Bom修改后", No = (string)other.Data["No"] })["Data"]);
+            Assert.Equal(100000003, (int)Post("ModifyProductionInfo", new { Id = order.Id, Name = "Bom另一个", No = (string)other.Data["No"] })["Code"]);
         }
 
         [Fact]

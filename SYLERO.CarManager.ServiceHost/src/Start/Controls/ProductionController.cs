@@ -95,7 +95,7 @@ namespace SYLERO.CarManager.ServiceHost.Start.Controls
                     return CustomResult.Fail(100000005, "安全验证失败，请重新登录");
                 }
                 Production mOld = _productionService.GetProductionById(m.Id);
-                if (mOld.No != m.No && mOld.Name!=m.Name && _productionService.IsHaveProductionByNoAndName(m.No,m.Name))
+                if ((mOld.No != m.No || mOld.Name!=m.Name) && _productionService.IsHaveProductionByNoAndName(m.No,m.Name))
                 {
                     return CustomResult.Fail(100000003, string.Format("已经存在编号为{0}且名称为{1}的Bom表了", m.No, m.Name));
                 }
