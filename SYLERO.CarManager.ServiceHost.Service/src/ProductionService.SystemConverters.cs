@@ -25,8 +25,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
             StaffInfo assembleCharger = new StaffInfo();
             ReSystemInfo systemInfo = new ReSystemInfo();
             List<ResProductionSystemRecode> records1 = new List<ResProductionSystemRecode>();
-            ProjectTeam assTeam = projectTeams.FirstOrDefault(p => p.Type == (int)TeamTypeTypeEnum.总装班组);
-            ProjectTeam proTeam = projectTeams.FirstOrDefault(p => p.Type == (int)TeamTypeTypeEnum.生产班组);
+            ProjectTeam assTeam = projectTeams.FirstOrDefault(p => p.SystemId == model.Id && p.Type == (int)TeamTypeTypeEnum.总装班组);
+            ProjectTeam proTeam = projectTeams.FirstOrDefault(p => p.SystemId == model.Id && p.Type == (int)TeamTypeTypeEnum.生产班组);
 
             // A team can have several members flagged as charger. Each match overwrites the
             // previous one, so the last charger in TeamMenbers wins. If no member is flagged, the

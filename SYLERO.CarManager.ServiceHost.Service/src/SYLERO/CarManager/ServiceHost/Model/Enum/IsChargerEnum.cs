@@ -7,6 +7,6 @@ namespace SYLERO.CarManager.ServiceHost.Model.Enum
 {
     public enum IsChargerEnum
     {
-        是
+        是 = 1
     }
 }
