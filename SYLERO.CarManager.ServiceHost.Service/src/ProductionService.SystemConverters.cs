@@ -39,7 +39,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         // FirstOrDefault gives null when the member's id is not in staffInfos. The
                         // initializer below maps that null to id 0 and an empty name.
-                        productCharger = staffInfos.FirstOrDefault(s => s.Id == menber.MenberId);
+                        assembleCharger = staffInfos.FirstOrDefault(s => s.Id == menber.MenberId);
                     }
                 }
             }
@@ -49,7 +49,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 {
                     if (menber.IsCharger == (int)IsChargerEnum.是)
                     {
-                        assembleCharger = staffInfos.FirstOrDefault(s => s.Id == menber.MenberId);
+                        productCharger = staffInfos.FirstOrDefault(s => s.Id == menber.MenberId);
                     }
                 }
             }

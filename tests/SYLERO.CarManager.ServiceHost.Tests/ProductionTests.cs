@@ -259,6 +259,30 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ASystemsChargersAreTheChargersOfItsOwnAssemblyAndProductionTeams()
+        {
+            var order = Order.Add("Bom负责人");
+            var other = Order.Add("Bom负责人乙");
+            var assembler = TestServer.Add(new StaffInfo { Name = "总装组长" });
+            var producer = TestServer.Add(new StaffInfo { Name = "生产组长" });
+            var member = TestServer.Add(new StaffInfo { Name = "组员" });
+            foreach (var team in new[] { new { Order = order, Type = 0, Charger = assembler }, new { Order = order, Type = 1, Charger = producer }, new { Order = other, Type = 0, Charger = member } })
+            {
+                int teamId = TestServer.Add(new ProjectTeam { ProductionId = team.Order.Id, SystemId = team.Order.SystemId, Type = team.Type, Name = "班组" }).Id;
+                TestServer.Add(new TeamMenber { ProjectTeamId = teamId, StaffId = team.Charger.Id, MenberId = team.Charger.Id, IsCharger = 1 });
+                // A member who is not the charger comes after the charger.
+                TestServer.Add(new TeamMenber { ProjectTeamId = teamId, StaffId = member.Id, MenberId = member.Id, IsCharger = 0 });
+            }
+
+            var system = Get("GetProductionSystemInfoById", "systemId=" + order.SystemId)["Data"];
+            Assert.Equal("总装组长", (string)system["AssembleChargerName"]);
+            Assert.Equal("生产组长", (string)system["ProductChargerName"]);
+            var otherSystem = Get("GetProductionSystemInfoById", "systemId=" + other.SystemId)["Data"];
+            Assert.Equal("组员", (string)otherSystem["AssembleChargerName"]);
+            Assert.Equal(0, (int)otherSystem["ProductChargerId"]);
+        }
+
+        [Fact]
         public void AnInnerTypeIsReadUnderItsOwnSystem()
         {
             var order = Order.Add("Bom类型");
