@@ -79,7 +79,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                             if (info.Status == (int)ApprovedStatus.审核通过)
                             {
                                 productionInfo.RealKnotTime = DateTime.Now;
-                                productionInfo.CurentStatus = productionInfo.Status = (int)ProductionStatus.首件节点已审核驳回;
+                                productionInfo.CurentStatus = productionInfo.Status = (int)ProductionStatus.首件节点已审核通过;
                             }
                             else
                             {

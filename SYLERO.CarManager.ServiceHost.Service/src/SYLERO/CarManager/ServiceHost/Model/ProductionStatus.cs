@@ -9,6 +9,7 @@ namespace SYLERO.CarManager.ServiceHost.Model
     {
         节点计划已暂存未提交,
         首件节点已审核驳回,
-        首件节点已暂存未提交
+        首件节点已暂存未提交,
+        首件节点已审核通过
     }
 }
