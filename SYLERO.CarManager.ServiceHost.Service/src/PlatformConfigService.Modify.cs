@@ -159,6 +159,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     type.PlatformSystemDeviceInfoId = t.PlatformSystemDeviceInfoId;
                                 }
                             });
+                            allPlatformSystemDeviceInfos.AddRange(systemInfo.PlatformSystemDviceInfos);
                             foreach (var device in systemInfo.PlatformSystemDviceInfos)
                             {
                                 

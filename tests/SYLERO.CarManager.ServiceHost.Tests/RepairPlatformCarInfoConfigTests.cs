@@ -169,6 +169,24 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ApprovalKeepsTheItemsOfALiveSystemSentBack()
+        {
+            var s = new Setup();
+            var system = TestServer.Add(new PlatformProductionSystemInfo { PlatformConfigInfoId = s.Live.Id, SystemId = s.System.Id, No = "S-1" });
+            var device = TestServer.Add(new PlatformSystemDevice { ProductiveSystemId = system.Id, Name = "阀" });
+            int id = (int)s.Save(new { CarNo = "C-1" })["Data"];
+            var read = (JObject)Get(s.OrderId)["Data"];
+            read["PlatformSystemInfos"] = JArray.FromObject(new[] { new { system.Id, SystemId = s.System.Id, system.No, SystemInfo = new { s.System.Name }, PlatformSystemDviceInfos = new[] { new { device.Id, device.Name } } } });
+            read["Status"] = (int)ProjectStatusEnum.审核通过;
+            var answer = Post("ChangeRepairPlatformCarInfoStatus", read);
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal("阀", db.PlatformSystemDevices.Single(d => d.Id == device.Id && d.IsDelete != 1).Name);
+            }
+        }
+
+        [Fact]
         public void ApprovalLinksTheHistoryItemsToTheirHistoryGroup()
         {
             TestServer.Add(new HistoryPlatformConfigGroup());   // 历史组的Id不同于维修组的Id
