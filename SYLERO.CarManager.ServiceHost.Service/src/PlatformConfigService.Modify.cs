@@ -215,6 +215,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     }
                                 });
                             }
+                            allPlatformSystemDocmentInfos.AddRange(systemInfo.PlatformDocmentInfos);
                             foreach (var docment in systemInfo.PlatformDocmentInfos)
                             {
                                 if (docment.IsDelete == 1) continue;

@@ -174,15 +174,17 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var s = new Setup();
             var system = TestServer.Add(new PlatformProductionSystemInfo { PlatformConfigInfoId = s.Live.Id, SystemId = s.System.Id, No = "S-1" });
             var device = TestServer.Add(new PlatformSystemDevice { ProductiveSystemId = system.Id, Name = "阀" });
+            var docment = TestServer.Add(new PlatformSystemDocment { ProductiveSystemId = system.Id, DocmentId = 4 });
             int id = (int)s.Save(new { CarNo = "C-1" })["Data"];
             var read = (JObject)Get(s.OrderId)["Data"];
-            read["PlatformSystemInfos"] = JArray.FromObject(new[] { new { system.Id, SystemId = s.System.Id, system.No, SystemInfo = new { s.System.Name }, PlatformSystemDviceInfos = new[] { new { device.Id, device.Name } } } });
+            read["PlatformSystemInfos"] = JArray.FromObject(new[] { new { system.Id, SystemId = s.System.Id, system.No, SystemInfo = new { s.System.Name }, PlatformSystemDviceInfos = new[] { new { device.Id, device.Name } }, PlatformDocmentInfos = new[] { new { docment.Id, DocmmentId = 4 } } } });
             read["Status"] = (int)ProjectStatusEnum.审核通过;
             var answer = Post("ChangeRepairPlatformCarInfoStatus", read);
             Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
             using (var db = TestServer.Db())
             {
                 Assert.Equal("阀", db.PlatformSystemDevices.Single(d => d.Id == device.Id && d.IsDelete != 1).Name);
+                Assert.Equal(4, db.PlatformSystemDocments.Single(d => d.Id == docment.Id && d.IsDelete != 1).DocmentId);
             }
         }
 
