@@ -238,6 +238,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     doc.ExtendEx = docment.ExtendEx;
                                 }
                             } 
+                            allPlatformSystemSoftWareInfos.AddRange(systemInfo.PlatformSoftWareInfos);
                             foreach (var swInfo in systemInfo.PlatformSoftWareInfos)
                             {
                                 if (swInfo.IsDelete == 1) continue;

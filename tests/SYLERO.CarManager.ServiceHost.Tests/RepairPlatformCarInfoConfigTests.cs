@@ -175,9 +175,10 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var system = TestServer.Add(new PlatformProductionSystemInfo { PlatformConfigInfoId = s.Live.Id, SystemId = s.System.Id, No = "S-1" });
             var device = TestServer.Add(new PlatformSystemDevice { ProductiveSystemId = system.Id, Name = "阀" });
             var docment = TestServer.Add(new PlatformSystemDocment { ProductiveSystemId = system.Id, DocmentId = 4 });
+            var software = TestServer.Add(new PlatformSystemSoftWare { ProductiveSystemId = system.Id, SoftWareId = 6 });
             int id = (int)s.Save(new { CarNo = "C-1" })["Data"];
             var read = (JObject)Get(s.OrderId)["Data"];
-            read["PlatformSystemInfos"] = JArray.FromObject(new[] { new { system.Id, SystemId = s.System.Id, system.No, SystemInfo = new { s.System.Name }, PlatformSystemDviceInfos = new[] { new { device.Id, device.Name } }, PlatformDocmentInfos = new[] { new { docment.Id, DocmmentId = 4 } } } });
+            read["PlatformSystemInfos"] = JArray.FromObject(new[] { new { system.Id, SystemId = s.System.Id, system.No, SystemInfo = new { s.System.Name }, PlatformSystemDviceInfos = new[] { new { device.Id, device.Name } }, PlatformDocmentInfos = new[] { new { docment.Id, DocmmentId = 4 } }, PlatformSoftWareInfos = new[] { new { software.Id, SoftWareId = 6 } } } });
             read["Status"] = (int)ProjectStatusEnum.审核通过;
             var answer = Post("ChangeRepairPlatformCarInfoStatus", read);
             Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
@@ -185,6 +186,7 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             {
                 Assert.Equal("阀", db.PlatformSystemDevices.Single(d => d.Id == device.Id && d.IsDelete != 1).Name);
                 Assert.Equal(4, db.PlatformSystemDocments.Single(d => d.Id == docment.Id && d.IsDelete != 1).DocmentId);
+                Assert.Equal(6, db.PlatformSystemSoftWares.Single(w => w.Id == software.Id && w.IsDelete != 1).SoftWareId);
             }
         }
 
