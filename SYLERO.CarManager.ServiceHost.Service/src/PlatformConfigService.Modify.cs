@@ -174,7 +174,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                     var newDev = CoverToPlatformSystemDevice(device);
                                     newDev.ProductiveSystemId = system.Id;
                                     db.PlatformSystemDevices.Add(newDev);
-                                    
+                                    // Saved at once so the inner types below can take the new device's Id.
+                                    db.SaveChanges();
+                                    dev = newDev;
                                 }
                                 else
                                 {

@@ -191,6 +191,25 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ApprovalAddsNewSystemItems()
+        {
+            var s = new Setup();
+            var system = TestServer.Add(new PlatformProductionSystemInfo { PlatformConfigInfoId = s.Live.Id, SystemId = s.System.Id, No = "S-1" });
+            s.Save(new { CarNo = "C-1" });
+            var read = (JObject)Get(s.OrderId)["Data"];
+            read["PlatformSystemInfos"] = JArray.FromObject(new[] { new { system.Id, SystemId = s.System.Id, system.No, SystemInfo = new { s.System.Name },
+                PlatformSystemDviceInfos = new[] { new { Name = "新阀", PlatformSystemInerTypeInfos = new[] { new { Type = 1, TypeName = "设备类" } } } } } });
+            read["Status"] = (int)ProjectStatusEnum.审核通过;
+            var answer = Post("ChangeRepairPlatformCarInfoStatus", read);
+            Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            using (var db = TestServer.Db())
+            {
+                var device = db.PlatformSystemDevices.Single(d => d.ProductiveSystemId == system.Id);
+                Assert.Equal(device.Id, db.PlatformSystemInerTypes.Single(t => t.ProductiveSystemId == system.Id).PlatformSystemDeviceId);
+            }
+        }
+
+        [Fact]
         public void ApprovalLinksTheHistoryItemsToTheirHistoryGroup()
         {
             TestServer.Add(new HistoryPlatformConfigGroup());   // 历史组的Id不同于维修组的Id
