@@ -141,6 +141,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 if (type == null)
                                 {
                                     var newType = CoverToPlatformSystemInerType(t);
+                                    newType.ProductiveSystemId = system.Id;
                                     newType.PlatformSystemDeviceInfoId = t.PlatformSystemDeviceInfoId;
                                     db.PlatformSystemInerTypes.Add(newType);
                                     

@@ -198,15 +198,23 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             s.Save(new { CarNo = "C-1" });
             var read = (JObject)Get(s.OrderId)["Data"];
             read["PlatformSystemInfos"] = JArray.FromObject(new[] { new { system.Id, SystemId = s.System.Id, system.No, SystemInfo = new { s.System.Name },
+                PlatformSystemInerTypeInfos = new[] { new { Type = 0, TypeName = "系统类" } },
                 PlatformSystemDviceInfos = new[] { new { Name = "新阀", PlatformSystemInerTypeInfos = new[] { new { Type = 1, TypeName = "设备类" } } } } } });
             read["Status"] = (int)ProjectStatusEnum.审核通过;
             var answer = Post("ChangeRepairPlatformCarInfoStatus", read);
             Assert.True((bool)answer["IsSuccess"], (string)answer["Message"]);
+            int type;
             using (var db = TestServer.Db())
             {
                 var device = db.PlatformSystemDevices.Single(d => d.ProductiveSystemId == system.Id);
-                Assert.Equal(device.Id, db.PlatformSystemInerTypes.Single(t => t.ProductiveSystemId == system.Id).PlatformSystemDeviceId);
+                Assert.Equal(device.Id, db.PlatformSystemInerTypes.Single(t => t.TypeName == "设备类").PlatformSystemDeviceId);
+                type = db.PlatformSystemInerTypes.Single(t => t.TypeName == "系统类").Id;
             }
+
+            // The system's new inner type, sent back with its Id, is matched and not added again.
+            read["PlatformSystemInfos"][0]["PlatformSystemInerTypeInfos"][0]["Id"] = type;
+            Assert.True((bool)Post("ChangeRepairPlatformCarInfoStatus", read)["IsSuccess"]);
+            Assert.Equal(type, TestServer.Db().PlatformSystemInerTypes.Single(t => t.TypeName == "系统类").Id);
         }
 
         [Fact]
