@@ -460,12 +460,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 {
                     var start = DateTimeExtension.ToStartDateTime(DateTime.Now);
                     var end = DateTimeExtension.ToEndDateTime(DateTime.Now);
-                    var purchases = db.PurchasePlans.Where(p => p.CreatDate >= start && p.CreatDate <= end);
+                    var purchases = db.PurchasePlans.Where(p => p.CreatDate >= start && p.CreatDate <= end).ToList();
                     foreach (var item in purchases)
                     {
                         if (item.No.Contains("BD"))
                         {
-                            item.No.Replace("BD", "");
+                            item.No = item.No.Replace("BD", "");
                         }
                     }
                     return purchases.Max(p => p.No);

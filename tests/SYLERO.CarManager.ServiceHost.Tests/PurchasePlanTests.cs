@@ -64,6 +64,10 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var refused = Post("AddPurchasePlanInfo", Plan("采购-重"));
             Assert.Equal(100000003, (int)refused["Code"]);
             Assert.Equal(string.Format("已经存在编号为{0}的采购单了", next), (string)refused["Message"]);
+
+            // A number of the day that carries the BD prefix counts without it.
+            TestServer.Add(new PurchasePlan { No = "BD" + no.Substring(0, 10) + "700", CreatDate = DateTime.Now });
+            Assert.Equal(no.Substring(0, 10) + "701", (string)Post("AddPurchasePlanInfo", Plan("采购-续"))["Data"]["No"]);
         }
 
         [Fact]
