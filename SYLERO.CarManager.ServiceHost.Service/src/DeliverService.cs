@@ -655,13 +655,13 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                             dc.ApprovalPersonId = model.ApprovalPersonId;
                             // On rejection the task keeps the approval date sent by the caller,
-                            // while its orders get the current time and status 2.
+                            // while its orders get the current time and status 5 (returned).
                             dc.ApprovalDate = model.ApprovalDate;
                             dc.Reback = model.Reback;
                             foreach (var o in db.DeviceOutStorages.Where(o => o.DeliverManagerId == model.Id))
                             {
                                 o.ApprovalDate = DateTime.Now;
-                                o.Statue = 2;
+                                o.Statue = 5;
                                 o.ApprovalPersonId = model.ApprovalPersonId;
                             }
                             break;
@@ -677,7 +677,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                                 {
                                     o.ApprovalDate = DateTime.Now;
                                     o.ApprovalPersonId = model.ApprovalPersonId;
-                                    o.Statue = 5;
+                                    o.Statue = 2;
                                 }
                             }
                             break;

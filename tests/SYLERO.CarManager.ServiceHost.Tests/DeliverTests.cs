@@ -327,11 +327,17 @@ namespace SYLERO.CarManager.ServiceHost.Tests
                 Assert.Equal(7, db.DeliverManagers.Single(m => m.Id == id).ApplicatUserId);
                 Assert.Equal(1, db.DeviceOutStorages.Single(o => o.Id == order.Id).Statue);
             }
+            // A rejection returns the orders (5), and an approval confirms them (2), the status that the stock write-out takes.
+            Assert.True((bool)Post("ChangeStatueDeliverManagerInfo", new { Id = id, Statue = "UnPass", ApprovalPersonId = 8 })["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(5, db.DeviceOutStorages.Single(o => o.Id == order.Id).Statue);
+            }
             var stored = OutStorage(id, 4);
             Assert.True((bool)Post("ChangeStatueDeliverManagerInfo", new { Id = id, Statue = "Pass", ApprovalPersonId = 8 })["IsSuccess"]);
             using (var db = TestServer.Db())
             {
-                Assert.Equal(5, db.DeviceOutStorages.Single(o => o.Id == order.Id).Statue);
+                Assert.Equal(2, db.DeviceOutStorages.Single(o => o.Id == order.Id).Statue);
                 Assert.Equal(8, db.DeviceOutStorages.Single(o => o.Id == order.Id).ApprovalPersonId);
                 // An order already in status 4 keeps it.
                 Assert.Equal(4, db.DeviceOutStorages.Single(o => o.Id == stored.Id).Statue);
