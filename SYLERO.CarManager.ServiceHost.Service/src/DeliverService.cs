@@ -152,7 +152,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     var deliverInfo = db.DeliverInfoes.FirstOrDefault(c => c.Id == model.Id);
                     // A missing record returns false without touching files.
                     if (deliverInfo == null) return false;
-                    deliverInfo.DeliverDate = model.DeliverDate;
+                    deliverInfo.DeliverDate = model.DeliverDate == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.DeliverDate;
                     deliverInfo.DeliverWay = model.DeliverWay;
                     deliverInfo.DeliveryAddress = model.DeliveryAddress;
                     deliverInfo.DeliveryName = model.DeliveryName;

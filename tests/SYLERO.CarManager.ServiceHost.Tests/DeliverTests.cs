@@ -84,9 +84,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal("新单号", (string)deliver["OrderNo"]);
             Assert.Equal("自提", (string)deliver["DeliverWay"]);
             Assert.Equal(new[] { "a2.jpg", "c.jpg" }, deliver["DeliverFileInfoes"].Select(f => (string)f["Name"]).OrderBy(n => n).ToArray());
-            // The same fields with other files still store the files.
-            Assert.True((bool)Post("ModifyDeliverInfo", new { Id = id, ProductionSystemId = 1111, OrderNo = "新单号", DeliverWay = "自提", StaffIds = "", DeliverFileInfoes = new[] { new { Name = "d.jpg" } } })["IsSuccess"]);
-            Assert.Equal("d.jpg", (string)Get("QueryById", "Id=" + id)["Data"]["DeliverFileInfoes"].Single()["Name"]);
+            // The same fields with other files still store the files; an empty date is stored as 1900-01-01, as an add stores it.
+            Assert.True((bool)Post("ModifyDeliverInfo", new { Id = id, ProductionSystemId = 1111, OrderNo = "新单号", DeliverWay = "自提", StaffIds = "", DeliverDate = DateTime.MinValue, DeliverFileInfoes = new[] { new { Name = "d.jpg" } } })["IsSuccess"]);
+            deliver = Get("QueryById", "Id=" + id)["Data"];
+            Assert.Equal("d.jpg", (string)deliver["DeliverFileInfoes"].Single()["Name"]);
+            Assert.Equal(new DateTime(1900, 1, 1), (DateTime)deliver["DeliverDate"]);
             Assert.False((bool)Post("ModifyDeliverInfo", new { Id = 99999, StaffIds = "" })["IsSuccess"]);
         }
 
