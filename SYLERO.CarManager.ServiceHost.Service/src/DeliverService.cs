@@ -304,7 +304,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                     // Only the first deliver record of the system is used to find its task. That
                     // task is then set to status 5.
-                    if (deivler.DeliverManagerId > 0)
+                    if (deivler != null && deivler.DeliverManagerId > 0)
                     {
 
                         var dm = db.DeliverManagers.FirstOrDefault(m => m.Id == deivler.DeliverManagerId);

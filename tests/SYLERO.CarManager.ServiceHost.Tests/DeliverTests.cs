@@ -142,9 +142,15 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         {
             var production = TestServer.Add(new ProductionInfo { Status = 7, CurentStatus = 7 });
             var first = TestServer.Add(new ProductionSystem { ProductionId = production.Id, ProductStatus = 5 });
-            TestServer.Add(new ProductionSystem { ProductionId = production.Id, ProductStatus = 5 });
+            var second = TestServer.Add(new ProductionSystem { ProductionId = production.Id, ProductStatus = 5 });
             TestServer.Add(new DeliverInfo { ProductionSystemId = first.Id, StaffIds = "" });
             Assert.True((bool)Post("SureDeliverInfo", first.Id)["IsSuccess"]);
+            // The waiting system has no delivery record; it is shipped all the same, and the order with it.
+            Assert.True((bool)Post("SureDeliverInfo", second.Id)["IsSuccess"]);
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(8, db.ProductionInfoes.Single(p => p.Id == production.Id).Status);
+            }
         }
 
         [Fact]
