@@ -1108,14 +1108,15 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     totle = 0;
 
                     var query = db.DeliverStaticViews.Where(d => d.Id > 0);
-                    // Both the date filter and the sort apply only when both bounds are given.
-                    // Both bounds are exclusive.
+                    // The date filter applies only when both bounds are given. Both bounds are
+                    // exclusive. Every page is sorted by system name and model.
                     if (start != DateTime.MinValue && end != DateTime.MinValue)
                     {
                         query = query.Where(d => d.DeliverDate > start && d.DeliverDate < end).OrderBy(d => d.SystemName).ThenBy(d => d.SystemModel);
                     }
+                    totle = query.Count();
 
-                    foreach (var i in query)
+                    foreach (var i in query.OrderBy(d => d.SystemName).ThenBy(d => d.SystemModel).Skip(pageSize * (pageIndex - 1)).Take(pageSize))
                     {
                         all.Add(new DeliverStaticInfo()
                         {
