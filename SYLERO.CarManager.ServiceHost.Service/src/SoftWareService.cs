@@ -447,7 +447,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
 
                     if (!string.IsNullOrEmpty(model.SoftwareName))
                     {
-                        list = list.FindAll(d => d.SoftwareName.Contains(model.SoftwareName));
+                        list = list.FindAll(d => d.SoftwareName != null && d.SoftwareName.Contains(model.SoftwareName));
                     }
 
                     // The date filter applies only when both dates are set. A missing date arrives

@@ -137,6 +137,8 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var inerType = TestServer.Add(new ProductSystemInerType { ProductionSystemId = system.Id });
             var software = AddSoftware("系统软件", "1.0");
             TestServer.Add(new ProductionSoftWare { ProductionSystemInerTypeId = inerType.Id, SoftWareId = software.Id });
+            // A software stored without a name does not break the filter by name.
+            Assert.True((bool)Post("AddSoftWare", new { Version = "1.0", FTPPath = "/sw/无名软件.zip" })["IsSuccess"]);
 
             var page = TestServer.Post("api/SoftWare/GetAllSoftwareInfosByPage", new { Token = TestServer.Token, pageIndex = 1, pageSize = 10, Data = JsonConvert.SerializeObject(new { ProjectId = project.Id }) });
             Assert.True((bool)page["IsSuccess"], (string)page["Message"]);
