@@ -105,9 +105,9 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     {
                         sql = sql.Where(i => i.SystemId == systemId);
                     }
-                    // ProductStatusEnum.all skips the status filter. Any other value is compared
+                    // ProductStatusEnum.All skips the status filter. Any other value is compared
                     // as its integer against ProductStatus.
-                    if (status != ProductStatusEnum.all)
+                    if (status != ProductStatusEnum.All)
                     {
                         sql = sql.Where(t => t.t.ProductStatus == (int)status);
                     }
