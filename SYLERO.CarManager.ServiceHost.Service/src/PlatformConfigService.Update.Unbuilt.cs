@@ -228,8 +228,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
             return result;
         }    
         /// <summary>
-        /// A new group fills only the child list that matches its Type. An existing group passes
-        /// all four lists to their upsert methods, whatever its Type.
+        /// A new group fills only the child list that matches its Type. An existing group takes the
+        /// sent fields and passes all four lists to their upsert methods, whatever its Type.
         /// </summary>
         bool UpdatePlatformConfigGroup(PlatformConfigGroupInfo groupinfo)
         {
@@ -263,6 +263,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
             }
             else
             {
+                group.Extend = groupinfo.Extend;
+                group.ExtendEx = groupinfo.ExtendEx;
+                group.TypeName = groupinfo.Name;
+                group.Type = (int)groupinfo.Type;
                 groupinfo.SoftWareInfos.ForEach(p => UpdatePlatformSoftWare(p));
                 groupinfo.DocmentInfos.ForEach(p => UpdatePlatformDocment(p));
                 groupinfo.PlatformEquipmentInfos.ForEach(p => UpdatePlatformEquipment(p));
