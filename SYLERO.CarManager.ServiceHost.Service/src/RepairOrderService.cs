@@ -1233,7 +1233,8 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     }
                     if (!string.IsNullOrEmpty(model.CustomerName))
                     {
-                        repair = repair.Where(r => r.CustomerInfoId == model.CustomerInfoId);
+                        var customerIds = customers.Where(c => c.Name != null && c.Name.Contains(model.CustomerName)).Select(c => (int?)c.Id).ToList();
+                        repair = repair.Where(r => customerIds.Contains(r.CustomerInfoId));
                     }
                     if (model.SubmitDate != DateTime.MinValue)
                     {

@@ -186,6 +186,9 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             var query = Post("QueryRepairOrderInfoByPage", new { SubmitStaffId = worker.Id + 1000, Status = RepairStatus.Submited });
             Assert.Equal(other, (int)query["Data"].Single()["Id"]);
             Assert.Equal(1, (int)query["TotalCount"]);
+            var customer = TestServer.Add(new CustomerInfo { Name = "客户" + tag });
+            int theirs = Add(new { No = "C" + tag, Name = "客户单", CustomerInfoId = customer.Id });
+            Assert.Equal(theirs, (int)Post("QueryRepairOrderInfoByPage", new { CustomerName = "客户" + tag })["Data"].Single()["Id"]);
 
             var byDispatch = Get("GetRepairOrderInfoByDispatchId", "pageIndex=1&pageSize=10&dispatchId=" + dispatch.Id);
             Assert.Equal(mine, (int)byDispatch["Data"].Single()["Id"]);
