@@ -1353,8 +1353,10 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 using (SYLEROCarManagerEntities dataContext = new SYLEROCarManagerEntities())
                 {
                     var removemodel = dataContext.RepairDeliveryInfoes.FirstOrDefault(r => r.Id == model.Id);
+                    if (removemodel == null)
+                        return false;
                     removemodel.CourierNo = model.CourierNo;
-                    removemodel.DeliveryDateTime = model.DeliveryDateTime;
+                    removemodel.DeliveryDateTime = model.DeliveryDateTime == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.DeliveryDateTime;
                     removemodel.DeliveryPersonId = model.DeliveryPersonId;
                     removemodel.FileIcon = model.FileIcon;
                     removemodel.FileName = model.FileName;
@@ -1366,7 +1368,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     removemodel.Receiver = model.Receiver;
                     removemodel.Address = model.Address;
                     removemodel.ReceiverConnecte = model.ReceiverConnecte;
-                    removemodel.DeliveryDateTime = model.DeliveryDateTime;
+                    removemodel.DeliveryDateTime = model.DeliveryDateTime == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.DeliveryDateTime;
                     return dataContext.SaveChanges() >= 0;
                 }
             }

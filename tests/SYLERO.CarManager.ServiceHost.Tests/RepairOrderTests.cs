@@ -223,6 +223,11 @@ namespace SYLERO.CarManager.ServiceHost.Tests
             Assert.Equal("K2", (string)read["CourierNo"]);
             Assert.Equal("顺丰", (string)read["LogisticsCompany"]);
             Assert.Equal("发货人", (string)read["DeliveryPersonName"]);
+            // The modify sent no date: it is stored as 1900-01-01, as an add stores it.
+            using (var db = TestServer.Db())
+            {
+                Assert.Equal(new DateTime(1900, 1, 1), db.RepairDeliveryInfoes.Single(d => d.Id == id).DeliveryDateTime);
+            }
 
             Assert.True((bool)Post("DeleteRepairDeliveryInfo", new { Id = id })["Data"]);
             Assert.Equal(100000003, (int)Get("GetResRepairDeliveryInfoByRepairId", "repairId=" + order)["Code"]);
