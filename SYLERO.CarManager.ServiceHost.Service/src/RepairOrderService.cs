@@ -1447,7 +1447,7 @@ namespace SYLERO.CarManager.ServiceHost.Service
                         var project=dataContext.ProjectManagements.FirstOrDefault(p=>p.Id==recoed.ProjectId);
                         return new ResProductionSystemRecode() {ChargerId=new List<int>(){0},CheckDate=DateTime.Today,IsScrap=recoed.IsScrap.HasValue?recoed.IsScrap.Value:0,
                                                                 No=recoed.No,ProductionId=0,ProductionName=string.Empty,ProductionSystemId=recoed.ProductionSystemId.HasValue?recoed.ProductionSystemId.Value:0,
-                                                                ProductionsystemName=string.Empty,ProductionSystemNo=string.Empty,Id=recoed.Id,ProjectId=project.Id,ProjectName=project.ProjectName,ProjectNo=project.ProjectNo,
+                                                                ProductionsystemName=string.Empty,ProductionSystemNo=string.Empty,Id=recoed.Id,ProjectId=project==null?0:project.Id,ProjectName=project==null?string.Empty:project.ProjectName,ProjectNo=project==null?string.Empty:project.ProjectNo,
                                                                  SystemModel=recoed.SystemModel,SystemName=recoed.SystemName,SystemNo=recoed.SystemNo,IsDelete=recoed.IsDelete.HasValue?recoed.IsDelete.Value:0,IsUsed=recoed.IsUsed.HasValue?recoed.IsUsed.Value:0};
                     }
                     var productionSystem = dataContext.ProductionSystems.FirstOrDefault(s => s.Id == recoed.ProductionSystemId);

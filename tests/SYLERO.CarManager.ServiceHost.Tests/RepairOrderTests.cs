@@ -126,6 +126,17 @@ namespace SYLERO.CarManager.ServiceHost.Tests
         }
 
         [Fact]
+        public void ARecordMadeByAConfirmWithoutAProjectIsReadBack()
+        {
+            string tag = Tag();
+            int id = Add(new { No = "R" + tag, Name = "无项目" });
+            Assert.True((bool)Post("ChangeStatus", new { Id = id, Status = RepairStatus.PlatformConfirm, SerialNo = "SN" + tag, SysteamModel = "ZD-2" })["Data"]);
+            var record = Get("GetResProductionSystemRecodeByProductionSystemRecordNo", "recordNo=SN" + tag)["Data"];
+            Assert.Equal("ZD-2", (string)record["SystemModel"]);
+            Assert.Equal(0, (int)record["ProjectId"]);
+        }
+
+        [Fact]
         public void CompletionWithANewNumberThatHasNoRecordScrapsTheOldOne()
         {
             string tag = Tag();
