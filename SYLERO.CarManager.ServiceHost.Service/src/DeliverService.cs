@@ -1105,14 +1105,12 @@ namespace SYLERO.CarManager.ServiceHost.Service
                 List<DeliverStaticInfo> all = new List<DeliverStaticInfo>();
                 using (SYLEROCarManagerEntities db = new SYLEROCarManagerEntities())
                 {
-                    totle = 0;
-
                     var query = db.DeliverStaticViews.Where(d => d.Id > 0);
                     // The date filter applies only when both bounds are given. Both bounds are
                     // exclusive. Every page is sorted by system name and model.
                     if (start != DateTime.MinValue && end != DateTime.MinValue)
                     {
-                        query = query.Where(d => d.DeliverDate > start && d.DeliverDate < end).OrderBy(d => d.SystemName).ThenBy(d => d.SystemModel);
+                        query = query.Where(d => d.DeliverDate > start && d.DeliverDate < end);
                     }
                     totle = query.Count();
 

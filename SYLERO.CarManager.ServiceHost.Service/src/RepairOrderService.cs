@@ -1356,7 +1356,6 @@ namespace SYLERO.CarManager.ServiceHost.Service
                     if (removemodel == null)
                         return false;
                     removemodel.CourierNo = model.CourierNo;
-                    removemodel.DeliveryDateTime = model.DeliveryDateTime == DateTime.MinValue ? new DateTime(1900, 1, 1) : model.DeliveryDateTime;
                     removemodel.DeliveryPersonId = model.DeliveryPersonId;
                     removemodel.FileIcon = model.FileIcon;
                     removemodel.FileName = model.FileName;
